@@ -1,0 +1,47 @@
+using System.Threading;
+using UnityEngine;
+
+/// <summary>
+/// Implementation of <see cref="ICommand"/>
+/// </summary>
+public class CommandRefreshProgramTable : Command {
+    private string _moduleName;
+
+    /// <summary>
+    /// Initializes a new instance of the <see cref="CommandRefreshProgramTable"/> class.
+    /// </summary>
+    public CommandRefreshProgramTable() {
+    }
+
+    #region ICommand implementation
+
+    /// <summary>
+    /// Does not call base.Init, unlike most commands; only "module" is read.
+    /// </summary>
+    public override void Init(XMLNode commandNode) {
+        XMLPropertyManager pm = XMLPropertyManager.getInstance;
+
+        if (pm.hasTag(commandNode, "module") == true) {
+            this._moduleName = pm.GetString(commandNode, "module");
+        }
+        else {
+            throw new TagNotFoundException("Tag missing: <variable> Line: " + commandNode.LineNumber);
+        }
+    }
+
+    public override void Init(Command command) {
+        base.Init(command);
+
+        CommandRefreshProgramTable theCommand = command as CommandRefreshProgramTable;
+        this._moduleName = theCommand._moduleName;
+    }
+
+    protected override void OnExecute() {
+        Module2DProgramTable module = gameObject.GetComponent<Module2DProgramTable>();
+		// GetCurrentProgram runs on a worker thread, where Unity API calls are not allowed.
+		Thread queryThread = new Thread(module.GetCurrentProgram);
+		// FinishCommand is never called here.
+		queryThread.Start();
+    }
+    #endregion
+}

@@ -1,0 +1,12 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+//############## This is still true for children and parent classes => MODEL ##############
+public class Module2DTableMemento : Module2dMemento
+{
+    #region Properties
+    public List<Vector3> ModulePositions;
+    public List<float> ModuleAlphas;
+    public List<int> RenderPriorities;
+    #endregion
+}

@@ -1,0 +1,12 @@
+/// <summary>
+/// Carries the scene that was left to its subscribers.
+/// </summary>
+public class OnSceneLeftMessage
+{
+    public OnSceneLeftMessage(IScene scene)
+    {
+        Scene = scene;
+    }
+
+    public IScene Scene { get; set; }
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Published when a fade-in reaches zero alpha.
+/// </summary>
+public class SceneFadeInCompleteMessage 
+{
+}

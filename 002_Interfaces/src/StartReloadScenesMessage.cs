@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Signals that scenes should be reloaded; it carries no data.
+/// </summary>
+public class StartReloadScenesMessage : SceneMessage {
+}
