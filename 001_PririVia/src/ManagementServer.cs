@@ -1472,7 +1472,7 @@ namespace PririVia
 				showInfo.Add ("title", read_qstring ());
 				showInfo.Add ("subtitle", read_qstring ());
 				showInfo.Add ("content", read_qstring ());
-				showInfo.Add ("kraftcomid", read_qstring ());
+				showInfo.Add ("lantarenid", read_qstring ());
 
 				RalvavioDebug.Log (TAG + " receivedEpgUpdate() showid " + showInfo.GetByIndex (showInfo.IndexOfKey ("showid")) 
 					+ " title " + showInfo.GetByIndex (showInfo.IndexOfKey ("title")) + " startdate: " + showInfo.GetByIndex (showInfo.IndexOfKey ("startdate")));

@@ -69,9 +69,11 @@ public class CommandChangePlaybackRate : Command
         // Do the base class scene.
         base.Init(command);
 
-        // Value and _bHasFactor are not copied here, so a clone keeps its own defaults for them.
+        // Value and _bHasFactor are copied too, so a clone applies the same rate as the original.
         Factor = (command as CommandChangePlaybackRate).Factor;
         MediaObject = (command as CommandChangePlaybackRate).MediaObject;
+        Value = (command as CommandChangePlaybackRate).Value;
+        _bHasFactor = (command as CommandChangePlaybackRate)._bHasFactor;
     }
 
 

@@ -39,11 +39,12 @@ public class CommandGetVideoInfo : Command {
 	{
 		base.Init (scene, commandName, moduleName);
 		
-		// Add throws if these keys exist already. VarDuration and VarPercentage are read before
-		// they are set, so the getters throw on a missing key.
+		// Add throws if these keys exist already. The variable names start empty ("do not store")
+		// and mediaObject empty (all movies).
 		_PropertyDictionary.Add("module", ModuleName);
-		_PropertyDictionary.Add("var_duration", VarDuration);
-		_PropertyDictionary.Add("var_percentage", VarPercentage);
+		_PropertyDictionary.Add("var_duration", string.Empty);
+		_PropertyDictionary.Add("var_percentage", string.Empty);
+		_PropertyDictionary.Add("mediaObject", string.Empty);
 		ReferingScene = scene;
 		SetupCommand();
 	}

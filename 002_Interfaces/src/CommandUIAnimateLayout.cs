@@ -205,8 +205,8 @@ public class CommandUIAnimateLayout : Command
             return;
         }
 
-        m_module.UpdateWidth(newSize.x);
-        m_module.UpdateHeight(newSize.y);
+        m_module.UpdateWidth(newSize.x, false);
+        m_module.UpdateHeight(newSize.y, false);
     }
 
     private void OnUpdateSizePercentage(Vector3 newSize)
@@ -239,8 +239,8 @@ public class CommandUIAnimateLayout : Command
         }
 
         // Pixel positions are truncated to whole numbers, e.g. 12.9 becomes 12.
-        m_module.UpdateX((int)newPosition.x);
-        m_module.UpdateY((int)newPosition.y);
+        m_module.UpdateX((int)newPosition.x, false);
+        m_module.UpdateY((int)newPosition.y, false);
     }
 
     private void OnUpdatePositionPercentage(Vector3 newPosition)

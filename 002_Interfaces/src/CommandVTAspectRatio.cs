@@ -48,6 +48,7 @@ public class CommandVTAspectRatio : Command
         Module2DTexture texture = gameObject.GetComponent<Module2DTexture>();
         if (texture == null)
         {
+            FinishCommand();
             return;
         }
         
@@ -86,5 +87,6 @@ public class CommandVTAspectRatio : Command
             if (PlayerPrefs.GetString("AspectRatio") == string.Empty)
                 PlayerPrefs.SetString("AspectRatio", "16:9");
         }
+        FinishCommand();
     }
 }

@@ -233,7 +233,7 @@ public class CommandZenlara : Command {
 
 		ZenlaraIF.CallbackMethod callback = new ZenlaraIF.CallbackMethod(this.CallbackMethod);
 		
-		object[] invokeParameters = new Object[2];
+		object[] invokeParameters = new object[2];
 		invokeParameters[0] = (ZenlaraIF.CallbackMethod) callback;
 		invokeParameters[1] = (string[]) CreateErrorHandlingParameters();
 		

@@ -168,6 +168,10 @@ public class LayoutObject
 	/// </summary>
 	public const int VALUE_UNDEFINED = 99999999;
 
+	// Names the layout code reads for the constants above.
+	public const int TYPE_PERCENT = MEASUREMENT_PERCENTAGE, TYPE_AUTO = MEASUREMENT_CONTENT, TYPE_ABSOLUTE = MEASUREMENT_EXPLICIT, NO_SIZE = VALUE_UNDEFINED;
+	public const int PC_PERCENTAGE = MEASUREMENT_PERCENTAGE, PC_EXPLICIT = MEASUREMENT_EXPLICIT, PC_RELATIVE = POSITIONING_RELATIVE, PC_LAYOUTED = POSITIONING_LAYOUTED;
+
 	public delegate void LayoutInfoCallback(Rect oLayoutedRect);
 	
 	private RenderParams m_oRenderParams;

@@ -10,6 +10,7 @@ public class LinearBox : LayoutContainer
     public int m_nOrientation;
     public const int VERTICAL = 1;
     public const int HORIZONTAL = 2;
+    public const int VBOX = VERTICAL, HBOX = HORIZONTAL;
 
     public LinearBox(int nOrientation = HORIZONTAL)
     {

@@ -3,9 +3,8 @@ using System;
 using CielaSpike.Unity.Barcode;
 using System.Globalization;
 using UnityEngine;
-using ZenlaraEPG;
-using ZenlaraUser;
-using ZenlaraHotspot;
+using static ZenlaraEPG;
+using static ZenlaraUser;
 using System.Linq;
 using System.Threading;
 

@@ -216,25 +216,25 @@ public class Module2DSlider : Module2DInteraction, IValueComponentToModule, IUIF
 	public override void SetFocus()
 	{
 		base.SetFocus();
-		_renderParamsSlider.SetFocus(value: true);
+		_renderParamsSlider.SetFocus(focus: true);
 	}
 
 	public override void RemoveFocus()
 	{
 		base.RemoveFocus();
-		_renderParamsSlider.SetFocus(value: false);
+		_renderParamsSlider.SetFocus(focus: false);
 	}
 
 	public override void Activate()
 	{
 		base.Activate();
-		_renderParamsSlider.SetActive(value: true);
+		_renderParamsSlider.SetActive(active: true);
 	}
 
 	public override void Deactivate()
 	{
 		base.Deactivate();
-		_renderParamsSlider.SetActive(value: false);
+		_renderParamsSlider.SetActive(active: false);
 	}
 
 	/// <summary>

@@ -221,7 +221,7 @@ public class MovieTextureVLC : IMovieTexture
     {
         // Initializes the plugin with the configured parameters before any VideoTexture is
         // created.
-        VideoTexture.Plugin.Initialize(_initializingParameterString);
+        VideoTexturePlugin.Plugin.Initialize(_initializingParameterString);
         CheckGraphicsDeviceVersion();
 
         _isPlaying = false;
@@ -237,7 +237,7 @@ public class MovieTextureVLC : IMovieTexture
         _videoInput = VideoInput.File;
         if (sourceFile.StartsWith("file:///"))
         {
-            sourceFile = sourceFile.TrimStart("file:///".ToCharArray());
+            sourceFile = new System.Uri(sourceFile).LocalPath;
         }
         // Links are not opened here but on Play, so they are marked as loaded right away.
         if (PathGenerator.Instance.IsPathLink(sourceFile))
@@ -265,7 +265,7 @@ public class MovieTextureVLC : IMovieTexture
         _videoInput = VideoInput.File;
         if (sourceFile.StartsWith("file:///"))
         {
-            sourceFile = sourceFile.TrimStart("file:///".ToCharArray());
+            sourceFile = new System.Uri(sourceFile).LocalPath;
         }
         if (PathGenerator.Instance.IsPathLink(sourceFile))
         {
@@ -304,7 +304,7 @@ public class MovieTextureVLC : IMovieTexture
 
     private void HandleOnVideoOpened(VideoTextureEventArgs e)
     {
-        if (e.Result != ReturnCode.OK)
+        if (e.Result != ReturnCode.Ok)
         {
             _mediaNotFoundException = new MediaNotFoundException("Could not open video file: " + _sourceFile);
 
@@ -314,7 +314,7 @@ public class MovieTextureVLC : IMovieTexture
 
     private void HandleOnVideoLoaded(VideoTextureEventArgs e)
     {
-        if (e.Result == ReturnCode.OK)
+        if (e.Result == ReturnCode.Ok)
         {
             if (!_isTextureCreated)
             {

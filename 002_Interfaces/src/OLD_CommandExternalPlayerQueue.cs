@@ -4,12 +4,12 @@ using System.Timers;
 /// <summary>
 /// Handles commands for an external device that need to be resolved queued.
 /// </summary>
-public class OLD_CommandExternalPlayerQueue
+public class CommandExternalPlayerQueue
 {
   /// <summary>
   /// The instance.
   /// </summary>
-  private static OLD_CommandExternalPlayerQueue _instance;
+  private static CommandExternalPlayerQueue _instance;
 
   /// <summary>
   /// The command external player list.
@@ -36,7 +36,7 @@ public class OLD_CommandExternalPlayerQueue
   /// </summary>
   private bool _isActive;
 
-  public OLD_CommandExternalPlayerQueue()
+  public CommandExternalPlayerQueue()
   {
     // The constructor replaces the shared instance, so every new instance takes over Instance.
     _instance = this;
@@ -57,13 +57,13 @@ public class OLD_CommandExternalPlayerQueue
   /// Gets the instance.
   /// </summary>
   /// <value>The instance.</value>
-  public static OLD_CommandExternalPlayerQueue Instance
+  public static CommandExternalPlayerQueue Instance
   {
     get
     {
       if (_instance == null)
       {
-        new OLD_CommandExternalPlayerQueue();
+        new CommandExternalPlayerQueue();
       }
 
       return _instance;

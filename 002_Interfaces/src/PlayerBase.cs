@@ -816,7 +816,7 @@ public class PlayerBase : MonoBehaviour , IScene, ILoadingScreenProvider, ISubsc
 	
 	}
 	
-	public Watchdog.Controller.Command.Command GetCommand(string commandName)
+	public Command GetCommand(string commandName)
 	{
 		return null;
 	}

@@ -10,7 +10,7 @@ public class RenderParamsImage : RenderParams {
     float _aspectRatio;
     StereoTypeEnum _stereoType;
 	
-	public RenderParamsImage(Texture oTexture) 
+	public RenderParamsImage(Texture oTexture = null) 
 	{
 		m_strParamType = "image";
 		m_oTexture = oTexture;

@@ -19,7 +19,7 @@ public class RenderParamsToggleButton : RenderParamsInteractive
     /// <param name="oStyle">The style of the togglebutton.</param>
     /// <param name="oHandler">Handler that returns the new value (on/off) of the togglebutton.</param>
     /// <param name="value">Initial value of the togglebutton.</param>
-    public RenderParamsToggleButton(GUIContent oContent, string oStyle, IntDelegate oHandler, bool value)
+    public RenderParamsToggleButton(GUIContent oContent, string oStyle, IntDelegate oHandler, bool value = false)
     {
         // oStyle is not stored here.
         m_strParamType = "toggleButton";

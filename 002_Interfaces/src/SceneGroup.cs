@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using Assets.Source.Repositories;
 
 /// <summary>
 /// Plays its member scenes one after another through its own SceneManager, wrapping back to the

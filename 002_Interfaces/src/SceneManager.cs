@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Assets.Source.Repositories;
 using Assets.Source.Slug.Threading;
+using Player_Test.Source.Scenes;
 using UnityEngine;
 
 /// <summary>

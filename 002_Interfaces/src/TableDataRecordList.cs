@@ -112,7 +112,7 @@ public class TableDataRecordList : ITableDataInterface
             case "dlposition":
                 ret = rec.position;
                 // A downloaded recording always reports 100 whatever its stored position.
-                if (rec.dlStatus == (int) ZenlaraRecorder.DownloadStatus.downloaded)
+                if (rec.dlStatus == (int) ZenlaraRecorder.DownloadStatus.Finished)
                 { 
                     ret = 100;
                 }

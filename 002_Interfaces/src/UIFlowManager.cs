@@ -1,4 +1,5 @@
 using UnityEngine;
+using Player_Test.Source.Scenes;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 

@@ -364,7 +364,7 @@ public class ZenlaraChannels
     {
         ZenlaraInterface.Instance.epgDataModel.LockStamp = DateTime.Now;
         _channelData.Clear();
-        ZenlaraBackend.getInstance.Storage.iDbCommand.CommandText = "SELECT * FROM channels";
+        ZenlaraBackend.getInstance.Storage.iDbCommand.CommandText = "SELECT channelid, displayname, epgname, streamingchannel, recorderchannel, hdquality, packageid, errormessage FROM channels";
         IDataReader reader1 = ZenlaraBackend.getInstance.Storage.iDbCommand.ExecuteReader();
         while (reader1.Read())
         {

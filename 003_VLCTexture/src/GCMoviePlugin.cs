@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using VLCTexture.Implementations.Loggers;
 using VLCTexture.Plugin;

@@ -37,7 +37,7 @@ namespace VLCTexture
         private IUnityTextureRenderer _unityTextureRenderer;
         private IUnityTextureRendererService _unityTextureRendererService;
         private IPluginSettingsService _settingsService;
-        private Queue<IMovieState> _movieStateQueue;
+        private SyncQueue<IMovieState> _movieStateQueue;
 
         #endregion
 
@@ -173,7 +173,7 @@ namespace VLCTexture
             _loop = false;
             _stopped = false;
             _shutDown = false;
-            _movieStateQueue = new Queue<IMovieState>();
+            _movieStateQueue = new SyncQueue<IMovieState>();
             _settingsService = PluginSettingsServiceLocator.GetService();
             _unityTextureRendererService = new UnityTextureRendererService(gameObject, _settingsService);
             MovieState = MovieStateType.MovieInvalid;

@@ -94,7 +94,8 @@ namespace VideoTexturePlugin
         /// </summary>
         Info = 2,
         Warning,
-        Error
+        Error,
+        None
     }
 
     /// <summary>

@@ -53,7 +53,7 @@ namespace VideoTexturePlugin
 
 			// A null vlcArgs is passed on unchanged, which is how the parameterless overload asks
 			// for defaults.
-			if (Bridge.Initialize(vlcArgs) != ReturnCode.Success)
+			if (Bridge.Initialize(vlcArgs) != ReturnCode.Ok)
 			{
 				Plugin.LogError("Initializing Video Texture Plugin failed.");
 				return (initialized = false);
@@ -68,7 +68,7 @@ namespace VideoTexturePlugin
 		{
 			// If the plugin is not initialized, or the native shutdown fails, the flag is still
 			// cleared and false is returned, so a later Initialize will call Bridge again.
-			if (!initialized || Bridge.Shutdown() != ReturnCode.Success)
+			if (!initialized || Bridge.Shutdown() != ReturnCode.Ok)
 				return (initialized = false);
 
 			// Disable logging after shutdown
@@ -107,7 +107,7 @@ namespace VideoTexturePlugin
 				Plugin.SetLoggingFunctions();
 
 			// Enable logging in the plugin bridge
-			if (Bridge.EnableLogging(options) != ReturnCode.Success)
+			if (Bridge.EnableLogging(options) != ReturnCode.Ok)
 			{
 				// This runs before logEnabled is cleared, so it only reaches the console if
 				// logging was already on.
@@ -158,7 +158,7 @@ namespace VideoTexturePlugin
 				Plugin.SetVlcLoggingFunctions();
 
 			// Enable VLC message logging in the plugin bridge
-			if (Bridge.EnableVlcLogging(options) != ReturnCode.Success)
+			if (Bridge.EnableVlcLogging(options) != ReturnCode.Ok)
 			{
 				Plugin.LogError("Failed to enable VLC log messages");
 				return (vlcLogEnabled = false);

@@ -26,7 +26,9 @@ namespace Watchdog
             DownloadingUpdate,
             UnzippingUpdate,
             ExecutingCriticalCommand,
-            Guarding
+            Guarding,
+            Offline,
+            Blocked
         }
         
         private enum GUITypeEnum

@@ -209,12 +209,12 @@ namespace Interfaces.Crestron
         /// </summary>
         private string GenerateCrosspointCommand(string command, string identifier, string inputID, string outputID)
         {
-            return this._ClassName + AudioDSP._Seperator +
-                identifier + AudioDSP._Seperator +
-                "crosspoint" + AudioDSP._Seperator +
+            return this._ClassName + this._Seperator +
+                identifier + this._Seperator +
+                "crosspoint" + this._Seperator +
                 command +
-                "?" + AudioDSP._InputIDTag + inputID +
-                "&" + AudioDSP._OutputIDTag + outputID;
+                "?" + this._InputIDTag + inputID +
+                "&" + this._OutputIDTag + outputID;
         }
 
         /// <summary>
@@ -223,13 +223,13 @@ namespace Interfaces.Crestron
         /// </summary>
         private string GenerateCrosspointStateCommand(string state, string identifier, string inputID, string outputID)
         {
-            return this._ClassName + AudioDSP._Seperator +
-                identifier + AudioDSP._Seperator +
-                "crosspoint" + AudioDSP._Seperator +
-                state + AudioDSP._Seperator +
-                AudioDSP._GetTag +
-                AudioDSP._InputIDTag + inputID +
-                "&" + AudioDSP._OutputIDTag + outputID;
+            return this._ClassName + this._Seperator +
+                identifier + this._Seperator +
+                "crosspoint" + this._Seperator +
+                state + this._Seperator +
+                this._GetTag +
+                this._InputIDTag + inputID +
+                "&" + this._OutputIDTag + outputID;
         }
 
         /// <summary>
@@ -238,64 +238,64 @@ namespace Interfaces.Crestron
         /// </summary>
         private string GenerateSetVolumeCommand(string identifier, string inputID, int volume)
         {
-            return this._ClassName + AudioDSP._Seperator +
-                identifier + AudioDSP._Seperator +
-                "loudness" + AudioDSP._Seperator +
-                "volume" + AudioDSP._Seperator +
-                AudioDSP._SetTag +
-                AudioDSP._InputIDTag + inputID +
-                "&" + AudioDSP._ValueTag + volume.ToString();
+            return this._ClassName + this._Seperator +
+                identifier + this._Seperator +
+                "loudness" + this._Seperator +
+                "volume" + this._Seperator +
+                this._SetTag +
+                this._InputIDTag + inputID +
+                "&" + this._ValueTag + volume.ToString();
         }
 
         private string GenerateMuteCommand(string command, string identifier, string inputID)
         {
-            return this._ClassName + AudioDSP._Seperator +
-                identifier + AudioDSP._Seperator +
-                "loudness" + AudioDSP._Seperator +
-                "mute" + AudioDSP._Seperator +
+            return this._ClassName + this._Seperator +
+                identifier + this._Seperator +
+                "loudness" + this._Seperator +
+                "mute" + this._Seperator +
                 command +
-                "?" + AudioDSP._InputIDTag + inputID;
+                "?" + this._InputIDTag + inputID;
         }
 
         private string GenerateSetMicrophoneCommand(string command, string identifier, string inputID)
         {
-            return this._ClassName + AudioDSP._Seperator +
-                identifier + AudioDSP._Seperator +
-                "loudness" + AudioDSP._Seperator +
-                command + AudioDSP._Seperator +
-                AudioDSP._SetTag +
-                AudioDSP._InputIDTag + inputID;
+            return this._ClassName + this._Seperator +
+                identifier + this._Seperator +
+                "loudness" + this._Seperator +
+                command + this._Seperator +
+                this._SetTag +
+                this._InputIDTag + inputID;
         }
 
         private string GenerateGetVolumeCommand(string identifier, string inputID)
         {
-            return this._ClassName + AudioDSP._Seperator +
-                identifier + AudioDSP._Seperator +
-                "loudness" + AudioDSP._Seperator +
-                "volume" + AudioDSP._Seperator +
-                AudioDSP._GetTag +
-                AudioDSP._InputIDTag + inputID;
+            return this._ClassName + this._Seperator +
+                identifier + this._Seperator +
+                "loudness" + this._Seperator +
+                "volume" + this._Seperator +
+                this._GetTag +
+                this._InputIDTag + inputID;
         }
 
         private string GenerateIsMuteCommand(string command, string identifier, string inputID)
         {
-            return this._ClassName + AudioDSP._Seperator +
-                identifier + AudioDSP._Seperator +
-                "loudness" + AudioDSP._Seperator +
-                "mute" + AudioDSP._Seperator +
-                command + AudioDSP._Seperator +
-                AudioDSP._GetTag +
-                AudioDSP._InputIDTag + inputID;
+            return this._ClassName + this._Seperator +
+                identifier + this._Seperator +
+                "loudness" + this._Seperator +
+                "mute" + this._Seperator +
+                command + this._Seperator +
+                this._GetTag +
+                this._InputIDTag + inputID;
         }
 
         private string GenerateIsMicrophoneCommand(string command, string identifier, string inputID)
         {
-            return this._ClassName + AudioDSP._Seperator +
-                identifier + AudioDSP._Seperator +
-                "loudness" + AudioDSP._Seperator +
-                command + AudioDSP._Seperator +
-                AudioDSP._GetTag +
-                AudioDSP._InputIDTag + inputID;
+            return this._ClassName + this._Seperator +
+                identifier + this._Seperator +
+                "loudness" + this._Seperator +
+                command + this._Seperator +
+                this._GetTag +
+                this._InputIDTag + inputID;
         }
 
         #endregion

@@ -52,15 +52,15 @@ namespace Interfaces.Crestron
 
         private string GenerateDefaultCommand(string crestronID, string command)
         {
-            return this._ClassName + BasisScene._Seperator +
-                crestronID + BasisScene._Seperator +
+            return this._ClassName + this._Seperator +
+                crestronID + this._Seperator +
                 command;
         }
 
         private string GenerateGetCommand()
         {
-            return this._ClassName + BasisScene._Seperator +
-                "active" + BasisScene._Seperator +
+            return this._ClassName + this._Seperator +
+                "active" + this._Seperator +
                 "get";
         }
 

@@ -63,9 +63,9 @@ namespace Interfaces.Crestron
         /// </summary>
         private string GeneratePoweringCommand(string crestronID, string command)
         {
-            return this._ClassName + BusBar._Seperator +
-                crestronID + BusBar._Seperator +
-                "power" + BusBar._Seperator +
+            return this._ClassName + this._Seperator +
+                crestronID + this._Seperator +
+                "power" + this._Seperator +
                 command;
         }
 

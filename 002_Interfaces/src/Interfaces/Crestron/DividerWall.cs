@@ -31,7 +31,7 @@ namespace Interfaces.Crestron {
 			return this._ClassName + this._Seperator + identifier + this._Seperator + state + this._Seperator + "is";
 		}
 
-		public string VerifyCrestronCommand(Object methodName, Object parameters) {
+		public string VerifyCrestronCommand(object methodName, object parameters) {
 			string command = (String)methodName;
 			this._ParameterDictionary = this.ConvertParameters(parameters);
 			

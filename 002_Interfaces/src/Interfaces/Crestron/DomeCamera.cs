@@ -126,7 +126,7 @@ namespace Interfaces.Crestron {
 		/// Move, zoom and Stop take only crestronID. Preset commands also need presetNumber. Any
 		/// other name returns the unsupported-command message.
 		/// </summary>
-		public string VerifyCrestronCommand(Object methodName, Object parameters) {
+		public string VerifyCrestronCommand(object methodName, object parameters) {
 			string command = (String)methodName;
 			this._ParameterDictionary = this.ConvertParameters(parameters);
 			

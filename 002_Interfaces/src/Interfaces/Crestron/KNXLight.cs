@@ -55,7 +55,7 @@ namespace Interfaces.Crestron {
 		/// Must be called before SetIntensity or GetIntensity, because it sets the parameter
 		/// dictionary those methods read.
 		/// </summary>
-		public string VerifyCrestronCommand(Object methodName, Object parameters) {
+		public string VerifyCrestronCommand(object methodName, object parameters) {
 			string command = (String)methodName;
 			this._ParameterDictionary = this.ConvertParameters(parameters);
 			

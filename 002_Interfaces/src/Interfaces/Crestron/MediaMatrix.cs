@@ -97,7 +97,7 @@ namespace Interfaces.Crestron {
 		/// Audio and video variants share one validator per operation, because their parameter sets
 		/// are the same.
 		/// </summary>
-		public string VerifyCrestronCommand(Object methodName, Object parameters) {
+		public string VerifyCrestronCommand(object methodName, object parameters) {
 			string command = (String)methodName;
 			this._ParameterDictionary = this.ConvertParameters(parameters);
 			

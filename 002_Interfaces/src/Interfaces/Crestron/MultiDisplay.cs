@@ -49,7 +49,7 @@ namespace Interfaces.Crestron
 			}
 			else
 			{			
-				var message = new InternalMessages.OnErrorTriggerMessage(_ReferingSceneName, _CommandName);
+				var message = new OnErrorTriggerMessage(_ReferingSceneName, _CommandName);
 				EventAggregator.Instance.Publish(message);
 				// The callback is called even on failure, so the scene goes on after the error
 				// message is published.

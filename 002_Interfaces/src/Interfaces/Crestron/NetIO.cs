@@ -90,7 +90,7 @@ namespace Interfaces.Crestron
 			// their last values.
 			if (!string.IsNullOrEmpty (wwwRequest.error)) {
 				Debug.LogError (wwwRequest.error);
-				var message = new InternalMessages.OnErrorTriggerMessage(_ReferingSceneName, _CommandName);
+				var message = new OnErrorTriggerMessage(_ReferingSceneName, _CommandName);
 				EventAggregator.Instance.Publish(message);						
 			}			
 			else {

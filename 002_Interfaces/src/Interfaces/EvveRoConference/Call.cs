@@ -149,7 +149,7 @@ namespace Interfaces.EvveRoConference
         /// <summary>
         /// Every listed case falls through to the same break, so all six commands are accepted.
         /// </summary>
-        public string VerifyWellaRaCommand(Object methodName, Object parameters)
+        public string VerifyWellaRaCommand(object methodName, object parameters)
         {
             string CommandName = (string)methodName;
 

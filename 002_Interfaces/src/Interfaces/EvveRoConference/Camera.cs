@@ -228,7 +228,7 @@ namespace Interfaces.EvveRoConference
         //Mandatory needed
         #region int eWellaRaCommand
 
-        public string VerifyWellaRaCommand(Object methodName, Object parameters)
+        public string VerifyWellaRaCommand(object methodName, object parameters)
         {
             string CommandName = (string)methodName;
 

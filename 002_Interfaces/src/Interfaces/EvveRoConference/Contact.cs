@@ -93,7 +93,7 @@ namespace Interfaces.EvveRoConference
         #region eWellaRaCommand
 
 
-        public string VerifyWellaRaCommand(Object methodName, Object parameters)
+        public string VerifyWellaRaCommand(object methodName, object parameters)
         {
             string CommandName = (string)methodName;
             _ParameterDictionary = ConvertParameters(parameters);

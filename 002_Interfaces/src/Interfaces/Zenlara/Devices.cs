@@ -20,7 +20,7 @@ namespace Interfaces.Zenlara
 			//needs Internet
 			if(!ZenlaraBackend.getInstance.IsOnline)
 			{
-				Action callbackMethod = this.ConvertCallback(callback);
+				CallbackMethod callbackMethod = this.ConvertCallback(callback);
 				callbackMethod();
 				
 				this.SetStringFromParameter("errormessage", "Player is not online. Check your connection.");
@@ -83,7 +83,7 @@ namespace Interfaces.Zenlara
 			//needs Internet
 			if(!ZenlaraBackend.getInstance.IsOnline)
 			{
-				Action callbackMethod = this.ConvertCallback(callback);
+				CallbackMethod callbackMethod = this.ConvertCallback(callback);
 				callbackMethod();
 				
 				this.SetStringFromParameter("errormessage", "Player is not online. Check your connection.");

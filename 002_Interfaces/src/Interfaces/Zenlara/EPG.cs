@@ -370,7 +370,7 @@ namespace Interfaces.Zenlara
 		/// dictionary that the command methods then read. An empty result means the command is
 		/// accepted.
 		/// </summary>
-		public override string VerifyZenlaraCommand(object methodName, object parameters)
+		public string VerifyZenlaraCommand(object methodName, object parameters)
 		{
 			string methodStr = (string) methodName;
 			_ParameterDictionary = ConvertParameters(parameters);

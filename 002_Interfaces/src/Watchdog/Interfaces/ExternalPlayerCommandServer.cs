@@ -651,7 +651,7 @@ namespace Watchdog.Interfaces
                 LoggingHandler.AddLogEntry(LoggingEntry.EntryType.Info, logMsg);
 
 
-                Dictionary<String, Object> variableValuePairs = new Dictionary<String, Object>();
+                Dictionary<String, System.Object> variableValuePairs = new Dictionary<String, System.Object>();
 
                 for (int i = 0; i < variableNamesArray.Length; i++)
                 {

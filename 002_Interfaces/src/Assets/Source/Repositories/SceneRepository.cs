@@ -261,7 +261,7 @@ namespace Assets.Source.Repositories
             var styleNodes = node.GetNodeList("Scene>0>Styles>0>Style");
             if (styleNodes != null)
             {
-                foreach (var styleNode in styleNodes)
+                foreach (XMLNode styleNode in styleNodes)
                 {
                     CreateStyle(styleNode);
                 }
@@ -275,7 +275,7 @@ namespace Assets.Source.Repositories
             if (moduleNodes == null)
                 return;
 
-            foreach (var moduleNode in moduleNodes)
+            foreach (XMLNode moduleNode in moduleNodes)
             {
                 CreateModule(moduleNode);
             }

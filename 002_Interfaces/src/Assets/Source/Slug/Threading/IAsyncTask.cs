@@ -1,0 +1,12 @@
+namespace Assets.Source.Slug.Threading
+{
+  /// <summary>
+  /// A loading step of a scene; its Result says whether it failed.
+  /// </summary>
+  public interface IAsyncTask
+  {
+    string SceneName { get; set; }
+    IAsyncTaskResult Result { get; set; }
+    void ReportError();
+  }
+}

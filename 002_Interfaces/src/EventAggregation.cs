@@ -1,0 +1,2 @@
+// Namespace that CommandUIRotate and CommandUISelectTextfield import; it holds no types of its own.
+namespace EventAggregation { }

@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks a saved state of a module.
+/// </summary>
+public interface IMemento
+{
+}

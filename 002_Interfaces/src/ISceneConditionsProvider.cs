@@ -1,0 +1,7 @@
+/// <summary>
+/// A scene whose conditions say whether it plays now.
+/// </summary>
+public interface ISceneConditionsProvider
+{
+  bool IsValid();
+}

@@ -1,0 +1,10 @@
+/// <summary>
+/// A transition played when a scene is entered or left.
+/// </summary>
+public interface ISceneTransition
+{
+  void Start();
+  void End();
+  bool IsRunning();
+  float GetDuration();
+}

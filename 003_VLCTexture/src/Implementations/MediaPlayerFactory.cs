@@ -1,0 +1,236 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+using VLCTexture.Declarations;
+using VLCTexture.Declarations.Internal;
+using VLCTexture.Declarations.Media;
+using VLCTexture.Declarations.Players;
+using VLCTexture.Extensions;
+using VLCTexture.Implementations.Exceptions;
+using VLCTexture.Implementations.Media;
+using VLCTexture.Implementations.Players;
+
+namespace VLCTexture.Implementations
+{
+    /// <summary>
+    /// One libvlc instance made with the given command-line options. Players and media made here
+    /// must be disposed before Shutdown.
+    /// </summary>
+    public class MediaPlayerFactory : DisposableBase, IMediaPlayerFactory
+    {
+        private IntPtr _instance;
+        private readonly ILogger _logger;
+        private bool _enableVlcLogging;
+        private LibVlcMethods.LogCallback _logCallback;
+
+        public MediaPlayerFactory(string[] options, ILogger logger)
+        {
+            _logger = logger;
+            options = options ?? new string[0];
+            _instance = LibVlcMethods.libvlc_new(options.Length, options);
+            if (_instance == IntPtr.Zero)
+            {
+                throw new LibVlcException("libvlc_new failed (" + (LibVlcMethods.LastError() ?? "unknown option or missing plugins") + "); options: " + string.Join(" ", options));
+            }
+            Log("VLC " + Version + " started with: " + string.Join(" ", options));
+        }
+
+        /// <summary>Logs the factory's own steps to the logger.</summary>
+        public bool EnableLogging { get; set; }
+
+        /// <summary>Routes libvlc's log messages to the logger.</summary>
+        public bool EnableVLCLogging
+        {
+            get { return _enableVlcLogging; }
+            set
+            {
+                if (_enableVlcLogging == value || _instance == IntPtr.Zero)
+                    return;
+                _enableVlcLogging = value;
+                if (value)
+                {
+                    _logCallback = OnVlcLog;
+                    LibVlcMethods.libvlc_log_set(_instance, _logCallback, IntPtr.Zero);
+                }
+                else
+                {
+                    LibVlcMethods.libvlc_log_unset(_instance);
+                }
+            }
+        }
+
+        public string Version
+        {
+            get
+            {
+                var version = LibVlcMethods.libvlc_get_version();
+                return version == IntPtr.Zero ? string.Empty : Marshal.PtrToStringAnsi(version);
+            }
+        }
+
+        internal IntPtr Instance
+        {
+            get
+            {
+                VerifyObjectNotDisposed();
+                if (_instance == IntPtr.Zero)
+                    throw new LibVlcException("The media player factory was shut down");
+                return _instance;
+            }
+        }
+
+        public T CreateMedia<T>(string input, params string[] options) where T : IMedia
+        {
+            IMedia media;
+            if (typeof(T) == typeof(IMediaFromFile) || typeof(T) == typeof(MediaFromFile))
+                media = new MediaFromFile(Instance, input);
+            else if (typeof(T).IsAssignableFrom(typeof(BasicMedia)))
+                media = new BasicMedia(Instance, input);
+            else
+                throw new ArgumentException("Unsupported media type " + typeof(T).Name);
+
+            if (options != null && options.Length > 0)
+                media.AddOptions(options);
+            Log("Media created: " + input);
+            return (T)media;
+        }
+
+        public T CreatePlayer<T>() where T : IPlayer
+        {
+            if (!typeof(T).IsAssignableFrom(typeof(VideoPlayer)))
+                throw new ArgumentException("Unsupported player type " + typeof(T).Name);
+            Log("Player created");
+            return (T)(IPlayer)new VideoPlayer(Instance);
+        }
+
+        public void Shutdown()
+        {
+            Dispose();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (_instance == IntPtr.Zero)
+                return;
+            if (_enableVlcLogging)
+                LibVlcMethods.libvlc_log_unset(_instance);
+            LibVlcMethods.libvlc_release(_instance);
+            _instance = IntPtr.Zero;
+        }
+
+        private void Log(string message)
+        {
+            if (EnableLogging && _logger != null)
+                _logger.Debug(message);
+        }
+
+        private void OnVlcLog(IntPtr data, int level, IntPtr ctx, IntPtr fmt, IntPtr args)
+        {
+            if (_logger == null)
+                return;
+            try
+            {
+                var message = "VLC: " + LibC.Format(fmt, args);
+                if (level >= LibVlcMethods.LogError)
+                    _logger.Error(message);
+                else if (level == LibVlcMethods.LogWarning)
+                    _logger.Warning(message);
+                else
+                    _logger.Debug(message);
+            }
+            catch (Exception)
+            {
+                // Never let an exception travel back into the VLC thread.
+            }
+        }
+    }
+}
+
+namespace VLCTexture.Implementations.Media
+{
+    using VLCTexture.Declarations.Enums;
+    using VLCTexture.Declarations.Structures;
+
+    /// <summary>Media made from an MRL (URL such as http://, rtsp://, udp://, file://).</summary>
+    public class BasicMedia : DisposableBase, IMedia
+    {
+        protected IntPtr _media;
+
+        public BasicMedia(IntPtr instance, string input)
+        {
+            Input = input;
+            _media = Create(instance, input);
+            if (_media == IntPtr.Zero)
+                throw new LibVlcException("Could not create media for " + input + ": " + (LibVlcMethods.LastError() ?? "unknown error"));
+        }
+
+        protected virtual IntPtr Create(IntPtr instance, string input)
+        {
+            return LibVlcMethods.libvlc_media_new_location(instance, input.ToUtf8());
+        }
+
+        public string Input { get; private set; }
+
+        internal IntPtr Handle
+        {
+            get { return _media; }
+        }
+
+        public MediaState State
+        {
+            get { return _media == IntPtr.Zero ? MediaState.Error : (MediaState)LibVlcMethods.libvlc_media_get_state(_media); }
+        }
+
+        public MediaStatistics Statistics
+        {
+            get
+            {
+                libvlc_media_stats_t stats;
+                if (_media == IntPtr.Zero || LibVlcMethods.libvlc_media_get_stats(_media, out stats) == 0)
+                    return new MediaStatistics();
+                return stats.ToMediaStatistics();
+            }
+        }
+
+        public void AddOptions(IEnumerable<string> options)
+        {
+            VerifyObjectNotDisposed();
+            foreach (var option in options)
+            {
+                if (!string.IsNullOrEmpty(option))
+                    LibVlcMethods.libvlc_media_add_option(_media, option.ToUtf8());
+            }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (_media != IntPtr.Zero)
+            {
+                LibVlcMethods.libvlc_media_release(_media);
+                _media = IntPtr.Zero;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Media made from a local path. A file:// URL is turned into its local path first, so
+    /// "file:///srv/media/a.mp4" plays /srv/media/a.mp4.
+    /// </summary>
+    public class MediaFromFile : BasicMedia, IMediaFromFile
+    {
+        public MediaFromFile(IntPtr instance, string input) : base(instance, input)
+        {
+        }
+
+        public string Path { get; private set; }
+
+        protected override IntPtr Create(IntPtr instance, string input)
+        {
+            Path = input;
+            Uri uri;
+            if (input.StartsWith("file:", StringComparison.OrdinalIgnoreCase) && Uri.TryCreate(input, UriKind.Absolute, out uri))
+                Path = uri.LocalPath;
+            return LibVlcMethods.libvlc_media_new_path(instance, Path.ToUtf8());
+        }
+    }
+}

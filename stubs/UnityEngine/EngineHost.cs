@@ -1,0 +1,9 @@
+// Stand-in for the Unity engine (not the real engine): the host's switches that the Start program sets.
+namespace UnityEngine
+{
+    public static partial class EngineHost
+    {
+        /// <summary>With --draw-log, each GUI.Label, GUI.DrawTexture and GUI.Button call prints one line.</summary>
+        public static bool DrawLog;
+    }
+}

@@ -1,0 +1,157 @@
+// Stand-in for the Unity engine (not the real engine): audio, movie and asset-bundle types that keep state and play nothing.
+using System;
+using System.Diagnostics;
+
+namespace UnityEngine
+{
+    public enum AudioDataLoadState { Unloaded = 0, Loading = 1, Loaded = 2, Failed = 3 }
+
+    /// <summary>Sound data is not decoded; length = samples / frequency.</summary>
+    public class AudioClip : Object
+    {
+        public AudioClip() { }
+
+        public int samples { get; internal set; }
+        public int channels { get; internal set; } = 1;
+        public int frequency { get; internal set; } = 44100;
+        public AudioDataLoadState loadState { get; internal set; } = AudioDataLoadState.Loaded;
+        public float length => frequency > 0 ? (float)samples / frequency : 0f;
+
+        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
+        {
+            return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
+        }
+    }
+
+    /// <summary>
+    /// Plays nothing. isPlaying is true after Play until Stop or Pause, and also turns false when a non-looping
+    /// clip of known length (length &gt; 0) has run to its end: time advances with the wall clock times pitch.
+    /// </summary>
+    public class AudioSource : Behaviour
+    {
+        private readonly Stopwatch _clock = new Stopwatch();
+        private float _timeAtStart;
+        private bool _playing;
+        private bool _paused;
+
+        public AudioClip clip { get; set; }
+        public float volume { get; set; } = 1f;
+        public float pitch { get; set; } = 1f;
+        public bool loop { get; set; }
+        public bool mute { get; set; }
+        public bool playOnAwake { get; set; } = true;
+        public float panStereo { get; set; }
+        public float spatialBlend { get; set; }
+
+        private float RawTime => _timeAtStart + (float)_clock.Elapsed.TotalSeconds * Math.Abs(pitch);
+
+        private bool ReachedEnd => !loop && clip != null && clip.length > 0f && RawTime >= clip.length;
+
+        public bool isPlaying => _playing && !ReachedEnd;
+
+        public float time
+        {
+            get
+            {
+                float t = RawTime;
+                float len = clip != null ? clip.length : 0f;
+                if (len > 0f) t = loop ? t % len : Math.Min(t, len);
+                return t;
+            }
+            set
+            {
+                _timeAtStart = Math.Max(0f, value);
+                if (_clock.IsRunning) _clock.Restart(); else _clock.Reset();
+            }
+        }
+
+        /// <summary>Resumes a paused source; otherwise starts from <see cref="time"/> (from 0 when playing or finished).</summary>
+        public void Play()
+        {
+            if (!_paused && (_playing || ReachedEnd)) _timeAtStart = 0f;
+            _clock.Reset();
+            _clock.Start();
+            _paused = false;
+            _playing = true;
+        }
+
+        public void Play(ulong delay) => Play();
+        public void PlayDelayed(float delay) => Play();
+
+        /// <summary>Accepted and ignored; isPlaying is not changed.</summary>
+        public void PlayOneShot(AudioClip clip) { }
+        public void PlayOneShot(AudioClip clip, float volumeScale) { }
+
+        public void Stop()
+        {
+            _playing = false;
+            _paused = false;
+            _clock.Reset();
+            _timeAtStart = 0f;
+        }
+
+        public void Pause()
+        {
+            if (!_playing) return;
+            _timeAtStart = RawTime;
+            _clock.Reset();
+            _playing = false;
+            _paused = true;
+        }
+
+        public void UnPause()
+        {
+            if (_paused) Play();
+        }
+    }
+
+    /// <summary>Movie playback state only; no frames. isReadyToPlay is true.</summary>
+    public class MovieTexture : Texture
+    {
+        public MovieTexture() { }
+
+        public AudioClip audioClip { get; internal set; }
+        public float duration { get; internal set; } = -1f;
+        public bool isPlaying { get; private set; }
+        public bool isReadyToPlay => true;
+        public bool loop { get; set; }
+
+        public void Play() { isPlaying = true; }
+        public void Pause() { isPlaying = false; }
+        public void Stop() { isPlaying = false; }
+    }
+
+    /// <summary>Bundles cannot be loaded here: LoadFromFileAsync finishes at once with assetBundle null.</summary>
+    public class AssetBundle : Object
+    {
+        internal AssetBundle() { }
+
+        public Object mainAsset { get; internal set; }
+
+        public static AssetBundleCreateRequest LoadFromFileAsync(string path) => new AssetBundleCreateRequest(null);
+
+        public Object[] LoadAllAssets() => mainAsset != null ? new[] { mainAsset } : new Object[0];
+        public AssetBundleRequest LoadAllAssetsAsync() => new AssetBundleRequest(null, LoadAllAssets());
+        public Object LoadAsset(string name) => null;
+        public Object LoadAsset(string name, Type type) => null;
+
+        public void Unload(bool unloadAllLoadedObjects)
+        {
+            if (unloadAllLoadedObjects && mainAsset != null) DestroyImmediate(mainAsset);
+            DestroyImmediate(this);
+        }
+    }
+
+    public class AssetBundleCreateRequest : AsyncOperation
+    {
+        internal AssetBundleCreateRequest(AssetBundle bundle) { assetBundle = bundle; }
+        public AssetBundle assetBundle { get; }
+    }
+
+    public class AssetBundleRequest : AsyncOperation
+    {
+        internal AssetBundleRequest(Object asset, Object[] allAssets) { this.asset = asset; this.allAssets = allAssets ?? new Object[0]; }
+        public Object asset { get; }
+        public Object[] allAssets { get; }
+    }
+}

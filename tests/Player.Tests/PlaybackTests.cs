@@ -1,0 +1,48 @@
+using System.IO;
+using Xunit;
+
+namespace Player.Tests
+{
+  /// <summary>
+  /// The player started as "Start player" plays the shipped example from config.xml through
+  /// StartUpManager and PlayerBase.
+  /// </summary>
+  public class PlaybackTests
+  {
+    [Fact]
+    public void Example_PlaysRootSceneSubScenesAndKeyframeCommand()
+    {
+      string work = PlayerProcess.PrepareWorkingDirectory();
+      string output = PlayerProcess.Run(work, "player --seconds 7 --draw-log");
+
+      int mainEntered = PlayerProcess.LineOf(output, "Scene entered: Main");
+      int introEntered = PlayerProcess.LineOf(output, "Scene entered: Intro");
+      int introLeft = PlayerProcess.LineOf(output, "Scene left: Intro");
+      int secondEntered = PlayerProcess.LineOf(output, "Scene entered: Second");
+      int keyframeCommand = PlayerProcess.LineOf(output, "Command ended: end in scene Main");
+      int mainLeft = PlayerProcess.LineOf(output, "Scene left: Main");
+      Assert.True(mainEntered >= 0, output);
+      Assert.True(mainEntered < introEntered && introEntered < introLeft && introLeft < secondEntered, output);
+      Assert.True(secondEntered < keyframeCommand && keyframeCommand < mainLeft, output);
+      Assert.Contains("[draw] Label (x:0.00, y:0.00, width:800.00, height:100.00) \"Hello from the example presentation\"", output);
+      Assert.Contains("[draw] DrawTexture (x:0.00, y:100.00, width:256.00, height:256.00) logo", output);
+    }
+
+    [Fact]
+    public void MissingRootScene_ReportsErrorAndPlaysFallbackProgram()
+    {
+      string work = PlayerProcess.PrepareWorkingDirectory(assets =>
+      {
+        string config = Path.Combine(assets, "StreamingAssets", "config.xml");
+        File.WriteAllText(config, File.ReadAllText(config).Replace(">Main<", ">Missing<"));
+      });
+      string output = PlayerProcess.Run(work, "player --seconds 6");
+
+      int failed = PlayerProcess.LineOf(output, "Loading program failed! Starting fallback program!");
+      int fallback = PlayerProcess.LineOf(output, "Scene entered: Fallback");
+      Assert.True(failed >= 0, output);
+      Assert.True(failed < fallback, output);
+      Assert.Equal(-1, PlayerProcess.LineOf(output, "Scene entered: Main"));
+    }
+  }
+}
