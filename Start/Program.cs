@@ -5,7 +5,7 @@ using UnityEngine;
 
 /// <summary>
 /// The host's part: creates the root objects that the engine's scene held and runs the frame loop.
-/// Usage: Start player|watchdog [--seconds N] [--draw-log]
+/// Usage: Start player|watchdog [--seconds N] [--draw-log] [--streaming-assets DIR]
 /// </summary>
 public static class Program
 {
@@ -20,6 +20,8 @@ public static class Program
                 EngineHost.DrawLog = true;
             else if (args[i] == "--seconds" && i + 1 < args.Length)
                 seconds = double.Parse(args[++i], CultureInfo.InvariantCulture);
+            else if (args[i] == "--streaming-assets" && i + 1 < args.Length)
+                EngineHost.StreamingAssetsPath = args[++i];
         }
 
         switch (mode)
@@ -32,7 +34,7 @@ public static class Program
                 SceneLog.Attach();
                 break;
             default:
-                Console.Error.WriteLine("Usage: Start player [--seconds N] [--draw-log]");
+                Console.Error.WriteLine("Usage: Start player [--seconds N] [--draw-log] [--streaming-assets DIR]");
                 return 2;
         }
         EngineHost.Run(seconds);

@@ -46,7 +46,7 @@ namespace UnityEngine
 
         /// <summary>{working directory}/Assets, or EngineHost.DataPath when set; '/' separators.</summary>
         public static string dataPath => (EngineHost.DataPath ?? Path.Combine(Environment.CurrentDirectory, "Assets")).Replace('\\', '/');
-        public static string streamingAssetsPath => dataPath + "/StreamingAssets";
+        public static string streamingAssetsPath => EngineHost.StreamingAssetsPath != null ? Path.GetFullPath(EngineHost.StreamingAssetsPath).Replace('\\', '/') : dataPath + "/StreamingAssets";
         /// <summary>{working directory}/persistent, created on first use.</summary>
         public static string persistentDataPath => EnsureDir(Path.Combine(Environment.CurrentDirectory, "persistent"));
         /// <summary>{working directory}/temp, created on first use.</summary>
@@ -89,6 +89,9 @@ namespace UnityEngine
     {
         /// <summary>When set, Application.dataPath (and so Resources and streamingAssetsPath) point here instead of {cwd}/Assets.</summary>
         public static string DataPath;
+
+        /// <summary>When set, Application.streamingAssetsPath points here instead of {dataPath}/StreamingAssets.</summary>
+        public static string StreamingAssetsPath;
     }
 
     public static class Time

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 
 namespace Player.Tests
 {
@@ -11,12 +12,10 @@ namespace Player.Tests
   /// </summary>
   public static class PlayerProcess
   {
-    public static string RepositoryRoot()
+    /// <summary>The checkout this file was compiled from (tests/Player.Tests/ lies two levels down).</summary>
+    public static string RepositoryRoot([CallerFilePath] string sourceFile = "")
     {
-      DirectoryInfo dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-      while (!File.Exists(Path.Combine(dir.FullName, "Player.sln")))
-        dir = dir.Parent;
-      return dir.FullName;
+      return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(sourceFile), "..", ".."));
     }
 
     /// <summary>Copies Assets into a new folder; edit lets a test change a file there first.</summary>
