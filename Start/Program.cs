@@ -5,7 +5,7 @@ using UnityEngine;
 
 /// <summary>
 /// The host's part: creates the root objects that the engine's scene held and runs the frame loop.
-/// Usage: Start player|watchdog [--seconds N] [--draw-log] [--streaming-assets DIR]
+/// Usage: Start player|watchdog [--seconds N] [--draw-log] [--streaming-assets DIR] [--input FILE]
 /// </summary>
 public static class Program
 {
@@ -22,6 +22,8 @@ public static class Program
                 seconds = double.Parse(args[++i], CultureInfo.InvariantCulture);
             else if (args[i] == "--streaming-assets" && i + 1 < args.Length)
                 EngineHost.StreamingAssetsPath = args[++i];
+            else if (args[i] == "--input" && i + 1 < args.Length)
+                InputReplay.Load(args[++i]);
         }
 
         switch (mode)
@@ -30,11 +32,20 @@ public static class Program
                 GameObject camera = new GameObject("Main Camera");
                 camera.tag = "MainCamera";
                 camera.AddComponent<Camera>();
+                // The main camera held the compositor's output scripts, off until the compositor turns one on.
+                camera.AddComponent<LineByLineScript>().enabled = false;
+                camera.AddComponent<MultiScreenBorder>().enabled = false;
+                camera.AddComponent<Tridelity>().enabled = false;
                 new GameObject("Player").AddComponent<StartUpManager>();
                 SceneLog.Attach();
                 break;
+            case "watchdog":
+                GameObject guard = new GameObject("Guard");
+                guard.AddComponent<NetworkView>();
+                guard.AddComponent<Watchdog.Guard>();
+                break;
             default:
-                Console.Error.WriteLine("Usage: Start player [--seconds N] [--draw-log] [--streaming-assets DIR]");
+                Console.Error.WriteLine("Usage: Start player|watchdog [--seconds N] [--draw-log] [--streaming-assets DIR] [--input FILE]");
                 return 2;
         }
         EngineHost.Run(seconds);
@@ -59,6 +70,15 @@ public class SceneLog : ISubscriber<OnSceneEnteredMessage>, ISubscriber<OnSceneL
     public void HandleMessage(OnSceneEnteredMessage message)
     {
         Debug.Log("Scene entered: " + message.Scene.Name);
+        if (UnityEngine.Object.FindObjectOfType<Module3D>() == null) return;
+        // A 3D scene: the enabled cameras (the compositor's layer cameras among them), 3D modules and lights.
+        foreach (Camera c in Camera.allCameras)
+            Debug.Log("  camera " + c.name + (c.transform.parent != null ? " in " + c.transform.parent.name : "") + ": position " + c.transform.position + " fov " + c.fieldOfView + " depth " + c.depth + " rect " + c.rect + " target " + (c.targetTexture != null ? c.targetTexture.width + "x" + c.targetTexture.height : "screen") + " background " + c.backgroundColor
+                + string.Concat(Array.ConvertAll(c.GetComponents<MonoBehaviour>(), b => b.enabled ? " +" + b.GetType().Name : "")));
+        foreach (Module3D m in UnityEngine.Object.FindObjectsOfType<Module3D>())
+            Debug.Log("  " + m.GetType().Name + " " + m.name + (m.transform.parent != null ? " in " + m.transform.parent.name : "") + ": position " + m.transform.position + " scale " + m.transform.lossyScale + " visible " + m.IsPaintVisible());
+        foreach (Light l in UnityEngine.Object.FindObjectsOfType<Light>())
+            Debug.Log("  light " + l.name + ": " + l.type + " color " + l.color + " intensity " + l.intensity + " range " + l.range + " spotAngle " + l.spotAngle + " shadows " + l.shadows + " " + l.shadowStrength);
     }
 
     public void HandleMessage(OnSceneLeftMessage message)
@@ -69,6 +89,10 @@ public class SceneLog : ISubscriber<OnSceneEnteredMessage>, ISubscriber<OnSceneL
     public void HandleMessage(CommandEndMessage message)
     {
         Debug.Log("Command ended: " + message.CommandName + " in scene " + message.SceneName);
+        // A command on a 3D module: the module's transform as the command left it.
+        foreach (Command c in UnityEngine.Object.FindObjectsOfType<Command>())
+            if (c.CommandName == message.CommandName && c.GetComponent<Module3D>() != null)
+                Debug.Log("  " + c.name + ": position " + c.transform.position + " rotation " + c.transform.eulerAngles + " scale " + c.transform.localScale + " alpha " + c.GetComponent<Module3D>().GetAlpha());
     }
 
     public void HandleMessage(PlayerStatusChangedMessage message)

@@ -1292,7 +1292,7 @@ namespace PririVia
 			response = read_qstring ();
 
 			if (_SIGNALS.Instance.MANAGEMENT_SERVER_IS_AUTHENTICATED != null)
-				_SIGNALS.Instance.MANAGEMENT_SERVER_IS_AUTHENTICATED (isAuthenticated, loginname, password, response);
+				_SIGNALS.Instance.MANAGEMENT_SERVER_IS_AUTHENTICATED (isAuthenticated, response, loginname, password);
 		}
 
 		private void receivedCloseConnection() {
@@ -1677,7 +1677,7 @@ namespace PririVia
 			string recShowId = read_qstring();
 
 			if (_SIGNALS.Instance.MANAGEMENT_SERVER_RECEIVED_DELETE_RECORDING_SIGNAL != null)
-				_SIGNALS.Instance.MANAGEMENT_SERVER_RECEIVED_DELETE_RECORDING_SIGNAL (status, responseMessage, recShowId);
+				_SIGNALS.Instance.MANAGEMENT_SERVER_RECEIVED_DELETE_RECORDING_SIGNAL (status, recShowId, responseMessage);
 		}
 
 		public void receivedPrepareDownload() {
@@ -1696,7 +1696,7 @@ namespace PririVia
 				}
 			}
 			if (_SIGNALS.Instance.MANAGEMENT_SERVER_RECEIVED_PREPARE_DOWNLOAD_SIGNAL != null)
-				_SIGNALS.Instance.MANAGEMENT_SERVER_RECEIVED_PREPARE_DOWNLOAD_SIGNAL (status, responseMessage, recShowId, masterPlaylist);
+				_SIGNALS.Instance.MANAGEMENT_SERVER_RECEIVED_PREPARE_DOWNLOAD_SIGNAL (status, recShowId, responseMessage, masterPlaylist);
 		}
 
 		public void receivedGetDeviceData(){

@@ -262,6 +262,7 @@ public abstract class Command : MonoBehaviour
             yield return new WaitForSeconds(Delay);
         }
 
+        EventAggregator.Instance.Publish<CommandStartMessage>(new CommandStartMessage(_name, ReferingScene.Name));
         OnExecute();
 
         // Enabled only after OnExecute, so Update runs from the frame after execution starts.

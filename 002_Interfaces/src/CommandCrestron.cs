@@ -312,12 +312,15 @@ public class CommandCrestron : Command
     /// NOTE: We are pretty static in the sense that we will allways send the same INVOKE parameters:
     ///         1) delegate for callback
     ///         2) array of parameter used for error handling
+    ///       (the older classes without a verifier get the parameter dictionary, then the callback)
     /// </summary>
     private object[] CreateInvokeParameters()
     {
         Interfaces.Crestron.CrestronInterface.CallbackMethod cb = CallbackMethod;
+        // The older classes (Display, Player, Loudspeaker, ...) have no verifier and take (parameters, callback).
+        if (_CrestronClass.GetMethod("VerifyCrestronCommand") == null)
+            return new object[] { _Parameters, cb };
         object[] invokeParameter;
-        // Every Crestron command method must accept exactly these two arguments in this order.
         invokeParameter = new object[2];
         
         invokeParameter[0] = cb;     // Callback delegate
@@ -351,6 +354,8 @@ public class CommandCrestron : Command
         MethodInfo classMethod;
         object[] param = new object[2] { crestronClassMethodName, parameterDictionary };
         classMethod = _CrestronClass.GetMethod("VerifyCrestronCommand");
+        if (classMethod == null)
+            return;
         // The verifier returns an empty or null string when the command and parameters are
         // acceptable.
         string retMessage = (string)classMethod.Invoke(_CrestronInterface, param);

@@ -176,6 +176,7 @@ public class CommandExternalPlayer : Command
         _receiveMessageCallback = ReceiveMessageCallback;
 
         _networkMessageList = new List<NetworkMessage>();
+        _playerCommunication = new PlayerCommunicationInterface();
 
         Initialize(commandNode);
     }
@@ -221,6 +222,8 @@ public class CommandExternalPlayer : Command
         {
             FinishCommand();
         }
+        // Queued commands are started from here, one at a time.
+        CommandExternalPlayerQueue.Instance.HandleQueue();
     }
 
     /// <summary>
@@ -230,11 +233,15 @@ public class CommandExternalPlayer : Command
     {
         _enabled = false;
         // A command still in None never reached the queue or a connection, so there is nothing to
-        // undo. Any other state means it was queued or connected: it is finished, the Finished
-        // event is published, and its queue entry is removed so the next command can run.
+        // undo. Any other state means it was queued or connected: it is finished unless Update
+        // finished it already, the Finished event is published, and its queue entry is removed so
+        // the next command can run.
         if (!_Status.Equals(Status.None))
         {
-            FinishCommand();
+            if (!IsFinished)
+            {
+                FinishCommand();
+            }
 
             EventAggregator.Instance.Publish(new PlayerCommunicationMessage(PlayerCommunicationMessage.Status.Finished, ReferingScene));
 
@@ -839,7 +846,7 @@ public class CommandExternalPlayer : Command
     /// </summary>
     private void SetCommunicatingStatus()
     {
-        EventAggregator.Instance.Publish(new PlayerCommunicationMessage(PlayerCommunicationMessage.Status.Connecting, ReferingScene));
+        EventAggregator.Instance.Publish(new PlayerCommunicationMessage(PlayerCommunicationMessage.Status.Communicating, ReferingScene));
         _Status = Status.Communicating;
         Debug.Log("(SetCommunicatingStatus) commandname: " + CommandName + " / status: " + _Status);
     }
@@ -1024,7 +1031,7 @@ public class CommandExternalPlayer : Command
         ParameterStruct volume;
         _ParameterList.TryGetValue("volume", out volume);
         int volumeParam = DetermineParameter<int>(volume);
-        return new VolumeMessage(_PlayerID, volumeParam);
+        return new VolumeMessage(CorrectedPlayerID, volumeParam);
     }
 
     /// <summary>
@@ -1036,7 +1043,7 @@ public class CommandExternalPlayer : Command
         ParameterStruct mute;
         _ParameterList.TryGetValue("mute", out mute);
         bool muteParam = DetermineParameter<bool>(mute);
-        return new MuteMessage(_PlayerID, muteParam);
+        return new MuteMessage(CorrectedPlayerID, muteParam);
     }
 
     /// <summary>
@@ -1064,7 +1071,7 @@ public class CommandExternalPlayer : Command
 
         string[] paramArray = parameters.ToArray();
 
-        return new OnPlayerExecutedCommandMessage(_PlayerID, command, paramArray);
+        return new OnPlayerExecutedCommandMessage(CorrectedPlayerID, command, paramArray);
     }
 
     /// <summary>
@@ -1081,7 +1088,7 @@ public class CommandExternalPlayer : Command
             nameArray[i] = pair.Key;
             i++;
         }
-        return new VariableRequestMessage(_PlayerID, nameArray);
+        return new VariableRequestMessage(CorrectedPlayerID, nameArray);
     }
 
     /// <summary>
@@ -1090,7 +1097,7 @@ public class CommandExternalPlayer : Command
     /// <returns>GetProgramListRequestMessage</returns>
     private GetProgramListRequestMessage CreateGetProgramListRequestMessage()
     {
-        return new GetProgramListRequestMessage(_PlayerID);
+        return new GetProgramListRequestMessage(CorrectedPlayerID);
     }
 
     /// <summary>
@@ -1099,7 +1106,15 @@ public class CommandExternalPlayer : Command
     /// <returns>PlayerStatusRequestMessage</returns>
     private PlayerStatusRequestMessage CreatePlayerStatusRequestMessage()
     {
-        return new PlayerStatusRequestMessage(_PlayerID);
+        return new PlayerStatusRequestMessage(CorrectedPlayerID);
+    }
+
+    /// <summary>
+    /// The player ID the messages carry: the variable's value when the ID is a variable.
+    /// </summary>
+    private string CorrectedPlayerID
+    {
+        get { return _playerIDAsVar ? VariableDatabase.getInstance.GetValue<string>(_PlayerID) : _PlayerID; }
     }
 
     /// <summary>

@@ -45,9 +45,8 @@ public class CommandFunction : Command
             {
                 ICommandFunctionLine commandLine = null;
 
-                // A line is either plain, a sub-line list or a condition line; because the
-                // Conditions check comes after it, a line with both SubLines and Conditions keeps
-                // only the condition line.
+                // A line is either plain, a sub-line list or a condition line; a line with both
+                // SubLines and Conditions is a condition line.
                 if (propertyManager.hasTag(commandLineNode, "SubLines"))
                 {
                     commandLine = CreateCommandSubLine(commandLineNode);
@@ -57,7 +56,7 @@ public class CommandFunction : Command
                 {
                     commandLine = CreateConditionLine(commandLineNode);
                 }
-                else
+                else if (commandLine == null)
                 {
                     commandLine = CreateCommandLine(commandLineNode);
                 }

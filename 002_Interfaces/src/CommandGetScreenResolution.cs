@@ -18,7 +18,7 @@ public class CommandGetScreenResolution : Command {
 	
 	public override void Init(XMLNode commandNode)
 	{
-		// base.Init is not called in this overload.
+		base.Init(commandNode);
 		XMLPropertyManager mgr = XMLPropertyManager.getInstance;
 
 		// optional arguments

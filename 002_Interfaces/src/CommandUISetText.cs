@@ -50,7 +50,7 @@ public class CommandUISetText : Command
         {
             // With text present, the text is a string database key whose format placeholders {0},
             // {1}... are filled with the variables in list order.
-            if (_content != string.Empty)
+            if (!string.IsNullOrEmpty(_content))
             {
                 for (int n = 0; n < _variableNameList.Length; n++)
                 {

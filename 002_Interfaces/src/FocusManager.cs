@@ -157,7 +157,8 @@ public class FocusManager
   /// </summary>
   public void CheckAndProcessInput(Event e)
   {
-    if (e == null || e.type != EventType.KeyDown)
+    // rawType: the renderer has already used Tab (Event.Use) so that IMGUI does not cycle focus itself.
+    if (e == null || e.rawType != EventType.KeyDown)
     {
       return;
     }

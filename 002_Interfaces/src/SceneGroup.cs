@@ -8,7 +8,7 @@ using Assets.Source.Repositories;
 /// Plays its member scenes one after another through its own SceneManager, wrapping back to the
 /// first after the last, until SequenceCount plays have started.
 /// </summary>
-public class SceneGroup : IScene, IRepositoryPovider, IDisposable
+public class SceneGroup : IScene, IRepositoryPovider, IDisposable, ISceneConditionsProvider
 {
     #region Members
     private readonly GameObject _gameObject;
@@ -288,6 +288,11 @@ public class SceneGroup : IScene, IRepositoryPovider, IDisposable
         }
 
         return anyValidScenes;
+    }
+
+    public bool IsValid()
+    {
+        return AnyValidScenes();
     }
 
     public bool HasScene( IScene scene )

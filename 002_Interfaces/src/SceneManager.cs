@@ -168,6 +168,7 @@ public class SceneManager : ISceneManager
         {
             EventAggregator.Instance.Subscribe<ModuleTriggerMessage>( scene as Scene );
             EventAggregator.Instance.Subscribe<CommandEndMessage>( scene as Scene );
+            EventAggregator.Instance.Subscribe<CommandStartMessage>( scene as Scene );
             EventAggregator.Instance.Subscribe<OnErrorTriggerMessage>( scene as Scene );
             EventAggregator.Instance.Subscribe<UITriggerMessage>( scene as Scene );
             EventAggregator.Instance.Subscribe<CommunicationEventMessage>( scene as Scene );

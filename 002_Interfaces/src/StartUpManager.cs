@@ -81,6 +81,15 @@ public class StartUpManager : MonoBehaviour, ISubscriber<PlayerErrorMessage>
 
         EventAggregator.Instance.Subscribe<PlayerErrorMessage>(this);
 
+        // The scene held the videoconference controller with the codec address set on it (its Awake opens the session).
+        if (config.HasProperty("CiscoIpAddress"))
+        {
+            GameObject devices = new GameObject("DeviceController");
+            devices.SetActive(false);
+            devices.AddComponent<Interfaces.EvveRoConference.SingletonDeviceController>().GetComponent<Ellarel.Videoconference.CiscoDeviceConfiguration>().IpAddress = config.GetString("CiscoIpAddress");
+            devices.SetActive(true);
+        }
+
         PlayerBase playerBase = gameObject.AddComponent<PlayerBase>();
         playerBase.Init();
         playerBase.SetExternalPath(config.GetString("externalPath"));
@@ -100,6 +109,15 @@ public class StartUpManager : MonoBehaviour, ISubscriber<PlayerErrorMessage>
     public void HandleMessage(PlayerErrorMessage message)
     {
         _lastError = message.ErrorMessage;
+    }
+
+    /// <summary>
+    /// When the player quits, a started TV backend saves its settings (SAVE_SETTINGS).
+    /// </summary>
+    private void OnApplicationQuit()
+    {
+        if (ZenlaraInterface.IsRunning())
+            ZenlaraInterface.Instance.OnApplicationQuit();
     }
 
     /// <summary>

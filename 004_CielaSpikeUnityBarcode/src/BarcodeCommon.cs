@@ -1,7 +1,7 @@
 using UnityEngine;
 
-using ZX = CielaSpike.Unity.Barcode;
-using ZXCommon = CielaSpike.Unity.Barcode.Common;
+using ZX = ZXing;
+using ZXCommon = ZXing.Common;
 
 namespace CielaSpike.Unity.Barcode
 {

@@ -2,7 +2,8 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-using ZX = CielaSpike.Unity.Barcode;
+using ZX = ZXing;
+using ZXing;
 
 namespace CielaSpike.Unity.Barcode
 {

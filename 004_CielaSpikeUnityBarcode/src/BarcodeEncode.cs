@@ -1,6 +1,9 @@
 using System;
 
-using ZX = CielaSpike.Unity.Barcode;
+using ZX = ZXing;
+using DataMatrixSymbolShape = ZXing.Datamatrix.Encoder.SymbolShapeHint;
+using Scale = ZXing.Dimension;
+using Pdf417Dimensions = ZXing.PDF417.Internal.Dimensions;
 
 namespace CielaSpike.Unity.Barcode
 {

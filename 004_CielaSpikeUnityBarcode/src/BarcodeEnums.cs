@@ -1,3 +1,5 @@
+using ZXing;
+
 namespace CielaSpike.Unity.Barcode
 {
     /// <summary>

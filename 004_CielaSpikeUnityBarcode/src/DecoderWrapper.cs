@@ -1,4 +1,5 @@
-using ZX = CielaSpike.Unity.Barcode;
+using ZX = ZXing;
+using ZXing;
 
 namespace CielaSpike.Unity.Barcode
 {

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using ZX = CielaSpike.Unity.Barcode;
+using ZX = ZXing;
 
 namespace CielaSpike.Unity.Barcode
 {

@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 
-using ZX = CielaSpike.Unity.Barcode;
+using ZX = ZXing;
 
 namespace CielaSpike.Unity.Barcode
 {

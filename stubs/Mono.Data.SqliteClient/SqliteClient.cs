@@ -1,16 +1,17 @@
 // Stands in for the old Mono SQLite client (Mono.Data.SqliteClient), which is no longer shipped.
-// Only the members the player uses are here; the real work is handed on to Microsoft.Data.Sqlite
-// over the system libsqlite3 (SQLitePCLRaw.bundle_sqlite3; Mono maps "sqlite3" to libsqlite3.so.0).
+// Only the members the player uses are here; the real work is handed on to Mono.Data.Sqlite, shipped
+// with Mono (libmono-sqlite4.0-cil, over the system libsqlite3).
 // Behaviour kept from the old client: a connection string "URI=file:<path>", a command that may be
 // re-executed with a new CommandText while an earlier reader is still open (each Execute runs a
 // fresh underlying command), parameters bound by the type of their value, SQL NULL read as
-// null / 0, ExecuteScalar returning null when there is no row, and every command on the connection
-// taking part in an open transaction.
+// null / 0, text that does not fit its column's type (a DATETIME) read as that text, ExecuteScalar
+// returning null when there is no row, and every command on the connection taking part in an open
+// transaction.
 using System;
 using System.Collections;
 using System.Data;
 using System.Globalization;
-using Real = Microsoft.Data.Sqlite;
+using Real = Mono.Data.Sqlite;
 
 namespace Mono.Data.SqliteClient
 {
@@ -19,15 +20,13 @@ namespace Mono.Data.SqliteClient
 		internal readonly Real.SqliteConnection Inner;
 		Real.SqliteTransaction transaction;
 
-		static SqliteConnection() { SQLitePCL.Batteries_V2.Init(); }
-
 		public SqliteConnection(string connectionString)
 		{
 			Inner = new Real.SqliteConnection();
 			ConnectionString = connectionString;
 		}
 
-		// "URI=file:/path/db.sqlite[,version=3]" becomes "Data Source=/path/db.sqlite".
+		// "URI=file:/path/db.sqlite[,version=3]" becomes "Data Source=/path/db.sqlite;Version=3".
 		public string ConnectionString
 		{
 			get { return Inner.ConnectionString; }
@@ -40,7 +39,7 @@ namespace Mono.Data.SqliteClient
 					if (kv.Length == 2 && kv[0].Trim().Equals("uri", StringComparison.OrdinalIgnoreCase))
 						file = kv[1].Trim().StartsWith("file:") ? kv[1].Trim().Substring(5) : kv[1].Trim();
 				}
-				Inner.ConnectionString = file != null ? "Data Source=" + file : value;
+				Inner.ConnectionString = file != null ? "Data Source=" + file + ";Version=3" : value;
 			}
 		}
 
@@ -135,7 +134,7 @@ namespace Mono.Data.SqliteClient
 			cmd.CommandText = CommandText;
 			cmd.Transaction = connection.Transaction;
 			foreach (IDataParameter p in parameters)
-				cmd.Parameters.Add(new Real.SqliteParameter(p.ParameterName, p.Value ?? DBNull.Value));
+				cmd.Parameters.AddWithValue(p.ParameterName, p.Value ?? DBNull.Value);
 			return cmd;
 		}
 
@@ -176,8 +175,14 @@ namespace Mono.Data.SqliteClient
 		public object this[int i] { get { return GetValue(i); } }
 		public object this[string name] { get { return GetValue(GetOrdinal(name)); } }
 
-		// NULL is null; other values come back in their storage class (long, double, string, byte[]).
-		public object GetValue(int i) { return inner.IsDBNull(i) ? null : inner.GetValue(i); }
+		// NULL is null; other values come back by their column type, or as text where the stored text
+		// does not fit that type.
+		public object GetValue(int i)
+		{
+			if (inner.IsDBNull(i)) return null;
+			try { return inner.GetValue(i); }
+			catch (FormatException) { return inner.GetString(i); }
+		}
 
 		public int GetValues(object[] values)
 		{
@@ -186,7 +191,12 @@ namespace Mono.Data.SqliteClient
 			return n;
 		}
 
-		public string GetString(int i) { return inner.IsDBNull(i) ? null : inner.GetString(i); }
+		public string GetString(int i)
+		{
+			if (inner.IsDBNull(i)) return null;
+			try { return inner.GetString(i); }
+			catch (InvalidCastException) { return Convert.ToString(GetValue(i), CultureInfo.InvariantCulture); }
+		}
 		public DateTime GetDateTime(int i) { return inner.IsDBNull(i) ? DateTime.MinValue : inner.GetDateTime(i); }
 		public char GetChar(int i) { string v = GetString(i); return string.IsNullOrEmpty(v) ? '\0' : v[0]; }
 		public Guid GetGuid(int i) { return inner.IsDBNull(i) ? Guid.Empty : inner.GetGuid(i); }

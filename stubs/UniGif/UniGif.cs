@@ -54,6 +54,7 @@ public static class UniGif
                             pixels[dst + x] = new Color32(d[src], d[src + 1], d[src + 2], d[src + 3]);
                     }
                     var tex = new Texture2D(w, h, TextureFormat.ARGB32, false);
+                    tex.name = "GIF frame " + (list.Count + 1);
                     tex.filterMode = filterMode;
                     tex.wrapMode = wrapMode;
                     tex.SetPixels32(pixels);

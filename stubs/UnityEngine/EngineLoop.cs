@@ -44,6 +44,7 @@ namespace UnityEngine
                 s_endOfFramePhase = false;
 
                 DispatchQueuedLogs();
+                InputReplay.Feed();
                 List<Event> inputEvents = Input.BeginFrame();
 
                 Behaviour[] snap = s_components.OfType<Behaviour>().ToArray();

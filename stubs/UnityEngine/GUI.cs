@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (not the real engine): immediate-mode GUI that keeps style state, measures text
-// deterministically and draws nothing. With EngineHost.DrawLog, GUI.Label/DrawTexture/Button (and Graphics.DrawTexture) each print one line.
+// deterministically and draws nothing. With EngineHost.DrawLog, GUI.Label/DrawTexture/Button/Toggle/HorizontalSlider (and Graphics.DrawTexture) each print one line.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -308,7 +308,7 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Static GUI. Controls return "no input": buttons false, toggles/sliders/text fields the value passed in.
+    /// Static GUI. Buttons, toggles and horizontal sliders answer the simulated mouse (Input); other controls return "no input".
     /// GUI.Window calls its window function once, synchronously, and returns the rect unchanged.
     /// </summary>
     public static class GUI
@@ -364,18 +364,58 @@ namespace UnityEngine
 
         private static string TexName(Texture t) => t == null ? "<none>" : (t.name ?? "");
 
-        /// <summary>One draw-log line; the rect is placed on the screen through GUI.matrix.</summary>
+        /// <summary>One draw-log line; the rect is placed on the screen through GUI.matrix; " alpha:A" ends it when GUI.color is not opaque.</summary>
         internal static void Log(string kind, Rect r, string what)
         {
             if (!EngineHost.DrawLog) return;
             Vector3 topLeft = matrix.MultiplyPoint3x4(new Vector3(r.x, r.y, 0f));
             r = new Rect(topLeft.x, topLeft.y, r.width, r.height);
-            Console.Out.WriteLine("[draw] " + kind + " " + r.ToString() + " " + what);
+            Console.Out.WriteLine("[draw] " + kind + " " + r.ToString() + " " + what + (color.a < 1f ? " alpha:" + color.a.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) : ""));
         }
 
         internal static string TextureName(Texture t) => TexName(t);
 
+        internal static void LayoutLog(string kind, string text, GUIStyle style)
+        {
+            if (EngineHost.DrawLog)
+                Console.Out.WriteLine("[draw] " + kind + " (layout) " + Quote(text) + (string.IsNullOrEmpty(style?.name) ? "" : " style:" + style.name));
+        }
+
         private static string What(GUIContent c) => c != null && string.IsNullOrEmpty(c.text) && c.image != null ? TexName(c.image) : Quote(c?.text);
+
+        // ---- input (Input/InputReplay): the rect is placed on the screen through GUI.matrix, as in the draw log ----
+        private static bool Over(Rect r, Vector2 mouse)
+        {
+            Vector3 topLeft = matrix.MultiplyPoint3x4(new Vector3(r.x, r.y, 0f));
+            return new Rect(topLeft.x, topLeft.y, r.width, r.height).Contains(mouse);
+        }
+
+        /// <summary>A left-button release over the rect (the event is used).</summary>
+        private static bool Clicked(Rect r)
+        {
+            Event e = Event.current;
+            if (e == null || e.type != EventType.MouseUp || e.button != 0 || !Over(r, e.mousePosition)) return false;
+            e.Use();
+            return true;
+        }
+
+        /// <summary>The left button is held with the mouse over the rect.</summary>
+        private static bool Held(Rect r) => Input.GetMouseButton(0) && Over(r, Input.GuiMousePosition);
+
+        private static bool Toggled(Rect r, bool value, string what)
+        {
+            Log("Toggle", r, what + (value ? " on" : " off"));
+            return Clicked(r) ? !value : value;
+        }
+
+        /// <summary>While the left button is held over the slider, the value under the mouse.</summary>
+        private static float Slider(Rect r, float value, float left, float right)
+        {
+            if (Held(r))
+                value = left + (right - left) * Mathf.Clamp01((Input.GuiMousePosition.x - matrix.MultiplyPoint3x4(new Vector3(r.x, r.y, 0f)).x) / Math.Max(1f, r.width));
+            Log("Slider", r, value.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture));
+            return value;
+        }
 
         // ---- Label ----
         public static void Label(Rect position, string text) => Log("Label", position, Quote(text));
@@ -401,32 +441,32 @@ namespace UnityEngine
         public static void Box(Rect position, Texture image) { }
         public static void Box(Rect position, Texture image, GUIStyle style) { }
 
-        // ---- Button / RepeatButton: never clicked ----
-        public static bool Button(Rect position, string text) { Log("Button", position, Quote(text)); return false; }
-        public static bool Button(Rect position, string text, GUIStyle style) { Log("Button", position, Quote(text)); return false; }
-        public static bool Button(Rect position, GUIContent content) { Log("Button", position, What(content)); return false; }
-        public static bool Button(Rect position, GUIContent content, GUIStyle style) { Log("Button", position, What(content)); return false; }
-        public static bool Button(Rect position, Texture image) { Log("Button", position, TexName(image)); return false; }
-        public static bool Button(Rect position, Texture image, GUIStyle style) { Log("Button", position, TexName(image)); return false; }
+        // ---- Button / RepeatButton: clicked by a left-button release over it / while held over it ----
+        public static bool Button(Rect position, string text) { Log("Button", position, Quote(text)); return Clicked(position); }
+        public static bool Button(Rect position, string text, GUIStyle style) { Log("Button", position, Quote(text)); return Clicked(position); }
+        public static bool Button(Rect position, GUIContent content) { Log("Button", position, What(content)); return Clicked(position); }
+        public static bool Button(Rect position, GUIContent content, GUIStyle style) { Log("Button", position, string.IsNullOrEmpty(content?.text) && content?.image == null && style?.normal.background != null ? TexName(style.normal.background) : What(content)); return Clicked(position); }
+        public static bool Button(Rect position, Texture image) { Log("Button", position, TexName(image)); return Clicked(position); }
+        public static bool Button(Rect position, Texture image, GUIStyle style) { Log("Button", position, TexName(image)); return Clicked(position); }
 
-        public static bool RepeatButton(Rect position, string text) => false;
-        public static bool RepeatButton(Rect position, string text, GUIStyle style) => false;
-        public static bool RepeatButton(Rect position, GUIContent content) => false;
-        public static bool RepeatButton(Rect position, GUIContent content, GUIStyle style) => false;
-        public static bool RepeatButton(Rect position, Texture image) => false;
-        public static bool RepeatButton(Rect position, Texture image, GUIStyle style) => false;
+        public static bool RepeatButton(Rect position, string text) => Held(position);
+        public static bool RepeatButton(Rect position, string text, GUIStyle style) => Held(position);
+        public static bool RepeatButton(Rect position, GUIContent content) => Held(position);
+        public static bool RepeatButton(Rect position, GUIContent content, GUIStyle style) => Held(position);
+        public static bool RepeatButton(Rect position, Texture image) => Held(position);
+        public static bool RepeatButton(Rect position, Texture image, GUIStyle style) => Held(position);
 
-        // ---- Toggle: value unchanged ----
-        public static bool Toggle(Rect position, bool value, string text) => value;
-        public static bool Toggle(Rect position, bool value, string text, GUIStyle style) => value;
-        public static bool Toggle(Rect position, bool value, GUIContent content) => value;
-        public static bool Toggle(Rect position, bool value, GUIContent content, GUIStyle style) => value;
-        public static bool Toggle(Rect position, bool value, Texture image) => value;
-        public static bool Toggle(Rect position, bool value, Texture image, GUIStyle style) => value;
+        // ---- Toggle: flipped by a click ----
+        public static bool Toggle(Rect position, bool value, string text) => Toggled(position, value, Quote(text));
+        public static bool Toggle(Rect position, bool value, string text, GUIStyle style) => Toggled(position, value, Quote(text));
+        public static bool Toggle(Rect position, bool value, GUIContent content) => Toggled(position, value, What(content));
+        public static bool Toggle(Rect position, bool value, GUIContent content, GUIStyle style) => Toggled(position, value, What(content));
+        public static bool Toggle(Rect position, bool value, Texture image) => Toggled(position, value, TexName(image));
+        public static bool Toggle(Rect position, bool value, Texture image, GUIStyle style) => Toggled(position, value, TexName(image));
 
-        // ---- Sliders and scrollbars: value unchanged ----
-        public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue) => value;
-        public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue, GUIStyle slider, GUIStyle thumb) => value;
+        // ---- Sliders: the value under the held mouse; scrollbars: value unchanged ----
+        public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue) => Slider(position, value, leftValue, rightValue);
+        public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue, GUIStyle slider, GUIStyle thumb) => Slider(position, value, leftValue, rightValue);
         public static float VerticalSlider(Rect position, float value, float topValue, float bottomValue) => value;
         public static float VerticalSlider(Rect position, float value, float topValue, float bottomValue, GUIStyle slider, GUIStyle thumb) => value;
         public static float HorizontalScrollbar(Rect position, float value, float size, float leftValue, float rightValue) => value;
@@ -484,7 +524,8 @@ namespace UnityEngine
         public static void FocusControl(string name) { }
     }
 
-    /// <summary>Automatic layout: nothing is laid out or drawn; controls return "no input" like GUI.</summary>
+    /// <summary>Automatic layout: nothing is laid out or drawn; controls return "no input". With the draw log, the
+    /// string Label/Button/Toggle calls print one line with "(layout)" in place of a rect.</summary>
     public static class GUILayout
     {
         public static GUILayoutOption Width(float width) => new GUILayoutOption("Width", width);
@@ -523,8 +564,8 @@ namespace UnityEngine
         public static void Space(float pixels) { }
         public static void FlexibleSpace() { }
 
-        public static void Label(string text, params GUILayoutOption[] options) { }
-        public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { }
+        public static void Label(string text, params GUILayoutOption[] options) => GUI.LayoutLog("Label", text, null);
+        public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) => GUI.LayoutLog("Label", text, style);
         public static void Label(Texture image, params GUILayoutOption[] options) { }
         public static void Label(Texture image, GUIStyle style, params GUILayoutOption[] options) { }
         public static void Label(GUIContent content, params GUILayoutOption[] options) { }
@@ -535,15 +576,15 @@ namespace UnityEngine
         public static void Box(Texture image, params GUILayoutOption[] options) { }
         public static void Box(GUIContent content, params GUILayoutOption[] options) { }
 
-        public static bool Button(string text, params GUILayoutOption[] options) => false;
-        public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) => false;
+        public static bool Button(string text, params GUILayoutOption[] options) { GUI.LayoutLog("Button", text, null); return false; }
+        public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { GUI.LayoutLog("Button", text, style); return false; }
         public static bool Button(Texture image, params GUILayoutOption[] options) => false;
         public static bool Button(Texture image, GUIStyle style, params GUILayoutOption[] options) => false;
         public static bool Button(GUIContent content, params GUILayoutOption[] options) => false;
         public static bool Button(GUIContent content, GUIStyle style, params GUILayoutOption[] options) => false;
         public static bool RepeatButton(string text, params GUILayoutOption[] options) => false;
 
-        public static bool Toggle(bool value, string text, params GUILayoutOption[] options) => value;
+        public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { GUI.LayoutLog("Toggle", text, null); return value; }
         public static bool Toggle(bool value, string text, GUIStyle style, params GUILayoutOption[] options) => value;
         public static bool Toggle(bool value, GUIContent content, params GUILayoutOption[] options) => value;
         public static bool Toggle(bool value, Texture image, params GUILayoutOption[] options) => value;

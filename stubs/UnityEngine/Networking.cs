@@ -1,7 +1,12 @@
 // Stand-in for the Unity engine (not the real engine): the legacy networking API (Network, NetworkView, RPCMode,
-// NetworkPlayer, the RPC attribute, ...) and Ping. No transport yet: RPCs reach only the sender's own GameObject.
+// NetworkPlayer, the RPC attribute, ...) over TCP on loopback between processes, and Ping.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Threading;
 using System.Reflection;
 using System.Threading.Tasks;
 
@@ -78,17 +83,28 @@ namespace UnityEngine
         public NetworkView networkView { get; internal set; }
     }
 
-    /// <summary>Legacy network state. Plain stand-in: it records the requested role and reaches no other process.</summary>
+    /// <summary>
+    /// Legacy network state over TCP on loopback: InitializeServer listens on 127.0.0.1:port, Connect opens a
+    /// connection to it. Each RPC goes as an Int32 length and a BinaryFormatter frame (mode, method name, args).
+    /// Received RPCs and the connect and disconnect messages (OnServerInitialized, OnPlayerConnected,
+    /// OnPlayerDisconnected, OnConnectedToServer, OnFailedToConnect, OnDisconnectedFromServer) are handed to the
+    /// main thread and delivered in the next frame (NetworkView.Update pumps them). A server relays a client's
+    /// RPC for All or Others to its other clients and replays AllBuffered RPCs to clients that connect later.
+    /// </summary>
     public static class Network
     {
         private static NetworkPeerType s_peerType = NetworkPeerType.Disconnected;
-        private static readonly List<NetworkPlayer> s_connections = new List<NetworkPlayer>();
+        private static readonly Dictionary<NetworkPlayer, TcpClient> s_links = new Dictionary<NetworkPlayer, TcpClient>();
+        private static readonly Queue<Action> s_inbox = new Queue<Action>();
+        private static readonly List<object[]> s_buffered = new List<object[]>();
+        private static TcpListener s_listener;
+        private static int s_nextIndex = 1;
 
         public static NetworkPeerType peerType => s_peerType;
         public static bool isServer => s_peerType == NetworkPeerType.Server;
         public static bool isClient => s_peerType == NetworkPeerType.Client;
         public static NetworkPlayer player => new NetworkPlayer("127.0.0.1", 0);
-        public static NetworkPlayer[] connections => s_connections.ToArray();
+        public static NetworkPlayer[] connections { get { lock (s_links) return new List<NetworkPlayer>(s_links.Keys).ToArray(); } }
         public static int maxConnections { get; set; }
         public static string incomingPassword { get; set; } = "";
         public static float sendRate { get; set; } = 15f;
@@ -99,8 +115,38 @@ namespace UnityEngine
         {
             if (s_peerType != NetworkPeerType.Disconnected) return NetworkConnectionError.AlreadyConnectedToServer;
             if (listenPort < 0 || listenPort > 65535) return NetworkConnectionError.IncorrectParameters;
+            try
+            {
+                s_listener = new TcpListener(IPAddress.Loopback, listenPort);
+                s_listener.Start();
+            }
+            catch (SocketException) { return NetworkConnectionError.CreateSocketOrThreadFailure; }
             maxConnections = connections;
             s_peerType = NetworkPeerType.Server;
+            Post(() => Broadcast("OnServerInitialized", null, false));
+            TcpListener listener = s_listener;
+            new Thread(() =>
+            {
+                try
+                {
+                    while (true)
+                    {
+                        TcpClient client = listener.AcceptTcpClient();
+                        client.NoDelay = true;
+                        NetworkPlayer p;
+                        lock (s_links)
+                        {
+                            if (s_links.Count >= maxConnections) { client.Close(); continue; }
+                            p = new NetworkPlayer("127.0.0.1", ((IPEndPoint)client.Client.RemoteEndPoint).Port) { m_index = s_nextIndex++ };
+                            s_links[p] = client;
+                            foreach (object[] frame in s_buffered) Send(client, frame);
+                        }
+                        Post(() => Broadcast("OnPlayerConnected", p, true));
+                        StartReader(p, client);
+                    }
+                }
+                catch (Exception) { }
+            }) { IsBackground = true, Name = "Network server" }.Start();
             return NetworkConnectionError.NoError;
         }
 
@@ -111,6 +157,20 @@ namespace UnityEngine
             if (string.IsNullOrEmpty(IP)) return NetworkConnectionError.EmptyConnectTarget;
             if (s_peerType != NetworkPeerType.Disconnected) return NetworkConnectionError.AlreadyConnectedToServer;
             s_peerType = NetworkPeerType.Connecting;
+            new Thread(() =>
+            {
+                TcpClient client = new TcpClient();
+                try { client.Connect(IP, remotePort); client.NoDelay = true; }
+                catch (Exception)
+                {
+                    Post(() => { s_peerType = NetworkPeerType.Disconnected; Broadcast("OnFailedToConnect", NetworkConnectionError.ConnectionFailed, true); });
+                    return;
+                }
+                NetworkPlayer server = new NetworkPlayer(IP, remotePort) { m_index = 0 };
+                lock (s_links) s_links[server] = client;
+                Post(() => { s_peerType = NetworkPeerType.Client; Broadcast("OnConnectedToServer", null, false); });
+                StartReader(server, client);
+            }) { IsBackground = true, Name = "Network client" }.Start();
             return NetworkConnectionError.NoError;
         }
 
@@ -121,18 +181,114 @@ namespace UnityEngine
         public static void Disconnect(int timeout)
         {
             s_peerType = NetworkPeerType.Disconnected;
-            s_connections.Clear();
+            if (s_listener != null) s_listener.Stop();
+            s_listener = null;
+            lock (s_links)
+            {
+                foreach (TcpClient c in s_links.Values) c.Close();
+                s_links.Clear();
+                s_buffered.Clear();
+            }
         }
 
-        public static void CloseConnection(NetworkPlayer target, bool sendDisconnectionNotification) => s_connections.Remove(target);
+        public static void CloseConnection(NetworkPlayer target, bool sendDisconnectionNotification)
+        {
+            lock (s_links)
+            {
+                if (s_links.TryGetValue(target, out TcpClient c)) c.Close();
+            }
+        }
 
         public static int GetAveragePing(NetworkPlayer player) => -1;
         public static int GetLastPing(NetworkPlayer player) => -1;
+
+        /// <summary>Sends an RPC frame to the remote side(s): a client to its server, a server to its clients but except.</summary>
+        internal static void SendRPC(RPCMode mode, string name, object[] args, NetworkPlayer? only, NetworkPlayer? except)
+        {
+            object[] frame = { (int)mode, name, args };
+            lock (s_links)
+            {
+                if (mode == RPCMode.AllBuffered || mode == RPCMode.OthersBuffered) s_buffered.Add(frame);
+                foreach (KeyValuePair<NetworkPlayer, TcpClient> link in s_links)
+                    if ((only == null || link.Key == only.Value) && (except == null || link.Key != except.Value)) Send(link.Value, frame);
+            }
+        }
+
+        /// <summary>Delivers what the network threads received; called on the main thread every frame.</summary>
+        internal static void Pump()
+        {
+            while (true)
+            {
+                Action a;
+                lock (s_inbox)
+                {
+                    if (s_inbox.Count == 0) return;
+                    a = s_inbox.Dequeue();
+                }
+                a();
+            }
+        }
+
+        private static void Post(Action a) { lock (s_inbox) s_inbox.Enqueue(a); }
+
+        private static void Send(TcpClient client, object[] frame)
+        {
+            try
+            {
+                MemoryStream ms = new MemoryStream();
+                new BinaryFormatter().Serialize(ms, frame);
+                byte[] data = ms.ToArray();
+                NetworkStream stream = client.GetStream();
+                stream.Write(BitConverter.GetBytes(data.Length), 0, 4);
+                stream.Write(data, 0, data.Length);
+            }
+            catch (Exception e) { Debug.LogWarning("Network: send failed: " + e.Message); }
+        }
+
+        private static void StartReader(NetworkPlayer sender, TcpClient client)
+        {
+            new Thread(() =>
+            {
+                try
+                {
+                    BinaryReader reader = new BinaryReader(client.GetStream());
+                    while (true)
+                    {
+                        int length = reader.ReadInt32();
+                        object[] frame = (object[])new BinaryFormatter().Deserialize(new MemoryStream(reader.ReadBytes(length)));
+                        Post(() => Receive(sender, (RPCMode)(int)frame[0], (string)frame[1], (object[])frame[2]));
+                    }
+                }
+                catch (Exception) { }
+                bool known;
+                lock (s_links) known = s_links.Remove(sender);
+                client.Close();
+                if (!known) return;
+                if (sender.m_index == 0)
+                    Post(() => { s_peerType = NetworkPeerType.Disconnected; Broadcast("OnDisconnectedFromServer", NetworkDisconnection.LostConnection, true); });
+                else
+                    Post(() => Broadcast("OnPlayerDisconnected", sender, true));
+            }) { IsBackground = true, Name = "Network reader" }.Start();
+        }
+
+        private static void Receive(NetworkPlayer sender, RPCMode mode, string name, object[] args)
+        {
+            if (isServer && mode != RPCMode.Server) SendRPC(mode, name, args, null, sender);
+            foreach (Object o in EngineHost.FindAll(typeof(NetworkView), false))
+                ((NetworkView)o).CallLocal(name, args);
+        }
+
+        private static void Broadcast(string message, object value, bool hasValue)
+        {
+            foreach (Object o in EngineHost.FindAll(typeof(MonoBehaviour), false))
+                EngineHost.SendMessageTo((Component)o, message, value, hasValue);
+        }
     }
 
     /// <summary>
-    /// Legacy RPC sender. Plain stand-in: modes that include the sender (All, AllBuffered, and Server on the
-    /// server) call the methods of that name on the components of this GameObject; nothing leaves the process.
+    /// Legacy RPC sender: calls the methods of that name on the components of this GameObject where the mode
+    /// includes this side (All, AllBuffered, Server on the server) and sends the call over the network where it
+    /// includes the other side (Server from a client, All and Others from either).
     /// </summary>
     public class NetworkView : Behaviour
     {
@@ -145,18 +301,27 @@ namespace UnityEngine
 
         public void RPC(string name, RPCMode mode, params object[] args)
         {
+            args = args ?? new object[0];
             bool local = mode == RPCMode.All || mode == RPCMode.AllBuffered || (mode == RPCMode.Server && Network.isServer);
-            if (local) CallLocal(name, args ?? new object[0]);
+            bool remote = mode != RPCMode.Server || Network.isClient;
+            if (remote) Network.SendRPC(mode, name, args, null, null);
+            if (local) CallLocal(name, args);
         }
 
         public void RPC(string name, NetworkPlayer target, params object[] args)
         {
             if (target == Network.player) CallLocal(name, args ?? new object[0]);
+            else Network.SendRPC(RPCMode.Server, name, args ?? new object[0], target, null);
         }
 
         public static NetworkView Find(NetworkViewID viewID) => null;
 
-        private void CallLocal(string name, object[] args)
+        private void Update()
+        {
+            Network.Pump();
+        }
+
+        internal void CallLocal(string name, object[] args)
         {
             if (gameObject == null) return;
             foreach (Component c in gameObject.GetComponents<Component>())

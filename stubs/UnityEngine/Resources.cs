@@ -35,8 +35,8 @@ namespace UnityEngine
         public float progress => 1f;
     }
 
-    /// <summary>Load(path) finds {dataPath}/Resources/{path}.{any extension}: images become Texture2D, text files TextAsset.
-    /// Other asset kinds (prefabs, materials, fonts, shaders) are not available and load as null.</summary>
+    /// <summary>Load(path) finds {dataPath}/Resources/{path}.{any extension}: images become Texture2D, text files TextAsset,
+    /// .ttf/.otf files a Font of that name (not read), .mat files a Material with the shader of that name (not read), .prefab files (text: a PrimitiveType name) an inactive primitive. Other asset kinds (shaders) are not available and load as null.</summary>
     public static class Resources
     {
         private static readonly string[] s_imageExt = { ".png", ".jpg", ".jpeg", ".bmp", ".tga", ".gif", ".psd" };
@@ -52,7 +52,10 @@ namespace UnityEngine
             Type type = systemTypeInstance ?? typeof(Object);
             bool wantImage = type.IsAssignableFrom(typeof(Texture2D));
             bool wantText = type.IsAssignableFrom(typeof(TextAsset));
-            if (!wantImage && !wantText) return null;
+            bool wantFont = type.IsAssignableFrom(typeof(Font));
+            bool wantMaterial = type.IsAssignableFrom(typeof(Material));
+            bool wantPrefab = type.IsAssignableFrom(typeof(GameObject));
+            if (!wantImage && !wantText && !wantFont && !wantMaterial && !wantPrefab) return null;
             string key = path + "|" + type.FullName;
             lock (s_cache)
                 if (s_cache.TryGetValue(key, out Object cached) && !Object.IsNull(cached)) return cached;
@@ -72,6 +75,18 @@ namespace UnityEngine
                 }
                 else if (wantText && s_textExt.Contains(ext))
                     result = new TextAsset(File.ReadAllBytes(f), file);
+                else if (wantFont && (ext == ".ttf" || ext == ".otf"))
+                    result = new Font(file);
+                else if (wantMaterial && ext == ".mat")
+                    result = new Material(Shader.Find(file));
+                else if (wantPrefab && ext == ".prefab")
+                {
+                    // A prefab here is a text file naming the primitive it is made of; the asset itself stays inactive.
+                    GameObject prefab = GameObject.CreatePrimitive((PrimitiveType)Enum.Parse(typeof(PrimitiveType), File.ReadAllText(f).Trim()));
+                    prefab.name = file;
+                    prefab.SetActive(false);
+                    result = prefab;
+                }
                 if (result != null)
                 {
                     lock (s_cache) s_cache[key] = result;

@@ -108,7 +108,21 @@ namespace UnityEngine
         {
             if (m_audio == null) m_audio = new AudioClip { name = FileName() };
             m_audio.loadState = !m_done ? AudioDataLoadState.Loading : m_error != null ? AudioDataLoadState.Failed : AudioDataLoadState.Loaded;
+            if (m_done && m_audio.samples == 0 && m_bytes != null) ReadWavHeader(m_audio, m_bytes);
             return m_audio;
+        }
+
+        /// <summary>A RIFF/WAVE file gives the clip its channels, frequency and length (other data: length 0, unknown).</summary>
+        private static void ReadWavHeader(AudioClip clip, byte[] d)
+        {
+            if (d.Length < 12 || System.Text.Encoding.ASCII.GetString(d, 0, 4) != "RIFF" || System.Text.Encoding.ASCII.GetString(d, 8, 4) != "WAVE") return;
+            int blockAlign = 0;
+            for (int i = 12; i + 8 <= d.Length; i += 8 + BitConverter.ToInt32(d, i + 4))
+            {
+                string id = System.Text.Encoding.ASCII.GetString(d, i, 4);
+                if (id == "fmt ") { clip.channels = BitConverter.ToInt16(d, i + 10); clip.frequency = BitConverter.ToInt32(d, i + 12); blockAlign = BitConverter.ToInt16(d, i + 20); }
+                else if (id == "data" && blockAlign > 0) { clip.samples = BitConverter.ToInt32(d, i + 4) / blockAlign; return; }
+            }
         }
 
         /// <summary>The engine's bundle format cannot be read here: always null.</summary>

@@ -288,8 +288,9 @@ namespace Watchdog
         {
             if (ConfigManager.Instance.HasProperty("outboxDirectory"))
             {
+                // A relative folder is taken from the working folder, as the inbox is.
                 string playerRootDirectory = ConfigManager.Instance.GetString("outboxDirectory");
-                OutboxDirectory = FileHandler.ConvertPath(playerRootDirectory);
+                OutboxDirectory = Path.GetFullPath(FileHandler.ConvertPath(playerRootDirectory));
             }
             else
             {

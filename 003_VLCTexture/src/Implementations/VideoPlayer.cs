@@ -28,6 +28,9 @@ namespace VLCTexture.Implementations.Players
                 throw new LibVlcException();
             _renderer = new MemoryRendererEx(_player);
             _events = new MediaPlayerEvents(LibVlcMethods.libvlc_media_player_event_manager(_player));
+            // VLC's threads that called back into managed code keep the process alive: a player
+            // still open when the program ends is stopped and released first.
+            AppDomain.CurrentDomain.ProcessExit += (sender, e) => Dispose();
         }
 
         public IMediaPlayerEvents Events

@@ -10,7 +10,8 @@ namespace Interfaces.EvveRoConference
     {
         #region Variables
 
-        private int _callID = -1;
+        // Shared by all Call commands: EndCall is a command of its own and ends the call StartCall began.
+        private static int _callID = -1;
 
         #endregion
 

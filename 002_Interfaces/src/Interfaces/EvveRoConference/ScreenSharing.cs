@@ -11,7 +11,7 @@ namespace Interfaces.EvveRoConference
         /// <summary>
         /// Escape character that starts the switcher command built in SelectSource.
         /// </summary>
-        const string ASCII_ESCAPE = "\033";
+        const string ASCII_ESCAPE = "\u001b";
         const string ASCII_RETURN = "\r";
         const string ASCII_RETURN_LINEFEED = "\r\n";
         const string ASCII_BANG = "!";

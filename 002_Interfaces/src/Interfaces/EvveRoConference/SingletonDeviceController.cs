@@ -55,6 +55,7 @@ namespace Interfaces.EvveRoConference
                     ExtronDeviceConfiguration extronCred = deviceController.GetComponent<ExtronDeviceConfiguration>();
                     extronCred.IpAddress = ConfigManager.Instance.GetString("ExtronIpAddress");
                     extronCred.Port = ConfigManager.Instance.GetInt("ExtronPort");
+                    deviceController.ConnectExtron();
                 }
                 catch (Exception e)
                 {

@@ -220,7 +220,7 @@ namespace Watchdog.Interfaces
 
             if (_checkLocalTimetableUpdates)
             {
-                if (File.Exists(_outboxDirectory + "\\" + "UPDATE-timetable.xml"))
+                if (File.Exists(_outboxDirectory + "/" + "UPDATE-timetable.xml"))
                 {
                     ManageTimetableUpdateLocalFile();
                 }

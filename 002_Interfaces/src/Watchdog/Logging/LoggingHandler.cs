@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The watchdog's log: keeps the latest entries for the GUIs and writes them to the watchdog
-/// logfile. Info entries go to the file only when DetailedFileLogging is set. Safe to call from
+/// The watchdog's log: keeps the latest entries for the GUIs, prints each on the console and
+/// writes them to the watchdog logfile. Info entries go to the file only when DetailedFileLogging is set. Safe to call from
 /// worker threads.
 /// </summary>
 public static class LoggingHandler
@@ -26,6 +26,7 @@ public static class LoggingHandler
     public static void AddLogEntry(LoggingEntry.EntryType type, string message)
     {
         LoggingEntry entry = new LoggingEntry(type, message);
+        Debug.Log("Watchdog " + entry.GetLoggingString());
 
         lock (_lock)
         {

@@ -6,9 +6,11 @@ using System.Threading;
 namespace Watchdog.PlayerMonitoring
 {
     /// <summary>
-    /// The supervised player executable (config "playerPath"). Start launches it unless it already
-    /// runs, Kill ends it, and the periodical check restarts it when it has gone away. Reset only
-    /// forgets the process handle, for a player that quits or disconnects on its own.
+    /// The supervised player executable (config "playerPath", with the arguments of config
+    /// "playerArguments", started in the watchdog's working folder). Start launches it unless the
+    /// process it started still runs, Kill ends that process, and the periodical check restarts it
+    /// when it has gone away. Reset only forgets the process handle, for a player that quits or
+    /// disconnects on its own.
     /// </summary>
     public class PlayerProcess
     {
@@ -62,8 +64,8 @@ namespace Watchdog.PlayerMonitoring
 
                 try
                 {
-                    ProcessStartInfo startInfo = new ProcessStartInfo(playerPath);
-                    startInfo.WorkingDirectory = Path.GetDirectoryName(Path.GetFullPath(playerPath));
+                    ProcessStartInfo startInfo = new ProcessStartInfo(playerPath, ConfigManager.Instance.GetString("playerArguments"));
+                    startInfo.WorkingDirectory = Environment.CurrentDirectory;
                     startInfo.UseShellExecute = false;
                     _process = Process.Start(startInfo);
                     LoggingHandler.AddLogEntry(LoggingEntry.EntryType.Info, "Player process started: " + playerPath);
@@ -156,7 +158,8 @@ namespace Watchdog.PlayerMonitoring
         }
 
         /// <summary>
-        /// The started process while it lives, else a running process of the executable's name.
+        /// The started process while it lives. Other processes of the same name are not taken for
+        /// it: the watchdog and other players may run from the same executable.
         /// </summary>
         private Process FindRunningProcess()
         {
@@ -164,19 +167,6 @@ namespace Watchdog.PlayerMonitoring
             {
                 if (_process != null && !_process.HasExited)
                 {
-                    return _process;
-                }
-
-                string playerPath = GetPlayerPath();
-                if (string.IsNullOrEmpty(playerPath))
-                {
-                    return null;
-                }
-
-                Process[] processes = Process.GetProcessesByName(Path.GetFileNameWithoutExtension(playerPath));
-                if (processes.Length > 0)
-                {
-                    _process = processes[0];
                     return _process;
                 }
             }

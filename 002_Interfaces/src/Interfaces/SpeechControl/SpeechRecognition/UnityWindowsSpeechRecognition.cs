@@ -1,16 +1,20 @@
 using System;
+using System.Collections;
+using System.Collections.Concurrent;
+using System.Threading;
 
 namespace Interfaces.SpeechControl.SpeechRecognition
 {
     /// <summary>
     /// Shared part of the two engines named after Unity's Windows speech recognisers (config
     /// speech_recognition_api UNITY_WINDOWS_KEYWORD or UNITY_WINDOWS_GRAMMAR). No Windows speech
-    /// engine is reachable from this player, so Start only logs a warning and the engine hears
-    /// nothing by itself; OnPhraseRecognized hands a phrase in from elsewhere and raises the event
-    /// while the engine is started.
+    /// engine is reachable from this player: the stand-in hears the lines fed to the program's standard
+    /// input, one phrase a line, and raises the event for each on the main thread while started.
     /// </summary>
     public abstract class UnityWindowsSpeechRecognition : ISpeechRecognition
     {
+        private static readonly ConcurrentQueue<string> s_heard = new ConcurrentQueue<string>();
+        private static Thread s_microphone;
         private SpeechRecognizedEventArgs _lastRecognized;
 
         public event EventHandler<SpeechRecognizedEventArgs> SpeechRecognizedEvent;
@@ -23,7 +27,24 @@ namespace Interfaces.SpeechControl.SpeechRecognition
         {
             if (IsRunning) return;
             IsRunning = true;
-            UnityEngine.Debug.LogWarning(EngineName + ": no Windows speech recognition on this platform; phrases arrive only through OnPhraseRecognized");
+            UnityEngine.Debug.Log(EngineName + " (stand-in): listening to standard input, one phrase a line");
+            if (s_microphone == null)
+            {
+                s_microphone = new Thread(() => { string line; while ((line = Console.ReadLine()) != null) s_heard.Enqueue(line.Trim()); });
+                s_microphone.IsBackground = true;
+                s_microphone.Start();
+            }
+            Coroutiner.Instance.StartNonMonoCoroutine(Listen());
+        }
+
+        private IEnumerator Listen()
+        {
+            string phrase;
+            while (IsRunning)
+            {
+                while (IsRunning && s_heard.TryDequeue(out phrase)) OnPhraseRecognized(phrase);
+                yield return null;
+            }
         }
 
         public void Stop()

@@ -26,7 +26,7 @@ namespace Player_Test.Source.Scenes {
 	public class Scene: IScene, ISceneConditionsProvider, ISceneLoadable, ISceneElementsProvider, IRepositoryPovider, ISkipController, ISceneDebugInfoProvider,
 		ISubscriber<ModuleTriggerMessage>, ISubscriber<CommandEndMessage>, ISubscriber<OnErrorTriggerMessage>, ISubscriber<UITriggerMessage>,
 		ISubscriber<CommunicationEventMessage>, ISubscriber<PlayerCommunicationMessage>, ISubscriber<OnReloadedModuleMessage>, ISubscriber<KeyboardEventMessage>,
-		ISubscriber<VariableChangedMessage>, ISubscriber<UIFlowMessage>, ISubscriber<MouseEventMessage>, ISubscriber<VirtualKeyboardMessage>, IDisposable, ISubscriber {
+		ISubscriber<VariableChangedMessage>, ISubscriber<UIFlowMessage>, ISubscriber<MouseEventMessage>, ISubscriber<VirtualKeyboardMessage>, ISubscriber<CommandStartMessage>, IDisposable, ISubscriber {
 		private ISceneTransition _transitionIn;
 		private ISceneTransition _transitionOut;
 		private float _timePassed;
@@ -647,15 +647,15 @@ namespace Player_Test.Source.Scenes {
 						_treeManipulated = false; // reset
 						_subSceneIndex = _requestedSubSceneIndex;
 					}
-					// An invalid next child is not skipped here; it only refreshes its validity,
-					// and the sequence stays on that index until another child leave or a
-					// re-entry.
+					// An invalid next child refreshes its validity and is skipped like one that
+					// left invalid.
 					if (_subSceneIndex < _subScenes.Count) {
 						IScene nextScene = GetCurrentSubScene();
 						if (((ISceneConditionsProvider)nextScene).IsValid()) {
 							_sceneManager.PlayScene(nextScene);
 						} else {
 							nextScene.UpdateValidCondition();
+							OnLeaveChild(new SceneInvalid() { Scene = nextScene });
 						}
 					} else if (Playback == -1 && !_forceEnd) {
 						// avoid playlists without other media than START_PLAYER
@@ -730,6 +730,13 @@ namespace Player_Test.Source.Scenes {
 			_commandEndTriggers.ForEach(x => x.CheckTrigger(message.CommandName));
 		}
 
+		public void HandleMessage(CommandStartMessage message) {
+			if (message.SceneName != _sceneName) {
+				return;
+			}
+			_commandTriggers.OfType<CommandStart>().ToList().ForEach(x => x.CheckTrigger(message.CommandName));
+		}
+
 		public void HandleMessage(ModuleTriggerMessage message)
 		{
 			if (message.GetSceneName () != _sceneName) {
@@ -755,8 +762,11 @@ namespace Player_Test.Source.Scenes {
 			onUIClickTrigger.ForEach(x => x.CheckTrigger(message.GetModuleName()));
 		}
 
+		/// <summary>
+		/// Messages of VariableDatabase carry no scene name and reach every scene.
+		/// </summary>
 		public void HandleMessage(VariableChangedMessage message) {
-			if (message.SceneName != _sceneName) {
+			if (message.SceneName != _sceneName && message.SceneName != string.Empty) {
 				return;
 			}
 			_variableChangeTrigger.ForEach(x => x.CheckTrigger(message.VariableName, message.VariableValue));

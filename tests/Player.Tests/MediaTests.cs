@@ -1,0 +1,73 @@
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace Player.Tests
+{
+  /// <summary>
+  /// The media example (Assets/StreamingAssets/Examples/Media): a movie through libvlc or the
+  /// VideoTexture plugin, a sound, an image, an XML feed and the media commands.
+  /// </summary>
+  public class MediaTests
+  {
+    private const string Example = "--streaming-assets Assets/StreamingAssets/Examples/Media";
+
+    private static string RunExample(string seconds, string configEntry = null, string source = null)
+    {
+      string work = PlayerProcess.PrepareWorkingDirectory(assets =>
+      {
+        string folder = Path.Combine(assets, "StreamingAssets", "Examples", "Media");
+        if (configEntry != null)
+          File.WriteAllText(Path.Combine(folder, "config.xml"), File.ReadAllText(Path.Combine(folder, "config.xml")).Replace("</configuration>", configEntry + "</configuration>"));
+        if (source != null)
+          File.WriteAllText(Path.Combine(folder, "Main", "Main.xml"), File.ReadAllText(Path.Combine(folder, "Main", "Main.xml")).Replace(">clip.y4m<", ">" + source + "<"));
+      });
+      return PlayerProcess.Run(work, "player --draw-log --seconds " + seconds + " " + Example);
+    }
+
+    /// <summary>The movie's duration, pause until "resumed" and its end as seen in the log.</summary>
+    private static void AssertMoviePlayedWithPause(string output)
+    {
+      Assert.Contains("Label (x:0.00, y:273.00, width:400.00, height:40.00) \"2\"", output);
+      int pause = PlayerProcess.LineOf(output, "Command ended: pause in scene Main");
+      int resumed = PlayerProcess.LineOf(output, "Command ended: resumed in scene Main");
+      int played = PlayerProcess.LineOf(output, "Command ended: play in scene Main");
+      int ended = PlayerProcess.LineOf(output, "\"movie ended\"");
+      Assert.True(pause >= 0 && pause < resumed && resumed < played && played < ended, output);
+    }
+
+    [Fact]
+    public void DefaultMovie_DurationPauseResumeAndEndTrigger()
+    {
+      string output = RunExample("7");
+      AssertMoviePlayedWithPause(output);
+      Assert.DoesNotContain("[Exception]", output);
+    }
+
+    [Fact]
+    public void VideoTexturePath_PlaysTheClipOnceByConfig()
+    {
+      string output = RunExample("7", "<config name=\"EnforcedGridCellVLCTexture\">false</config>");
+      AssertMoviePlayedWithPause(output);
+      Assert.Single(output.Split('\n').Where(l => l.Contains("\"movie ended\"") && l.Contains("[draw]")).Distinct());
+    }
+
+    [Fact]
+    public void SoundEndsImageTakesItsSizeAndFeedLoads()
+    {
+      string output = RunExample("2");
+      int sound = PlayerProcess.LineOf(output, "Command ended: playSound in scene Main");
+      Assert.True(sound >= 0 && sound < PlayerProcess.LineOf(output, "Command ended: pause in scene Main"), output);
+      Assert.Contains("width:48.00, height:32.00) pic", output);
+      Assert.Contains("Loading XML-Feed", output);
+    }
+
+    [Fact]
+    public void MissingMovie_MediaNotFoundStopsTheSceneAndFallbackPlays()
+    {
+      string output = RunExample("3", null, "missing.y4m");
+      int notFound = PlayerProcess.LineOf(output, "Main: Could not find video file:");
+      Assert.True(notFound >= 0 && notFound < PlayerProcess.LineOf(output, "Scene entered: Fallback"), output);
+    }
+  }
+}

@@ -1,0 +1,120 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using Xunit;
+
+namespace Player.Tests
+{
+  /// <summary>
+  /// Examples/Room, played once with page.txt as the web page against the stand-in Crestron service, codec and
+  /// switcher on free loopback ports: room control, adaptation, video conference and the WellaRa contacts.
+  /// </summary>
+  public class RoomTests : IClassFixture<RoomTests.Run>
+  {
+    public class Run
+    {
+      public readonly string Output, Crestron, Codec, Switcher, Contacts;
+
+      public Run()
+      {
+        string bin = AppDomain.CurrentDomain.BaseDirectory;
+        string dir = "Assets/StreamingAssets/Examples/Room";
+        var servers = new[] { "Crestron", "Codec", "Switcher" }.Select(name =>
+        {
+          var probe = new TcpListener(IPAddress.Loopback, 0);
+          probe.Start();
+          int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+          probe.Stop();
+          // Read as lines arrive: another test's child may inherit the pipe, so it need not close when the server ends.
+          var log = new StringBuilder();
+          var p = new Process { StartInfo = new ProcessStartInfo("mono", "\"" + Path.Combine(bin, name + ".exe") + "\" " + port) { UseShellExecute = false, RedirectStandardOutput = true } };
+          p.OutputDataReceived += (sender, e) => { lock (log) log.AppendLine(e.Data); };
+          p.Start();
+          p.BeginOutputReadLine();
+          for (int i = 0; i < 100 && !Text(log).Contains("listening"); i++) Thread.Sleep(100);
+          return (process: p, port: port, log: log);
+        }).ToArray();
+        string work = PlayerProcess.PrepareWorkingDirectory(assets =>
+        {
+          string config = Path.Combine(assets, "StreamingAssets/Examples/Room/config.xml");
+          File.WriteAllText(config, File.ReadAllText(config).Replace("18471", servers[0].port.ToString())
+            .Replace("18472", servers[1].port.ToString()).Replace("18473", servers[2].port.ToString()));
+        });
+        var info = new ProcessStartInfo("mono", "\"" + Path.Combine(bin, "Start.exe") + "\" player --seconds 6 --draw-log --streaming-assets " + dir + " --input " + dir + "/page.txt")
+        { WorkingDirectory = work, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+        using (Process player = Process.Start(info))
+        {
+          var error = player.StandardError.ReadToEndAsync();
+          Output = player.StandardOutput.ReadToEnd() + error.Result;
+          player.WaitForExit();
+        }
+        Contacts = File.ReadAllText(Path.Combine(work, "Assets/StreamingAssets/ContactData.xml"));
+        Directory.Delete(work, true);
+        Thread.Sleep(300);
+        string[] logs = servers.Select(s => { s.process.Kill(); return Text(s.log); }).ToArray();
+        (Crestron, Codec, Switcher) = (logs[0], logs[1], logs[2]);
+      }
+    }
+
+    private static string Text(StringBuilder log)
+    {
+      lock (log) return log.ToString();
+    }
+
+    private readonly Run _run;
+
+    public RoomTests(Run run)
+    {
+      _run = run;
+    }
+
+    [Fact]
+    public void Crestron_SetsAndReadsBackLightMovesCameraWaitsAndHttpErrorReachesOnError()
+    {
+      Assert.Contains("Crestron: GET /DMXLight/L1/intensity/set?value=100 -> 200", _run.Crestron);
+      Assert.Contains("Crestron: GET /DomeCamera/C1/move/left -> 200", _run.Crestron);
+      Assert.Contains("[draw] Label (x:0.00, y:0.00, width:600.00, height:40.00) \"Light L1: 100\"", _run.Output);
+      Assert.True(PlayerProcess.LineOf(_run.Output, "Command ended: readLight") < PlayerProcess.LineOf(_run.Output, "Command ended: wait"), _run.Output);
+      Assert.True(PlayerProcess.LineOf(_run.Output, "Command ended: onDeviceError") >= 0, _run.Output);
+    }
+
+    [Fact]
+    public void Crestron_OlderClassIsCalledAndOutOfRangeIntensityReachesOnErrorWithoutRequest()
+    {
+      Assert.Contains("Crestron: GET /Display/D1/startup -> 200", _run.Crestron);
+      Assert.True(PlayerProcess.LineOf(_run.Output, "Command ended: screen") >= 0, _run.Output);
+      Assert.True(PlayerProcess.LineOf(_run.Output, "Command ended: onRangeError") >= 0, _run.Output);
+      Assert.DoesNotContain("value=300", _run.Crestron);
+    }
+
+    [Fact]
+    public void Adaptation_PageGetsTemplateFilledFromVariables()
+    {
+      string returned = _run.Output.Substring(_run.Output.IndexOf("[page] Player.WebPageStartAdaptation returned:"));
+      Assert.Contains("<value name=\"intensity\">100</value>", returned);
+      Assert.Contains("<value>100</value>", returned); // the SetVariable command's value (L1_intensity)
+    }
+
+    [Fact]
+    public void Videoconference_DialsAndHangsUpInCodecSessionAndSwitcherGetsSourceCommand()
+    {
+      Assert.Contains("session s1 <Command><Dial command =\"True\"><Number item=\"1\">1234</Number></Dial></Command>", _run.Codec);
+      Assert.Contains("session s1 <Command><Call><Disconnect><CallId>1</CallId></Disconnect></Call></Command>", _run.Codec);
+      Assert.Contains("Switcher: \\x1b1*1!", _run.Switcher);
+    }
+
+    [Fact]
+    public void WellaRa_SourceTableListsVideoSourcesAndAddedContactIsInContactData()
+    {
+      Assert.Contains("[draw] Label (x:0.00, y:0.00, width:300.00, height:40.00) \"HDMI1\"", _run.Output);
+      Assert.Contains("<name>Ann Lee</name>", _run.Contacts);
+      Assert.Contains("<name>Bob Stone</name>", _run.Contacts);
+      Assert.Contains("<telephonenumber>1234</telephonenumber>", _run.Contacts);
+    }
+  }
+}

@@ -1,0 +1,111 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Xml.Linq;
+using Xunit;
+
+namespace Player.Tests
+{
+  /// <summary>
+  /// Plays Examples/Tv against the stand-in TvBackend (management and download server over TLS on
+  /// loopback, trusted through a temporary HOME) once, then checks each job on what both printed.
+  /// </summary>
+  public class TvBackendTests : IClassFixture<TvBackendTests.Run>
+  {
+    public class Run
+    {
+      public readonly string Player, Server, Home;
+      public readonly long Downloaded;
+
+      public Run()
+      {
+        string bin = AppDomain.CurrentDomain.BaseDirectory;
+        string work = PlayerProcess.PrepareWorkingDirectory();
+        Home = Path.Combine(work, "home");
+        Directory.CreateDirectory(Home);
+        Start("cert-sync", "--user \"" + Path.Combine(bin, "test-cert.pem") + "\"").WaitForExit();
+        XElement data = XElement.Load(Path.Combine(bin, "tvbackend.xml"));
+        data.SetAttributeValue("managementPort", 17436);
+        data.SetAttributeValue("downloadPort", 17437);
+        data.Save(Path.Combine(work, "tvbackend.xml"));
+
+        Process server = Start("mono", "\"" + Path.Combine(bin, "TvBackend.exe") + "\" \"" + Path.Combine(work, "tvbackend.xml") + "\" \"" + Path.Combine(work, "persistent", "PririVia.db") + "\"");
+        string first = server.StandardOutput.ReadLine();
+        Process player = Start("mono", "\"" + Path.Combine(bin, "Start.exe") + "\" player --seconds 22 --draw-log --streaming-assets Assets/StreamingAssets/Examples/Tv", work);
+        var error = player.StandardError.ReadToEndAsync();
+        Player = player.StandardOutput.ReadToEnd() + error.Result;
+        player.WaitForExit();
+        if (!server.HasExited)
+          server.Kill();
+        Server = first + "\n" + server.StandardOutput.ReadToEnd() + server.StandardError.ReadToEnd();
+        string file = Path.Combine(Home, "zenlaraData", "rec-102.ts");
+        Downloaded = File.Exists(file) ? new FileInfo(file).Length : -1;
+        Directory.Delete(work, true);
+      }
+
+      Process Start(string file, string arguments, string directory = null)
+      {
+        ProcessStartInfo info = new ProcessStartInfo(file, arguments)
+        {
+          WorkingDirectory = directory ?? Home,
+          UseShellExecute = false,
+          RedirectStandardOutput = true,
+          RedirectStandardError = true,
+        };
+        info.EnvironmentVariables["HOME"] = Home;
+        return Process.Start(info);
+      }
+    }
+
+    readonly Run run;
+    public TvBackendTests(Run run) { this.run = run; }
+
+    [Fact]
+    public void Backend_GoesOnlineLogsInAndSyncsChannelsEpgAndRegistration()
+    {
+      Assert.Contains("login demo-user accepted", run.Server);
+      Assert.Contains("management request 8", run.Server);
+      Assert.Contains("management request 9", run.Server);
+      Assert.Contains("received list of general channels:2, 2", run.Player);
+      Assert.Contains("received list of channelPackages:1", run.Player);
+    }
+
+    [Fact]
+    public void ProgramTable_DrawsEpgGrid()
+    {
+      Assert.Contains("[draw] Label (x:30.00, y:0.00, width:290.00, height:50.00) \"Channel One\"", run.Player);
+      Assert.Contains("height:50.00) \"Morning News\"", run.Player);
+      Assert.Contains("height:50.00) \"Quiz Night\"", run.Player);
+    }
+
+    [Fact]
+    public void Recorder_RecordsListsDownloadsAndDeletes()
+    {
+      Assert.Contains("Record success!", run.Player);
+      Assert.Contains("START DOWNLOAD SUCCESS! recshowid: rec-102", run.Player);
+      Assert.Contains("receivedDownloadPacket rate: 0 | percent: 100", run.Player);
+      Assert.Contains("Received_Delete_Recording, success True, id: rec-102", run.Player);
+      Assert.Equal(4 * 4096, run.Downloaded);
+    }
+
+    [Fact]
+    public void Devices_AreListed()
+    {
+      Assert.Contains("\"Device: living-room (Linux)\"", run.Player);
+    }
+
+    [Fact]
+    public void WrongPassword_GivesTheAuthenticationError()
+    {
+      Assert.Contains("login demo-user refused", run.Server);
+      Assert.Contains("Authentication failed due to: Login failed: wrong user name or password", run.Player);
+    }
+
+    [Fact]
+    public void Quit_SavesSettings()
+    {
+      int quit = PlayerProcess.LineOf(run.Player, "Zenlarainterface Quitting");
+      Assert.True(quit >= 0 && quit < PlayerProcess.LineOf(run.Player, "PririVia/MSServerGroup saveSettings()"), run.Player.Substring(Math.Max(0, run.Player.Length - 3000)));
+    }
+  }
+}

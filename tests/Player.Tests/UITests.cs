@@ -1,0 +1,98 @@
+using System.IO;
+using Xunit;
+
+namespace Player.Tests
+{
+  /// <summary>
+  /// The UI example (Assets/StreamingAssets/Examples/UI) played with its input file: modules drawn through the
+  /// layout engine and the GC2d renderer, answering the replayed mouse and keyboard.
+  /// </summary>
+  public class UITests
+  {
+    private const string Example = "StreamingAssets/Examples/UI";
+
+    private static string Play(string arguments, System.Action<string> edit = null)
+    {
+      string work = PlayerProcess.PrepareWorkingDirectory(edit);
+      return PlayerProcess.Run(work, "player --draw-log --streaming-assets Assets/" + Example + " " + arguments);
+    }
+
+    private static void Edit(string assets, string file, string from, string to)
+    {
+      string path = Path.Combine(assets, Example, file);
+      string text = File.ReadAllText(path);
+      Assert.Contains(from, text);
+      File.WriteAllText(path, text.Replace(from, to));
+    }
+
+    [Fact]
+    public void Example_ClickTabReturnSliderListTableSetTextFadeAndMove()
+    {
+      string output = Play("--seconds 8 --input Assets/" + Example + "/input.txt");
+
+      // the click on OK runs its uiClick command, which sets the status text
+      int ok = PlayerProcess.LineOf(output, "Command ended: okClicked in scene Main");
+      Assert.True(ok >= 0 && ok < PlayerProcess.LineOf(output, "\"OK clicked\""), output);
+      // Tab moves the focus from okButton to otherButton along the UI flow, Return clicks it
+      int other = PlayerProcess.LineOf(output, "Command ended: otherClicked in scene Main");
+      Assert.True(ok < other && other < PlayerProcess.LineOf(output, "\"Other clicked\""), output);
+      // the click on the slider sets the bound variable, shown by the text
+      Assert.Contains("[draw] Slider (x:50.00, y:200.00, width:400.00, height:40.00) 50", output);
+      Assert.True(PlayerProcess.LineOf(output, "Command ended: showVolume") < PlayerProcess.LineOf(output, "height:40.00) \"50\""), output);
+      // list entries and table rows from their sources
+      Assert.Contains("\"Banana\" off", output);
+      Assert.Contains("\"Camera\"", output);
+      // fade and move over frames
+      Assert.Matches(@"DrawTexture \(x:1[1-3]\d\d\.\d\d, y:\d+\.\d\d, width:100\.00, height:100\.00\) box alpha:0\.[3-8]", output);
+      Assert.Contains("DrawTexture (x:1400.00, y:50.00, width:100.00, height:100.00) box alpha:0.20", output);
+    }
+
+    [Theory]
+    [InlineData("ImageScreen", "width:1920.00, height:1080.00) box")]
+    [InlineData("ImageWithRotatingLoadingIndicator", ") LoadingIndicator2")]
+    [InlineData("RotatingImageScreen", "height:4.00) LoadingTexture")]
+    [InlineData("RotatingImageWithTextScreen", "width:300.00, height:50.00) \"0")]
+    public void LoadingScreenType_IsShownWhileTheSceneLoads(string type, string drawn)
+    {
+      string output = Play("--seconds 3", assets =>
+      {
+        Edit(assets, "config.xml", ">RotatingImageWithTextScreen<", ">" + type + "<");
+        Edit(assets, "config.xml", "name=\"LoadingScreenImage\"><", "name=\"LoadingScreenImage\">" + Example + "/Main/box.png<");
+      });
+      int shown = PlayerProcess.LineOf(output, drawn);
+      Assert.True(shown >= 0 && shown < PlayerProcess.LineOf(output, "Scene entered: Main"), output);
+    }
+
+    [Theory]
+    [InlineData("DebugController", "Button (layout) \"Play typed scene\"")]
+    [InlineData("WKController", "Button (layout) \"Main\"")]
+    [InlineData("URLSwitchController", "\"ChangeUrl\"")]
+    [InlineData("PreviewPlayerController", "style:RENVINEX_button_ previewplayer_play_01")]
+    public void Controller_NamedByConfig_Starts(string controller, string drawn)
+    {
+      string output = Play("--seconds 2", assets =>
+        Edit(assets, "config.xml", "</configuration>", "<config name=\"Controller\">" + controller + "</config></configuration>"));
+      Assert.Contains(drawn, output);
+      Assert.DoesNotContain("Scene entered: Main", output);
+    }
+
+    [Theory]
+    [InlineData("<Style>", "Main: Name not declared. Line: ")]
+    [InlineData("<Style name=\"big\" base=\"nosuchstyle\">", "Main: Base style 'nosuchstyle' of style 'big' not found.")]
+    public void StyleWithoutNameOrUnknownBase_FailsTheSceneLoad(string style, string error)
+    {
+      string output = Play("--seconds 3", assets => Edit(assets, "Main/Main.xml", "<Style name=\"big\">", style));
+      int reported = PlayerProcess.LineOf(output, error);
+      Assert.True(reported >= 0 && reported < PlayerProcess.LineOf(output, "Scene entered: Fallback"), output);
+    }
+
+    [Fact]
+    public void TabWithoutNeighbour_KeepsTheFocus()
+    {
+      string output = Play("--seconds 5 --input input.txt", assets =>
+        File.WriteAllText(Path.Combine(assets, "..", "input.txt"), "3.0 key Tab\n3.3 key Tab\n3.6 key Return\n"));
+      Assert.Contains("Command ended: otherClicked in scene Main", output);
+      Assert.DoesNotContain("okClicked", output);
+    }
+  }
+}
