@@ -8,6 +8,7 @@ namespace Player.Tests
   /// The media example (Assets/StreamingAssets/Examples/Media): a movie through libvlc or the
   /// VideoTexture plugin, a sound, an image, an XML feed and the media commands.
   /// </summary>
+  [Collection("Engine")] // tests here that run the engine in this process do not run beside each other
   public class MediaTests
   {
     private const string Example = "--streaming-assets Assets/StreamingAssets/Examples/Media";
@@ -68,6 +69,21 @@ namespace Player.Tests
       string output = RunExample("3", null, "missing.y4m");
       int notFound = PlayerProcess.LineOf(output, "Main: Could not find video file:");
       Assert.True(notFound >= 0 && notFound < PlayerProcess.LineOf(output, "Scene entered: Fallback"), output);
+    }
+
+    [Fact]
+    public void XmlFeed_FillsItsChannelItems()
+    {
+      string feed = Path.Combine(PlayerProcess.RepositoryRoot(), "Assets", "StreamingAssets", "Examples", "Media", "Main", "feed.xml");
+      UnityEngine.EngineHost.Reset();
+      var coroutines = new UnityEngine.GameObject("Feed").AddComponent<Coroutiner>();
+      var xmlFeed = new XMLFeed();
+      coroutines.StartCoroutine(xmlFeed.Load(feed));
+      for (int frame = 0; frame < 10 && !xmlFeed.IsLoaded(); frame++)
+        UnityEngine.EngineHost.Frame();
+
+      var items = xmlFeed.GetChannelList().Single().ChannelItems;
+      Assert.Equal(new[] { "First item", "Second item" }, items.Select(i => i["title"]).ToArray());
     }
   }
 }

@@ -9,6 +9,7 @@ namespace Player.Tests
   /// The 3D example (Assets/StreamingAssets/Examples/ThreeD): 3D modules from XML, the compositor's
   /// layers in each output mode, and the iTween-driven 3D commands.
   /// </summary>
+  [Collection("Engine")]
   public class ThreeDTests
   {
     private const string Example = "Assets/StreamingAssets/Examples/ThreeD";
