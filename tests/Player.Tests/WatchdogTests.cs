@@ -156,7 +156,31 @@ namespace Player.Tests
       Assert.Contains("\"hello from P1\"", remote);
       Assert.Contains("Sendung program list. Count: 2", output);
       Assert.Contains("[Error] Wrong PlayerID, I'm not the requested player. Requested PlayerID:X9", remote);
+      Assert.Contains("\"W1\"", remote);
+      Assert.Contains("\"Digital Signage\"", remote);
       Assert.True(PlayerProcess.LineOf(watchdogOutput.ToString(), "Scene entered: P2") >= 0, output);
+    }
+
+    [Fact]
+    public void WaitForShutdown_LooksUpThePlayerAndWaitsOnItsTimer()
+    {
+      string work = Prepare(25251, 8);
+      string output = PlayerProcess.Run(work, "player --seconds 8 --streaming-assets " + Example + "/remote");
+
+      int started = PlayerProcess.LineOf(output, "Timer started");
+      Assert.True(PlayerProcess.LineOf(output, "Command ended: wrongPlayer") < started && started >= 0, output);
+      Assert.DoesNotContain("Timer finished", output);
+    }
+
+    [Fact]
+    public void WaitForShutdownWithoutPlayerID_FailsToLoadTheScene()
+    {
+      string work = Prepare(25261, 3, example => Edit(Path.Combine(example, "remote", "Remote", "Remote.xml"), s => s
+        .Replace("\"waitForShutdown\">\n      <playerID>W1</playerID>", "\"waitForShutdown\">")));
+      string output = PlayerProcess.Run(work, "player --seconds 3 --streaming-assets " + Example + "/remote");
+
+      Assert.Contains("WaitForShutdown command error: No <playerID> Tag found.", output);
+      Assert.DoesNotContain("Scene entered: Remote", output);
     }
   }
 }
