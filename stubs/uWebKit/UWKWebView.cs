@@ -9,9 +9,7 @@ public delegate void JSEvalDelegate(string result);
 
 public class UWKWebView : MonoBehaviour
 {
-    public delegate void LoadFinishedDelegate(UWKWebView view);
-
-    public event global::LoadFinishedDelegate LoadFinished;
+    public event LoadFinishedDelegate LoadFinished;
     /// <summary>Never raised: there is no page script to send messages.</summary>
     public event JSMessageReceivedDelegate JSMessageReceived;
 
