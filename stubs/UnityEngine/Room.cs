@@ -120,7 +120,10 @@ namespace UnityEngine
             {
                 MethodInfo m = c.GetType().GetMethod(p[1], BindingFlags.Public | BindingFlags.Instance, null, Array.ConvertAll(args, a => typeof(string)), null);
                 if (m == null) continue;
-                object result = m.Invoke(c, args);
+                object result;
+                // As a script's exception in the engine: logged, and the frame goes on.
+                try { result = m.Invoke(c, args); }
+                catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return; }
                 Debug.Log("[page] " + p[0] + "." + p[1] + (m.ReturnType == typeof(void) ? "" : " returned: " + result));
                 return;
             }
