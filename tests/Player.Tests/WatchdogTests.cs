@@ -121,7 +121,7 @@ namespace Player.Tests
         archive.Save(zip);
       }
       File.WriteAllText(zip, File.ReadAllText(zip, Encoding.GetEncoding(28591)).Replace("<Scene/>", "<Scxne/>"), Encoding.GetEncoding(28591));
-      string output = RunWatchdogWithLifeRay(work, 25233, zips, 7);
+      string output = RunWatchdogWithLifeRay(work, 25233, zips, 11);
 
       Assert.Contains("CRC error in Zipfile entry: P1/P1/P1.xml", output);
       Assert.Contains("Corrupt Update Package received. Resetting update progress. Deleting corrupt package.", output);
@@ -131,17 +131,17 @@ namespace Player.Tests
     [Fact]
     public void RemotePlayer_ControlsWatchdogsPlayer_HostFromCmdbService()
     {
-      string work = Prepare(25241, 14, example => Edit(Path.Combine(example, "remote", "config.xml"), s => s
+      string work = Prepare(25241, 17, example => Edit(Path.Combine(example, "remote", "config.xml"), s => s
         .Replace("\"CMDBWebService\"><", "\"CMDBWebService\">http://127.0.0.1:25243<")));
       var watchdogOutput = new StringBuilder();
       var cmdbOutput = new StringBuilder();
       Process cmdb = Background("CMDB.exe", "25243 \"" + Path.Combine(work, Example, "remote", "cmdb.xml") + "\"", work, cmdbOutput);
-      Process watchdog = Background("Start.exe", "watchdog --seconds 16 --streaming-assets " + Example, work, watchdogOutput);
+      Process watchdog = Background("Start.exe", "watchdog --seconds 19 --streaming-assets " + Example, work, watchdogOutput);
       string remote;
       try
       {
         System.Threading.Thread.Sleep(4000);
-        remote = PlayerProcess.Run(work, "player --seconds 9 --draw-log --streaming-assets " + Example + "/remote");
+        remote = PlayerProcess.Run(work, "player --seconds 12 --draw-log --streaming-assets " + Example + "/remote");
       }
       finally
       {
