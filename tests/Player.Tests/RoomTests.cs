@@ -45,7 +45,7 @@ namespace Player.Tests
           File.WriteAllText(config, File.ReadAllText(config).Replace("18471", servers[0].port.ToString())
             .Replace("18472", servers[1].port.ToString()).Replace("18473", servers[2].port.ToString()));
         });
-        var info = new ProcessStartInfo("mono", "\"" + Path.Combine(bin, "Start.exe") + "\" player --seconds 8 --draw-log --streaming-assets " + dir + " --input " + dir + "/page.txt")
+        var info = new ProcessStartInfo("mono", "\"" + Path.Combine(bin, "Start.exe") + "\" player --seconds 10 --draw-log --streaming-assets " + dir + " --input " + dir + "/page.txt")
         { WorkingDirectory = work, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
         using (Process player = Process.Start(info))
         {

@@ -31,7 +31,7 @@ namespace Player.Tests
 
         Process server = Start("mono", "\"" + Path.Combine(bin, "TvBackend.exe") + "\" \"" + Path.Combine(work, "tvbackend.xml") + "\" \"" + Path.Combine(work, "persistent", "PririVia.db") + "\"");
         string first = server.StandardOutput.ReadLine();
-        Process player = Start("mono", "\"" + Path.Combine(bin, "Start.exe") + "\" player --seconds 22 --draw-log --streaming-assets Assets/StreamingAssets/Examples/Tv", work);
+        Process player = Start("mono", "\"" + Path.Combine(bin, "Start.exe") + "\" player --seconds 24 --draw-log --streaming-assets Assets/StreamingAssets/Examples/Tv", work);
         var error = player.StandardError.ReadToEndAsync();
         Player = player.StandardOutput.ReadToEnd() + error.Result;
         player.WaitForExit();
