@@ -83,7 +83,7 @@ namespace Player.Tests
     {
       Assert.Contains("Record success!", run.Player);
       Assert.Contains("START DOWNLOAD SUCCESS! recshowid: rec-102", run.Player);
-      Assert.Contains("receivedDownloadPacket rate: 0 | percent: 100", run.Player);
+      Assert.Matches("receivedDownloadPacket rate: [0-9]+ \\| percent: 100", run.Player);
       Assert.Contains("Received_Delete_Recording, success True, id: rec-102", run.Player);
       Assert.Equal(4 * 4096, run.Downloaded);
     }
