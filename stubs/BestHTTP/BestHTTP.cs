@@ -122,8 +122,6 @@ namespace BestHTTP.Authentication
     public enum AuthenticationTypes
     {
         /// <summary>Chosen from the server's challenge.</summary>
-        Unknown,
-        Basic,
-        Digest
+        Unknown
     }
 }

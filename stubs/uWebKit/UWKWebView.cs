@@ -14,22 +14,15 @@ public class UWKWebView : MonoBehaviour
     public event JSMessageReceivedDelegate JSMessageReceived;
 
     public float ScrollSensitivity;
-    public bool AlphaMask;
-    public float ZoomFactor = 1f;
-    public bool Visible = true;
-    /// <summary>The HTML last given to LoadHTML.</summary>
-    public string HTML;
 
-    public void SetAlphaMask(bool enabled) { AlphaMask = enabled; }
-    public void SetZoomFactor(float zoom) { ZoomFactor = zoom; }
-    public void Hide() { Visible = false; }
-    public void Show() { Visible = true; }
+    public void SetAlphaMask(bool enabled) { }
+    public void SetZoomFactor(float zoom) { }
+    public void Hide() { }
+    public void Show() { }
 
-    /// <summary>Keeps the markup and "loads" it on the next frame, like a URL.</summary>
+    /// <summary>"Loads" the markup on the next frame, like a URL.</summary>
     public void LoadHTML(string html, string baseUrl)
     {
-        HTML = html;
-        URL = baseUrl;
         StartCoroutine(FinishLoading());
     }
 
@@ -48,13 +41,11 @@ public class UWKWebView : MonoBehaviour
         callback(string.Empty);
     }
 
-    public string URL;
     public Texture2D WebTexture;
 
     public static UWKWebView AddToGameObject(GameObject gameObject, string url, int width, int height)
     {
         UWKWebView view = gameObject.AddComponent<UWKWebView>();
-        view.URL = url;
         view.WebTexture = new Texture2D(width, height);
         view.StartCoroutine(view.FinishLoading());
         return view;

@@ -36,7 +36,6 @@ int Initialize(const char *args) { s_initialized = 1; return Ok; }
 int Shutdown(void) { memset(s_videos, 0, sizeof s_videos); s_initialized = 0; return Ok; }
 int EnableLogging(LoggingOptions o) { return Ok; }
 int EnableVlcLogging(LoggingOptions o) { return Ok; }
-int SetLogLevel(int level) { return Ok; }
 void CloseLogs(void) { }
 void SetLoggingFunctions(LogFunctions f) { }
 int SetVlcLoggingFunctions(LogFunctions f) { return Ok; }
@@ -91,7 +90,6 @@ int TogglePlayVideo(VideoHandle *h, int32_t *playing)
     int rc = v->playing ? PauseVideo(h) : PlayVideo(h);
     *playing = v->playing; return rc;
 }
-int PlayNextVideoFrame(VideoHandle *h) { Video *v = Get(h); if (!v) return Failed; v->offset = TimeOf(v) + (long long)(1000 / v->fps); return Ok; }
 int IsVideoPlaying(VideoHandle *h, int32_t *playing) { Video *v = Get(h); if (!v) return Failed; TimeOf(v); *playing = v->playing; return Ok; }
 int StopVideo(VideoHandle *h) { Video *v = Get(h); if (!v) return Failed; v->playing = 0; v->offset = 0; return Ok; }
 int ResetVideo(VideoHandle *h) { Video *v = Get(h); if (!v) return Failed; v->offset = 0; v->started = NowMs(); return Ok; }
@@ -115,6 +113,5 @@ int GetVolumeOfVideo(VideoHandle *h, int *vol) { Video *v = Get(h); if (!v) retu
 int LoopVideo(VideoHandle *h, int32_t loop) { Video *v = Get(h); if (!v) return Failed; v->loop = loop; return Ok; }
 int SetVideoFinishedAction(VideoHandle *h, int mode, float value) { return Get(h) ? Ok : Failed; }
 
-void UnityRenderEvent(int id) { }
 int GetVideoCaptureDeviceCount(int *count) { *count = 0; return Ok; }
 int GetVideoCaptureDeviceAt(int i, char *name) { return Failed; }

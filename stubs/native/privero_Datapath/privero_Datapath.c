@@ -4,12 +4,10 @@
  * built as libprivero_Datapath.so and libRenderingPlugin.so. */
 #include <stdint.h>
 
-static void *s_textures[8];
-
 void Initialize(void) { }
 void Shutdown(void) { }
 int GetVideoWidth(int input) { return 1280; }
 int GetVideoHeight(int input) { return 720; }
-void SetGrabTextureFromUnity(void *texture, int input) { if (input >= 0 && input < 8) s_textures[input] = texture; }
+void SetGrabTextureFromUnity(void *texture, int input) { }
 static void OnRenderEvent(int id) { }
 void *GetRenderEventFunc(void) { return (void *)OnRenderEvent; }

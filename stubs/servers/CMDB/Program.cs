@@ -29,7 +29,7 @@ public static class CmdbServer
                     if (node is XmlElement e && e.GetAttribute("id") == parts[1])
                         player = e;
             int status = player != null ? 200 : 404;
-            string body = player != null ? "<root><Player><DNSname>" + SecurityElement(player.InnerText) + "</DNSname></Player></root>" : "unknown player";
+            string body = player != null ? "<root><Player><DNSname>" + System.Security.SecurityElement.Escape(player.InnerText.Trim()) + "</DNSname></Player></root>" : "unknown player";
             Console.WriteLine("CMDB: GET " + context.Request.Url.PathAndQuery + " -> " + status + " " + body);
             byte[] data = Encoding.UTF8.GetBytes(body);
             context.Response.StatusCode = status;
@@ -37,6 +37,4 @@ public static class CmdbServer
             context.Response.Close();
         }
     }
-
-    private static string SecurityElement(string text) => System.Security.SecurityElement.Escape(text.Trim());
 }

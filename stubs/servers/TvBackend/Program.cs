@@ -60,7 +60,7 @@ public static class Program
         }
     }
 
-    static void Log(string text) { lock (Png) Console.WriteLine("[TvBackend] " + text); }
+    static void Log(string text) { Console.WriteLine("[TvBackend] " + text); }
 
     static void Accept(TcpListener listener, Action<Conn> serve)
     {
@@ -247,7 +247,7 @@ public static class Program
             {
                 c.Str(); c.Str(); c.Str(); c.Str();
                 string id = c.Str();
-                long offset = (long)c.U64();
+                c.U64();
                 if (type == 4)
                 {
                     c.Begin(4).Bool(true).S("Screenshot", id).Bytes(Png).Send();
