@@ -56,7 +56,7 @@ public static class Program
 /// <summary>
 /// The host's console: prints the player's scene and command events, as the editor's log showed them.
 /// </summary>
-public class SceneLog : ISubscriber<OnSceneEnteredMessage>, ISubscriber<OnSceneLeftMessage>, ISubscriber<CommandEndMessage>, ISubscriber<PlayerStatusChangedMessage>
+public class SceneLog : ISubscriber<OnSceneEnteredMessage>, ISubscriber<OnSceneLeftMessage>, ISubscriber<CommandEndMessage>
 {
     public static void Attach()
     {
@@ -64,7 +64,6 @@ public class SceneLog : ISubscriber<OnSceneEnteredMessage>, ISubscriber<OnSceneL
         EventAggregator.Instance.Subscribe<OnSceneEnteredMessage>(log);
         EventAggregator.Instance.Subscribe<OnSceneLeftMessage>(log);
         EventAggregator.Instance.Subscribe<CommandEndMessage>(log);
-        EventAggregator.Instance.Subscribe<PlayerStatusChangedMessage>(log);
     }
 
     public void HandleMessage(OnSceneEnteredMessage message)
@@ -93,10 +92,5 @@ public class SceneLog : ISubscriber<OnSceneEnteredMessage>, ISubscriber<OnSceneL
         foreach (Command c in UnityEngine.Object.FindObjectsOfType<Command>())
             if (c.CommandName == message.CommandName && c.GetComponent<Module3D>() != null)
                 Debug.Log("  " + c.name + ": position " + c.transform.position + " rotation " + c.transform.eulerAngles + " scale " + c.transform.localScale + " alpha " + c.GetComponent<Module3D>().GetAlpha());
-    }
-
-    public void HandleMessage(PlayerStatusChangedMessage message)
-    {
-        Debug.Log("Player status: " + message.NewPlayerState);
     }
 }
