@@ -28,25 +28,15 @@ namespace UnityEngine
             set { if (m_gameObject != null) m_gameObject.name = value; else base.name = value; }
         }
 
-        public string tag { get => m_gameObject?.tag; set { if (m_gameObject != null) m_gameObject.tag = value; } }
+        public string tag => m_gameObject?.tag;
         public bool CompareTag(string tag) => m_gameObject != null && m_gameObject.CompareTag(tag);
 
         public T GetComponent<T>() => m_gameObject.GetComponent<T>();
         public Component GetComponent(Type type) => m_gameObject.GetComponent(type);
-        public Component GetComponent(string type) => m_gameObject.GetComponent(type);
         public T[] GetComponents<T>() => m_gameObject.GetComponents<T>();
-        public Component[] GetComponents(Type type) => m_gameObject.GetComponents(type);
         public T GetComponentInChildren<T>() => m_gameObject.GetComponentInChildren<T>();
-        public T GetComponentInChildren<T>(bool includeInactive) => m_gameObject.GetComponentInChildren<T>(includeInactive);
-        public Component GetComponentInChildren(Type type) => m_gameObject.GetComponentInChildren(type);
         public T[] GetComponentsInChildren<T>() => m_gameObject.GetComponentsInChildren<T>();
-        public T[] GetComponentsInChildren<T>(bool includeInactive) => m_gameObject.GetComponentsInChildren<T>(includeInactive);
-        public Component[] GetComponentsInChildren(Type type) => m_gameObject.GetComponentsInChildren(type);
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive) => m_gameObject.GetComponentsInChildren(type, includeInactive);
 
-        public void SendMessage(string methodName) => m_gameObject.SendMessage(methodName);
-        public void SendMessage(string methodName, object value) => m_gameObject.SendMessage(methodName, value);
-        public void SendMessageUpwards(string methodName) => m_gameObject.SendMessageUpwards(methodName);
         public void SendMessageUpwards(string methodName, object value) => m_gameObject.SendMessageUpwards(methodName, value);
 
         internal void DestroyComponent()
@@ -86,14 +76,10 @@ namespace UnityEngine
                 EngineHost.UpdateEnabled(this);
             }
         }
-
-        public bool isActiveAndEnabled => !m_destroyed && m_enabled && m_gameObject != null && m_gameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
     {
-        public bool useGUILayout = true;
-
         public Coroutine StartCoroutine(IEnumerator routine) => EngineHost.StartCoroutine(this, routine, null);
         public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
         public Coroutine StartCoroutine(string methodName, object value)
@@ -105,15 +91,10 @@ namespace UnityEngine
 
         public void StopCoroutine(string methodName) => EngineHost.StopCoroutines(this, co => co.m_methodName == methodName);
         public void StopCoroutine(IEnumerator routine) => EngineHost.StopCoroutines(this, co => co.m_routine == routine);
-        public void StopCoroutine(Coroutine routine) => EngineHost.StopCoroutines(this, co => co == routine);
-        public void StopAllCoroutines() => EngineHost.StopCoroutines(this, co => true);
 
         public void Invoke(string methodName, float time) => EngineHost.AddInvoke(this, methodName, time, -1f);
         public void InvokeRepeating(string methodName, float time, float repeatRate) => EngineHost.AddInvoke(this, methodName, time, repeatRate);
-        public void CancelInvoke() => EngineHost.CancelInvokes(this, null);
         public void CancelInvoke(string methodName) => EngineHost.CancelInvokes(this, methodName);
-        public bool IsInvoking() => EngineHost.IsInvoking(this, null);
-        public bool IsInvoking(string methodName) => EngineHost.IsInvoking(this, methodName);
 
         public static void print(object message) => Debug.Log(message);
     }
@@ -145,8 +126,6 @@ namespace UnityEngine
 
         public Transform parent { get => m_parent; set => SetParent(value, true); }
 
-        public void SetParent(Transform parent) => SetParent(parent, true);
-
         public void SetParent(Transform parent, bool worldPositionStays)
         {
             if (IsNull(parent)) parent = null;
@@ -167,10 +146,6 @@ namespace UnityEngine
             if (m_gameObject != null) EngineHost.RefreshActive(m_gameObject);
         }
 
-        public Transform root { get { Transform t = this; while (t.m_parent != null) t = t.m_parent; return t; } }
-        public int childCount => m_children.Count;
-        public Transform GetChild(int index) => m_children[index];
-
         public Transform Find(string name)
         {
             Transform current = this;
@@ -183,11 +158,6 @@ namespace UnityEngine
                 current = next;
             }
             return current;
-        }
-
-        public void DetachChildren()
-        {
-            foreach (Transform c in m_children.ToArray()) c.parent = null;
         }
 
         public IEnumerator GetEnumerator() => m_children.ToArray().GetEnumerator();
@@ -212,21 +182,12 @@ namespace UnityEngine
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 lossyScale => m_parent == null ? m_localScale : Vector3.Scale(m_parent.lossyScale, m_localScale);
 
-        public Vector3 forward => rotation * Vector3.forward;
-        public Vector3 up => rotation * Vector3.up;
-        public Vector3 right => rotation * Vector3.right;
-
         public void Rotate(Vector3 eulers)
         {
             Quaternion q = m_localRotation * Quaternion.Euler(eulers);
             float n = (float)Math.Sqrt(q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w);
             m_localRotation = n > 0f ? new Quaternion(q.x / n, q.y / n, q.z / n, q.w / n) : Quaternion.identity;
         }
-
-        public void Rotate(float xAngle, float yAngle, float zAngle) => Rotate(new Vector3(xAngle, yAngle, zAngle));
-
-        /// <summary>Moves along the object's own axes (Unity's default Space.Self).</summary>
-        public void Translate(Vector3 translation) => position = position + rotation * translation;
 
         private static Vector3 Divide(Vector3 a, Vector3 b) =>
             new Vector3(b.x != 0f ? a.x / b.x : 0f, b.y != 0f ? a.y / b.y : 0f, b.z != 0f ? a.z / b.z : 0f);

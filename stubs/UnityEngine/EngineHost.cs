@@ -5,5 +5,8 @@ namespace UnityEngine
     {
         /// <summary>With --draw-log, each GUI.Label, GUI.DrawTexture and GUI.Button call prints one line.</summary>
         public static bool DrawLog;
+
+        /// <summary>With --streaming-assets, Application.streamingAssetsPath points here instead of {dataPath}/StreamingAssets.</summary>
+        public static string StreamingAssetsPath;
     }
 }

@@ -17,16 +17,7 @@ namespace UnityEngine
         /// <summary>Set by Application.Quit(); Run() returns when it is set.</summary>
         public static bool QuitRequested;
 
-        /// <summary>Seconds added to the real clock; Time.* = real elapsed since Reset + TimeOffset.</summary>
-        public static float TimeOffset;
-
-        /// <summary>Moves the clock forward without sleeping (seen from the next Frame and by Time.realtimeSinceStartup).</summary>
-        public static void AdvanceTime(float seconds) => TimeOffset += seconds;
-
-        /// <summary>Called before each OnGUI call, for the GUI stand-in to reset its per-call state (may be null).</summary>
-        public static Action GUIBegin;
-
-        /// <summary>Runs one frame: time, Start, FixedUpdate, Update, coroutines, Invoke timers, LateUpdate, OnGUI, end of frame.</summary>
+        /// <summary>Runs one frame: time, work posted to the main thread, Start, FixedUpdate, Update, coroutines, Invoke timers, OnGUI, end of frame.</summary>
         public static void Frame()
         {
             s_mainThread = Thread.CurrentThread;
@@ -37,13 +28,11 @@ namespace UnityEngine
                 float udt = (float)Math.Max(0.0, now - s_lastFrameReal);
                 s_lastFrameReal = now;
                 Time.frameCount++;
-                Time.unscaledDeltaTime = udt;
-                Time.unscaledTime = (float)now;
                 Time.deltaTime = udt * Time.timeScale;
                 Time.time += Time.deltaTime;
                 s_endOfFramePhase = false;
 
-                DispatchQueuedLogs();
+                RunPosted();
                 InputReplay.Feed();
                 List<Event> inputEvents = Input.BeginFrame();
 
@@ -59,7 +48,6 @@ namespace UnityEngine
                 foreach (Behaviour b in snap) if (b.m_startCalled && Runnable(b)) CallMessage(b, "Update");
                 ResumeCoroutines();
                 RunInvokes();
-                foreach (Behaviour b in snap) if (b.m_startCalled && Runnable(b)) CallMessage(b, "LateUpdate");
 
                 snap = s_components.OfType<Behaviour>().ToArray();
                 foreach (Event ev in inputEvents) RunOnGUI(snap, ev, true);
@@ -68,7 +56,6 @@ namespace UnityEngine
 
                 s_endOfFramePhase = true;
                 ResumeEndOfFrame();
-                RunScheduledDestroys();
                 Sweep();
             }
             finally { s_inFrame = false; }
@@ -98,48 +85,11 @@ namespace UnityEngine
                 if (!c.m_destroyed) CallMessage(c, "OnApplicationQuit");
         }
 
-        /// <summary>Sends OnApplicationPause(paused) to every live component.</summary>
-        public static void SendApplicationPause(bool paused)
-        {
-            foreach (Component c in s_components.ToArray())
-                if (!c.m_destroyed) SendMessageTo(c, "OnApplicationPause", paused, true);
-        }
-
-        /// <summary>Destroys every object and resets time, screen, input and the quit flag (for tests).</summary>
-        public static void Reset()
-        {
-            s_mainThread = Thread.CurrentThread;
-            foreach (GameObject go in s_gameObjects.ToArray())
-                if (!go.m_destroyed && go.transform.m_parent == null)
-                {
-                    try { go.DestroyInternal(); }
-                    catch (Exception e) { Debug.LogException(e); }
-                }
-            s_gameObjects.Clear();
-            s_components.Clear();
-            s_coroutines.Clear();
-            s_invokes.Clear();
-            s_scheduledDestroys.Clear();
-            while (s_logQueue.TryDequeue(out _)) { }
-            QuitRequested = false;
-            TimeOffset = 0;
-            s_clock.Restart();
-            s_lastFrameReal = 0;
-            Time.ResetClock();
-            Screen.ResetState();
-            Application.ResetState();
-            Input.ResetState();
-            Event.current = null;
-            RenderTexture.active = null;
-            Resources.ClearCache();
-            PlayerPrefs.ForgetLoaded();
-        }
-
         // ---------------------------------------------------------------- clock
 
         private static readonly Stopwatch s_clock = Stopwatch.StartNew();
         private static double s_lastFrameReal;
-        internal static double RealSeconds => s_clock.Elapsed.TotalSeconds + TimeOffset;
+        internal static double RealSeconds => s_clock.Elapsed.TotalSeconds;
 
         // ---------------------------------------------------------------- registry
 
@@ -159,12 +109,10 @@ namespace UnityEngine
             lock (s_gameObjects) return s_gameObjects.Where(g => !g.m_destroyed).ToArray();
         }
 
-        /// <summary>Live objects of a type in creation order: GameObjects and components (only those on active objects unless includeInactive).</summary>
+        /// <summary>Live components of a type in creation order (only those on active objects unless includeInactive).</summary>
         internal static List<Object> FindAll(Type type, bool includeInactive)
         {
             var result = new List<Object>();
-            if (type.IsAssignableFrom(typeof(GameObject)))
-                result.AddRange(LiveGameObjects().Where(g => includeInactive || g.activeInHierarchy));
             Component[] comps;
             lock (s_components) comps = s_components.ToArray();
             foreach (Component c in comps)
@@ -206,7 +154,7 @@ namespace UnityEngine
                 {
                     if (go.m_activeState != now) break;
                     if (now) { if (!c.m_awoken) AwakeComponent(c); else UpdateEnabled(c); }
-                    else { UpdateEnabled(c); StopCoroutinesOf(c); }
+                    else { UpdateEnabled(c); StopCoroutines(c as MonoBehaviour, _ => true); }
                 }
             }
             foreach (Transform child in go.transform.m_children.ToArray()) RefreshActive(child.gameObject);
@@ -234,25 +182,26 @@ namespace UnityEngine
         /// <summary>Stops the coroutines and Invoke timers of a component that goes away.</summary>
         internal static void StopEverything(Component c)
         {
-            StopCoroutinesOf(c);
+            StopCoroutines(c as MonoBehaviour, _ => true);
             CancelInvokes(c as MonoBehaviour, null);
         }
 
         // ---------------------------------------------------------------- messages by name (reflection, cached per type)
 
-        private static readonly ConcurrentDictionary<(Type, string), MethodInfo[]> s_methods = new ConcurrentDictionary<(Type, string), MethodInfo[]>();
+        private static readonly ConcurrentDictionary<(Type, string, int), MethodInfo[]> s_methods = new ConcurrentDictionary<(Type, string, int), MethodInfo[]>();
 
         private static bool IsEngineBase(Type t) =>
             t == typeof(MonoBehaviour) || t == typeof(Behaviour) || t == typeof(Component) || t == typeof(Object)
             || t == typeof(ScriptableObject) || t == typeof(object);
 
-        /// <summary>Instance methods with that name, public or not, from the most derived type up to (not including) the engine base classes.</summary>
-        internal static MethodInfo[] FindMethods(Type type, string name) => s_methods.GetOrAdd((type, name), key =>
+        /// <summary>Instance methods with that name and at most maxParameters parameters (one for messages), public or not,
+        /// from the most derived type up to (not including) the engine base classes.</summary>
+        internal static MethodInfo[] FindMethods(Type type, string name, int maxParameters = 1) => s_methods.GetOrAdd((type, name, maxParameters), key =>
         {
             var list = new List<MethodInfo>();
             for (Type t = key.Item1; t != null && !IsEngineBase(t); t = t.BaseType)
                 foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (m.Name == key.Item2 && !m.IsGenericMethodDefinition && m.GetParameters().Length <= 1) list.Add(m);
+                    if (m.Name == key.Item2 && !m.IsGenericMethodDefinition && m.GetParameters().Length <= key.Item3) list.Add(m);
             return list.ToArray();
         });
 
@@ -299,9 +248,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine '" + name + "' couldn't be started: no such method on " + mb.GetType().Name);
                 return null;
             }
-            object[] args = m1.GetParameters().Length == 1 ? new[] { value } : null;
-            try { return (IEnumerator)m1.Invoke(mb, args); }
-            catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); return null; }
+            return (IEnumerator)Invoke(m1, mb, m1.GetParameters().Length == 1 ? new[] { value } : null);
         }
 
         private static void RunOnGUI(Behaviour[] snap, Event inputEvent, bool shared)
@@ -311,7 +258,6 @@ namespace UnityEngine
                 if (!b.m_startCalled || !Runnable(b)) continue;
                 if (FindMethods(b.GetType(), "OnGUI").Length == 0) continue;
                 Event.current = shared ? inputEvent : new Event { type = EventType.Repaint, mousePosition = Input.GuiMousePosition };
-                GUIBegin?.Invoke();
                 CallMessage(b, "OnGUI");
             }
         }
@@ -442,12 +388,6 @@ namespace UnityEngine
                 if (!co.m_done && ReferenceEquals(co.m_owner, owner) && co.m_nestedParent == null && match(co)) Stop(co);
         }
 
-        private static void StopCoroutinesOf(Component c)
-        {
-            foreach (Coroutine co in s_coroutines.ToArray())
-                if (!co.m_done && ReferenceEquals(co.m_owner, c)) Stop(co);
-        }
-
         /// <summary>Stops a coroutine and the nested ones it runs; coroutines waiting on it go on next frame.</summary>
         private static void Stop(Coroutine co)
         {
@@ -459,7 +399,7 @@ namespace UnityEngine
             co.m_waiters.Clear();
         }
 
-        // ---------------------------------------------------------------- Invoke timers and delayed Destroy
+        // ---------------------------------------------------------------- Invoke timers
 
         private sealed class InvokeTimer
         {
@@ -489,9 +429,6 @@ namespace UnityEngine
                 if (ReferenceEquals(t.Owner, owner) && (method == null || t.Method == method)) t.Cancelled = true;
         }
 
-        internal static bool IsInvoking(MonoBehaviour owner, string method) =>
-            s_invokes.Any(t => !t.Cancelled && ReferenceEquals(t.Owner, owner) && (method == null || t.Method == method));
-
         private static void RunInvokes()
         {
             foreach (InvokeTimer t in s_invokes.ToArray())
@@ -505,37 +442,24 @@ namespace UnityEngine
             }
         }
 
-        private sealed class ScheduledDestroy { public Object Target; public float Time; }
-        private static readonly List<ScheduledDestroy> s_scheduledDestroys = new List<ScheduledDestroy>();
+        // ---------------------------------------------------------------- work handed to the main thread
 
-        internal static void ScheduleDestroy(Object obj, float delay) =>
-            s_scheduledDestroys.Add(new ScheduledDestroy { Target = obj, Time = Time.time + delay });
+        private static readonly ConcurrentQueue<Action> s_posted = new ConcurrentQueue<Action>();
 
-        private static void RunScheduledDestroys()
-        {
-            foreach (ScheduledDestroy d in s_scheduledDestroys.ToArray())
-                if (Object.IsNull(d.Target) || Time.time >= d.Time)
-                {
-                    s_scheduledDestroys.Remove(d);
-                    Object.DestroyNow(d.Target);
-                }
-        }
-
-        // ---------------------------------------------------------------- log callbacks from other threads
-
-        private static readonly ConcurrentQueue<Action> s_logQueue = new ConcurrentQueue<Action>();
+        /// <summary>Runs the action on the main thread at the start of the next Frame, in the order posted (what network threads received).</summary>
+        internal static void PostToMainThread(Action a) => s_posted.Enqueue(a);
 
         /// <summary>Log callbacks run on the main thread, as in Unity; from other threads they wait for the next Frame.</summary>
         internal static void PostLogCallback(Action a)
         {
-            if (IsMainThread) a(); else s_logQueue.Enqueue(a);
+            if (IsMainThread) a(); else PostToMainThread(a);
         }
 
-        private static void DispatchQueuedLogs()
+        private static void RunPosted()
         {
-            while (s_logQueue.TryDequeue(out Action a))
+            while (s_posted.TryDequeue(out Action a))
             {
-                try { a(); } catch (Exception e) { Console.WriteLine("[Error] log callback failed: " + e); }
+                try { a(); } catch (Exception e) { Console.WriteLine("[Error] main-thread callback failed: " + e); }
             }
         }
     }

@@ -2,7 +2,6 @@
 // deterministically and draws nothing. With EngineHost.DrawLog, GUI.Label/DrawTexture/Button/Toggle/HorizontalSlider (and Graphics.DrawTexture) each print one line.
 using System;
 using System.Collections.Generic;
-using System.Text;
 
 namespace UnityEngine
 {
@@ -12,51 +11,19 @@ namespace UnityEngine
 
     public enum TextClipping { Overflow = 0, Clip = 1 }
 
-    public enum ImagePosition { ImageLeft = 0, ImageAbove = 1, ImageOnly = 2, TextOnly = 3 }
-
     public enum ScaleMode { StretchToFill = 0, ScaleAndCrop = 1, ScaleToFit = 2 }
 
     public class Font : Object
     {
-        public Font() { }
         public Font(string name) { this.name = name; }
-
-        public int fontSize { get; set; }
-        public Material material { get; set; }
-        public bool dynamic { get; set; } = true;
-    }
-
-    public class RectOffset
-    {
-        public int left, right, top, bottom;
-
-        public RectOffset() { }
-        public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
-
-        public int horizontal => left + right;
-        public int vertical => top + bottom;
-
-        public RectOffset Copy() => new RectOffset(left, right, top, bottom);
-        public override string ToString() => "RectOffset (l:" + left + " r:" + right + " t:" + top + " b:" + bottom + ")";
     }
 
     public class GUIContent
     {
         public string text { get; set; } = "";
-        public Texture image { get; set; }
-        public string tooltip { get; set; } = "";
 
-        public GUIContent() { }
         public GUIContent(string text) { this.text = text ?? ""; }
-        public GUIContent(Texture image) { this.image = image; }
-        public GUIContent(string text, Texture image) { this.text = text ?? ""; this.image = image; }
-        public GUIContent(string text, string tooltip) { this.text = text ?? ""; this.tooltip = tooltip ?? ""; }
-        public GUIContent(Texture image, string tooltip) { this.image = image; this.tooltip = tooltip ?? ""; }
-        public GUIContent(string text, Texture image, string tooltip) { this.text = text ?? ""; this.image = image; this.tooltip = tooltip ?? ""; }
-        public GUIContent(GUIContent src) { if (src != null) { text = src.text; image = src.image; tooltip = src.tooltip; } }
-
-        /// <summary>A fresh empty content on every read (callers cannot spoil a shared one).</summary>
-        public static GUIContent none => new GUIContent("");
+        public GUIContent(GUIContent src) { if (src != null) text = src.text; }
 
         public override string ToString() => text;
     }
@@ -72,7 +39,7 @@ namespace UnityEngine
 
     /// <summary>
     /// Style with real state. Measuring: character width = size * 0.5 (size = fontSize, or 13 when 0);
-    /// lineHeight = fontSize * 1.2, or 16 when fontSize is 0; padding is added.
+    /// lineHeight = fontSize * 1.2, or 16 when fontSize is 0.
     /// </summary>
     public class GUIStyle
     {
@@ -82,14 +49,10 @@ namespace UnityEngine
         public FontStyle fontStyle { get; set; } = FontStyle.Normal;
         public TextAnchor alignment { get; set; } = TextAnchor.UpperLeft;
         public bool wordWrap { get; set; }
-        public bool richText { get; set; } = true;
         public TextClipping clipping { get; set; } = TextClipping.Overflow;
-        public ImagePosition imagePosition { get; set; } = ImagePosition.ImageLeft;
         public Vector2 contentOffset { get; set; }
         public float fixedWidth { get; set; }
         public float fixedHeight { get; set; }
-        public bool stretchWidth { get; set; } = true;
-        public bool stretchHeight { get; set; }
 
         public GUIStyleState normal { get => _normal; set => _normal = value ?? new GUIStyleState(); }
         public GUIStyleState hover { get => _hover; set => _hover = value ?? new GUIStyleState(); }
@@ -102,15 +65,9 @@ namespace UnityEngine
         private GUIStyleState _normal = new GUIStyleState(), _hover = new GUIStyleState(), _active = new GUIStyleState(), _focused = new GUIStyleState();
         private GUIStyleState _onNormal = new GUIStyleState(), _onHover = new GUIStyleState(), _onActive = new GUIStyleState(), _onFocused = new GUIStyleState();
 
-        public RectOffset border { get => _border; set => _border = value ?? new RectOffset(); }
-        public RectOffset margin { get => _margin; set => _margin = value ?? new RectOffset(); }
-        public RectOffset padding { get => _padding; set => _padding = value ?? new RectOffset(); }
-        public RectOffset overflow { get => _overflow; set => _overflow = value ?? new RectOffset(); }
-        private RectOffset _border = new RectOffset(), _margin = new RectOffset(), _padding = new RectOffset(), _overflow = new RectOffset();
-
         public GUIStyle() { }
 
-        /// <summary>Copies every property; the state and offset objects are copied, not shared.</summary>
+        /// <summary>Copies every property; the state objects are copied, not shared.</summary>
         public GUIStyle(GUIStyle other)
         {
             if (other == null) return;
@@ -120,14 +77,10 @@ namespace UnityEngine
             fontStyle = other.fontStyle;
             alignment = other.alignment;
             wordWrap = other.wordWrap;
-            richText = other.richText;
             clipping = other.clipping;
-            imagePosition = other.imagePosition;
             contentOffset = other.contentOffset;
             fixedWidth = other.fixedWidth;
             fixedHeight = other.fixedHeight;
-            stretchWidth = other.stretchWidth;
-            stretchHeight = other.stretchHeight;
             _normal = new GUIStyleState(other._normal);
             _hover = new GUIStyleState(other._hover);
             _active = new GUIStyleState(other._active);
@@ -136,10 +89,6 @@ namespace UnityEngine
             _onHover = new GUIStyleState(other._onHover);
             _onActive = new GUIStyleState(other._onActive);
             _onFocused = new GUIStyleState(other._onFocused);
-            _border = other._border.Copy();
-            _margin = other._margin.Copy();
-            _padding = other._padding.Copy();
-            _overflow = other._overflow.Copy();
         }
 
         /// <summary>Looks the name up in GUI.skin; a new style with that name when the skin has none.</summary>
@@ -152,7 +101,7 @@ namespace UnityEngine
         /// <summary>A fresh empty style on every read.</summary>
         public static GUIStyle none => new GUIStyle { name = "none" };
 
-        private float CharSize => fontSize > 0 ? fontSize : (font != null && font.fontSize > 0 ? font.fontSize : 13);
+        private float CharSize => fontSize > 0 ? fontSize : 13;
         private float CharWidth => CharSize * 0.5f;
 
         public float lineHeight => fontSize > 0 ? fontSize * 1.2f : 16f;
@@ -162,10 +111,8 @@ namespace UnityEngine
         public Vector2 CalcSize(GUIContent content)
         {
             string text = content?.text ?? "";
-            Texture image = content?.image;
-            float w = 0f, h = 0f;
-            bool hasText = text.Length > 0;
-            if (hasText && imagePosition != ImagePosition.ImageOnly)
+            float w = 0f, h = lineHeight;
+            if (text.Length > 0)
             {
                 string[] lines = Lines(text);
                 int maxChars = 0;
@@ -173,36 +120,19 @@ namespace UnityEngine
                 w = maxChars * CharWidth;
                 h = lines.Length * lineHeight;
             }
-            if (image != null && imagePosition != ImagePosition.TextOnly)
-            {
-                if (imagePosition == ImagePosition.ImageAbove) { w = Math.Max(w, image.width); h += image.height; }
-                else { w += image.width; h = Math.Max(h, image.height); }
-            }
-            if (!hasText && image == null) h = lineHeight;
-            w += padding.horizontal;
-            h += padding.vertical;
             if (fixedWidth > 0f) w = fixedWidth;
             if (fixedHeight > 0f) h = fixedHeight;
             return new Vector2(w, h);
         }
 
-        /// <summary>Lines after wrapping to <paramref name="width"/> (when wordWrap) times lineHeight, plus padding.</summary>
+        /// <summary>Lines after wrapping to <paramref name="width"/> (when wordWrap) times lineHeight.</summary>
         public float CalcHeight(GUIContent content, float width)
         {
             if (fixedHeight > 0f) return fixedHeight;
-            string text = content?.text ?? "";
-            Texture image = content?.image;
-            if (text.Length == 0 && image != null) return image.height + padding.vertical;
             int lineCount = 0;
-            float avail = width - padding.horizontal;
-            foreach (string line in Lines(text))
-                lineCount += wordWrap ? WrappedLineCount(line, avail) : 1;
-            return lineCount * lineHeight + padding.vertical;
-        }
-
-        public void CalcMinMaxWidth(GUIContent content, out float minWidth, out float maxWidth)
-        {
-            minWidth = maxWidth = CalcSize(content).x;
+            foreach (string line in Lines(content?.text))
+                lineCount += wordWrap ? WrappedLineCount(line, width) : 1;
+            return lineCount * lineHeight;
         }
 
         private int WrappedLineCount(string line, float availWidth)
@@ -222,12 +152,6 @@ namespace UnityEngine
             return lines;
         }
 
-        public void Draw(Rect position, bool isHover, bool isActive, bool on, bool hasKeyboardFocus) { }
-        public void Draw(Rect position, string text, bool isHover, bool isActive, bool on, bool hasKeyboardFocus) { }
-        public void Draw(Rect position, GUIContent content, bool isHover, bool isActive, bool on, bool hasKeyboardFocus) { }
-        public void Draw(Rect position, GUIContent content, int controlID) { }
-        public void Draw(Rect position, GUIContent content, int controlID, bool on) { }
-
         public override string ToString() => "GUIStyle '" + name + "'";
     }
 
@@ -236,14 +160,11 @@ namespace UnityEngine
         public Color cursorColor { get; set; } = Color.white;
         public float cursorFlashSpeed { get; set; } = -1f;
         public Color selectionColor { get; set; } = new Color(0.5f, 0.5f, 1f, 1f);
-        public bool doubleClickSelectsWord { get; set; } = true;
-        public bool tripleClickSelectsLine { get; set; } = true;
     }
 
     /// <summary>A skin: the built-in style slots (never null), custom styles and settings. Object.Instantiate gives a shallow copy.</summary>
     public class GUISkin : ScriptableObject
     {
-        public Font font { get; set; }
         public GUIStyle box { get; set; } = new GUIStyle { name = "box" };
         public GUIStyle label { get; set; } = new GUIStyle { name = "label" };
         public GUIStyle textField { get; set; } = new GUIStyle { name = "textfield" };
@@ -300,12 +221,7 @@ namespace UnityEngine
         }
     }
 
-    public sealed class GUILayoutOption
-    {
-        internal readonly string Kind;
-        internal readonly object Value;
-        internal GUILayoutOption(string kind, object value) { Kind = kind; Value = value; }
-    }
+    public sealed class GUILayoutOption { }
 
     /// <summary>
     /// Static GUI. Buttons, toggles and horizontal sliders answer the simulated mouse (Input); other controls return "no input".
@@ -339,28 +255,12 @@ namespace UnityEngine
         }
 
         public static Color color { get; set; } = Color.white;
-        public static Color backgroundColor { get; set; } = Color.white;
-        public static Color contentColor { get; set; } = Color.white;
         public static bool enabled { get; set; } = true;
-        public static bool changed { get; set; }
         public static int depth { get; set; }
-        public static string tooltip { get; set; } = "";
         public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
 
         // ---- draw log ----
-        private static string Quote(string text)
-        {
-            var sb = new StringBuilder((text ?? "").Length + 2);
-            sb.Append('"');
-            foreach (char c in text ?? "")
-            {
-                if (c == '\n') sb.Append("\\n");
-                else if (c == '\r') sb.Append("\\r");
-                else sb.Append(c);
-            }
-            sb.Append('"');
-            return sb.ToString();
-        }
+        private static string Quote(string text) => "\"" + (text ?? "").Replace("\n", "\\n").Replace("\r", "\\r") + "\"";
 
         private static string TexName(Texture t) => t == null ? "<none>" : (t.name ?? "");
 
@@ -368,9 +268,7 @@ namespace UnityEngine
         internal static void Log(string kind, Rect r, string what)
         {
             if (!EngineHost.DrawLog) return;
-            Vector3 topLeft = matrix.MultiplyPoint3x4(new Vector3(r.x, r.y, 0f));
-            r = new Rect(topLeft.x, topLeft.y, r.width, r.height);
-            Console.Out.WriteLine("[draw] " + kind + " " + r.ToString() + " " + what + (color.a < 1f ? " alpha:" + color.a.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) : ""));
+            Console.Out.WriteLine("[draw] " + kind + " " + OnScreen(r).ToString() + " " + what + (color.a < 1f ? " alpha:" + color.a.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) : ""));
         }
 
         internal static string TextureName(Texture t) => TexName(t);
@@ -381,14 +279,15 @@ namespace UnityEngine
                 Console.Out.WriteLine("[draw] " + kind + " (layout) " + Quote(text) + (string.IsNullOrEmpty(style?.name) ? "" : " style:" + style.name));
         }
 
-        private static string What(GUIContent c) => c != null && string.IsNullOrEmpty(c.text) && c.image != null ? TexName(c.image) : Quote(c?.text);
-
-        // ---- input (Input/InputReplay): the rect is placed on the screen through GUI.matrix, as in the draw log ----
-        private static bool Over(Rect r, Vector2 mouse)
+        /// <summary>The rect with its top-left corner placed on the screen through GUI.matrix.</summary>
+        private static Rect OnScreen(Rect r)
         {
             Vector3 topLeft = matrix.MultiplyPoint3x4(new Vector3(r.x, r.y, 0f));
-            return new Rect(topLeft.x, topLeft.y, r.width, r.height).Contains(mouse);
+            return new Rect(topLeft.x, topLeft.y, r.width, r.height);
         }
+
+        // ---- input (Input/InputReplay): the rect is placed on the screen through GUI.matrix, as in the draw log ----
+        private static bool Over(Rect r, Vector2 mouse) => OnScreen(r).Contains(mouse);
 
         /// <summary>A left-button release over the rect (the event is used).</summary>
         private static bool Clicked(Rect r)
@@ -412,7 +311,7 @@ namespace UnityEngine
         private static float Slider(Rect r, float value, float left, float right)
         {
             if (Held(r))
-                value = left + (right - left) * Mathf.Clamp01((Input.GuiMousePosition.x - matrix.MultiplyPoint3x4(new Vector3(r.x, r.y, 0f)).x) / Math.Max(1f, r.width));
+                value = left + (right - left) * Mathf.Clamp01((Input.GuiMousePosition.x - OnScreen(r).x) / Math.Max(1f, r.width));
             Log("Slider", r, value.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture));
             return value;
         }
@@ -420,107 +319,46 @@ namespace UnityEngine
         // ---- Label ----
         public static void Label(Rect position, string text) => Log("Label", position, Quote(text));
         public static void Label(Rect position, string text, GUIStyle style) => Log("Label", position, Quote(text));
-        public static void Label(Rect position, GUIContent content) => Log("Label", position, What(content));
-        public static void Label(Rect position, GUIContent content, GUIStyle style) => Log("Label", position, What(content));
-        public static void Label(Rect position, Texture image) => Log("Label", position, TexName(image));
+        public static void Label(Rect position, GUIContent content, GUIStyle style) => Log("Label", position, Quote(content?.text));
         public static void Label(Rect position, Texture image, GUIStyle style) => Log("Label", position, TexName(image));
 
         // ---- DrawTexture ----
         public static void DrawTexture(Rect position, Texture image) => Log("DrawTexture", position, TexName(image));
         public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode) => Log("DrawTexture", position, TexName(image));
         public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend) => Log("DrawTexture", position, TexName(image));
-        public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend, float imageAspect) => Log("DrawTexture", position, TexName(image));
         public static void DrawTextureWithTexCoords(Rect position, Texture image, Rect texCoords) => Log("DrawTexture", position, TexName(image));
-        public static void DrawTextureWithTexCoords(Rect position, Texture image, Rect texCoords, bool alphaBlend) => Log("DrawTexture", position, TexName(image));
-
-        // ---- Box ----
-        public static void Box(Rect position, string text) { }
-        public static void Box(Rect position, string text, GUIStyle style) { }
-        public static void Box(Rect position, GUIContent content) { }
-        public static void Box(Rect position, GUIContent content, GUIStyle style) { }
-        public static void Box(Rect position, Texture image) { }
-        public static void Box(Rect position, Texture image, GUIStyle style) { }
 
         // ---- Button / RepeatButton: clicked by a left-button release over it / while held over it ----
         public static bool Button(Rect position, string text) { Log("Button", position, Quote(text)); return Clicked(position); }
         public static bool Button(Rect position, string text, GUIStyle style) { Log("Button", position, Quote(text)); return Clicked(position); }
-        public static bool Button(Rect position, GUIContent content) { Log("Button", position, What(content)); return Clicked(position); }
-        public static bool Button(Rect position, GUIContent content, GUIStyle style) { Log("Button", position, string.IsNullOrEmpty(content?.text) && content?.image == null && style?.normal.background != null ? TexName(style.normal.background) : What(content)); return Clicked(position); }
-        public static bool Button(Rect position, Texture image) { Log("Button", position, TexName(image)); return Clicked(position); }
-        public static bool Button(Rect position, Texture image, GUIStyle style) { Log("Button", position, TexName(image)); return Clicked(position); }
+        public static bool Button(Rect position, GUIContent content, GUIStyle style) { Log("Button", position, string.IsNullOrEmpty(content?.text) && style?.normal.background != null ? TexName(style.normal.background) : Quote(content?.text)); return Clicked(position); }
 
-        public static bool RepeatButton(Rect position, string text) => Held(position);
-        public static bool RepeatButton(Rect position, string text, GUIStyle style) => Held(position);
-        public static bool RepeatButton(Rect position, GUIContent content) => Held(position);
         public static bool RepeatButton(Rect position, GUIContent content, GUIStyle style) => Held(position);
-        public static bool RepeatButton(Rect position, Texture image) => Held(position);
-        public static bool RepeatButton(Rect position, Texture image, GUIStyle style) => Held(position);
 
         // ---- Toggle: flipped by a click ----
-        public static bool Toggle(Rect position, bool value, string text) => Toggled(position, value, Quote(text));
         public static bool Toggle(Rect position, bool value, string text, GUIStyle style) => Toggled(position, value, Quote(text));
-        public static bool Toggle(Rect position, bool value, GUIContent content) => Toggled(position, value, What(content));
-        public static bool Toggle(Rect position, bool value, GUIContent content, GUIStyle style) => Toggled(position, value, What(content));
-        public static bool Toggle(Rect position, bool value, Texture image) => Toggled(position, value, TexName(image));
-        public static bool Toggle(Rect position, bool value, Texture image, GUIStyle style) => Toggled(position, value, TexName(image));
+        public static bool Toggle(Rect position, bool value, GUIContent content, GUIStyle style) => Toggled(position, value, Quote(content?.text));
 
-        // ---- Sliders: the value under the held mouse; scrollbars: value unchanged ----
-        public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue) => Slider(position, value, leftValue, rightValue);
+        // ---- Slider: the value under the held mouse ----
         public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue, GUIStyle slider, GUIStyle thumb) => Slider(position, value, leftValue, rightValue);
-        public static float VerticalSlider(Rect position, float value, float topValue, float bottomValue) => value;
-        public static float VerticalSlider(Rect position, float value, float topValue, float bottomValue, GUIStyle slider, GUIStyle thumb) => value;
-        public static float HorizontalScrollbar(Rect position, float value, float size, float leftValue, float rightValue) => value;
-        public static float HorizontalScrollbar(Rect position, float value, float size, float leftValue, float rightValue, GUIStyle style) => value;
-        public static float VerticalScrollbar(Rect position, float value, float size, float topValue, float bottomValue) => value;
-        public static float VerticalScrollbar(Rect position, float value, float size, float topValue, float bottomValue, GUIStyle style) => value;
 
         // ---- Text input: text unchanged ----
-        public static string TextField(Rect position, string text) => text;
-        public static string TextField(Rect position, string text, int maxLength) => text;
-        public static string TextField(Rect position, string text, GUIStyle style) => text;
-        public static string TextField(Rect position, string text, int maxLength, GUIStyle style) => text;
-        public static string TextArea(Rect position, string text) => text;
-        public static string TextArea(Rect position, string text, int maxLength) => text;
-        public static string TextArea(Rect position, string text, GUIStyle style) => text;
         public static string TextArea(Rect position, string text, int maxLength, GUIStyle style) => text;
-        public static string PasswordField(Rect position, string password, char maskChar) => password;
-        public static string PasswordField(Rect position, string password, char maskChar, int maxLength) => password;
-        public static string PasswordField(Rect position, string password, char maskChar, GUIStyle style) => password;
         public static string PasswordField(Rect position, string password, char maskChar, int maxLength, GUIStyle style) => password;
 
-        // ---- Scroll views and groups ----
+        // ---- Scroll views ----
         public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect) => scrollPosition;
-        public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect, bool alwaysShowHorizontal, bool alwaysShowVertical) => scrollPosition;
         public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect, GUIStyle horizontalScrollbar, GUIStyle verticalScrollbar) => scrollPosition;
         public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect, bool alwaysShowHorizontal, bool alwaysShowVertical, GUIStyle horizontalScrollbar, GUIStyle verticalScrollbar) => scrollPosition;
         public static void EndScrollView() { }
-        public static void EndScrollView(bool handleScrollWheel) { }
-
-        public static void BeginGroup(Rect position) { }
-        public static void BeginGroup(Rect position, string text) { }
-        public static void BeginGroup(Rect position, GUIStyle style) { }
-        public static void BeginGroup(Rect position, string text, GUIStyle style) { }
-        public static void BeginGroup(Rect position, GUIContent content, GUIStyle style) { }
-        public static void EndGroup() { }
 
         // ---- Windows: the function is called once; the rect comes back unchanged ----
         public static Rect Window(int id, Rect clientRect, WindowFunction func, string text) { func?.Invoke(id); return clientRect; }
-        public static Rect Window(int id, Rect clientRect, WindowFunction func, string text, GUIStyle style) { func?.Invoke(id); return clientRect; }
-        public static Rect Window(int id, Rect clientRect, WindowFunction func, GUIContent content) { func?.Invoke(id); return clientRect; }
-        public static Rect Window(int id, Rect clientRect, WindowFunction func, GUIContent content, GUIStyle style) { func?.Invoke(id); return clientRect; }
-        public static Rect Window(int id, Rect clientRect, WindowFunction func, Texture image) { func?.Invoke(id); return clientRect; }
-        public static Rect Window(int id, Rect clientRect, WindowFunction func, Texture image, GUIStyle style) { func?.Invoke(id); return clientRect; }
-        public static void DragWindow() { }
-        public static void DragWindow(Rect position) { }
         public static void FocusWindow(int windowID) { }
-        public static void UnfocusWindow() { }
         public static void BringWindowToFront(int windowID) { }
-        public static void BringWindowToBack(int windowID) { }
 
         // ---- Focus ----
-        private static string s_NextControlName = "";
-        public static void SetNextControlName(string name) { s_NextControlName = name ?? ""; }
-        public static string GetNameOfFocusedControl() => "";
+        public static void SetNextControlName(string name) { }
         public static void FocusControl(string name) { }
     }
 
@@ -528,25 +366,14 @@ namespace UnityEngine
     /// string Label/Button/Toggle calls print one line with "(layout)" in place of a rect.</summary>
     public static class GUILayout
     {
-        public static GUILayoutOption Width(float width) => new GUILayoutOption("Width", width);
-        public static GUILayoutOption Height(float height) => new GUILayoutOption("Height", height);
-        public static GUILayoutOption MinWidth(float minWidth) => new GUILayoutOption("MinWidth", minWidth);
-        public static GUILayoutOption MaxWidth(float maxWidth) => new GUILayoutOption("MaxWidth", maxWidth);
-        public static GUILayoutOption MinHeight(float minHeight) => new GUILayoutOption("MinHeight", minHeight);
-        public static GUILayoutOption MaxHeight(float maxHeight) => new GUILayoutOption("MaxHeight", maxHeight);
-        public static GUILayoutOption ExpandWidth(bool expand) => new GUILayoutOption("ExpandWidth", expand);
-        public static GUILayoutOption ExpandHeight(bool expand) => new GUILayoutOption("ExpandHeight", expand);
+        public static GUILayoutOption Width(float width) => new GUILayoutOption();
+        public static GUILayoutOption Height(float height) => new GUILayoutOption();
+        public static GUILayoutOption MinHeight(float minHeight) => new GUILayoutOption();
 
         public static Rect Window(int id, Rect screenRect, GUI.WindowFunction func, string text, params GUILayoutOption[] options) { func?.Invoke(id); return screenRect; }
-        public static Rect Window(int id, Rect screenRect, GUI.WindowFunction func, string text, GUIStyle style, params GUILayoutOption[] options) { func?.Invoke(id); return screenRect; }
-        public static Rect Window(int id, Rect screenRect, GUI.WindowFunction func, GUIContent content, params GUILayoutOption[] options) { func?.Invoke(id); return screenRect; }
 
         public static void BeginArea(Rect screenRect) { }
-        public static void BeginArea(Rect screenRect, string text) { }
         public static void BeginArea(Rect screenRect, Texture image) { }
-        public static void BeginArea(Rect screenRect, GUIStyle style) { }
-        public static void BeginArea(Rect screenRect, string text, GUIStyle style) { }
-        public static void BeginArea(Rect screenRect, Texture image, GUIStyle style) { }
         public static void EndArea() { }
 
         public static void BeginHorizontal(params GUILayoutOption[] options) { }
@@ -558,7 +385,6 @@ namespace UnityEngine
 
         public static Vector2 BeginScrollView(Vector2 scrollPosition, params GUILayoutOption[] options) => scrollPosition;
         public static Vector2 BeginScrollView(Vector2 scrollPosition, bool alwaysShowHorizontal, bool alwaysShowVertical, params GUILayoutOption[] options) => scrollPosition;
-        public static Vector2 BeginScrollView(Vector2 scrollPosition, GUIStyle style, params GUILayoutOption[] options) => scrollPosition;
         public static void EndScrollView() { }
 
         public static void Space(float pixels) { }
@@ -566,45 +392,21 @@ namespace UnityEngine
 
         public static void Label(string text, params GUILayoutOption[] options) => GUI.LayoutLog("Label", text, null);
         public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) => GUI.LayoutLog("Label", text, style);
-        public static void Label(Texture image, params GUILayoutOption[] options) { }
-        public static void Label(Texture image, GUIStyle style, params GUILayoutOption[] options) { }
-        public static void Label(GUIContent content, params GUILayoutOption[] options) { }
-        public static void Label(GUIContent content, GUIStyle style, params GUILayoutOption[] options) { }
 
         public static void Box(string text, params GUILayoutOption[] options) { }
-        public static void Box(string text, GUIStyle style, params GUILayoutOption[] options) { }
-        public static void Box(Texture image, params GUILayoutOption[] options) { }
-        public static void Box(GUIContent content, params GUILayoutOption[] options) { }
 
         public static bool Button(string text, params GUILayoutOption[] options) { GUI.LayoutLog("Button", text, null); return false; }
         public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { GUI.LayoutLog("Button", text, style); return false; }
-        public static bool Button(Texture image, params GUILayoutOption[] options) => false;
-        public static bool Button(Texture image, GUIStyle style, params GUILayoutOption[] options) => false;
-        public static bool Button(GUIContent content, params GUILayoutOption[] options) => false;
-        public static bool Button(GUIContent content, GUIStyle style, params GUILayoutOption[] options) => false;
-        public static bool RepeatButton(string text, params GUILayoutOption[] options) => false;
 
         public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { GUI.LayoutLog("Toggle", text, null); return value; }
-        public static bool Toggle(bool value, string text, GUIStyle style, params GUILayoutOption[] options) => value;
-        public static bool Toggle(bool value, GUIContent content, params GUILayoutOption[] options) => value;
-        public static bool Toggle(bool value, Texture image, params GUILayoutOption[] options) => value;
 
         public static string TextField(string text, params GUILayoutOption[] options) => text;
-        public static string TextField(string text, int maxLength, params GUILayoutOption[] options) => text;
-        public static string TextField(string text, GUIStyle style, params GUILayoutOption[] options) => text;
         public static string TextArea(string text, params GUILayoutOption[] options) => text;
-        public static string TextArea(string text, int maxLength, params GUILayoutOption[] options) => text;
-        public static string TextArea(string text, GUIStyle style, params GUILayoutOption[] options) => text;
-        public static string PasswordField(string password, char maskChar, params GUILayoutOption[] options) => password;
-
-        public static float HorizontalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options) => value;
-        public static float VerticalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options) => value;
     }
 
     public static class GUIUtility
     {
         public static int keyboardControl { get; set; }
-        public static int hotControl { get; set; }
 
         private static readonly Dictionary<KeyValuePair<Type, int>, object> s_StateObjects = new Dictionary<KeyValuePair<Type, int>, object>();
 
@@ -626,57 +428,11 @@ namespace UnityEngine
             Vector3 p = new Vector3(pivotPoint.x, pivotPoint.y, 0f);
             GUI.matrix = Matrix4x4.TRS(p, Quaternion.Euler(0f, 0f, angle), Vector3.one) * Matrix4x4.TRS(-p, Quaternion.identity, Vector3.one) * GUI.matrix;
         }
-
-        /// <summary>GUI.matrix = T(pivot) * S(scale) * T(-pivot) * GUI.matrix.</summary>
-        public static void ScaleAroundPivot(Vector2 scale, Vector2 pivotPoint)
-        {
-            Vector3 p = new Vector3(pivotPoint.x, pivotPoint.y, 0f);
-            GUI.matrix = Matrix4x4.TRS(p, Quaternion.identity, new Vector3(scale.x, scale.y, 1f)) * Matrix4x4.TRS(-p, Quaternion.identity, Vector3.one) * GUI.matrix;
-        }
-
-        public static Vector2 GUIToScreenPoint(Vector2 guiPoint) => guiPoint;
-        public static Vector2 ScreenToGUIPoint(Vector2 screenPoint) => screenPoint;
     }
 
-    /// <summary>Text editing state of a text control. Only cursor bookkeeping is kept.</summary>
+    /// <summary>Text editing state of a text control; the stand-in keeps none.</summary>
     public class TextEditor
     {
-        public GUIContent content = new GUIContent();
-        public GUIStyle style = GUIStyle.none;
-        public Rect position;
-        public int controlID;
-        public bool multiline;
-
-        public string text { get => content.text; set { content.text = value ?? ""; ClampIndices(); } }
-        public int cursorIndex { get; set; }
-        public int selectIndex { get; set; }
-        public bool hasSelection => cursorIndex != selectIndex;
-        public string SelectedText
-        {
-            get
-            {
-                int a = Math.Min(cursorIndex, selectIndex), b = Math.Max(cursorIndex, selectIndex);
-                return b > a ? text.Substring(a, b - a) : "";
-            }
-        }
-
-        private void ClampIndices()
-        {
-            int n = content.text.Length;
-            cursorIndex = Math.Max(0, Math.Min(cursorIndex, n));
-            selectIndex = Math.Max(0, Math.Min(selectIndex, n));
-        }
-
-        /// <summary>Positions are not measured: a point past the text's origin puts the cursor at the end, otherwise at the start.</summary>
-        public void MoveCursorToPosition(Vector2 cursorPosition)
-        {
-            int idx = (cursorPosition.x > position.x || cursorPosition.y > position.y + position.height) ? content.text.Length : 0;
-            cursorIndex = selectIndex = idx;
-        }
-
-        public void SelectAll() { selectIndex = 0; cursorIndex = content.text.Length; }
-        public void SelectNone() { selectIndex = cursorIndex; }
-        public void MoveTextStart() { cursorIndex = selectIndex = 0; }
-        public void MoveTextEnd() { cursorIndex = selectIndex = content.text.Length; }
+        public void MoveCursorToPosition(Vector2 cursorPosition) { }
     }
 }

@@ -72,9 +72,8 @@ namespace UnityEngine
             for (Type t = componentType; t != null && t != typeof(Component); t = t.BaseType)
             {
                 foreach (RequireComponent req in t.GetCustomAttributes(typeof(RequireComponent), false))
-                    foreach (Type needed in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                        if (needed != null && needed != componentType && GetComponent(needed) == null && !needed.IsAbstract)
-                            AddComponent(needed);
+                    if (req.m_Type0 != null && req.m_Type0 != componentType && GetComponent(req.m_Type0) == null && !req.m_Type0.IsAbstract)
+                        AddComponent(req.m_Type0);
             }
             Component c = AddComponentInternal(componentType);
             if (c != null && m_activeState && !m_destroyed) EngineHost.AwakeComponent(c);
@@ -107,19 +106,10 @@ namespace UnityEngine
             return null;
         }
 
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in m_components)
-                if (!c.m_destroyed && (c.GetType().Name == type || c.GetType().FullName == type)) return c;
-            return null;
-        }
-
-        public Component[] GetComponents(Type type) => m_components.Where(c => !c.m_destroyed && type.IsInstanceOfType(c)).ToArray();
         public T[] GetComponents<T>() => m_components.Where(c => !c.m_destroyed && c is T).Cast<T>().ToArray();
 
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
-        public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
             var list = new List<Component>();
@@ -129,7 +119,6 @@ namespace UnityEngine
 
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) => GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray();
-        public Component[] GetComponentsInChildren(Type type) => GetComponentsInChildren(type, false);
         public Component[] GetComponentsInChildren(Type type, bool includeInactive)
         {
             var list = new List<Component>();
@@ -157,7 +146,6 @@ namespace UnityEngine
 
         public void SendMessage(string methodName) => SendMessageCore(methodName, null, false, false);
         public void SendMessage(string methodName, object value) => SendMessageCore(methodName, value, true, false);
-        public void SendMessageUpwards(string methodName) => SendMessageCore(methodName, null, false, true);
         public void SendMessageUpwards(string methodName, object value) => SendMessageCore(methodName, value, true, true);
 
         private void SendMessageCore(string methodName, object value, bool hasValue, bool upwards)
@@ -187,7 +175,6 @@ namespace UnityEngine
         }
 
         public static GameObject FindWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
-        public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
         public static GameObject[] FindGameObjectsWithTag(string tag) =>
             EngineHost.LiveGameObjects().Where(g => g.m_tag == tag && g.activeInHierarchy).ToArray();
 
@@ -195,14 +182,11 @@ namespace UnityEngine
         public static GameObject CreatePrimitive(PrimitiveType type)
         {
             var go = new GameObject(type.ToString());
-            string collider = type == PrimitiveType.Sphere ? "SphereCollider"
-                : type == PrimitiveType.Cube ? "BoxCollider"
-                : type == PrimitiveType.Capsule || type == PrimitiveType.Cylinder ? "CapsuleCollider" : "MeshCollider";
-            foreach (string n in new[] { "MeshFilter", "MeshRenderer", collider })
-            {
-                Type t = typeof(GameObject).Assembly.GetType("UnityEngine." + n);
-                if (t != null && typeof(Component).IsAssignableFrom(t) && !t.IsAbstract) go.AddComponent(t);
-            }
+            go.AddComponent<MeshFilter>();
+            go.AddComponent<MeshRenderer>();
+            if (type == PrimitiveType.Sphere) go.AddComponent<SphereCollider>();
+            else if (type == PrimitiveType.Cube) go.AddComponent<BoxCollider>();
+            else if (type != PrimitiveType.Capsule && type != PrimitiveType.Cylinder) go.AddComponent<MeshCollider>();
             return go;
         }
 

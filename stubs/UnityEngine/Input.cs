@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine (not the real engine): Input (nothing pressed unless simulated), Event, EventType, KeyCode.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -10,9 +9,6 @@ namespace UnityEngine
         Layout = 8, DragUpdated = 9, DragPerform = 10, Ignore = 11, Used = 12, ValidateCommand = 13, ExecuteCommand = 14,
         DragExited = 15, ContextClick = 16, MouseEnterWindow = 20, MouseLeaveWindow = 21,
     }
-
-    [Flags]
-    public enum EventModifiers { None = 0, Shift = 1, Control = 2, Alt = 4, Command = 8, Numeric = 16, CapsLock = 32, FunctionKey = 64 }
 
     public enum KeyCode
     {
@@ -43,28 +39,14 @@ namespace UnityEngine
     /// effect at the next EngineHost.Frame() (GetKeyDown is true during that frame) and is also sent to OnGUI as an Event.</summary>
     public static class Input
     {
-        private static readonly HashSet<KeyCode> s_held = new HashSet<KeyCode>(), s_down = new HashSet<KeyCode>(), s_up = new HashSet<KeyCode>();
+        private static readonly HashSet<KeyCode> s_held = new HashSet<KeyCode>(), s_down = new HashSet<KeyCode>();
         private static readonly List<(KeyCode key, bool down, char ch)> s_queue = new List<(KeyCode, bool, char)>();
         private static Vector3 s_mouse;
 
         public static Vector3 mousePosition => s_mouse;
         public static bool GetKey(KeyCode key) => s_held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => s_down.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => s_up.Contains(key);
-        public static bool GetKey(string name) => GetKey(ParseKey(name));
-        public static bool GetKeyDown(string name) => GetKeyDown(ParseKey(name));
-        public static bool GetKeyUp(string name) => GetKeyUp(ParseKey(name));
         public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
-        public static bool anyKey => s_held.Count > 0;
-        public static bool anyKeyDown => s_down.Count > 0;
-        public static string inputString { get; private set; } = "";
-        public static float GetAxis(string axisName) => 0f;
-        public static int touchCount => 0;
-        public static bool multiTouchEnabled { get; set; } = true;
-        public static Vector3 acceleration => Vector3.zero;
-        public static string compositionString => "";
 
         // ---- host side ----
 
@@ -81,66 +63,19 @@ namespace UnityEngine
         internal static List<Event> BeginFrame()
         {
             s_down.Clear();
-            s_up.Clear();
-            inputString = "";
             var events = new List<Event>();
             foreach (var q in s_queue)
             {
                 bool mouse = q.key >= KeyCode.Mouse0 && q.key <= KeyCode.Mouse6;
                 if (q.down) { if (s_held.Add(q.key)) s_down.Add(q.key); }
-                else if (s_held.Remove(q.key)) s_up.Add(q.key);
-                if (q.down && q.ch != '\0') inputString += q.ch;
-                var e = new Event { mousePosition = GuiMousePosition, modifiers = Modifiers() };
-                if (mouse) { e.type = q.down ? EventType.MouseDown : EventType.MouseUp; e.button = q.key - KeyCode.Mouse0; e.clickCount = 1; }
+                else s_held.Remove(q.key);
+                var e = new Event { mousePosition = GuiMousePosition };
+                if (mouse) { e.type = q.down ? EventType.MouseDown : EventType.MouseUp; e.button = q.key - KeyCode.Mouse0; }
                 else { e.type = q.down ? EventType.KeyDown : EventType.KeyUp; e.keyCode = q.key; e.character = q.ch; }
                 events.Add(e);
             }
             s_queue.Clear();
             return events;
-        }
-
-        private static EventModifiers Modifiers() =>
-            (s_held.Contains(KeyCode.LeftShift) || s_held.Contains(KeyCode.RightShift) ? EventModifiers.Shift : 0)
-            | (s_held.Contains(KeyCode.LeftControl) || s_held.Contains(KeyCode.RightControl) ? EventModifiers.Control : 0)
-            | (s_held.Contains(KeyCode.LeftAlt) || s_held.Contains(KeyCode.RightAlt) ? EventModifiers.Alt : 0);
-
-        internal static void ResetState()
-        {
-            s_held.Clear(); s_down.Clear(); s_up.Clear(); s_queue.Clear();
-            s_mouse = Vector3.zero;
-            inputString = "";
-        }
-
-        /// <summary>Unity's key names: "a", "1", "space", "return", "escape", "up", "left shift", "f1", "[0]", "mouse 0" ...</summary>
-        internal static KeyCode ParseKey(string name)
-        {
-            if (string.IsNullOrEmpty(name)) return KeyCode.None;
-            string n = name.Trim().ToLowerInvariant();
-            if (n.Length == 1)
-            {
-                char c = n[0];
-                if (c >= 'a' && c <= 'z' || c >= '0' && c <= '9' || c >= ' ' && c < 'a') return (KeyCode)c;
-            }
-            if (n.StartsWith("[") && n.EndsWith("]") && n.Length == 3 && char.IsDigit(n[1])) return KeyCode.Keypad0 + (n[1] - '0');
-            if (n.StartsWith("mouse ") && int.TryParse(n.Substring(6), out int mb)) return KeyCode.Mouse0 + mb;
-            switch (n)
-            {
-                case "up": return KeyCode.UpArrow;
-                case "down": return KeyCode.DownArrow;
-                case "left": return KeyCode.LeftArrow;
-                case "right": return KeyCode.RightArrow;
-                case "enter": return KeyCode.KeypadEnter;
-                case "page up": return KeyCode.PageUp;
-                case "page down": return KeyCode.PageDown;
-                case "left shift": return KeyCode.LeftShift;
-                case "right shift": return KeyCode.RightShift;
-                case "left ctrl": return KeyCode.LeftControl;
-                case "right ctrl": return KeyCode.RightControl;
-                case "left alt": return KeyCode.LeftAlt;
-                case "right alt": return KeyCode.RightAlt;
-            }
-            if (Enum.TryParse(n.Replace(" ", ""), true, out KeyCode k)) return k;
-            throw new ArgumentException("Input Key named: " + name + " is unknown");
         }
     }
 
@@ -148,76 +83,19 @@ namespace UnityEngine
     {
         public static Event current { get; set; }
 
-        public Event() { }
-
-        public Event(Event other)
-        {
-            if (other == null) return;
-            type = other.type; rawType = other.rawType; keyCode = other.keyCode; character = other.character;
-            button = other.button; clickCount = other.clickCount; mousePosition = other.mousePosition; delta = other.delta;
-            modifiers = other.modifiers; commandName = other.commandName;
-        }
-
         private EventType m_type;
         public EventType type { get => m_type; set { m_type = value; if (value != EventType.Used) rawType = value; } }
         public EventType rawType { get; private set; }
         public KeyCode keyCode { get; set; }
         public char character { get; set; }
         public int button { get; set; }
-        public int clickCount { get; set; }
         public Vector2 mousePosition { get; set; }
-        public Vector2 delta { get; set; }
-        public EventModifiers modifiers { get; set; }
-        public string commandName { get; set; } = "";
-
-        public bool shift { get => Has(EventModifiers.Shift); set => Set(EventModifiers.Shift, value); }
-        public bool control { get => Has(EventModifiers.Control); set => Set(EventModifiers.Control, value); }
-        public bool alt { get => Has(EventModifiers.Alt); set => Set(EventModifiers.Alt, value); }
-        public bool command { get => Has(EventModifiers.Command); set => Set(EventModifiers.Command, value); }
-        private bool Has(EventModifiers m) => (modifiers & m) != 0;
-        private void Set(EventModifiers m, bool on) => modifiers = on ? modifiers | m : modifiers & ~m;
 
         public bool isMouse => m_type == EventType.MouseDown || m_type == EventType.MouseUp || m_type == EventType.MouseMove
                                || m_type == EventType.MouseDrag || m_type == EventType.ContextClick;
         public bool isKey => m_type == EventType.KeyDown || m_type == EventType.KeyUp;
 
         public void Use() => m_type = EventType.Used;
-
-        /// <summary>A KeyDown event from a key string: modifier prefixes &amp; (alt), ^ (control), % (command), # (shift), then a key name.</summary>
-        public static Event KeyboardEvent(string key)
-        {
-            var e = new Event { type = EventType.KeyDown };
-            int i = 0;
-            for (; i < key.Length - 1 && "&^%#".IndexOf(key[i]) >= 0; i++)
-                e.modifiers |= key[i] == '&' ? EventModifiers.Alt : key[i] == '^' ? EventModifiers.Control
-                    : key[i] == '%' ? EventModifiers.Command : EventModifiers.Shift;
-            string rest = key.Substring(i);
-            if (rest.Length == 1)
-            {
-                char c = rest[0];
-                e.character = c;
-                char lc = char.ToLowerInvariant(c);
-                if (lc >= ' ' && lc <= '~') e.keyCode = (KeyCode)lc;
-                return e;
-            }
-            switch (rest.ToLowerInvariant())
-            {
-                case "return": e.keyCode = KeyCode.Return; e.character = '\n'; break;
-                case "enter": e.keyCode = KeyCode.KeypadEnter; e.character = '\n'; break;
-                case "tab": e.keyCode = KeyCode.Tab; e.character = '\t'; break;
-                case "space": e.keyCode = KeyCode.Space; e.character = ' '; break;
-                case "up": e.keyCode = KeyCode.UpArrow; break;
-                case "down": e.keyCode = KeyCode.DownArrow; break;
-                case "left": e.keyCode = KeyCode.LeftArrow; break;
-                case "right": e.keyCode = KeyCode.RightArrow; break;
-                case "pgup": e.keyCode = KeyCode.PageUp; break;
-                case "pgdown": e.keyCode = KeyCode.PageDown; break;
-                default:
-                    e.keyCode = Enum.TryParse(rest, true, out KeyCode k) ? k : KeyCode.None;
-                    break;
-            }
-            return e;
-        }
 
         public override string ToString() => "Event:" + m_type + (isKey ? " " + keyCode : isMouse ? " button " + button + " at " + mousePosition : "");
     }

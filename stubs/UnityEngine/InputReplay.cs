@@ -2,7 +2,7 @@
 // (Start --input FILE) through Input and Event. One event a line: "SECONDS click X Y" (left button at X Y, GUI
 // pixels, origin top left), "SECONDS key KEYCODE" (a KeyCode name: Tab, Return, UpArrow, A ...) or
 // "SECONDS text STRING" (each character typed), "SECONDS page OBJECT METHOD [ARG]" (the hosting web page calls
-// the player, see Room.cs); '#' starts a comment. A press is released on the next frame.
+// the player, see WebPlayerPage.cs); '#' starts a comment. A press is released on the next frame, before the next event.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -27,12 +27,14 @@ namespace UnityEngine
             s_events.Sort((a, b) => a.time.CompareTo(b.time));
         }
 
-        /// <summary>Called by the frame loop before Input.BeginFrame: releases last frame's presses, then presses what is due.</summary>
+        /// <summary>Called by the frame loop before Input.BeginFrame: releases last frame's presses, or else plays the
+        /// next event that is due; so events that fell due during a long frame keep their order.</summary>
         internal static void Feed()
         {
+            bool released = s_release.Count > 0;
             foreach (Action a in s_release) a();
             s_release.Clear();
-            while (s_events.Count > 0 && s_events[0].time <= EngineHost.RealSeconds)
+            if (!released && s_events.Count > 0 && s_events[0].time <= EngineHost.RealSeconds)
             {
                 string[] p = s_events[0].parts;
                 s_events.RemoveAt(0);

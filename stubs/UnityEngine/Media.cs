@@ -12,15 +12,9 @@ namespace UnityEngine
         public AudioClip() { }
 
         public int samples { get; internal set; }
-        public int channels { get; internal set; } = 1;
         public int frequency { get; internal set; } = 44100;
         public AudioDataLoadState loadState { get; internal set; } = AudioDataLoadState.Loaded;
         public float length => frequency > 0 ? (float)samples / frequency : 0f;
-
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-        {
-            return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
-        }
     }
 
     /// <summary>
@@ -38,7 +32,6 @@ namespace UnityEngine
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
         public bool playOnAwake { get; set; } = true;
         public float panStereo { get; set; }
         public float spatialBlend { get; set; }
@@ -49,15 +42,9 @@ namespace UnityEngine
 
         public bool isPlaying => _playing && !ReachedEnd;
 
+        /// <summary>Where Play starts (or, while playing, goes on) from, in seconds.</summary>
         public float time
         {
-            get
-            {
-                float t = RawTime;
-                float len = clip != null ? clip.length : 0f;
-                if (len > 0f) t = loop ? t % len : Math.Min(t, len);
-                return t;
-            }
             set
             {
                 _timeAtStart = Math.Max(0f, value);
@@ -75,12 +62,8 @@ namespace UnityEngine
             _playing = true;
         }
 
-        public void Play(ulong delay) => Play();
-        public void PlayDelayed(float delay) => Play();
-
         /// <summary>Accepted and ignored; isPlaying is not changed.</summary>
         public void PlayOneShot(AudioClip clip) { }
-        public void PlayOneShot(AudioClip clip, float volumeScale) { }
 
         public void Stop()
         {
@@ -97,11 +80,6 @@ namespace UnityEngine
             _clock.Reset();
             _playing = false;
             _paused = true;
-        }
-
-        public void UnPause()
-        {
-            if (_paused) Play();
         }
     }
 
@@ -121,25 +99,18 @@ namespace UnityEngine
         public void Stop() { isPlaying = false; }
     }
 
-    /// <summary>Bundles cannot be loaded here: LoadFromFileAsync finishes at once with assetBundle null.</summary>
+    /// <summary>Bundles cannot be loaded here: LoadFromFileAsync finishes at once with assetBundle null, so none is ever made.</summary>
     public class AssetBundle : Object
     {
         internal AssetBundle() { }
 
-        public Object mainAsset { get; internal set; }
+        public Object mainAsset => null;
 
         public static AssetBundleCreateRequest LoadFromFileAsync(string path) => new AssetBundleCreateRequest(null);
 
-        public Object[] LoadAllAssets() => mainAsset != null ? new[] { mainAsset } : new Object[0];
-        public AssetBundleRequest LoadAllAssetsAsync() => new AssetBundleRequest(null, LoadAllAssets());
-        public Object LoadAsset(string name) => null;
-        public Object LoadAsset(string name, Type type) => null;
+        public AssetBundleRequest LoadAllAssetsAsync() => new AssetBundleRequest();
 
-        public void Unload(bool unloadAllLoadedObjects)
-        {
-            if (unloadAllLoadedObjects && mainAsset != null) DestroyImmediate(mainAsset);
-            DestroyImmediate(this);
-        }
+        public void Unload(bool unloadAllLoadedObjects) => DestroyImmediate(this);
     }
 
     public class AssetBundleCreateRequest : AsyncOperation
@@ -150,8 +121,7 @@ namespace UnityEngine
 
     public class AssetBundleRequest : AsyncOperation
     {
-        internal AssetBundleRequest(Object asset, Object[] allAssets) { this.asset = asset; this.allAssets = allAssets ?? new Object[0]; }
-        public Object asset { get; }
-        public Object[] allAssets { get; }
+        internal AssetBundleRequest() { }
+        public Object[] allAssets { get; } = new Object[0];
     }
 }

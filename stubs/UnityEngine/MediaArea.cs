@@ -21,13 +21,8 @@ namespace UnityEngine
         }
 
         public static string graphicsDeviceVersion => "Null Device";
-        public static string graphicsDeviceName => "Null Device";
         public static string deviceName => Environment.MachineName;
-        public static string deviceUniqueIdentifier => Environment.MachineName;
-        public static string deviceModel => "PC";
         public static DeviceType deviceType => DeviceType.Desktop;
-        public static int systemMemorySize => 4096;
-        public static int processorCount => Environment.ProcessorCount;
     }
 
     /// <summary>Work posted to the Android UI thread.</summary>
@@ -37,25 +32,13 @@ namespace UnityEngine
     /// There is no Java VM here: constructing one throws, as in Unity off Android, so callers see
     /// the failure at once instead of silently calling nothing.
     /// </summary>
-    public class AndroidJavaObject : IDisposable
+    public class AndroidJavaObject
     {
-        public AndroidJavaObject(string className, params object[] args)
-        {
-            throw new PlatformNotSupportedException("AndroidJavaObject is only available on Android (" + className + ")");
-        }
-
         protected AndroidJavaObject() { }
 
         public void Call(string methodName, params object[] args) { }
         public T Call<T>(string methodName, params object[] args) => default(T);
-        public void CallStatic(string methodName, params object[] args) { }
-        public T CallStatic<T>(string methodName, params object[] args) => default(T);
-        public T Get<T>(string fieldName) => default(T);
-        public void Set<T>(string fieldName, T val) { }
         public T GetStatic<T>(string fieldName) => default(T);
-        public void SetStatic<T>(string fieldName, T val) { }
-        public IntPtr GetRawObject() => IntPtr.Zero;
-        public void Dispose() { }
     }
 
     public class AndroidJavaClass : AndroidJavaObject
@@ -71,19 +54,12 @@ namespace UnityEngine.Profiling
 {
     public static class Profiler
     {
-        public static bool enabled { get; set; }
-
         /// <summary>The pixel bytes a texture holds in memory, 0 for anything else.</summary>
         public static int GetRuntimeMemorySize(Object o)
         {
             var t = o as Texture2D;
             if (t == null) return 0;
-            int bpp = t.format == TextureFormat.Alpha8 ? 1 : t.format == TextureFormat.RGB24 ? 3 : 4;
-            return t.width * t.height * bpp;
+            return t.width * t.height * t.BytesPerPixel;
         }
-
-        public static long GetTotalAllocatedMemoryLong() => GC.GetTotalMemory(false);
-        public static void BeginSample(string name) { }
-        public static void EndSample() { }
     }
 }

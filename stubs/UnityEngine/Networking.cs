@@ -35,96 +35,54 @@ namespace UnityEngine
         NATPunchthroughFailed = 73
     }
 
-    public enum NetworkDisconnection { LostConnection = 20, Disconnected = 19 }
-
-    public enum NetworkStateSynchronization { Off = 0, ReliableDeltaCompressed = 1, Unreliable = 2 }
-
     /// <summary>Marks a method that NetworkView.RPC may call.</summary>
     [AttributeUsage(AttributeTargets.Method, AllowMultiple = false)]
     public sealed class RPC : Attribute { }
 
-    [Serializable]
+    /// <summary>One end of a link: 0 is the server, the server numbers its clients from 1.</summary>
     public struct NetworkPlayer : IEquatable<NetworkPlayer>
     {
         internal int m_index;
-        internal string m_ip;
-        internal int m_port;
-
-        public NetworkPlayer(string ip, int port) { m_index = 0; m_ip = ip; m_port = port; }
-
-        public string ipAddress => m_ip ?? "0.0.0.0";
-        public int port => m_port;
-        public string externalIP => ipAddress;
-        public int externalPort => m_port;
-        public string guid => m_index.ToString();
 
         public bool Equals(NetworkPlayer other) => m_index == other.m_index;
         public override bool Equals(object obj) => obj is NetworkPlayer p && Equals(p);
         public override int GetHashCode() => m_index;
         public static bool operator ==(NetworkPlayer a, NetworkPlayer b) => a.Equals(b);
         public static bool operator !=(NetworkPlayer a, NetworkPlayer b) => !a.Equals(b);
-        public override string ToString() => m_index.ToString();
-    }
-
-    [Serializable]
-    public struct NetworkViewID
-    {
-        internal int m_id;
-        public static NetworkViewID unassigned => default(NetworkViewID);
-        public bool isMine => true;
-        public NetworkPlayer owner => Network.player;
-        public override string ToString() => "AllocatedID: " + m_id;
-    }
-
-    public struct NetworkMessageInfo
-    {
-        public double timestamp { get; internal set; }
-        public NetworkPlayer sender { get; internal set; }
-        public NetworkView networkView { get; internal set; }
     }
 
     /// <summary>
     /// Legacy network state over TCP on loopback: InitializeServer listens on 127.0.0.1:port, Connect opens a
     /// connection to it. Each RPC goes as an Int32 length and a BinaryFormatter frame (mode, method name, args).
-    /// Received RPCs and the connect and disconnect messages (OnServerInitialized, OnPlayerConnected,
-    /// OnPlayerDisconnected, OnConnectedToServer, OnFailedToConnect, OnDisconnectedFromServer) are handed to the
-    /// main thread and delivered in the next frame (NetworkView.Update pumps them). A server relays a client's
-    /// RPC for All or Others to its other clients and replays AllBuffered RPCs to clients that connect later.
+    /// Received RPCs and the connect and disconnect messages (OnPlayerConnected, OnPlayerDisconnected,
+    /// OnConnectedToServer, OnFailedToConnect) are handed to the main thread and delivered at the start of the
+    /// next frame. A server relays a client's RPC for All or Others to its other clients and replays AllBuffered
+    /// RPCs to clients that connect later.
     /// </summary>
     public static class Network
     {
         private static NetworkPeerType s_peerType = NetworkPeerType.Disconnected;
         private static readonly Dictionary<NetworkPlayer, TcpClient> s_links = new Dictionary<NetworkPlayer, TcpClient>();
-        private static readonly Queue<Action> s_inbox = new Queue<Action>();
         private static readonly List<object[]> s_buffered = new List<object[]>();
-        private static TcpListener s_listener;
+        private static int s_maxConnections;
         private static int s_nextIndex = 1;
 
-        public static NetworkPeerType peerType => s_peerType;
         public static bool isServer => s_peerType == NetworkPeerType.Server;
         public static bool isClient => s_peerType == NetworkPeerType.Client;
-        public static NetworkPlayer player => new NetworkPlayer("127.0.0.1", 0);
-        public static NetworkPlayer[] connections { get { lock (s_links) return new List<NetworkPlayer>(s_links.Keys).ToArray(); } }
-        public static int maxConnections { get; set; }
-        public static string incomingPassword { get; set; } = "";
-        public static float sendRate { get; set; } = 15f;
-        public static bool isMessageQueueRunning { get; set; } = true;
-        public static double time => Time.realtimeSinceStartup;
 
         public static NetworkConnectionError InitializeServer(int connections, int listenPort, bool useNat)
         {
             if (s_peerType != NetworkPeerType.Disconnected) return NetworkConnectionError.AlreadyConnectedToServer;
             if (listenPort < 0 || listenPort > 65535) return NetworkConnectionError.IncorrectParameters;
+            TcpListener listener;
             try
             {
-                s_listener = new TcpListener(IPAddress.Loopback, listenPort);
-                s_listener.Start();
+                listener = new TcpListener(IPAddress.Loopback, listenPort);
+                listener.Start();
             }
             catch (SocketException) { return NetworkConnectionError.CreateSocketOrThreadFailure; }
-            maxConnections = connections;
+            s_maxConnections = connections;
             s_peerType = NetworkPeerType.Server;
-            Post(() => Broadcast("OnServerInitialized", null, false));
-            TcpListener listener = s_listener;
             new Thread(() =>
             {
                 try
@@ -136,8 +94,8 @@ namespace UnityEngine
                         NetworkPlayer p;
                         lock (s_links)
                         {
-                            if (s_links.Count >= maxConnections) { client.Close(); continue; }
-                            p = new NetworkPlayer("127.0.0.1", ((IPEndPoint)client.Client.RemoteEndPoint).Port) { m_index = s_nextIndex++ };
+                            if (s_links.Count >= s_maxConnections) { client.Close(); continue; }
+                            p = new NetworkPlayer { m_index = s_nextIndex++ };
                             s_links[p] = client;
                             foreach (object[] frame in s_buffered) Send(client, frame);
                         }
@@ -149,8 +107,6 @@ namespace UnityEngine
             }) { IsBackground = true, Name = "Network server" }.Start();
             return NetworkConnectionError.NoError;
         }
-
-        public static NetworkConnectionError InitializeServer(int connections, int listenPort) => InitializeServer(connections, listenPort, false);
 
         public static NetworkConnectionError Connect(string IP, int remotePort)
         {
@@ -166,7 +122,7 @@ namespace UnityEngine
                     Post(() => { s_peerType = NetworkPeerType.Disconnected; Broadcast("OnFailedToConnect", NetworkConnectionError.ConnectionFailed, true); });
                     return;
                 }
-                NetworkPlayer server = new NetworkPlayer(IP, remotePort) { m_index = 0 };
+                NetworkPlayer server = new NetworkPlayer { m_index = 0 };
                 lock (s_links) s_links[server] = client;
                 Post(() => { s_peerType = NetworkPeerType.Client; Broadcast("OnConnectedToServer", null, false); });
                 StartReader(server, client);
@@ -174,62 +130,19 @@ namespace UnityEngine
             return NetworkConnectionError.NoError;
         }
 
-        public static NetworkConnectionError Connect(string IP, int remotePort, string password) => Connect(IP, remotePort);
-
-        public static void Disconnect() => Disconnect(200);
-
-        public static void Disconnect(int timeout)
-        {
-            s_peerType = NetworkPeerType.Disconnected;
-            if (s_listener != null) s_listener.Stop();
-            s_listener = null;
-            lock (s_links)
-            {
-                foreach (TcpClient c in s_links.Values) c.Close();
-                s_links.Clear();
-                s_buffered.Clear();
-            }
-        }
-
-        public static void CloseConnection(NetworkPlayer target, bool sendDisconnectionNotification)
-        {
-            lock (s_links)
-            {
-                if (s_links.TryGetValue(target, out TcpClient c)) c.Close();
-            }
-        }
-
-        public static int GetAveragePing(NetworkPlayer player) => -1;
-        public static int GetLastPing(NetworkPlayer player) => -1;
-
         /// <summary>Sends an RPC frame to the remote side(s): a client to its server, a server to its clients but except.</summary>
-        internal static void SendRPC(RPCMode mode, string name, object[] args, NetworkPlayer? only, NetworkPlayer? except)
+        internal static void SendRPC(RPCMode mode, string name, object[] args, NetworkPlayer? except)
         {
             object[] frame = { (int)mode, name, args };
             lock (s_links)
             {
                 if (mode == RPCMode.AllBuffered || mode == RPCMode.OthersBuffered) s_buffered.Add(frame);
                 foreach (KeyValuePair<NetworkPlayer, TcpClient> link in s_links)
-                    if ((only == null || link.Key == only.Value) && (except == null || link.Key != except.Value)) Send(link.Value, frame);
+                    if (except == null || link.Key != except.Value) Send(link.Value, frame);
             }
         }
 
-        /// <summary>Delivers what the network threads received; called on the main thread every frame.</summary>
-        internal static void Pump()
-        {
-            while (true)
-            {
-                Action a;
-                lock (s_inbox)
-                {
-                    if (s_inbox.Count == 0) return;
-                    a = s_inbox.Dequeue();
-                }
-                a();
-            }
-        }
-
-        private static void Post(Action a) { lock (s_inbox) s_inbox.Enqueue(a); }
+        private static void Post(Action a) => EngineHost.PostToMainThread(a);
 
         private static void Send(TcpClient client, object[] frame)
         {
@@ -265,7 +178,7 @@ namespace UnityEngine
                 client.Close();
                 if (!known) return;
                 if (sender.m_index == 0)
-                    Post(() => { s_peerType = NetworkPeerType.Disconnected; Broadcast("OnDisconnectedFromServer", NetworkDisconnection.LostConnection, true); });
+                    Post(() => s_peerType = NetworkPeerType.Disconnected);
                 else
                     Post(() => Broadcast("OnPlayerDisconnected", sender, true));
             }) { IsBackground = true, Name = "Network reader" }.Start();
@@ -273,7 +186,7 @@ namespace UnityEngine
 
         private static void Receive(NetworkPlayer sender, RPCMode mode, string name, object[] args)
         {
-            if (isServer && mode != RPCMode.Server) SendRPC(mode, name, args, null, sender);
+            if (isServer && mode != RPCMode.Server) SendRPC(mode, name, args, sender);
             foreach (Object o in EngineHost.FindAll(typeof(NetworkView), false))
                 ((NetworkView)o).CallLocal(name, args);
         }
@@ -292,33 +205,13 @@ namespace UnityEngine
     /// </summary>
     public class NetworkView : Behaviour
     {
-        public NetworkViewID viewID { get; set; }
-        public Component observed { get; set; }
-        public NetworkStateSynchronization stateSynchronization { get; set; } = NetworkStateSynchronization.ReliableDeltaCompressed;
-        public NetworkPlayer owner => Network.player;
-        public bool isMine => true;
-        public int group { get; set; }
-
         public void RPC(string name, RPCMode mode, params object[] args)
         {
             args = args ?? new object[0];
             bool local = mode == RPCMode.All || mode == RPCMode.AllBuffered || (mode == RPCMode.Server && Network.isServer);
             bool remote = mode != RPCMode.Server || Network.isClient;
-            if (remote) Network.SendRPC(mode, name, args, null, null);
+            if (remote) Network.SendRPC(mode, name, args, null);
             if (local) CallLocal(name, args);
-        }
-
-        public void RPC(string name, NetworkPlayer target, params object[] args)
-        {
-            if (target == Network.player) CallLocal(name, args ?? new object[0]);
-            else Network.SendRPC(RPCMode.Server, name, args ?? new object[0], target, null);
-        }
-
-        public static NetworkView Find(NetworkViewID viewID) => null;
-
-        private void Update()
-        {
-            Network.Pump();
         }
 
         internal void CallLocal(string name, object[] args)
@@ -327,15 +220,12 @@ namespace UnityEngine
             foreach (Component c in gameObject.GetComponents<Component>())
             {
                 if (!(c is MonoBehaviour)) continue;
-                for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+                foreach (MethodInfo m in EngineHost.FindMethods(c.GetType(), name, args.Length))
                 {
-                    foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    {
-                        if (m.Name != name || m.GetParameters().Length != args.Length) continue;
-                        try { m.Invoke(c, args); }
-                        catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
-                        catch (ArgumentException e) { Debug.LogError("RPC " + name + ": " + e.Message); }
-                    }
+                    if (m.GetParameters().Length != args.Length) continue;
+                    try { m.Invoke(c, args); }
+                    catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
+                    catch (ArgumentException e) { Debug.LogError("RPC " + name + ": " + e.Message); }
                 }
             }
         }
@@ -345,29 +235,22 @@ namespace UnityEngine
     public sealed class Ping
     {
         private volatile bool m_done;
-        private volatile int m_time = -1;
 
         public Ping(string address)
         {
-            ip = address;
             Task.Run(() =>
             {
                 try
                 {
                     using (var p = new System.Net.NetworkInformation.Ping())
                     {
-                        var reply = p.Send(address, 1000);
-                        if (reply.Status == System.Net.NetworkInformation.IPStatus.Success) { m_time = (int)reply.RoundtripTime; m_done = true; }
+                        if (p.Send(address, 1000).Status == System.Net.NetworkInformation.IPStatus.Success) m_done = true;
                     }
                 }
-                catch (Exception) { m_time = -1; }
+                catch (Exception) { }
             });
         }
 
         public bool isDone => m_done;
-        public int time => m_time;
-        public string ip { get; }
-
-        public void DestroyPing() { }
     }
 }

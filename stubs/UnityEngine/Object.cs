@@ -24,7 +24,6 @@ namespace UnityEngine
 
         public virtual string name { get => m_name; set => m_name = value ?? ""; }
 
-        public int GetInstanceID() => m_instanceId;
         public HideFlags hideFlags { get; set; }
 
         public override string ToString() => IsNull(this) ? "null" : name + " (" + GetType().FullName + ")";
@@ -51,19 +50,11 @@ namespace UnityEngine
 
         // ---- destruction ----
 
-        /// <summary>Destroys at once (Unity waits for the end of the frame); with t &gt; 0 after t seconds of Time.time.</summary>
-        public static void Destroy(Object obj, float t)
-        {
-            if (IsNull(obj)) return;
-            if (t > 0f) { EngineHost.ScheduleDestroy(obj, t); return; }
-            DestroyNow(obj);
-        }
+        public static void DestroyImmediate(Object obj) => Destroy(obj);
+        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => Destroy(obj);
 
-        public static void Destroy(Object obj) => Destroy(obj, 0f);
-        public static void DestroyImmediate(Object obj) => DestroyNow(obj);
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => DestroyNow(obj);
-
-        internal static void DestroyNow(Object obj)
+        /// <summary>Destroys at once (Unity waits for the end of the frame).</summary>
+        public static void Destroy(Object obj)
         {
             if (IsNull(obj)) return;
             if (obj is GameObject go) go.DestroyInternal();
@@ -80,12 +71,6 @@ namespace UnityEngine
         {
             if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             if (original is GameObject go) return go.CloneTree(null);
-            if (original is Component c)
-            {
-                GameObject clone = c.gameObject.CloneTree(null);
-                int index = c.gameObject.m_components.IndexOf(c);
-                return clone.m_components[index];
-            }
             Object copy = original.CloneObject();
             copy.m_name = original.name + "(Clone)";
             return copy;

@@ -24,16 +24,13 @@ namespace UnityEngine
         public static Shader Find(string name)
         {
             if (string.IsNullOrEmpty(name)) return null;
-            if (!s_Shaders.TryGetValue(name, out Shader s) || s == null)
+            if (!s_Shaders.TryGetValue(name, out Shader s))
             {
                 s = new Shader(name);
                 s_Shaders[name] = s;
             }
             return s;
         }
-
-        public bool isSupported => true;
-        public int renderQueue => 2000;
     }
 
     /// <summary>Keeps every property it is given; HasProperty is always true; nothing is drawn.</summary>
@@ -42,35 +39,14 @@ namespace UnityEngine
         private readonly Dictionary<string, float> _floats = new Dictionary<string, float>();
         private readonly Dictionary<string, Color> _colors = new Dictionary<string, Color>();
         private readonly Dictionary<string, Texture> _textures = new Dictionary<string, Texture>();
-        private readonly Dictionary<string, Vector2> _offsets = new Dictionary<string, Vector2>();
-        private readonly Dictionary<string, Vector2> _scales = new Dictionary<string, Vector2>();
         private readonly Dictionary<string, Matrix4x4> _matrices = new Dictionary<string, Matrix4x4>();
-        private int _renderQueue = -1;
 
         public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : ""; }
-
-        public Material(Material source)
-        {
-            if (source == null) return;
-            shader = source.shader;
-            name = source.name;
-            _renderQueue = source._renderQueue;
-            foreach (var kv in source._floats) _floats[kv.Key] = kv.Value;
-            foreach (var kv in source._colors) _colors[kv.Key] = kv.Value;
-            foreach (var kv in source._textures) _textures[kv.Key] = kv.Value;
-            foreach (var kv in source._offsets) _offsets[kv.Key] = kv.Value;
-            foreach (var kv in source._scales) _scales[kv.Key] = kv.Value;
-            foreach (var kv in source._matrices) _matrices[kv.Key] = kv.Value;
-        }
 
         public Shader shader { get; set; }
 
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
-        public Vector2 mainTextureOffset { get => GetTextureOffset("_MainTex"); set => SetTextureOffset("_MainTex", value); }
-        public Vector2 mainTextureScale { get => GetTextureScale("_MainTex"); set => SetTextureScale("_MainTex", value); }
-        public int renderQueue { get => _renderQueue >= 0 ? _renderQueue : (shader != null ? shader.renderQueue : 2000); set => _renderQueue = value; }
-        public int passCount => 1;
 
         public bool SetPass(int pass) => true;
         public bool HasProperty(string propertyName) => true;
@@ -79,30 +55,12 @@ namespace UnityEngine
         /// <summary>White for a colour never set.</summary>
         public Color GetColor(string propertyName) => _colors.TryGetValue(propertyName ?? "", out Color c) ? c : Color.white;
         public void SetFloat(string propertyName, float value) => _floats[propertyName ?? ""] = value;
-        public float GetFloat(string propertyName) => _floats.TryGetValue(propertyName ?? "", out float f) ? f : 0f;
-        public void SetInt(string propertyName, int value) => SetFloat(propertyName, value);
-        public int GetInt(string propertyName) => (int)GetFloat(propertyName);
         public void SetTexture(string propertyName, Texture texture) => _textures[propertyName ?? ""] = texture;
         public Texture GetTexture(string propertyName) => _textures.TryGetValue(propertyName ?? "", out Texture t) ? t : null;
-        public void SetTextureOffset(string propertyName, Vector2 offset) => _offsets[propertyName ?? ""] = offset;
-        public Vector2 GetTextureOffset(string propertyName) => _offsets.TryGetValue(propertyName ?? "", out Vector2 v) ? v : Vector2.zero;
-        public void SetTextureScale(string propertyName, Vector2 scale) => _scales[propertyName ?? ""] = scale;
-        public Vector2 GetTextureScale(string propertyName) => _scales.TryGetValue(propertyName ?? "", out Vector2 v) ? v : Vector2.one;
         public void SetMatrix(string propertyName, Matrix4x4 matrix) => _matrices[propertyName ?? ""] = matrix;
-        public Matrix4x4 GetMatrix(string propertyName) => _matrices.TryGetValue(propertyName ?? "", out Matrix4x4 m) ? m : Matrix4x4.identity;
     }
 
-    public class Mesh : Object
-    {
-        public Vector3[] vertices { get; set; } = new Vector3[0];
-        public Vector3[] normals { get; set; } = new Vector3[0];
-        public Vector2[] uv { get; set; } = new Vector2[0];
-        public int[] triangles { get; set; } = new int[0];
-
-        public void Clear() { vertices = new Vector3[0]; normals = new Vector3[0]; uv = new Vector2[0]; triangles = new int[0]; }
-        public void RecalculateNormals() { }
-        public void RecalculateBounds() { }
-    }
+    public class Mesh : Object { }
 
     /// <summary>Six non-null materials by default (a skybox prefab reads indices 0..5); material is materials[0].</summary>
     public class Renderer : Component
@@ -123,32 +81,25 @@ namespace UnityEngine
         }
 
         public bool enabled { get; set; } = true;
-        public bool isVisible => enabled;
-        public bool castShadows { get; set; } = true;
-        public bool receiveShadows { get; set; } = true;
 
         public Material[] materials
         {
             get => Mats;
             set => _materials = value ?? new Material[0];
         }
-        public Material[] sharedMaterials { get => materials; set => materials = value; }
 
         public Material material
         {
             get { Material[] m = Mats; return m.Length > 0 ? m[0] : null; }
             set { Material[] m = Mats; if (m.Length == 0) _materials = new[] { value }; else m[0] = value; }
         }
-        public Material sharedMaterial { get => material; set => material = value; }
     }
 
     public class MeshRenderer : Renderer { }
-    public class SkinnedMeshRenderer : Renderer { }
 
     public class MeshFilter : Component
     {
         public Mesh mesh { get; set; }
-        public Mesh sharedMesh { get => mesh; set => mesh = value; }
     }
 
     public class Rigidbody : Component
@@ -156,28 +107,21 @@ namespace UnityEngine
         public bool isKinematic;
     }
 
-    public class Collider : Component
-    {
-        public bool enabled { get; set; } = true;
-        public bool isTrigger { get; set; }
-    }
+    public class Collider : Component { }
 
     public class BoxCollider : Collider
     {
         public Vector3 size { get; set; } = Vector3.one;
-        public Vector3 center { get; set; }
     }
 
     public class SphereCollider : Collider
     {
         public float radius { get; set; } = 0.5f;
-        public Vector3 center { get; set; }
     }
 
     public class MeshCollider : Collider
     {
         public Mesh sharedMesh { get; set; }
-        public bool convex { get; set; }
     }
 
     public class Light : Behaviour
@@ -191,7 +135,6 @@ namespace UnityEngine
         public float shadowStrength { get; set; } = 1f;
         public float shadowBias { get; set; } = 0.05f;
         public LightRenderMode renderMode { get; set; } = LightRenderMode.Auto;
-        public int cullingMask { get; set; } = -1;
     }
 
     public class GUIElement : Behaviour { }
@@ -201,7 +144,6 @@ namespace UnityEngine
         public Texture texture { get; set; }
         public Color color { get; set; } = new Color(0.5f, 0.5f, 0.5f, 0.5f);
         public Rect pixelInset { get; set; }
-        public RectOffset border { get; set; } = new RectOffset();
     }
 
     public class GUILayer : Behaviour { }
@@ -209,44 +151,25 @@ namespace UnityEngine
     /// <summary>Immediate-mode drawing: calls are accepted and ignored.</summary>
     public static class GL
     {
-        public const int LINES = 1;
-        public const int TRIANGLES = 4;
-        public const int TRIANGLE_STRIP = 5;
         public const int QUADS = 7;
 
         public static void PushMatrix() { }
         public static void PopMatrix() { }
         public static void LoadOrtho() { }
         public static void LoadIdentity() { }
-        public static void LoadPixelMatrix() { }
-        public static void MultMatrix(Matrix4x4 m) { }
         public static void Begin(int mode) { }
         public static void End() { }
         public static void Vertex3(float x, float y, float z) { }
-        public static void Vertex(Vector3 v) { }
         public static void TexCoord2(float x, float y) { }
-        public static void TexCoord(Vector3 v) { }
-        public static void Color(Color c) { }
         public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor) { }
-        public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor, float depth) { }
-        public static void Viewport(Rect pixelRect) { }
         public static void IssuePluginEvent(int eventID) { }
         public static void IssuePluginEvent(IntPtr callback, int eventID) { }
     }
 
     public static class Graphics
     {
-        public static void Blit(Texture source, RenderTexture dest) { }
-        public static void Blit(Texture source, RenderTexture dest, Material mat) { }
-        public static void Blit(Texture source, RenderTexture dest, Material mat, int pass) { }
-        public static void Blit(Texture source, Material mat) { }
         public static void SetRenderTarget(RenderTexture rt) { }
-        public static void DrawTexture(Rect screenRect, Texture texture) => GUI.Log("DrawTexture", screenRect, GUI.TextureName(texture));
-        public static void DrawTexture(Rect screenRect, Texture texture, Material mat) => GUI.Log("DrawTexture", screenRect, GUI.TextureName(texture));
-        public static void DrawTexture(Rect screenRect, Texture texture, int leftBorder, int rightBorder, int topBorder, int bottomBorder) => GUI.Log("DrawTexture", screenRect, GUI.TextureName(texture));
-        public static void DrawTexture(Rect screenRect, Texture texture, Rect sourceRect, int leftBorder, int rightBorder, int topBorder, int bottomBorder) => GUI.Log("DrawTexture", screenRect, GUI.TextureName(texture));
         public static void DrawTexture(Rect screenRect, Texture texture, Rect sourceRect, int leftBorder, int rightBorder, int topBorder, int bottomBorder, Material mat) => GUI.Log("DrawTexture", screenRect, GUI.TextureName(texture));
-        public static void DrawTexture(Rect screenRect, Texture texture, Rect sourceRect, int leftBorder, int rightBorder, int topBorder, int bottomBorder, Color color, Material mat) => GUI.Log("DrawTexture", screenRect, GUI.TextureName(texture));
     }
 
     /// <summary>Quality levels with state; the other settings are stored and have no effect.</summary>
@@ -291,7 +214,6 @@ namespace UnityEngine
         public static Color ambientLight { get; set; } = new Color(0.2f, 0.2f, 0.2f, 1f);
         public static float haloStrength { get; set; } = 0.5f;
         public static float flareStrength { get; set; } = 1f;
-        public static Material skybox { get; set; }
     }
 
     public static class Cursor

@@ -9,16 +9,12 @@ namespace UnityEngine
 {
     public class TextAsset : Object
     {
+        private readonly byte[] m_bytes;
         private string m_text;
-        private byte[] m_bytes;
 
-        public TextAsset() : this("") { }
-        public TextAsset(string text) { m_text = text ?? ""; }
         internal TextAsset(byte[] bytes, string name) { m_bytes = bytes; this.name = name; }
 
         public string text => m_text ?? (m_text = DecodeUtf8(m_bytes));
-        public byte[] bytes => m_bytes ?? (m_bytes = Encoding.UTF8.GetBytes(m_text));
-        public override string ToString() => text;
 
         /// <summary>UTF-8 text without a leading byte order mark.</summary>
         internal static string DecodeUtf8(byte[] data)
@@ -32,7 +28,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone => true;
-        public float progress => 1f;
     }
 
     /// <summary>Load(path) finds {dataPath}/Resources/{path}.{any extension}: images become Texture2D, text files TextAsset,
@@ -106,7 +101,5 @@ namespace UnityEngine
         }
 
         public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation();
-
-        internal static void ClearCache() { lock (s_cache) s_cache.Clear(); }
     }
 }

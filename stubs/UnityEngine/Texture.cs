@@ -1,8 +1,6 @@
-// Stand-in for the Unity engine (not the real engine): Texture, Texture2D (pixels kept in memory, PNG/JPEG decoded with StbImageSharp), RenderTexture.
+// Stand-in for the Unity engine (not the real engine): Texture, Texture2D (pixels kept in memory, PNG/JPEG decoded with StbImageSharp, PNG encoded with StbImageWriteSharp), RenderTexture.
 using System;
 using System.IO;
-using System.IO.Compression;
-using System.Runtime.InteropServices;
 using StbImageSharp;
 
 namespace UnityEngine
@@ -12,13 +10,6 @@ namespace UnityEngine
         Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, R16 = 9, DXT1 = 10, DXT5 = 12,
         RGBA4444 = 13, BGRA32 = 14, RHalf = 15, RGHalf = 16, RGBAHalf = 17, RFloat = 18, RGFloat = 19, RGBAFloat = 20,
         YUY2 = 21, ETC_RGB4 = 34, ETC2_RGBA8 = 47,
-    }
-
-    public enum RenderTextureFormat
-    {
-        ARGB32 = 0, Depth = 1, ARGBHalf = 2, Shadowmap = 3, RGB565 = 4, ARGB4444 = 5, ARGB1555 = 6, Default = 7,
-        ARGB2101010 = 8, DefaultHDR = 9, ARGBFloat = 11, RGFloat = 12, RGHalf = 13, RFloat = 14, RHalf = 15, R8 = 16,
-        ARGBInt = 17, RGInt = 18, RInt = 19, BGRA32 = 20,
     }
 
     public class Texture : Object
@@ -31,7 +22,6 @@ namespace UnityEngine
         public virtual int height { get => m_height; set => m_height = value; }
         public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
         public TextureWrapMode wrapMode { get; set; } = TextureWrapMode.Repeat;
-        public int anisoLevel { get; set; } = 1;
         public float mipMapBias { get; set; }
 
         /// <summary>There is no graphics device: always IntPtr.Zero.</summary>
@@ -58,9 +48,8 @@ namespace UnityEngine
 
         private Color32[] Pixels => m_pixels ?? (m_pixels = new Color32[m_width * m_height]);
 
-        private static Texture2D s_white, s_black;
+        private static Texture2D s_white;
         public static Texture2D whiteTexture => s_white ?? (s_white = Filled("white", new Color32(255, 255, 255, 255)));
-        public static Texture2D blackTexture => s_black ?? (s_black = Filled("black", new Color32(0, 0, 0, 255)));
 
         private static Texture2D Filled(string name, Color32 c)
         {
@@ -77,7 +66,6 @@ namespace UnityEngine
         }
 
         public void SetPixel(int x, int y, Color color) { if (m_width > 0 && m_height > 0) Pixels[Index(x, y)] = color; }
-        public Color GetPixel(int x, int y) => m_width > 0 && m_height > 0 ? (Color)Pixels[Index(x, y)] : new Color(0, 0, 0, 0);
 
         public Color[] GetPixels() => Array.ConvertAll(Pixels, c => (Color)c);
         public Color32[] GetPixels32() => (Color32[])Pixels.Clone();
@@ -91,8 +79,6 @@ namespace UnityEngine
         public void SetPixels32(Color32[] colors) => Array.Copy(colors, Pixels, Math.Min(colors.Length, Pixels.Length));
 
         public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
         public void Compress(bool highQuality) { }
 
         /// <summary>There is no frame buffer to read: the pixels are left as they are.</summary>
@@ -107,16 +93,8 @@ namespace UnityEngine
             return true;
         }
 
-        public bool Resize(int width, int height, TextureFormat format, bool hasMipMap)
-        {
-            m_format = format;
-            return Resize(width, height);
-        }
-
         /// <summary>Decodes PNG/JPEG/BMP/TGA/GIF bytes (StbImageSharp); the texture takes the image size. False when it cannot be decoded.</summary>
-        public bool LoadImage(byte[] data) => LoadImage(data, false);
-
-        public bool LoadImage(byte[] data, bool markNonReadable)
+        public bool LoadImage(byte[] data)
         {
             if (data == null || data.Length == 0) return false;
             ImageResult img;
@@ -139,9 +117,7 @@ namespace UnityEngine
             return true;
         }
 
-        public void UpdateExternalTexture(IntPtr nativeTex) { }
-
-        private int BytesPerPixel =>
+        internal int BytesPerPixel =>
             m_format == TextureFormat.Alpha8 ? 1 : m_format == TextureFormat.RGB24 ? 3
             : m_format == TextureFormat.RGB565 || m_format == TextureFormat.ARGB4444 || m_format == TextureFormat.RGBA4444 || m_format == TextureFormat.R16 ? 2 : 4;
 
@@ -151,131 +127,48 @@ namespace UnityEngine
             int bpp = BytesPerPixel;
             Color32[] p = Pixels;
             var raw = new byte[p.Length * bpp];
-            for (int i = 0; i < p.Length; i++)
+            for (int i = 0, o = 0; i < p.Length; i++, o += bpp)
             {
                 Color32 c = p[i];
-                byte[] v = m_format == TextureFormat.Alpha8 ? new[] { c.a }
-                    : m_format == TextureFormat.ARGB32 ? new[] { c.a, c.r, c.g, c.b }
-                    : m_format == TextureFormat.BGRA32 ? new[] { c.b, c.g, c.r, c.a }
-                    : new[] { c.r, c.g, c.b, c.a };
-                Array.Copy(v, 0, raw, i * bpp, Math.Min(bpp, v.Length));
+                if (m_format == TextureFormat.Alpha8) raw[o] = c.a;
+                else if (m_format == TextureFormat.ARGB32) { raw[o] = c.a; raw[o + 1] = c.r; raw[o + 2] = c.g; raw[o + 3] = c.b; }
+                else if (m_format == TextureFormat.BGRA32) { raw[o] = c.b; raw[o + 1] = c.g; raw[o + 2] = c.r; raw[o + 3] = c.a; }
+                else { raw[o] = c.r; raw[o + 1] = c.g; if (bpp > 2) raw[o + 2] = c.b; if (bpp > 3) raw[o + 3] = c.a; }   // RGBA cut to bpp
             }
             return raw;
         }
 
-        public void LoadRawTextureData(byte[] data)
-        {
-            int bpp = BytesPerPixel;
-            Color32[] p = Pixels;
-            for (int i = 0; i < p.Length && (i + 1) * bpp <= data.Length; i++)
-            {
-                int o = i * bpp;
-                switch (m_format)
-                {
-                    case TextureFormat.Alpha8: p[i] = new Color32(255, 255, 255, data[o]); break;
-                    case TextureFormat.RGB24: p[i] = new Color32(data[o], data[o + 1], data[o + 2], 255); break;
-                    case TextureFormat.ARGB32: p[i] = new Color32(data[o + 1], data[o + 2], data[o + 3], data[o]); break;
-                    case TextureFormat.BGRA32: p[i] = new Color32(data[o + 2], data[o + 1], data[o], data[o + 3]); break;
-                    default: p[i] = bpp == 4 ? new Color32(data[o], data[o + 1], data[o + 2], data[o + 3]) : new Color32(0, 0, 0, 255); break;
-                }
-            }
-        }
-
-        public void LoadRawTextureData(IntPtr data, int size)
-        {
-            var bytes = new byte[size];
-            Marshal.Copy(data, bytes, 0, size);
-            LoadRawTextureData(bytes);
-        }
-
-        /// <summary>A real PNG (8-bit RGBA, zlib via DeflateStream) of the current pixels.</summary>
+        /// <summary>A real PNG (8-bit RGBA, StbImageWriteSharp) of the current pixels.</summary>
         public byte[] EncodeToPNG()
         {
             Color32[] p = Pixels;
-            var raw = new byte[m_height * (1 + m_width * 4)];
+            var rgba = new byte[m_width * m_height * 4];
             int o = 0;
-            for (int y = m_height - 1; y >= 0; y--)
-            {
-                raw[o++] = 0;   // filter: none
+            for (int y = m_height - 1; y >= 0; y--)   // the last row is the top of the image
                 for (int x = 0; x < m_width; x++)
                 {
                     Color32 c = p[y * m_width + x];
-                    raw[o++] = c.r; raw[o++] = c.g; raw[o++] = c.b; raw[o++] = c.a;
+                    rgba[o++] = c.r; rgba[o++] = c.g; rgba[o++] = c.b; rgba[o++] = c.a;
                 }
-            }
-            var z = new MemoryStream();
-            z.WriteByte(0x78); z.WriteByte(0x9C);
-            using (var ds = new DeflateStream(z, CompressionLevel.Optimal, true)) ds.Write(raw, 0, raw.Length);
-            uint a = 1, b = 0;
-            foreach (byte v in raw) { a = (a + v) % 65521; b = (b + a) % 65521; }
-            WriteBE(z, (b << 16) | a);
-
             var png = new MemoryStream();
-            png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }, 0, 8);
-            var ihdr = new MemoryStream();
-            WriteBE(ihdr, (uint)m_width); WriteBE(ihdr, (uint)m_height);
-            ihdr.Write(new byte[] { 8, 6, 0, 0, 0 }, 0, 5);
-            WriteChunk(png, "IHDR", ihdr.ToArray());
-            WriteChunk(png, "IDAT", z.ToArray());
-            WriteChunk(png, "IEND", new byte[0]);
+            new StbImageWriteSharp.ImageWriter().WritePng(rgba, m_width, m_height, StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, png);
             return png.ToArray();
-        }
-
-        private static void WriteBE(Stream s, uint v)
-        {
-            s.WriteByte((byte)(v >> 24)); s.WriteByte((byte)(v >> 16)); s.WriteByte((byte)(v >> 8)); s.WriteByte((byte)v);
-        }
-
-        private static uint[] s_crcTable;
-
-        private static void WriteChunk(Stream s, string type, byte[] data)
-        {
-            if (s_crcTable == null)
-            {
-                var t = new uint[256];
-                for (uint n = 0; n < 256; n++)
-                {
-                    uint c = n;
-                    for (int k = 0; k < 8; k++) c = (c & 1) != 0 ? 0xEDB88320u ^ (c >> 1) : c >> 1;
-                    t[n] = c;
-                }
-                s_crcTable = t;
-            }
-            byte[] head = System.Text.Encoding.ASCII.GetBytes(type);
-            WriteBE(s, (uint)data.Length);
-            s.Write(head, 0, 4);
-            s.Write(data, 0, data.Length);
-            uint crc = 0xFFFFFFFFu;
-            foreach (byte v in head) crc = s_crcTable[(crc ^ v) & 0xFF] ^ (crc >> 8);
-            foreach (byte v in data) crc = s_crcTable[(crc ^ v) & 0xFF] ^ (crc >> 8);
-            WriteBE(s, crc ^ 0xFFFFFFFFu);
         }
     }
 
     /// <summary>Size and settings only; nothing is rendered into it.</summary>
     public class RenderTexture : Texture
     {
-        private bool m_created;
-
-        public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
-
-        public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
+        public RenderTexture(int width, int height, int depth)
         {
             m_width = width;
             m_height = height;
-            this.depth = depth;
-            this.format = format;
         }
 
         public static RenderTexture active { get; set; }
 
-        public int depth { get; set; }
-        public RenderTextureFormat format { get; set; }
         public int antiAliasing { get; set; } = 1;
 
-        public bool Create() { m_created = true; return true; }
-        public void Release() { m_created = false; }
-        public bool IsCreated() => m_created;
-        public void DiscardContents() { }
+        public void Release() { }
     }
 }

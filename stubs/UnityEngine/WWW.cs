@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (not the real engine): WWW loads file:// URLs and plain paths at once, http(s) on a background thread;
-// either is done at the earliest in the next frame.
+// either is done at the earliest in the next frame. UnityEngine.Networking.UnityWebRequest GET with request headers runs on a WWW.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -9,7 +9,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    public class WWW : CustomYieldInstruction, IDisposable
+    public class WWW : CustomYieldInstruction
     {
         private readonly string m_url;
         // Like the engine's, a request is never done in the frame that started it.
@@ -23,15 +23,7 @@ namespace UnityEngine
         private Texture2D m_texture;
         private AudioClip m_audio;
 
-        public WWW(string url)
-        {
-            m_url = url;
-            if (string.IsNullOrEmpty(url)) { Complete(null, "Empty URL"); return; }
-            if (Regex.IsMatch(url, "^https?://", RegexOptions.IgnoreCase)) { m_task = Task.Run(() => LoadHttp()); return; }
-            if (Regex.IsMatch(url, "^file:", RegexOptions.IgnoreCase)) { LoadFile(FileUrlToPath(url)); return; }
-            if (Regex.IsMatch(url, "^[a-zA-Z][a-zA-Z0-9+.-]+://")) { Complete(null, "Unsupported URL"); return; }
-            LoadFile(url);
-        }
+        public WWW(string url) : this(url, null, null) { }
 
         /// <summary>POST of postData (GET when it is null) with extra request headers; only http(s) URLs send them.</summary>
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
@@ -69,7 +61,6 @@ namespace UnityEngine
         public string url => m_url;
         public bool isDone => m_done && Time.frameCount > m_frame;
         public override bool keepWaiting => !isDone;
-        public float progress => isDone ? 1f : 0f;
 
         /// <summary>Null on success, else a message such as "Couldn't open file /x" or "404 Not Found".</summary>
         public string error => m_done ? m_error : null;
@@ -95,15 +86,8 @@ namespace UnityEngine
             }
         }
 
-        public void LoadImageIntoTexture(Texture2D tex)
-        {
-            WaitDone();
-            if (tex != null && m_bytes != null && tex.LoadImage(m_bytes) && string.IsNullOrEmpty(tex.name)) tex.name = FileName();
-        }
-
         /// <summary>A clip that only carries a name and a load state (there is no audio decoding).</summary>
         public AudioClip GetAudioClip() => GetAudioClip(false, false);
-        public AudioClip GetAudioClip(bool threeD) => GetAudioClip(threeD, false);
         public AudioClip GetAudioClip(bool threeD, bool stream)
         {
             if (m_audio == null) m_audio = new AudioClip { name = FileName() };
@@ -112,7 +96,7 @@ namespace UnityEngine
             return m_audio;
         }
 
-        /// <summary>A RIFF/WAVE file gives the clip its channels, frequency and length (other data: length 0, unknown).</summary>
+        /// <summary>A RIFF/WAVE file gives the clip its frequency and length (other data: length 0, unknown).</summary>
         private static void ReadWavHeader(AudioClip clip, byte[] d)
         {
             if (d.Length < 12 || System.Text.Encoding.ASCII.GetString(d, 0, 4) != "RIFF" || System.Text.Encoding.ASCII.GetString(d, 8, 4) != "WAVE") return;
@@ -120,7 +104,7 @@ namespace UnityEngine
             for (int i = 12; i + 8 <= d.Length; i += 8 + BitConverter.ToInt32(d, i + 4))
             {
                 string id = System.Text.Encoding.ASCII.GetString(d, i, 4);
-                if (id == "fmt ") { clip.channels = BitConverter.ToInt16(d, i + 10); clip.frequency = BitConverter.ToInt32(d, i + 12); blockAlign = BitConverter.ToInt16(d, i + 20); }
+                if (id == "fmt ") { clip.frequency = BitConverter.ToInt32(d, i + 12); blockAlign = BitConverter.ToInt16(d, i + 20); }
                 else if (id == "data" && blockAlign > 0) { clip.samples = BitConverter.ToInt32(d, i + 4) / blockAlign; return; }
             }
         }
@@ -131,11 +115,6 @@ namespace UnityEngine
         /// <summary>A movie that carries only its name (there is no video decoding).</summary>
         public MovieTexture movie { get { WaitDone(); return new MovieTexture { name = FileName() }; } }
 
-        public void Dispose() { }
-
-        public static string EscapeURL(string s) => WebUtility.UrlEncode(s);
-        public static string UnEscapeURL(string s) => WebUtility.UrlDecode(s);
-
         // ---- loading ----
 
         private void Complete(byte[] data, string error)
@@ -145,7 +124,7 @@ namespace UnityEngine
             m_done = true;
         }
 
-        private void WaitDone()
+        internal void WaitDone()
         {
             if (!m_done && m_task != null) m_task.Wait(TimeSpan.FromSeconds(60));
         }
@@ -226,6 +205,50 @@ namespace UnityEngine
             h["STATUS"] = "HTTP/" + resp.ProtocolVersion + " " + (int)resp.StatusCode + " " + resp.StatusDescription;
             foreach (string k in resp.Headers.AllKeys) h[k.ToUpperInvariant()] = resp.Headers[k];
             m_headers = h;
+        }
+    }
+}
+
+namespace UnityEngine.Networking
+{
+    public class DownloadHandler
+    {
+        internal WWW m_www;
+        public string text => m_www == null ? "" : m_www.text;
+    }
+
+    /// <summary>A GET with the request headers set before Send, made by a WWW; reading error or isError waits for the answer.</summary>
+    public class UnityWebRequest
+    {
+        private readonly string m_url;
+        private readonly Dictionary<string, string> m_headers = new Dictionary<string, string>();
+        private WWW m_www;
+
+        private UnityWebRequest(string url) { m_url = url; }
+
+        public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri);
+
+        public DownloadHandler downloadHandler { get; } = new DownloadHandler();
+
+        public void SetRequestHeader(string name, string value) { m_headers[name] = value; }
+
+        /// <summary>Starts the request; yielding the result resumes the coroutine on the next frame.</summary>
+        public AsyncOperation Send()
+        {
+            if (m_www == null) downloadHandler.m_www = m_www = new WWW(m_url, null, m_headers);
+            return new AsyncOperation();
+        }
+
+        public bool isError => error != null;
+
+        public string error
+        {
+            get
+            {
+                if (m_www == null) return null;
+                m_www.WaitDone();
+                return m_www.error;
+            }
         }
     }
 }

@@ -3,11 +3,5 @@ using System;
 
 namespace UnityEngine
 {
-    [Serializable]
-    public class UnityException : Exception
-    {
-        public UnityException() { }
-        public UnityException(string message) : base(message) { }
-        public UnityException(string message, Exception innerException) : base(message, innerException) { }
-    }
+    public class UnityException : Exception { }
 }

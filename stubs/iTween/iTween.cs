@@ -25,9 +25,6 @@ public class iTween : MonoBehaviour
         easeInElastic, easeOutElastic, easeInOutElastic
     }
 
-    /// <summary>What happens when a tween reaches its end: finish, restart, or run back.</summary>
-    public enum LoopType { none, loop, pingPong }
-
     /// <summary>Stops every running animation.</summary>
     public static void Stop()
     {
@@ -42,41 +39,31 @@ public class iTween : MonoBehaviour
     {
         var table = new Hashtable(StringComparer.OrdinalIgnoreCase);
         if (args == null) return table;
-        if (args.Length % 2 != 0)
-            Debug.LogError("iTween.Hash: an odd number of arguments; the last one is ignored.");
         for (int i = 0; i + 1 < args.Length; i += 2)
             table[Convert.ToString(args[i], CultureInfo.InvariantCulture)] = args[i + 1];
         return table;
     }
 
-    /// <summary>Moves to "position" (Vector3 or Transform) or "x"/"y"/"z"; world space unless "islocal".</summary>
+    /// <summary>Moves (world position) to the Vector3 "position".</summary>
     public static void MoveTo(GameObject target, Hashtable args) => Launch(target, args, Kind.Move);
 
-    /// <summary>Rotates to "rotation" (Euler Vector3 or Transform) or "x"/"y"/"z" along the shortest way.</summary>
+    /// <summary>Rotates (world Euler angles) to the Vector3 "rotation" along the shortest way.</summary>
     public static void RotateTo(GameObject target, Hashtable args) => Launch(target, args, Kind.Rotate);
 
-    /// <summary>Scales (local scale) to "scale" (Vector3 or Transform) or "x"/"y"/"z".</summary>
+    /// <summary>Scales (local scale) to the Vector3 "scale".</summary>
     public static void ScaleTo(GameObject target, Hashtable args) => Launch(target, args, Kind.Scale);
 
-    /// <summary>Fades material / GUITexture alpha to "alpha" (or "amount"), children too unless "includechildren" is false.</summary>
+    /// <summary>Fades material / GUITexture alpha, children included, to "alpha".</summary>
     public static void FadeTo(GameObject target, Hashtable args) => Launch(target, args, Kind.Fade);
 
-    /// <summary>Runs "from" to "to" (float, Vector2, Vector3, Color or Rect) and sends each value to "onupdate".</summary>
+    /// <summary>Runs "from" to "to" (float or Vector3) and sends each value to "onupdate".</summary>
     public static void ValueTo(GameObject target, Hashtable args) => Launch(target, args, Kind.Value);
 
-    /// <summary>Ramps an AudioSource ("audiosource" or the target's) to "volume" and/or "pitch".</summary>
+    /// <summary>Ramps the target's AudioSource to "volume".</summary>
     public static void AudioTo(GameObject target, Hashtable args) => Launch(target, args, Kind.Audio);
 
-    /// <summary>Sets an AudioSource to "volume"/"pitch" at once and ramps it back to its present values.</summary>
+    /// <summary>Sets the target's AudioSource to "volume" at once and ramps it back to its present volume.</summary>
     public static void AudioFrom(GameObject target, Hashtable args) => Launch(target, args, Kind.AudioFrom);
-
-    /// <summary>Stops every animation on one GameObject.</summary>
-    public static void Stop(GameObject target)
-    {
-        if (target == null) return;
-        foreach (iTween tween in target.GetComponents<iTween>())
-            Destroy(tween);
-    }
 
     /// <summary>Stops every animation whose "name" equals the given one.</summary>
     public static void StopByName(string name)
@@ -94,16 +81,11 @@ public class iTween : MonoBehaviour
     private Hashtable m_args;
     private string m_name;
     private float m_time = 1f;
-    private float m_delay;
     private EaseType m_ease = EaseType.easeOutExpo;
-    private LoopType m_loop = LoopType.none;
-    private bool m_isLocal;
-    private bool m_ignoreTimeScale;
     private bool m_started;
-    private bool m_reverse;
     private float m_elapsed;
 
-    // start and end values, captured when the delay is over
+    // start and end values, captured on the first Update
     private object m_from, m_to;
     private AudioSource m_audio;
     private readonly List<KeyValuePair<object, Color>> m_fadeTargets = new List<KeyValuePair<object, Color>>();
@@ -130,23 +112,18 @@ public class iTween : MonoBehaviour
         m_kind = kind;
         m_args = args;
         m_name = args["name"] as string;
-        if (args.Contains("time")) m_time = ToFloat(args["time"]);
-        if (args.Contains("delay")) m_delay = ToFloat(args["delay"]);
-        if (args.Contains("easetype")) m_ease = ParseEnum(args["easetype"], m_ease);
-        if (args.Contains("looptype")) m_loop = ParseEnum(args["looptype"], m_loop);
-        if (args.Contains("islocal")) m_isLocal = Convert.ToBoolean(args["islocal"], CultureInfo.InvariantCulture);
-        if (args.Contains("ignoretimescale")) m_ignoreTimeScale = Convert.ToBoolean(args["ignoretimescale"], CultureInfo.InvariantCulture);
+        if (args.Contains("time")) m_time = (float)args["time"];
+        if (args.Contains("easetype")) m_ease = (EaseType)args["easetype"];
 
         if (kind == Kind.AudioFrom)
         {
-            // the "from" values apply at once, the tween leads back to the present ones
+            // the "from" volume applies at once, the tween leads back to the present one
             m_audio = FindAudio();
             if (m_audio != null)
             {
-                m_to = new Vector2(m_audio.volume, m_audio.pitch);
-                m_from = new Vector2(args.Contains("volume") ? ToFloat(args["volume"]) : m_audio.volume,
-                                     args.Contains("pitch") ? ToFloat(args["pitch"]) : m_audio.pitch);
-                ApplyAudio((Vector2)m_from);
+                m_to = m_audio.volume;
+                m_from = args.Contains("volume") ? (float)args["volume"] : m_audio.volume;
+                ApplyAudio((float)m_from);
             }
         }
     }
@@ -154,45 +131,28 @@ public class iTween : MonoBehaviour
     private void Update()
     {
         if (m_args == null) return;
-        float dt = m_ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
+        float dt = Time.deltaTime;
 
         if (!m_started)
         {
-            m_delay -= dt;
-            if (m_delay > 0f) return;
             m_started = true;
             Begin();
-            Callback(m_args, "onstart", null, false);
-            if (this == null || !enabled) return;
             dt = 0f;
         }
 
         m_elapsed += dt;
         float t = m_time > 0f ? Mathf.Clamp01(m_elapsed / m_time) : 1f;
         float p = t >= 1f ? 1f : Ease(m_ease, t);
-        if (m_reverse) p = 1f - p;
         object value = Apply(p);
         Callback(m_args, "onupdate", value, m_kind == Kind.Value);
         if (this == null) return;
 
         if (t < 1f) return;
-        switch (m_loop)
-        {
-            case LoopType.loop:
-                m_elapsed = 0f;
-                break;
-            case LoopType.pingPong:
-                m_elapsed = 0f;
-                m_reverse = !m_reverse;
-                break;
-            default:
-                // finished: removed first, so the callback may start or stop tweens freely
-                Hashtable args = m_args;
-                m_args = null;
-                Destroy(this);
-                Callback(args, "oncomplete", null, false);
-                break;
-        }
+        // finished: removed first, so the callback may start or stop tweens freely
+        Hashtable args = m_args;
+        m_args = null;
+        Destroy(this);
+        Callback(args, "oncomplete", null, false);
     }
 
     /// <summary>Captures the start values and works out the end values.</summary>
@@ -203,15 +163,15 @@ public class iTween : MonoBehaviour
         {
             case Kind.Move:
             {
-                Vector3 start = m_isLocal ? tr.localPosition : tr.position;
+                Vector3 start = tr.position;
                 m_from = start;
-                m_to = EndVector(start, "position", t => m_isLocal ? t.localPosition : t.position);
+                m_to = EndVector(start, "position");
                 break;
             }
             case Kind.Rotate:
             {
-                Vector3 start = m_isLocal ? tr.localEulerAngles : tr.eulerAngles;
-                Vector3 end = EndVector(start, "rotation", t => m_isLocal ? t.localEulerAngles : t.eulerAngles);
+                Vector3 start = tr.eulerAngles;
+                Vector3 end = EndVector(start, "rotation");
                 // go the shortest way round on every axis
                 m_from = start;
                 m_to = new Vector3(start.x + ShortAngle(start.x, end.x), start.y + ShortAngle(start.y, end.y),
@@ -222,22 +182,19 @@ public class iTween : MonoBehaviour
             {
                 Vector3 start = tr.localScale;
                 m_from = start;
-                m_to = EndVector(start, "scale", t => t.localScale);
+                m_to = EndVector(start, "scale");
                 break;
             }
             case Kind.Fade:
             {
-                bool children = !m_args.Contains("includechildren") || Convert.ToBoolean(m_args["includechildren"], CultureInfo.InvariantCulture);
-                IEnumerable<Renderer> renderers = children ? GetComponentsInChildren<Renderer>() : GetComponents<Renderer>();
-                foreach (Renderer r in renderers)
+                foreach (Renderer r in GetComponentsInChildren<Renderer>())
                     foreach (Material m in r.materials)
                         if (m != null) m_fadeTargets.Add(new KeyValuePair<object, Color>(m, m.color));
-                IEnumerable<GUITexture> textures = children ? GetComponentsInChildren<GUITexture>() : GetComponents<GUITexture>();
-                foreach (GUITexture g in textures)
+                foreach (GUITexture g in GetComponentsInChildren<GUITexture>())
                     m_fadeTargets.Add(new KeyValuePair<object, Color>(g, g.color));
                 float start = m_fadeTargets.Count > 0 ? m_fadeTargets[0].Value.a : 1f;
                 m_from = start;
-                m_to = m_args.Contains("alpha") ? ToFloat(m_args["alpha"]) : m_args.Contains("amount") ? ToFloat(m_args["amount"]) : 0f;
+                m_to = m_args.Contains("alpha") ? (float)m_args["alpha"] : 0f;
                 break;
             }
             case Kind.Value:
@@ -246,7 +203,7 @@ public class iTween : MonoBehaviour
                 m_to = Normalize(m_args["to"]);
                 if (m_from == null || m_to == null || m_from.GetType() != m_to.GetType())
                 {
-                    Debug.LogError("iTween.ValueTo: \"from\" and \"to\" must both be float, Vector2, Vector3, Color or Rect.");
+                    Debug.LogError("iTween.ValueTo: \"from\" and \"to\" must both be float or Vector3.");
                     m_from = m_to = null;
                 }
                 break;
@@ -255,9 +212,8 @@ public class iTween : MonoBehaviour
             {
                 m_audio = FindAudio();
                 if (m_audio == null) break;
-                m_from = new Vector2(m_audio.volume, m_audio.pitch);
-                m_to = new Vector2(m_args.Contains("volume") ? ToFloat(m_args["volume"]) : m_audio.volume,
-                                   m_args.Contains("pitch") ? ToFloat(m_args["pitch"]) : m_audio.pitch);
+                m_from = m_audio.volume;
+                m_to = m_args.Contains("volume") ? (float)m_args["volume"] : m_audio.volume;
                 break;
             }
         }
@@ -272,13 +228,13 @@ public class iTween : MonoBehaviour
             case Kind.Move:
             {
                 Vector3 v = LerpV3((Vector3)m_from, (Vector3)m_to, p);
-                if (m_isLocal) transform.localPosition = v; else transform.position = v;
+                transform.position = v;
                 return v;
             }
             case Kind.Rotate:
             {
                 Vector3 v = LerpV3((Vector3)m_from, (Vector3)m_to, p);
-                if (m_isLocal) transform.localEulerAngles = v; else transform.eulerAngles = v;
+                transform.eulerAngles = v;
                 return v;
             }
             case Kind.Scale:
@@ -304,8 +260,7 @@ public class iTween : MonoBehaviour
             case Kind.Audio:
             case Kind.AudioFrom:
             {
-                Vector2 v = new Vector2(Mathf.LerpUnclamped(((Vector2)m_from).x, ((Vector2)m_to).x, p),
-                                        Mathf.LerpUnclamped(((Vector2)m_from).y, ((Vector2)m_to).y, p));
+                float v = Mathf.LerpUnclamped((float)m_from, (float)m_to, p);
                 ApplyAudio(v);
                 return v;
             }
@@ -313,35 +268,21 @@ public class iTween : MonoBehaviour
         return null;
     }
 
-    private void ApplyAudio(Vector2 volumeAndPitch)
+    private void ApplyAudio(float volume)
     {
         if (m_audio == null) return;
-        m_audio.volume = volumeAndPitch.x;
-        m_audio.pitch = volumeAndPitch.y;
+        m_audio.volume = volume;
     }
 
     private AudioSource FindAudio()
     {
-        AudioSource source = m_args["audiosource"] as AudioSource;
-        if (source == null) source = GetComponent<AudioSource>();
+        AudioSource source = GetComponent<AudioSource>();
         if (source == null) Debug.LogError("iTween: no AudioSource on " + gameObject.name + ".");
         return source;
     }
 
-    /// <summary>The end vector from the Vector3/Transform under key, else from "x"/"y"/"z" over the start.</summary>
-    private Vector3 EndVector(Vector3 start, string key, Func<Transform, Vector3> fromTransform)
-    {
-        object v = m_args[key];
-        if (v is Vector3 v3) return v3;
-        if (v is Vector2 v2) return new Vector3(v2.x, v2.y, start.z);
-        if (v is Transform t) return fromTransform(t);
-        if (v is GameObject go) return fromTransform(go.transform);
-        Vector3 end = start;
-        if (m_args.Contains("x")) end.x = ToFloat(m_args["x"]);
-        if (m_args.Contains("y")) end.y = ToFloat(m_args["y"]);
-        if (m_args.Contains("z")) end.z = ToFloat(m_args["z"]);
-        return end;
-    }
+    /// <summary>The end vector: the Vector3 under key, else the start.</summary>
+    private Vector3 EndVector(Vector3 start, string key) => m_args[key] is Vector3 v ? v : start;
 
     /// <summary>Sends a callback message: key names the method, key+"target" the receiver, key+"params" the argument.</summary>
     private void Callback(Hashtable args, string key, object value, bool sendValue)
@@ -350,7 +291,7 @@ public class iTween : MonoBehaviour
         object method = args[key];
         if (method == null) return;
         GameObject receiver = args[key + "target"] as GameObject;
-        if (receiver == null) receiver = m_owner;
+        if (receiver == null) receiver = gameObject;
         if (receiver == null) return;
         bool hasParam = args.Contains(key + "params");
         object param = hasParam ? args[key + "params"] : value;
@@ -360,57 +301,18 @@ public class iTween : MonoBehaviour
             if (hasParam || sendValue) receiver.SendMessage(name, param);
             else receiver.SendMessage(name);
         }
-        else if (method is Delegate d)
-        {
-            try { d.DynamicInvoke(d.Method.GetParameters().Length == 0 ? null : new[] { param }); }
-            catch (Exception e) { Debug.LogException(e.InnerException ?? e); }
-        }
     }
-
-    private GameObject m_owner;
-
-    private void Awake() => m_owner = gameObject;
 
     // ---- helpers ----
 
-    private static float ToFloat(object o) =>
-        o is string s ? float.Parse(s, CultureInfo.InvariantCulture) : Convert.ToSingle(o, CultureInfo.InvariantCulture);
-
-    private static T ParseEnum<T>(object o, T fallback) where T : struct
-    {
-        if (o is T t) return t;
-        if (o is string s && Enum.TryParse(s, true, out T parsed)) return parsed;
-        if (o is int i) return (T)Enum.ToObject(typeof(T), i);
-        Debug.LogError("iTween: '" + o + "' is no " + typeof(T).Name + ".");
-        return fallback;
-    }
-
-    private static object Normalize(object o)
-    {
-        if (o is float || o is Vector2 || o is Vector3 || o is Color || o is Rect) return o;
-        if (o is int || o is double || o is long || o is short || o is decimal) return Convert.ToSingle(o, CultureInfo.InvariantCulture);
-        return null;
-    }
+    private static object Normalize(object o) => o is float || o is Vector3 ? o : null;
 
     private static object LerpValue(object a, object b, float p)
     {
         switch (a)
         {
             case float fa: return Mathf.LerpUnclamped(fa, (float)b, p);
-            case Vector2 va: { Vector2 vb = (Vector2)b; return new Vector2(Mathf.LerpUnclamped(va.x, vb.x, p), Mathf.LerpUnclamped(va.y, vb.y, p)); }
             case Vector3 va: return LerpV3(va, (Vector3)b, p);
-            case Color ca:
-            {
-                Color cb = (Color)b;
-                return new Color(Mathf.LerpUnclamped(ca.r, cb.r, p), Mathf.LerpUnclamped(ca.g, cb.g, p),
-                                 Mathf.LerpUnclamped(ca.b, cb.b, p), Mathf.LerpUnclamped(ca.a, cb.a, p));
-            }
-            case Rect ra:
-            {
-                Rect rb = (Rect)b;
-                return new Rect(Mathf.LerpUnclamped(ra.x, rb.x, p), Mathf.LerpUnclamped(ra.y, rb.y, p),
-                                Mathf.LerpUnclamped(ra.width, rb.width, p), Mathf.LerpUnclamped(ra.height, rb.height, p));
-            }
         }
         return null;
     }

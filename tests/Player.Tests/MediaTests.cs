@@ -75,7 +75,6 @@ namespace Player.Tests
     public void XmlFeed_FillsItsChannelItems()
     {
       string feed = Path.Combine(PlayerProcess.RepositoryRoot(), "Assets", "StreamingAssets", "Examples", "Media", "Main", "feed.xml");
-      UnityEngine.EngineHost.Reset();
       var coroutines = new UnityEngine.GameObject("Feed").AddComponent<Coroutiner>();
       var xmlFeed = new XMLFeed();
       coroutines.StartCoroutine(xmlFeed.Load(feed));
