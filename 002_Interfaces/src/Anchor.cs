@@ -4,10 +4,8 @@
 /// </summary>
 public static class Anchor
 {
-  public const int AnchorLeft = 1;
   public const int AnchorCenter = 2;
   public const int AnchorRight = 4;
-  public const int AnchorTop = 16;
   public const int AnchorMiddle = 32;
   public const int AnchorBottom = 64;
 }

@@ -3,11 +3,4 @@
 /// </summary>
 public interface IController
 {
-  void Play();
-  void Pause();
-  void Stop();
-  void Resume();
-  void Load();
-  void Unload();
-  void Reload();
 }

@@ -3,6 +3,4 @@
 /// </summary>
 public interface IEventAggregator
 {
-  void Subscribe<TMessage>(ISubscriber<TMessage> subscriber);
-  void Publish<TMessage>(TMessage message);
 }

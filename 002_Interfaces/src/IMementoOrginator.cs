@@ -3,6 +3,4 @@
 /// </summary>
 public interface IMementoOrginator
 {
-  IMemento GetState();
-  IMemento SetState(IMemento memento);
 }

@@ -47,23 +47,11 @@ public interface IScene : IDisposable
 
   bool IsTransitionInRunning();
   bool IsTransitionOutRunning();
-  ISceneTransition GetTransitionIn();
-  ISceneTransition GetTransitionOut();
   void TransitionComplete(ISceneTransition transition);
   void CheckGlobalCommands();
 
-  void AddModule(GameObject module);
   GameObject GetModule(string moduleName);
-  void RemoveModule(GameObject moduleObject);
-  List<GameObject> GetAllModules();
-  Command GetCommand(string commandName);
-  Dictionary<string, Command> GetCommandsDictionary();
-  T[] GetCommandsOfType<T>() where T : Command;
-  List<ISequenceTrigger> GetCommandTriggerList();
   void AddSequenceTrigger(ISequenceTrigger trigger);
-  void RemoveSequenceTrigger(ISequenceTrigger trigger);
-  void AddCommand(string commandName, Command command);
-  void RemoveCommand(string commandName);
 
   float GetTimePassed();
   bool IsActive();

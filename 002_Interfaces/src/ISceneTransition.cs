@@ -4,7 +4,5 @@
 public interface ISceneTransition
 {
   void Start();
-  void End();
   bool IsRunning();
-  float GetDuration();
 }

@@ -37,10 +37,8 @@ public class MovieTextureGridCellVLC : IMovieTexture
 
     private bool _playRequested;
     private bool _paused;
-    private bool _jumped;
     private bool _loop;
     private float _volume = 1f;
-    private bool _volumeApplied;
     private float _playbackRate = 1f;
 
     public GameObject ModuleObject { get; set; }
@@ -343,7 +341,6 @@ public class MovieTextureGridCellVLC : IMovieTexture
 
         _playRequested = true;
         _paused = false;
-        _jumped = false;
     }
 
     public void Pause()
@@ -368,7 +365,6 @@ public class MovieTextureGridCellVLC : IMovieTexture
 
         _playRequested = false;
         _paused = false;
-        _jumped = false;
     }
 
     /// <summary>True from Play until the movie ends or is stopped, false while paused.</summary>
@@ -402,16 +398,11 @@ public class MovieTextureGridCellVLC : IMovieTexture
 
     public void SetVolume(float volume)
     {
-        volume = Mathf.Clamp01(volume);
-        if (Mathf.Approximately(volume, _volume) && _volumeApplied)
-            return;
-
-        _volume = volume;
-        _volumeApplied = true;
+        _volume = Mathf.Clamp01(volume);
         if (_native != null)
-            _native.Volume = volume;
+            _native.Volume = _volume;
         else if (_player != null)
-            _player.Volume = (int)Math.Round(volume * 100f);
+            _player.Volume = (int)Math.Round(_volume * 100f);
     }
 
     public float GetVolume()
@@ -425,19 +416,16 @@ public class MovieTextureGridCellVLC : IMovieTexture
         float duration = GetDuration();
         if (duration > 0f)
             SetPosition(Mathf.Clamp01(time / duration));
-        _jumped = true;
     }
 
     public void ResetJumped()
     {
-        _jumped = false;
     }
 
     public void Reset()
     {
         JumpTo(0);
         Pause();
-        ResetJumped();
     }
 
     /// <summary>Play position from 0 to 1.</summary>

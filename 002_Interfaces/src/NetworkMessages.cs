@@ -31,7 +31,6 @@ namespace Networking.PCP.Messages
     [Serializable]
     public class CloseConnectionMessage : NetworkMessage
     {
-        public CloseConnectionMessage() { }
         public CloseConnectionMessage(string playerID) : base(playerID) { }
     }
 
@@ -42,7 +41,6 @@ namespace Networking.PCP.Messages
     public class LostConnectionMessage : NetworkMessage
     {
         public LostConnectionMessage() { }
-        public LostConnectionMessage(string playerID) : base(playerID) { }
     }
 
     [Serializable]
@@ -50,23 +48,19 @@ namespace Networking.PCP.Messages
     {
         private readonly string _programName;
         private readonly string _rootSceneName;
-        private readonly int _endingLevel;
 
-        public SwitchProgramMessage(string playerID, string programName, string rootSceneName) : this(playerID, programName, rootSceneName, 0) { }
-
-        public SwitchProgramMessage(string playerID, string programName, string rootSceneName, int endingLevel) : base(playerID)
+        public SwitchProgramMessage(string playerID, string programName, string rootSceneName) : base(playerID)
         {
             _programName = programName;
             _rootSceneName = rootSceneName;
-            _endingLevel = endingLevel;
         }
 
         public string ProgramName { get { return _programName; } }
         public string RootSceneName { get { return _rootSceneName; } }
         /// <summary>
-        /// Scene level at which the running program is stopped; 0 stops at once.
+        /// Scene level at which the running program is stopped; always 0, which stops it at once.
         /// </summary>
-        public int EndingLevel { get { return _endingLevel; } }
+        public int EndingLevel { get { return 0; } }
     }
 
     [Serializable]
@@ -310,8 +304,6 @@ namespace Networking.PCP.Messages
         {
             _name = name;
         }
-
-        public string Name { get { return _name; } }
 
         public override string ToString()
         {

@@ -1,10 +1,10 @@
 /// <summary>
-/// Remembers the text label (keyboardlabel = true) that receives the input of the virtual keyboard.
+/// Told which text label (keyboardlabel = true) receives the input of the virtual keyboard; the
+/// player has no virtual keyboard, so nothing keeps it.
 /// </summary>
 public class VirtualKeyboardManager
 {
   private static VirtualKeyboardManager _instance;
-  private Module2DText _focusedLabel;
 
   private VirtualKeyboardManager()
   {
@@ -24,12 +24,5 @@ public class VirtualKeyboardManager
 
   public void SetLabelFocused(Module2DText label)
   {
-    _focusedLabel = label;
-  }
-
-  /// <summary>The label set last, or null.</summary>
-  public Module2DText GetLabelFocused()
-  {
-    return _focusedLabel;
   }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using VLCTexture.Declarations.Structures;
 
 namespace VLCTexture
 {
@@ -26,8 +25,6 @@ namespace VLCTexture
         public delegate void VideoDisplayCallback(IntPtr opaque, IntPtr picture);
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
         public delegate void EventCallback(IntPtr libvlcEvent, IntPtr userData);
-        [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-        public delegate void LogCallback(IntPtr data, int level, IntPtr ctx, IntPtr fmt, IntPtr args);
 
         // libvlc_event_e values of the media player (libvlc 3.0).
         public const int MediaPlayerOpening = 0x102;
@@ -38,9 +35,6 @@ namespace VLCTexture
         public const int MediaPlayerEndReached = 0x109;
         public const int MediaPlayerEncounteredError = 0x10A;
 
-        // libvlc_log_level
-        public const int LogDebug = 0, LogNotice = 2, LogWarning = 3, LogError = 4;
-
         [DllImport(LibVlc, CallingConvention = CallingConvention.Cdecl)]
         public static extern IntPtr libvlc_new(int argc, [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.LPStr)] string[] argv);
         [DllImport(LibVlc, CallingConvention = CallingConvention.Cdecl)]
@@ -49,12 +43,6 @@ namespace VLCTexture
         public static extern IntPtr libvlc_get_version();
         [DllImport(LibVlc, CallingConvention = CallingConvention.Cdecl)]
         public static extern IntPtr libvlc_errmsg();
-        [DllImport(LibVlc, CallingConvention = CallingConvention.Cdecl)]
-        public static extern void libvlc_clearerr();
-        [DllImport(LibVlc, CallingConvention = CallingConvention.Cdecl)]
-        public static extern void libvlc_log_set(IntPtr instance, LogCallback cb, IntPtr data);
-        [DllImport(LibVlc, CallingConvention = CallingConvention.Cdecl)]
-        public static extern void libvlc_log_unset(IntPtr instance);
 
         [DllImport(LibVlc, CallingConvention = CallingConvention.Cdecl)]
         public static extern IntPtr libvlc_media_new_path(IntPtr instance, byte[] path);
@@ -66,8 +54,6 @@ namespace VLCTexture
         public static extern void libvlc_media_release(IntPtr media);
         [DllImport(LibVlc, CallingConvention = CallingConvention.Cdecl)]
         public static extern int libvlc_media_get_state(IntPtr media);
-        [DllImport(LibVlc, CallingConvention = CallingConvention.Cdecl)]
-        public static extern int libvlc_media_get_stats(IntPtr media, out libvlc_media_stats_t stats);
 
         [DllImport(LibVlc, CallingConvention = CallingConvention.Cdecl)]
         public static extern IntPtr libvlc_media_player_new(IntPtr instance);
@@ -85,10 +71,6 @@ namespace VLCTexture
         public static extern int libvlc_media_player_is_playing(IntPtr player);
         [DllImport(LibVlc, CallingConvention = CallingConvention.Cdecl)]
         public static extern long libvlc_media_player_get_length(IntPtr player);
-        [DllImport(LibVlc, CallingConvention = CallingConvention.Cdecl)]
-        public static extern long libvlc_media_player_get_time(IntPtr player);
-        [DllImport(LibVlc, CallingConvention = CallingConvention.Cdecl)]
-        public static extern void libvlc_media_player_set_time(IntPtr player, long time);
         [DllImport(LibVlc, CallingConvention = CallingConvention.Cdecl)]
         public static extern float libvlc_media_player_get_position(IntPtr player);
         [DllImport(LibVlc, CallingConvention = CallingConvention.Cdecl)]
@@ -136,35 +118,6 @@ namespace VLCTexture
         {
             var msg = libvlc_errmsg();
             return msg == IntPtr.Zero ? null : Marshal.PtrToStringAnsi(msg);
-        }
-    }
-
-    /// <summary>C library formatting for libvlc log messages (printf format plus va_list).</summary>
-    internal static class LibC
-    {
-        [DllImport("libc", EntryPoint = "vsnprintf", CallingConvention = CallingConvention.Cdecl)]
-        private static extern int vsnprintf_unix(IntPtr buffer, UIntPtr size, IntPtr format, IntPtr args);
-        [DllImport("msvcrt", EntryPoint = "vsnprintf", CallingConvention = CallingConvention.Cdecl)]
-        private static extern int vsnprintf_windows(IntPtr buffer, UIntPtr size, IntPtr format, IntPtr args);
-
-        /// <summary>Formats into a 1 KiB buffer; longer messages are cut.</summary>
-        public static string Format(IntPtr format, IntPtr args)
-        {
-            const int size = 1024;
-            var buffer = Marshal.AllocHGlobal(size);
-            try
-            {
-                if (Environment.OSVersion.Platform == PlatformID.Win32NT)
-                    vsnprintf_windows(buffer, (UIntPtr)size, format, args);
-                else
-                    vsnprintf_unix(buffer, (UIntPtr)size, format, args);
-                Marshal.WriteByte(buffer, size - 1, 0);
-                return Marshal.PtrToStringAnsi(buffer);
-            }
-            finally
-            {
-                Marshal.FreeHGlobal(buffer);
-            }
         }
     }
 }

@@ -1,6 +1,4 @@
-using System;
 using UnityEngine;
-using VLCTexture.Declarations.Structures;
 using VLCTexture.Plugin.States;
 
 namespace VLCTexture
@@ -24,36 +22,6 @@ namespace VLCTexture
     /// <summary>The public surface of the VLC movie player component.</summary>
     public interface ITelvoLin
     {
-        event TextureCreatedEventHandler TextureCreated;
-        event MediaEndedEventHandler MediaEnded;
-        event BufferedEventHandler Buffered;
-        event OpeningEventHandler Opening;
-        event PlayingEventHandler Playing;
-        event StoppedEventHandler Stopped;
-        event PausedEventHandler Paused;
-        event ErrorEventHandler Error;
-        event ChangedMovieStateHandler MovieStateChanged;
-
-        int FPS { get; }
-        bool Mute { get; set; }
-        Int64 Duration { get; }
-        float Position { get; set; }
-        float PlaybackRate { get; set; }
-        VideoSize VideoSize { get; }
-        Int32 Volume { get; set; }
-        Texture2D Texture { get; }
-        bool Loop { get; set; }
-        MovieStateType MovieState { get; }
-        bool MovieStartedAndNotFinished { get; }
-        Int32 Teletext { get; set; }
-
-        void SetUrl(String movieUrl);
-        void Play();
-        void Stop();
-        void Pause();
-        void ToggleTeletext();
-        void ShutDown();
-        void SetAndroidSurface(AndroidJavaObject surface, Int32 w, Int32 h);
     }
 }
 

@@ -17,7 +17,7 @@ namespace VLCTexture.Declarations
     /// <summary>Owns one libvlc instance and makes media and players on it.</summary>
     public interface IMediaPlayerFactory : IDisposable
     {
-        /// <summary>IMediaFromFile takes a local path (or file:// URL), IMedia any MRL.</summary>
+        /// <summary>IMediaFromFile takes a local path, IMedia any MRL.</summary>
         T CreateMedia<T>(string input, params string[] options) where T : IMedia;
 
         /// <summary>IVideoPlayer (or IPlayer) gives a player drawing into memory buffers.</summary>
@@ -68,14 +68,7 @@ namespace VLCTexture.Declarations.Enums
     /// <summary>Picture formats a memory renderer can ask VLC for (the VLC four-character codes).</summary>
     public enum ChromaType
     {
-        RV32,
-        RV24,
-        RV16,
-        I420,
-        J420,
-        NV12,
-        YUY2,
-        UYVY
+        I420
     }
 }
 
@@ -112,14 +105,12 @@ namespace VLCTexture.Declarations.Media
         /// <summary>The path or MRL the media was made from.</summary>
         string Input { get; }
         MediaState State { get; }
-        MediaStatistics Statistics { get; }
         void AddOptions(IEnumerable<string> options);
     }
 
     /// <summary>Media made from a local file path.</summary>
     public interface IMediaFromFile : IMedia
     {
-        string Path { get; }
     }
 }
 
@@ -135,8 +126,6 @@ namespace VLCTexture.Declarations.Players
         bool IsPlaying { get; }
         /// <summary>Length of the media in milliseconds, -1 when unknown.</summary>
         long Length { get; }
-        /// <summary>Play time in milliseconds.</summary>
-        long Time { get; set; }
         /// <summary>Play position from 0 to 1.</summary>
         float Position { get; set; }
         float PlaybackRate { get; set; }

@@ -20,8 +20,6 @@ namespace VLCTexture.Implementations
     {
         private IntPtr _instance;
         private readonly ILogger _logger;
-        private bool _enableVlcLogging;
-        private LibVlcMethods.LogCallback _logCallback;
 
         public MediaPlayerFactory(string[] options, ILogger logger)
         {
@@ -39,25 +37,7 @@ namespace VLCTexture.Implementations
         public bool EnableLogging { get; set; }
 
         /// <summary>Routes libvlc's log messages to the logger.</summary>
-        public bool EnableVLCLogging
-        {
-            get { return _enableVlcLogging; }
-            set
-            {
-                if (_enableVlcLogging == value || _instance == IntPtr.Zero)
-                    return;
-                _enableVlcLogging = value;
-                if (value)
-                {
-                    _logCallback = OnVlcLog;
-                    LibVlcMethods.libvlc_log_set(_instance, _logCallback, IntPtr.Zero);
-                }
-                else
-                {
-                    LibVlcMethods.libvlc_log_unset(_instance);
-                }
-            }
-        }
+        public bool EnableVLCLogging { get; set; }
 
         public string Version
         {
@@ -112,8 +92,6 @@ namespace VLCTexture.Implementations
         {
             if (_instance == IntPtr.Zero)
                 return;
-            if (_enableVlcLogging)
-                LibVlcMethods.libvlc_log_unset(_instance);
             LibVlcMethods.libvlc_release(_instance);
             _instance = IntPtr.Zero;
         }
@@ -123,33 +101,12 @@ namespace VLCTexture.Implementations
             if (EnableLogging && _logger != null)
                 _logger.Debug(message);
         }
-
-        private void OnVlcLog(IntPtr data, int level, IntPtr ctx, IntPtr fmt, IntPtr args)
-        {
-            if (_logger == null)
-                return;
-            try
-            {
-                var message = "VLC: " + LibC.Format(fmt, args);
-                if (level >= LibVlcMethods.LogError)
-                    _logger.Error(message);
-                else if (level == LibVlcMethods.LogWarning)
-                    _logger.Warning(message);
-                else
-                    _logger.Debug(message);
-            }
-            catch (Exception)
-            {
-                // Never let an exception travel back into the VLC thread.
-            }
-        }
     }
 }
 
 namespace VLCTexture.Implementations.Media
 {
     using VLCTexture.Declarations.Enums;
-    using VLCTexture.Declarations.Structures;
 
     /// <summary>Media made from an MRL (URL such as http://, rtsp://, udp://, file://).</summary>
     public class BasicMedia : DisposableBase, IMedia
@@ -181,17 +138,6 @@ namespace VLCTexture.Implementations.Media
             get { return _media == IntPtr.Zero ? MediaState.Error : (MediaState)LibVlcMethods.libvlc_media_get_state(_media); }
         }
 
-        public MediaStatistics Statistics
-        {
-            get
-            {
-                libvlc_media_stats_t stats;
-                if (_media == IntPtr.Zero || LibVlcMethods.libvlc_media_get_stats(_media, out stats) == 0)
-                    return new MediaStatistics();
-                return stats.ToMediaStatistics();
-            }
-        }
-
         public void AddOptions(IEnumerable<string> options)
         {
             VerifyObjectNotDisposed();
@@ -212,25 +158,16 @@ namespace VLCTexture.Implementations.Media
         }
     }
 
-    /// <summary>
-    /// Media made from a local path. A file:// URL is turned into its local path first, so
-    /// "file:///srv/media/a.mp4" plays /srv/media/a.mp4.
-    /// </summary>
+    /// <summary>Media made from a local path.</summary>
     public class MediaFromFile : BasicMedia, IMediaFromFile
     {
         public MediaFromFile(IntPtr instance, string input) : base(instance, input)
         {
         }
 
-        public string Path { get; private set; }
-
         protected override IntPtr Create(IntPtr instance, string input)
         {
-            Path = input;
-            Uri uri;
-            if (input.StartsWith("file:", StringComparison.OrdinalIgnoreCase) && Uri.TryCreate(input, UriKind.Absolute, out uri))
-                Path = uri.LocalPath;
-            return LibVlcMethods.libvlc_media_new_path(instance, Path.ToUtf8());
+            return LibVlcMethods.libvlc_media_new_path(instance, input.ToUtf8());
         }
     }
 }

@@ -68,12 +68,6 @@ namespace VLCTexture.Implementations.Rendering
             _frameCallback = callback;
         }
 
-        /// <summary>The format agreed with VLC for the current video.</summary>
-        public BitmapFormat CurrentFormat
-        {
-            get { lock (_sync) return _format; }
-        }
-
         /// <summary>True when a displayed picture is waiting for NextDisplayFrame.</summary>
         public bool HasRenderFrame()
         {
@@ -102,8 +96,8 @@ namespace VLCTexture.Implementations.Rendering
         {
             try
             {
-                var offered = new BitmapFormat((int)width, (int)height, ParseChroma(chroma));
-                var format = _setupCallback != null ? _setupCallback(offered) : new BitmapFormat(offered.Width, offered.Height, ChromaType.I420);
+                var offered = new BitmapFormat((int)width, (int)height, ChromaType.I420);
+                var format = _setupCallback != null ? _setupCallback(offered) : offered;
 
                 var code = Encoding.ASCII.GetBytes(format.ChromaCode.PadRight(4).Substring(0, 4));
                 Marshal.Copy(code, 0, chroma, 4);
@@ -213,21 +207,6 @@ namespace VLCTexture.Implementations.Rendering
             _allBuffers.Clear();
             _freeBuffers.Clear();
             _readyBuffers.Clear();
-        }
-
-        private static ChromaType ParseChroma(IntPtr chroma)
-        {
-            var bytes = new byte[4];
-            Marshal.Copy(chroma, bytes, 0, 4);
-            var code = Encoding.ASCII.GetString(bytes).Trim('\0', ' ');
-            try
-            {
-                return (ChromaType)Enum.Parse(typeof(ChromaType), code, true);
-            }
-            catch (ArgumentException)
-            {
-                return ChromaType.I420;
-            }
         }
 
         private void OnException(Exception e)

@@ -82,12 +82,6 @@ namespace VLCTexture.Implementations.Players
             get { return LibVlcMethods.libvlc_media_player_get_length(_player); }
         }
 
-        public long Time
-        {
-            get { return LibVlcMethods.libvlc_media_player_get_time(_player); }
-            set { LibVlcMethods.libvlc_media_player_set_time(_player, value); }
-        }
-
         public float Position
         {
             get { return LibVlcMethods.libvlc_media_player_get_position(_player); }

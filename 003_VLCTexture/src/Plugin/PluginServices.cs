@@ -32,10 +32,6 @@ namespace VLCTexture.Plugin
     public interface ILoggingService
     {
         ILogger Logger { get; }
-        void Debug(string debug);
-        void Info(string info);
-        void Warning(string warn);
-        void Error(string error);
     }
 
     public interface IMediaPlayerFactoryService
@@ -44,13 +40,10 @@ namespace VLCTexture.Plugin
         bool Deinterlace { get; }
         string DeinterlaceType { get; }
         void Shutdown();
-        void SetPathToVlc(string pathToVlc);
-        void SetVLCDeinterlace(bool deinterlace, string deinterlaceType = "blend");
     }
 
     public interface IVLCSettingsService
     {
-        VLCSettings Settings { get; set; }
         string[] GetOptions();
     }
 
@@ -61,6 +54,5 @@ namespace VLCTexture.Plugin
 
     public interface IMoviePluginService
     {
-        string GetFormattedVersionInformation();
     }
 }

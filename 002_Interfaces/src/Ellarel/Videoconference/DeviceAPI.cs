@@ -46,8 +46,6 @@ namespace Ellarel.Videoconference
     /// </summary>
     public interface ExtronDeviceAPI
     {
-        void SendExtronCommand(string command);
-        void ConnectExtron();
     }
 
     /// <summary>

@@ -1,9 +1,10 @@
 using System;
 
-namespace Interfaces.Zenlara
+namespace Interfaces
 {
 	/// <summary>
-	/// Raised when a Zenlara command's parameters are rejected; the parameters travel in Data.
+	/// Raised when a Zenlara or conference command's parameters are rejected; the parameters travel
+	/// in Data. Declared one level up so that ZenlaraIF and WellaRaInterface both see it.
 	/// </summary>
 	public class ZenlaraInterfaceException : Exception
 	{

@@ -25,10 +25,6 @@ public class LoggingEntry
         _message = message ?? string.Empty;
     }
 
-    public DateTime Time { get { return _time; } }
-
-    public EntryType Type { get { return _type; } }
-
     public string Message { get { return _message; } }
 
     public Color TypeColor

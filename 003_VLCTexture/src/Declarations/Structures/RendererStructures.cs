@@ -5,9 +5,9 @@ using VLCTexture.Declarations.Enums;
 namespace VLCTexture.Declarations.Structures
 {
     /// <summary>
-    /// Size and chroma of a picture with the pitch and line count of each plane. Planar YUV
-    /// 4:2:0 formats have three planes with half-size chroma (odd sizes round up); packed formats
-    /// have one. Plane rows are not padded, so the planes of one picture lie back to back.
+    /// Size and chroma of a picture with the pitch and line count of each plane. I420 has three
+    /// planes with half-size chroma (odd sizes round up). Plane rows are not padded, so the planes
+    /// of one picture lie back to back.
     /// </summary>
     public struct BitmapFormat
     {
@@ -18,30 +18,8 @@ namespace VLCTexture.Declarations.Structures
             Chroma = chroma;
 
             int cw = (width + 1) / 2, ch = (height + 1) / 2;
-            switch (chroma)
-            {
-                case ChromaType.I420:
-                case ChromaType.J420:
-                    Pitches = new[] { width, cw, cw };
-                    Lines = new[] { height, ch, ch };
-                    break;
-                case ChromaType.NV12:
-                    Pitches = new[] { width, cw * 2 };
-                    Lines = new[] { height, ch };
-                    break;
-                case ChromaType.RV32:
-                    Pitches = new[] { width * 4 };
-                    Lines = new[] { height };
-                    break;
-                case ChromaType.RV24:
-                    Pitches = new[] { width * 3 };
-                    Lines = new[] { height };
-                    break;
-                default:
-                    Pitches = new[] { width * 2 };
-                    Lines = new[] { height };
-                    break;
-            }
+            Pitches = new[] { width, cw, cw };
+            Lines = new[] { height, ch, ch };
 
             PlaneSizes = new int[Pitches.Length];
             for (int i = 0; i < Pitches.Length; i++)
@@ -90,8 +68,6 @@ namespace VLCTexture.Declarations.Structures
 
         public int Width { get; private set; }
         public int Height { get; private set; }
-
-        public bool IsValid { get { return Width > 0 && Height > 0; } }
 
         public static VideoSize Invalid
         {

@@ -16,7 +16,6 @@ namespace Assets.Source.Repositories
         ISceneTransition TransitionOut { get; set; }
         List<ICondition> Conditions { get; set; }
         List<GameObject> Modules { get; set; }
-        List<IScene> SubScenes { get; set; }
         Dictionary<string, Command> Commands { get; set; }
         List<ISequenceTrigger> CommandTriggers { get; set; }
     }

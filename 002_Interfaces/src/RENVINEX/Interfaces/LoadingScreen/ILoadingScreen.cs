@@ -12,7 +12,6 @@ namespace RENVINEX.Interfaces.LoadingScreen
   {
     void Show();
     void Hide();
-    void AllowHide(bool allow);
     bool LoadingScreenTimerExpired();
     void Run();
     void SetLoadingFinished();

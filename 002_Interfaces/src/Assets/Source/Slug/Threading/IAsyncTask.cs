@@ -5,8 +5,5 @@ namespace Assets.Source.Slug.Threading
   /// </summary>
   public interface IAsyncTask
   {
-    string SceneName { get; set; }
-    IAsyncTaskResult Result { get; set; }
-    void ReportError();
   }
 }

@@ -20,6 +20,5 @@ namespace Assets.Source.Slug.Threading
   public interface IAsyncTaskFailure : IAsyncTaskResult
   {
     string Error { get; set; }
-    string Message { get; }
   }
 }
