@@ -1,8 +1,6 @@
 using System;
 using System.Diagnostics;
-using System.IO;
-using System.Net;
-using System.Net.Sockets;
+using System.Text;
 using CielaSpike.Unity.Barcode;
 using UnityEngine;
 using Xunit;
@@ -15,44 +13,30 @@ namespace Player.Tests
   /// </summary>
   public class AdsSpeechBarcodeTests
   {
-    /// <summary>Plays Examples/Ads with input.txt; the ad service (if adServerArgs is given) serves as http_proxy.</summary>
+    /// <summary>Plays Examples/Ads with input.txt and spoken on standard input; the ad service runs with adServerArgs as http_proxy.</summary>
     private static string PlayAdsExample(string adServerArgs, string spoken)
     {
-      string bin = AppDomain.CurrentDomain.BaseDirectory;
-      var probe = new TcpListener(IPAddress.Loopback, 0);
-      probe.Start();
-      int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-      probe.Stop();
-      Process server = adServerArgs == null ? null : Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(bin, "Ads.exe") + "\" " + port + " " + adServerArgs) { UseShellExecute = false, RedirectStandardOutput = true });
+      int port = PlayerProcess.FreePort();
+      Process server = PlayerProcess.Background("Ads.exe", port + " " + adServerArgs, null, new StringBuilder(), "listening");
       try
       {
-        if (server != null) server.StandardOutput.ReadLine(); // "listening"
-        string work = PlayerProcess.PrepareWorkingDirectory();
         string dir = "Assets/StreamingAssets/Examples/Ads";
-        var info = new ProcessStartInfo("mono", "\"" + Path.Combine(bin, "Start.exe") + "\" player --seconds 7 --draw-log --streaming-assets " + dir + " --input " + dir + "/input.txt")
-        { WorkingDirectory = work, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true, RedirectStandardInput = true };
-        info.EnvironmentVariables["http_proxy"] = "http://127.0.0.1:" + port;
-        using (Process player = Process.Start(info))
-        {
-          var error = player.StandardError.ReadToEndAsync();
-          player.StandardInput.WriteLine(spoken);
-          player.StandardInput.Close();
-          string output = player.StandardOutput.ReadToEnd();
-          player.WaitForExit();
-          Directory.Delete(work, true);
-          return output + error.Result;
-        }
+        return PlayerProcess.Run(PlayerProcess.PrepareWorkingDirectory(), "player --seconds 7 --draw-log --streaming-assets " + dir + " --input " + dir + "/input.txt",
+          spoken, ("http_proxy", "http://127.0.0.1:" + port));
       }
       finally
       {
-        if (server != null) server.Kill();
+        server.Kill();
       }
     }
+
+    /// <summary>One run with an ad served and "lights on" spoken, for the banner and the speech test.</summary>
+    private static readonly Lazy<string> AdAndSpeech = new Lazy<string>(() => PlayAdsExample("", "lights on"));
 
     [Fact]
     public void AdBanner_ShowsAdFromServiceSendsBeaconAndClickRunsOpenAdURL()
     {
-      string output = PlayAdsExample("", "");
+      string output = AdAndSpeech.Value;
       Assert.Contains("[draw] Button (x:0.00, y:0.00, width:300.00, height:250.00) GIF frame 2", output);
       Assert.Contains("Module2DAdBanner Requesting beacon: http://soma.smaato.net/beacon", output);
       Assert.Contains("Beacon response: ok", output);
@@ -71,7 +55,7 @@ namespace Player.Tests
     [Fact]
     public void SpeechKeyword_FiresCommunicationEventTrigger()
     {
-      string output = PlayAdsExample(null, "lights on");
+      string output = AdAndSpeech.Value;
       Assert.Contains("Command ended: lightsOn in scene Main", output);
       Assert.Contains("Speech synthesis (stand-in voice): The lights are on", output);
       Assert.Contains("[draw] Label (x:0.00, y:300.00, width:600.00, height:50.00) \"Lights on\"", output);

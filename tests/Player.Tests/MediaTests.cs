@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -11,20 +12,11 @@ namespace Player.Tests
   [Collection("Engine")] // tests here that run the engine in this process do not run beside each other
   public class MediaTests
   {
-    private const string Example = "--streaming-assets Assets/StreamingAssets/Examples/Media";
+    private const string Folder = "StreamingAssets/Examples/Media";
+    private const string Example = "--draw-log --streaming-assets Assets/" + Folder;
 
-    private static string RunExample(string seconds, string configEntry = null, string source = null)
-    {
-      string work = PlayerProcess.PrepareWorkingDirectory(assets =>
-      {
-        string folder = Path.Combine(assets, "StreamingAssets", "Examples", "Media");
-        if (configEntry != null)
-          File.WriteAllText(Path.Combine(folder, "config.xml"), File.ReadAllText(Path.Combine(folder, "config.xml")).Replace("</configuration>", configEntry + "</configuration>"));
-        if (source != null)
-          File.WriteAllText(Path.Combine(folder, "Main", "Main.xml"), File.ReadAllText(Path.Combine(folder, "Main", "Main.xml")).Replace(">clip.y4m<", ">" + source + "<"));
-      });
-      return PlayerProcess.Run(work, "player --draw-log --seconds " + seconds + " " + Example);
-    }
+    /// <summary>The unedited example played for 7 s, shared by the tests that need no change.</summary>
+    private static readonly Lazy<string> Unedited = new Lazy<string>(() => PlayerProcess.Play("--seconds 7 " + Example));
 
     /// <summary>The movie's duration, pause until "resumed" and its end as seen in the log.</summary>
     private static void AssertMoviePlayedWithPause(string output)
@@ -40,7 +32,7 @@ namespace Player.Tests
     [Fact]
     public void DefaultMovie_DurationPauseResumeAndEndTrigger()
     {
-      string output = RunExample("7");
+      string output = Unedited.Value;
       AssertMoviePlayedWithPause(output);
       Assert.DoesNotContain("[Exception]", output);
     }
@@ -48,7 +40,8 @@ namespace Player.Tests
     [Fact]
     public void VideoTexturePath_PlaysTheClipOnceByConfig()
     {
-      string output = RunExample("7", "<config name=\"EnforcedGridCellVLCTexture\">false</config>");
+      string output = PlayerProcess.Play("--seconds 7 " + Example, assets => PlayerProcess.Edit(Path.Combine(assets, Folder, "config.xml"), s => s
+        .Replace("</configuration>", "<config name=\"EnforcedGridCellVLCTexture\">false</config></configuration>")));
       AssertMoviePlayedWithPause(output);
       Assert.Single(output.Split('\n').Where(l => l.Contains("\"movie ended\"") && l.Contains("[draw]")).Distinct());
     }
@@ -56,7 +49,7 @@ namespace Player.Tests
     [Fact]
     public void SoundEndsImageTakesItsSizeAndFeedLoads()
     {
-      string output = RunExample("2");
+      string output = Unedited.Value; // its first 2 s
       int sound = PlayerProcess.LineOf(output, "Command ended: playSound in scene Main");
       Assert.True(sound >= 0 && sound < PlayerProcess.LineOf(output, "Command ended: pause in scene Main"), output);
       Assert.Contains("width:48.00, height:32.00) pic", output);
@@ -66,7 +59,7 @@ namespace Player.Tests
     [Fact]
     public void MissingMovie_MediaNotFoundStopsTheSceneAndFallbackPlays()
     {
-      string output = RunExample("3", null, "missing.y4m");
+      string output = PlayerProcess.Play("--seconds 3 " + Example, assets => PlayerProcess.Edit(Path.Combine(assets, Folder, "Main", "Main.xml"), s => s.Replace(">clip.y4m<", ">missing.y4m<")));
       int notFound = PlayerProcess.LineOf(output, "Main: Could not find video file:");
       Assert.True(notFound >= 0 && notFound < PlayerProcess.LineOf(output, "Scene entered: Fallback"), output);
     }

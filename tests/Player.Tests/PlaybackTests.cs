@@ -12,8 +12,7 @@ namespace Player.Tests
     [Fact]
     public void Example_PlaysRootSceneSubScenesAndKeyframeCommand()
     {
-      string work = PlayerProcess.PrepareWorkingDirectory();
-      string output = PlayerProcess.Run(work, "player --seconds 7 --draw-log");
+      string output = PlayerProcess.Play("--seconds 7 --draw-log");
 
       int mainEntered = PlayerProcess.LineOf(output, "Scene entered: Main");
       int introEntered = PlayerProcess.LineOf(output, "Scene entered: Intro");
@@ -31,12 +30,8 @@ namespace Player.Tests
     [Fact]
     public void MissingRootScene_ReportsErrorAndPlaysFallbackProgram()
     {
-      string work = PlayerProcess.PrepareWorkingDirectory(assets =>
-      {
-        string config = Path.Combine(assets, "StreamingAssets", "config.xml");
-        File.WriteAllText(config, File.ReadAllText(config).Replace(">Main<", ">Missing<"));
-      });
-      string output = PlayerProcess.Run(work, "player --seconds 6");
+      string output = PlayerProcess.Play("--seconds 6", assets =>
+        PlayerProcess.Edit(Path.Combine(assets, "StreamingAssets", "config.xml"), s => s.Replace(">Main<", ">Missing<")));
 
       int failed = PlayerProcess.LineOf(output, "Loading program failed! Starting fallback program!");
       int fallback = PlayerProcess.LineOf(output, "Scene entered: Fallback");

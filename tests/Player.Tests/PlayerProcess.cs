@@ -2,7 +2,12 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Runtime.CompilerServices;
+using System.Text;
+using System.Threading;
+using Xunit;
 
 namespace Player.Tests
 {
@@ -34,25 +39,99 @@ namespace Player.Tests
       return work;
     }
 
-    /// <summary>Runs Start.exe with the arguments in the folder, then deletes the folder.</summary>
-    public static string Run(string workingDirectory, string arguments)
+    /// <summary>Prepares a folder (edit changes files in its Assets first) and plays "Start player" with the arguments there.</summary>
+    public static string Play(string arguments, Action<string> edit = null)
     {
-      string start = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Start.exe");
-      ProcessStartInfo info = new ProcessStartInfo("mono", "\"" + start + "\" " + arguments)
+      return Run(PrepareWorkingDirectory(edit), "player " + arguments);
+    }
+
+    /// <summary>
+    /// Runs Start.exe with the arguments in the folder, with input (a line) on its standard input and one
+    /// environment variable if given; inspect sees the folder after the program ended, before it is deleted.
+    /// </summary>
+    public static string Run(string workingDirectory, string arguments, string input = null,
+      (string name, string value)? environment = null, Action<string> inspect = null)
+    {
+      ProcessStartInfo info = Mono("Start.exe", arguments, workingDirectory, environment);
+      info.RedirectStandardInput = input != null;
+      using (Process process = Process.Start(info))
+      {
+        var error = process.StandardError.ReadToEndAsync();
+        if (input != null)
+        {
+          process.StandardInput.WriteLine(input);
+          process.StandardInput.Close();
+        }
+        string output = process.StandardOutput.ReadToEnd();
+        process.WaitForExit();
+        inspect?.Invoke(workingDirectory);
+        Directory.Delete(workingDirectory, true);
+        return output + error.Result;
+      }
+    }
+
+    /// <summary>
+    /// Starts a program of the test's output folder in the background; its output and errors go to output, read
+    /// as lines arrive (another test's child may inherit the pipes, so they need not close when it ends). With
+    /// ready, waits up to 10 s for a line containing it (a server's "listening").
+    /// </summary>
+    public static Process Background(string exe, string arguments, string workingDirectory, StringBuilder output,
+      string ready = null, (string name, string value)? environment = null)
+    {
+      Process process = Process.Start(Mono(exe, arguments, workingDirectory, environment));
+      process.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+      process.ErrorDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+      process.BeginOutputReadLine();
+      process.BeginErrorReadLine();
+      for (int i = 0; ready != null && i < 100 && !Text(output).Contains(ready); i++)
+        Thread.Sleep(100);
+      return process;
+    }
+
+    /// <summary>What a Background process has printed so far.</summary>
+    public static string Text(StringBuilder output)
+    {
+      lock (output) return output.ToString();
+    }
+
+    private static ProcessStartInfo Mono(string exe, string arguments, string workingDirectory, (string name, string value)? environment)
+    {
+      var info = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, exe) + "\" " + arguments)
       {
         WorkingDirectory = workingDirectory,
         UseShellExecute = false,
         RedirectStandardOutput = true,
         RedirectStandardError = true,
       };
-      using (Process process = Process.Start(info))
+      if (environment != null)
+        info.EnvironmentVariables[environment.Value.name] = environment.Value.value;
+      return info;
+    }
+
+    /// <summary>A loopback port free at the moment.</summary>
+    public static int FreePort()
+    {
+      var probe = new TcpListener(IPAddress.Loopback, 0);
+      probe.Start();
+      int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+      probe.Stop();
+      return port;
+    }
+
+    /// <summary>Rewrites a file with change applied to its text.</summary>
+    public static void Edit(string path, Func<string, string> change)
+    {
+      File.WriteAllText(path, change(File.ReadAllText(path)));
+    }
+
+    /// <summary>Replaces from by to in a file, asserting first that the file holds from.</summary>
+    public static void Edit(string path, string from, string to)
+    {
+      Edit(path, text =>
       {
-        var error = process.StandardError.ReadToEndAsync();
-        string output = process.StandardOutput.ReadToEnd();
-        process.WaitForExit();
-        Directory.Delete(workingDirectory, true);
-        return output + error.Result;
-      }
+        Assert.Contains(from, text);
+        return text.Replace(from, to);
+      });
     }
 
     /// <summary>Index of the first line containing text, -1 when none does.</summary>

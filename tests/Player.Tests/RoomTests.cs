@@ -1,9 +1,5 @@
-using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using Xunit;
@@ -22,48 +18,23 @@ namespace Player.Tests
 
       public Run()
       {
-        string bin = AppDomain.CurrentDomain.BaseDirectory;
         string dir = "Assets/StreamingAssets/Examples/Room";
         var servers = new[] { "Crestron", "Codec", "Switcher" }.Select(name =>
         {
-          var probe = new TcpListener(IPAddress.Loopback, 0);
-          probe.Start();
-          int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-          probe.Stop();
-          // Read as lines arrive: another test's child may inherit the pipe, so it need not close when the server ends.
+          int port = PlayerProcess.FreePort();
           var log = new StringBuilder();
-          var p = new Process { StartInfo = new ProcessStartInfo("mono", "\"" + Path.Combine(bin, name + ".exe") + "\" " + port) { UseShellExecute = false, RedirectStandardOutput = true } };
-          p.OutputDataReceived += (sender, e) => { lock (log) log.AppendLine(e.Data); };
-          p.Start();
-          p.BeginOutputReadLine();
-          for (int i = 0; i < 100 && !Text(log).Contains("listening"); i++) Thread.Sleep(100);
-          return (process: p, port: port, log: log);
+          return (process: PlayerProcess.Background(name + ".exe", port.ToString(), null, log, "listening"), port: port, log: log);
         }).ToArray();
-        string work = PlayerProcess.PrepareWorkingDirectory(assets =>
-        {
-          string config = Path.Combine(assets, "StreamingAssets/Examples/Room/config.xml");
-          File.WriteAllText(config, File.ReadAllText(config).Replace("18471", servers[0].port.ToString())
-            .Replace("18472", servers[1].port.ToString()).Replace("18473", servers[2].port.ToString()));
-        });
-        var info = new ProcessStartInfo("mono", "\"" + Path.Combine(bin, "Start.exe") + "\" player --seconds 10 --draw-log --streaming-assets " + dir + " --input " + dir + "/page.txt")
-        { WorkingDirectory = work, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
-        using (Process player = Process.Start(info))
-        {
-          var error = player.StandardError.ReadToEndAsync();
-          Output = player.StandardOutput.ReadToEnd() + error.Result;
-          player.WaitForExit();
-        }
-        Contacts = File.ReadAllText(Path.Combine(work, "Assets/StreamingAssets/ContactData.xml"));
-        Directory.Delete(work, true);
+        string work = PlayerProcess.PrepareWorkingDirectory(assets => PlayerProcess.Edit(Path.Combine(assets, "StreamingAssets/Examples/Room/config.xml"), s => s
+          .Replace("18471", servers[0].port.ToString()).Replace("18472", servers[1].port.ToString()).Replace("18473", servers[2].port.ToString())));
+        string contacts = null;
+        Output = PlayerProcess.Run(work, "player --seconds 10 --draw-log --streaming-assets " + dir + " --input " + dir + "/page.txt",
+          inspect: w => contacts = File.ReadAllText(Path.Combine(w, "Assets/StreamingAssets/ContactData.xml")));
+        Contacts = contacts;
         Thread.Sleep(300);
-        string[] logs = servers.Select(s => { s.process.Kill(); return Text(s.log); }).ToArray();
+        string[] logs = servers.Select(s => { s.process.Kill(); return PlayerProcess.Text(s.log); }).ToArray();
         (Crestron, Codec, Switcher) = (logs[0], logs[1], logs[2]);
       }
-    }
-
-    private static string Text(StringBuilder log)
-    {
-      lock (log) return log.ToString();
     }
 
     private readonly Run _run;

@@ -20,7 +20,7 @@ namespace Player.Tests
       public ExampleRun()
       {
         Stopwatch watch = Stopwatch.StartNew();
-        Output = ScriptingTests.Play("--seconds 30");
+        Output = PlayerProcess.Play(ScriptingTests.Arguments + " --seconds 30");
         Seconds = watch.Elapsed.TotalSeconds;
       }
     }
@@ -65,11 +65,7 @@ namespace Player.Tests
       string[] entered = _run.Output.Split('\n').Where(l => l.Contains("Scene entered: ")).Select(l => l.Trim()).ToArray();
       Assert.Equal(new[] { "Main", "A", "B", "A", "Start", "Last" }.Select(n => "[Log] Scene entered: " + n), entered);
       Assert.True(_run.Seconds < 20, _run.Output);
-    }
-
-    [Fact]
-    public void ValidityCondition_KeepsSceneOutsideItsDatesFromPlaying()
-    {
+      // the validity condition keeps the scene outside its dates from playing
       Assert.True(Line("Scene left: A") >= 0, _run.Output);
       Assert.Equal(-1, Line("Scene entered: Expired"));
     }
@@ -82,24 +78,17 @@ namespace Player.Tests
   {
     private const string Example = "StreamingAssets/Examples/Scripting";
 
-    public static string Play(string arguments, System.Action<string> edit = null)
-    {
-      string work = PlayerProcess.PrepareWorkingDirectory(edit);
-      return PlayerProcess.Run(work, "player --draw-log --streaming-assets Assets/" + Example + " " + arguments);
-    }
+    internal const string Arguments = "--draw-log --streaming-assets Assets/" + Example;
 
     private static void EditMain(string assets, string from, string to)
     {
-      string path = Path.Combine(assets, Example, "Main", "Main.xml");
-      string text = File.ReadAllText(path);
-      Assert.Contains(from, text);
-      File.WriteAllText(path, text.Replace(from, to));
+      PlayerProcess.Edit(Path.Combine(assets, Example, "Main", "Main.xml"), from, to);
     }
 
     [Fact]
     public void CommandStartCommandEndAndVariableChangeTriggers_RunTheirCommands()
     {
-      string output = Play("--seconds 5", assets =>
+      string output = PlayerProcess.Play(Arguments + " --seconds 5", assets =>
       {
         EditMain(assets, "</Commands>", "<Command type=\"SetConfigParameter\" name=\"started\"><param name=\"m\">1</param></Command>"
           + "<Command type=\"SetConfigParameter\" name=\"changed\"><param name=\"m\">2</param></Command>"
@@ -118,7 +107,7 @@ namespace Player.Tests
     [Fact]
     public void SavedLanguage_IsRestoredAtStart()
     {
-      string output = Play("--seconds 2", assets =>
+      string output = PlayerProcess.Play(Arguments + " --seconds 2", assets =>
       {
         Directory.CreateDirectory(Path.Combine(assets, "..", "persistent"));
         File.WriteAllText(Path.Combine(assets, "..", "persistent", "playerprefs.txt"), "s\tLanguage\tDeutsch\n");
@@ -131,7 +120,7 @@ namespace Player.Tests
     [Fact]
     public void UnknownCommandType_IsLoggedAndFallbackPlays()
     {
-      string output = Play("--seconds 4", assets => EditMain(assets, "type=\"IncreaseVariable\"", "type=\"NoSuchCommand\""));
+      string output = PlayerProcess.Play(Arguments + " --seconds 4", assets => EditMain(assets, "type=\"IncreaseVariable\"", "type=\"NoSuchCommand\""));
 
       int error = PlayerProcess.LineOf(output, "AsyncTask - ERROR: ");
       Assert.True(error >= 0 && output.Contains("Couldn't add command inc in line"), output);
@@ -141,7 +130,7 @@ namespace Player.Tests
     [Fact]
     public void UnknownLogicalOperator_MakesConditionLineFalse()
     {
-      string output = Play("--seconds 4", assets => EditMain(assets, "<LogicalOperator>AND</LogicalOperator>", "<LogicalOperator>XOR</LogicalOperator>"));
+      string output = PlayerProcess.Play(Arguments + " --seconds 4", assets => EditMain(assets, "<LogicalOperator>AND</LogicalOperator>", "<LogicalOperator>XOR</LogicalOperator>"));
 
       Assert.True(PlayerProcess.LineOf(output, "Command ended: count in scene Main") >= 0, output);
       Assert.Equal(-1, PlayerProcess.LineOf(output, "Command ended: inc in scene Main"));

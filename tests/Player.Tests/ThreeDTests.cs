@@ -14,12 +14,7 @@ namespace Player.Tests
   {
     private const string Example = "Assets/StreamingAssets/Examples/ThreeD";
 
-    private static string Play(string folder, double seconds, Action<string> edit = null)
-    {
-      return PlayerProcess.Run(PlayerProcess.PrepareWorkingDirectory(edit), "player --seconds " + seconds + " --streaming-assets " + folder);
-    }
-
-    private static readonly Lazy<string> SideBySide = new Lazy<string>(() => Play(Example, 6));
+    private static readonly Lazy<string> SideBySide = new Lazy<string>(() => PlayerProcess.Play("--seconds 6 --streaming-assets " + Example));
 
     [Fact]
     public void Modules_LightCameraRigGroupAndSkyboxComeFromXml()
@@ -57,7 +52,7 @@ namespace Player.Tests
       Assert.Contains("camera Camera Left in Layer 1: position (-0.5, 3.3, -25.0) fov 30 depth 1 rect (x:0.00, y:0.00, width:0.50, height:1.00) target 1920x1080", stereo);
       Assert.Contains("camera Camera Right in Layer 1: position (0.5, 3.3, -25.0)", stereo);
 
-      string wall = Play(Example + "/MultiScreen", 2);
+      string wall = PlayerProcess.Play("--seconds 2 --streaming-assets " + Example + "/MultiScreen");
       Assert.Contains("+MultiScreenBorder", wall);
       Assert.Contains("camera Camera in Layer 1: position (0.0, 3.3, -25.0) fov 30 depth 1 rect (x:0.00, y:0.00, width:0.50, height:1.00) target 1920x1080", wall);
       Assert.Equal(-1, PlayerProcess.LineOf(wall, "Camera Left"));
@@ -66,11 +61,8 @@ namespace Player.Tests
     [Fact]
     public void Compositor_TridelityGivesFiveViewsAtTwiceTheStrengthOutside()
     {
-      string output = Play(Example, 2, assets =>
-      {
-        string config = Path.Combine(assets, "StreamingAssets", "Examples", "ThreeD", "config.xml");
-        File.WriteAllText(config, File.ReadAllText(config).Replace(">SideBySide<", ">Tridelity<"));
-      });
+      string output = PlayerProcess.Play("--seconds 2 --streaming-assets " + Example, assets =>
+        PlayerProcess.Edit(Path.Combine(assets, "StreamingAssets", "Examples", "ThreeD", "config.xml"), s => s.Replace(">SideBySide<", ">Tridelity<")));
       Assert.Contains("+Tridelity", output);
       Assert.Contains("camera Camera Left Outer in Layer 1: position (-1.0, 3.3, -25.0)", output);
       Assert.Contains("camera Camera Middle in Layer 1: position (0.0, 3.3, -25.0)", output);
@@ -80,13 +72,10 @@ namespace Player.Tests
     [Fact]
     public void Scale_PerAxisFactorsMultiplyTheModulesStartScale()
     {
-      string output = Play(Example, 4, assets =>
-      {
-        string scene = Path.Combine(assets, "StreamingAssets", "Examples", "ThreeD", "Main", "Main.xml");
-        File.WriteAllText(scene, File.ReadAllText(scene)
+      string output = PlayerProcess.Play("--seconds 4 --streaming-assets " + Example, assets =>
+        PlayerProcess.Edit(Path.Combine(assets, "StreamingAssets", "Examples", "ThreeD", "Main", "Main.xml"), s => s
           .Replace("<position><x>0</x><y>0</y><z>0</z></position>", "<scale><x>2</x><y>2</y><z>2</z></scale>")
-          .Replace("<end>2</end>", "<end><x>3</x></end>"));
-      });
+          .Replace("<end>2</end>", "<end><x>3</x></end>")));
       int scaled = PlayerProcess.LineOf(output, "Command ended: scale");
       Assert.True(scaled >= 0, output);
       Assert.Contains("scale (6.0, 2.0, 2.0)", output.Split('\n')[scaled + 1]);

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Text;
 using System.Xml.Linq;
 using Xunit;
 
@@ -23,37 +24,34 @@ namespace Player.Tests
         string work = PlayerProcess.PrepareWorkingDirectory();
         Home = Path.Combine(work, "home");
         Directory.CreateDirectory(Home);
-        Start("cert-sync", "--user \"" + Path.Combine(bin, "test-cert.pem") + "\"").WaitForExit();
+        var home = ("HOME", Home);
+        Process.Start(new ProcessStartInfo("cert-sync", "--user \"" + Path.Combine(bin, "test-cert.pem") + "\"")
+        {
+          WorkingDirectory = Home,
+          UseShellExecute = false,
+          RedirectStandardOutput = true,
+          RedirectStandardError = true,
+          EnvironmentVariables = { ["HOME"] = Home },
+        }).WaitForExit();
         XElement data = XElement.Load(Path.Combine(bin, "tvbackend.xml"));
         data.SetAttributeValue("managementPort", 17436);
         data.SetAttributeValue("downloadPort", 17437);
         data.Save(Path.Combine(work, "tvbackend.xml"));
 
-        Process server = Start("mono", "\"" + Path.Combine(bin, "TvBackend.exe") + "\" \"" + Path.Combine(work, "tvbackend.xml") + "\" \"" + Path.Combine(work, "persistent", "PririVia.db") + "\"");
-        string first = server.StandardOutput.ReadLine();
-        Process player = Start("mono", "\"" + Path.Combine(bin, "Start.exe") + "\" player --seconds 24 --draw-log --streaming-assets Assets/StreamingAssets/Examples/Tv", work);
-        var error = player.StandardError.ReadToEndAsync();
-        Player = player.StandardOutput.ReadToEnd() + error.Result;
-        player.WaitForExit();
-        if (!server.HasExited)
-          server.Kill();
-        Server = first + "\n" + server.StandardOutput.ReadToEnd() + server.StandardError.ReadToEnd();
-        string file = Path.Combine(Home, "zenlaraData", "rec-102.ts");
-        Downloaded = File.Exists(file) ? new FileInfo(file).Length : -1;
-        Directory.Delete(work, true);
-      }
-
-      Process Start(string file, string arguments, string directory = null)
-      {
-        ProcessStartInfo info = new ProcessStartInfo(file, arguments)
+        var server = new StringBuilder();
+        Process backend = PlayerProcess.Background("TvBackend.exe", "\"" + Path.Combine(work, "tvbackend.xml") + "\" \"" + Path.Combine(work, "persistent", "PririVia.db") + "\"",
+          Home, server, "listening", home);
+        long downloaded = -1;
+        Player = PlayerProcess.Run(work, "player --seconds 24 --draw-log --streaming-assets Assets/StreamingAssets/Examples/Tv", environment: home, inspect: w =>
         {
-          WorkingDirectory = directory ?? Home,
-          UseShellExecute = false,
-          RedirectStandardOutput = true,
-          RedirectStandardError = true,
-        };
-        info.EnvironmentVariables["HOME"] = Home;
-        return Process.Start(info);
+          string file = Path.Combine(Home, "zenlaraData", "rec-102.ts");
+          downloaded = File.Exists(file) ? new FileInfo(file).Length : -1;
+        });
+        Downloaded = downloaded;
+        if (!backend.HasExited)
+          backend.Kill();
+        backend.WaitForExit(1000);
+        Server = PlayerProcess.Text(server);
       }
     }
 

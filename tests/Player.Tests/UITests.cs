@@ -11,24 +11,12 @@ namespace Player.Tests
   {
     private const string Example = "StreamingAssets/Examples/UI";
 
-    private static string Play(string arguments, System.Action<string> edit = null)
-    {
-      string work = PlayerProcess.PrepareWorkingDirectory(edit);
-      return PlayerProcess.Run(work, "player --draw-log --streaming-assets Assets/" + Example + " " + arguments);
-    }
-
-    private static void Edit(string assets, string file, string from, string to)
-    {
-      string path = Path.Combine(assets, Example, file);
-      string text = File.ReadAllText(path);
-      Assert.Contains(from, text);
-      File.WriteAllText(path, text.Replace(from, to));
-    }
+    private const string Arguments = "--draw-log --streaming-assets Assets/" + Example;
 
     [Fact]
     public void Example_ClickTabReturnSliderListTableSetTextFadeAndMove()
     {
-      string output = Play("--seconds 8 --input Assets/" + Example + "/input.txt");
+      string output = PlayerProcess.Play(Arguments + " --seconds 8 --input Assets/" + Example + "/input.txt");
 
       // the click on OK runs its uiClick command, which sets the status text
       int ok = PlayerProcess.LineOf(output, "Command ended: okClicked in scene Main");
@@ -54,10 +42,10 @@ namespace Player.Tests
     [InlineData("RotatingImageWithTextScreen", "width:300.00, height:50.00) \"0")]
     public void LoadingScreenType_IsShownWhileTheSceneLoads(string type, string drawn)
     {
-      string output = Play("--seconds 3", assets =>
+      string output = PlayerProcess.Play(Arguments + " --seconds 3", assets =>
       {
-        Edit(assets, "config.xml", ">RotatingImageWithTextScreen<", ">" + type + "<");
-        Edit(assets, "config.xml", "name=\"LoadingScreenImage\"><", "name=\"LoadingScreenImage\">" + Example + "/Main/box.png<");
+        PlayerProcess.Edit(Path.Combine(assets, Example, "config.xml"), ">RotatingImageWithTextScreen<", ">" + type + "<");
+        PlayerProcess.Edit(Path.Combine(assets, Example, "config.xml"), "name=\"LoadingScreenImage\"><", "name=\"LoadingScreenImage\">" + Example + "/Main/box.png<");
       });
       int shown = PlayerProcess.LineOf(output, drawn);
       Assert.True(shown >= 0 && shown < PlayerProcess.LineOf(output, "Scene entered: Main"), output);
@@ -70,8 +58,8 @@ namespace Player.Tests
     [InlineData("PreviewPlayerController", "style:RENVINEX_button_ previewplayer_play_01")]
     public void Controller_NamedByConfig_Starts(string controller, string drawn)
     {
-      string output = Play("--seconds 2", assets =>
-        Edit(assets, "config.xml", "</configuration>", "<config name=\"Controller\">" + controller + "</config></configuration>"));
+      string output = PlayerProcess.Play(Arguments + " --seconds 2", assets =>
+        PlayerProcess.Edit(Path.Combine(assets, Example, "config.xml"), "</configuration>", "<config name=\"Controller\">" + controller + "</config></configuration>"));
       Assert.Contains(drawn, output);
       Assert.DoesNotContain("Scene entered: Main", output);
     }
@@ -81,7 +69,7 @@ namespace Player.Tests
     [InlineData("<Style name=\"big\" base=\"nosuchstyle\">", "Main: Base style 'nosuchstyle' of style 'big' not found.")]
     public void StyleWithoutNameOrUnknownBase_FailsTheSceneLoad(string style, string error)
     {
-      string output = Play("--seconds 3", assets => Edit(assets, "Main/Main.xml", "<Style name=\"big\">", style));
+      string output = PlayerProcess.Play(Arguments + " --seconds 3", assets => PlayerProcess.Edit(Path.Combine(assets, Example, "Main/Main.xml"), "<Style name=\"big\">", style));
       int reported = PlayerProcess.LineOf(output, error);
       Assert.True(reported >= 0 && reported < PlayerProcess.LineOf(output, "Scene entered: Fallback"), output);
     }
@@ -89,7 +77,7 @@ namespace Player.Tests
     [Fact]
     public void TabWithoutNeighbour_KeepsTheFocus()
     {
-      string output = Play("--seconds 5 --input input.txt", assets =>
+      string output = PlayerProcess.Play(Arguments + " --seconds 5 --input input.txt", assets =>
         File.WriteAllText(Path.Combine(assets, "..", "input.txt"), "3.0 key Tab\n3.3 key Tab\n3.6 key Return\n"));
       Assert.Contains("Command ended: otherClicked in scene Main", output);
       Assert.DoesNotContain("okClicked", output);

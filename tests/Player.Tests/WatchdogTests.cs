@@ -21,44 +21,21 @@ namespace Player.Tests
       return PlayerProcess.PrepareWorkingDirectory(assets =>
       {
         string example = Path.Combine(assets, "StreamingAssets", "Examples", "Watchdog");
-        Edit(Path.Combine(example, "watchdog_config.xml"), s => s
+        PlayerProcess.Edit(Path.Combine(example, "watchdog_config.xml"), s => s
           .Replace("Start/bin/Debug/net48/Start.exe", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Start.exe"))
           .Replace("Examples/Watchdog<", "Examples/Watchdog --seconds " + playerSeconds + " --draw-log<")
           .Replace("25000", (basePort).ToString()).Replace("27015", (basePort + 1).ToString()));
-        Edit(Path.Combine(example, "config.xml"), s => s.Replace("25000", basePort.ToString()));
-        Edit(Path.Combine(example, "remote", "config.xml"), s => s.Replace("27015", (basePort + 1).ToString()));
+        PlayerProcess.Edit(Path.Combine(example, "config.xml"), s => s.Replace("25000", basePort.ToString()));
+        PlayerProcess.Edit(Path.Combine(example, "remote", "config.xml"), s => s.Replace("27015", (basePort + 1).ToString()));
         if (edit != null)
           edit(example);
       });
     }
 
-    private static void Edit(string file, Func<string, string> change)
-    {
-      File.WriteAllText(file, change(File.ReadAllText(file)));
-    }
-
-    /// <summary>Starts a program of the test's output folder in the background; its output goes to output.</summary>
-    private static Process Background(string exe, string arguments, string workingDirectory, StringBuilder output)
-    {
-      var info = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, exe) + "\" " + arguments)
-      {
-        WorkingDirectory = workingDirectory,
-        UseShellExecute = false,
-        RedirectStandardOutput = true,
-        RedirectStandardError = true,
-      };
-      Process process = Process.Start(info);
-      process.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
-      process.ErrorDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
-      process.BeginOutputReadLine();
-      process.BeginErrorReadLine();
-      return process;
-    }
-
     private static string RunWatchdogWithLifeRay(string work, int port, string zipFolder, int seconds)
     {
       var server = new StringBuilder();
-      Process liferay = Background("LifeRay.exe", port + " \"" + zipFolder + "\"", work, server);
+      Process liferay = PlayerProcess.Background("LifeRay.exe", port + " \"" + zipFolder + "\"", work, server);
       try
       {
         return PlayerProcess.Run(work, "watchdog --seconds " + seconds + " --streaming-assets " + Example) + server;
@@ -71,7 +48,7 @@ namespace Player.Tests
 
     private static Action<string> UseLifeRay(int port)
     {
-      return example => Edit(Path.Combine(example, "watchdog_config.xml"), s => s
+      return example => PlayerProcess.Edit(Path.Combine(example, "watchdog_config.xml"), s => s
         .Replace("\"LifeRayWebService\"><", "\"LifeRayWebService\">http://127.0.0.1:" + port + "<")
         .Replace("\"LifeRayCheckInterval\">300", "\"LifeRayCheckInterval\">2"));
     }
@@ -80,7 +57,7 @@ namespace Player.Tests
     public void Watchdog_StartsPlayer_SwitchesByTimetable_AndRestartsPlayerThatEnded()
     {
       DateTime p2 = DateTime.Now.AddSeconds(6);
-      string work = Prepare(25211, 9, example => Edit(Path.Combine(example, "outbox", "timetable.xml"), s => s
+      string work = Prepare(25211, 9, example => PlayerProcess.Edit(Path.Combine(example, "outbox", "timetable.xml"), s => s
         .Replace("<StartDate>2099;1;1</StartDate>", "<StartDate>" + string.Join(";", p2.Year, p2.Month, p2.Day) + "</StartDate>")
         .Replace("<StartTime>0;0;0</StartTime>\n    </Programm>\n  </Programms>", "<StartTime>" + string.Join(";", p2.Hour, p2.Minute, p2.Second) + "</StartTime>\n    </Programm>\n  </Programms>")));
       string output = PlayerProcess.Run(work, "watchdog --seconds 13 --streaming-assets " + Example);
@@ -131,12 +108,12 @@ namespace Player.Tests
     [Fact]
     public void RemotePlayer_ControlsWatchdogsPlayer_HostFromCmdbService()
     {
-      string work = Prepare(25241, 17, example => Edit(Path.Combine(example, "remote", "config.xml"), s => s
+      string work = Prepare(25241, 17, example => PlayerProcess.Edit(Path.Combine(example, "remote", "config.xml"), s => s
         .Replace("\"CMDBWebService\"><", "\"CMDBWebService\">http://127.0.0.1:25243<")));
       var watchdogOutput = new StringBuilder();
       var cmdbOutput = new StringBuilder();
-      Process cmdb = Background("CMDB.exe", "25243 \"" + Path.Combine(work, Example, "remote", "cmdb.xml") + "\"", work, cmdbOutput);
-      Process watchdog = Background("Start.exe", "watchdog --seconds 19 --streaming-assets " + Example, work, watchdogOutput);
+      Process cmdb = PlayerProcess.Background("CMDB.exe", "25243 \"" + Path.Combine(work, Example, "remote", "cmdb.xml") + "\"", work, cmdbOutput);
+      Process watchdog = PlayerProcess.Background("Start.exe", "watchdog --seconds 19 --streaming-assets " + Example, work, watchdogOutput);
       string remote;
       try
       {
@@ -175,7 +152,7 @@ namespace Player.Tests
     [Fact]
     public void WaitForShutdownWithoutPlayerID_FailsToLoadTheScene()
     {
-      string work = Prepare(25261, 3, example => Edit(Path.Combine(example, "remote", "Remote", "Remote.xml"), s => s
+      string work = Prepare(25261, 3, example => PlayerProcess.Edit(Path.Combine(example, "remote", "Remote", "Remote.xml"), s => s
         .Replace("\"waitForShutdown\">\n      <playerID>W1</playerID>", "\"waitForShutdown\">")));
       string output = PlayerProcess.Run(work, "player --seconds 3 --streaming-assets " + Example + "/remote");
 
