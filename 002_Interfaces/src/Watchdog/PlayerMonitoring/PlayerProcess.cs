@@ -183,7 +183,9 @@ namespace Watchdog.PlayerMonitoring
             {
                 return null;
             }
-            return FileHandler.ConvertPath(ConfigManager.Instance.GetString("playerPath"));
+            // A relative path is taken from the working folder (the process start needs it absolute).
+            string path = FileHandler.ConvertPath(ConfigManager.Instance.GetString("playerPath"));
+            return string.IsNullOrEmpty(path) ? path : Path.GetFullPath(path);
         }
     }
 }
