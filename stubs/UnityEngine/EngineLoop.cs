@@ -17,7 +17,7 @@ namespace UnityEngine
         /// <summary>Set by Application.Quit(); Run() returns when it is set.</summary>
         public static bool QuitRequested;
 
-        /// <summary>Runs one frame: time, work posted to the main thread, Start, FixedUpdate, Update, coroutines, Invoke timers, OnGUI, end of frame.</summary>
+        /// <summary>Runs one frame: time, work posted to the main thread, Start, FixedUpdate, Update, coroutines, Invoke timers, GUITextures, OnGUI, end of frame.</summary>
         public static void Frame()
         {
             s_mainThread = Thread.CurrentThread;
@@ -51,6 +51,8 @@ namespace UnityEngine
 
                 snap = s_components.OfType<Behaviour>().ToArray();
                 foreach (Event ev in inputEvents) RunOnGUI(snap, ev, true);
+                GUI.BeginOnGUI();
+                foreach (GUITexture t in snap.OfType<GUITexture>()) if (t.m_startCalled && Runnable(t)) t.Draw();
                 RunOnGUI(snap, null, false);
                 Event.current = null;
 
@@ -258,6 +260,7 @@ namespace UnityEngine
                 if (!b.m_startCalled || !Runnable(b)) continue;
                 if (FindMethods(b.GetType(), "OnGUI").Length == 0) continue;
                 Event.current = shared ? inputEvent : new Event { type = EventType.Repaint, mousePosition = Input.GuiMousePosition };
+                GUI.BeginOnGUI();
                 CallMessage(b, "OnGUI");
             }
         }

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (not the real engine): immediate-mode GUI that keeps style state, measures text
-// deterministically and draws nothing. With EngineHost.DrawLog, GUI.Label/DrawTexture/Button/Toggle/HorizontalSlider (and Graphics.DrawTexture) each print one line.
+// deterministically and draws nothing. With EngineHost.DrawLog, GUI.Label/DrawTexture/Button/RepeatButton/Toggle/HorizontalSlider, the GUILayout
+// Label/Button/Toggle (and Graphics.DrawTexture and GUITexture) each print one line.
 using System;
 using System.Collections.Generic;
 
@@ -221,11 +222,16 @@ namespace UnityEngine
         }
     }
 
-    public sealed class GUILayoutOption { }
+    /// <summary>A fixed width or height (values below 0 are unset); MinHeight gives a height of at least its value.</summary>
+    public sealed class GUILayoutOption
+    {
+        internal float width = -1f, height = -1f, minHeight = -1f;
+    }
 
     /// <summary>
     /// Static GUI. Buttons, toggles and horizontal sliders answer the simulated mouse (Input); other controls return "no input".
-    /// GUI.Window calls its window function once, synchronously, and returns the rect unchanged.
+    /// Scroll views move their content by position - scrollPosition; GUI.Window calls its window function once, synchronously,
+    /// with the content placed relative to the window's rect, and returns the rect unchanged.
     /// </summary>
     public static class GUI
     {
@@ -264,25 +270,33 @@ namespace UnityEngine
 
         private static string TexName(Texture t) => t == null ? "<none>" : (t.name ?? "");
 
-        /// <summary>One draw-log line; the rect is placed on the screen through GUI.matrix; " alpha:A" ends it when GUI.color is not opaque.</summary>
-        internal static void Log(string kind, Rect r, string what)
+        /// <summary>One draw-log line; the rect is placed on the screen through the open scroll views or window and GUI.matrix;
+        /// " alpha:A" ends it when the alpha (GUI.color's when not given) is not opaque.</summary>
+        internal static void Log(string kind, Rect r, string what, float? alpha = null)
         {
             if (!EngineHost.DrawLog) return;
-            Console.Out.WriteLine("[draw] " + kind + " " + OnScreen(r).ToString() + " " + what + (color.a < 1f ? " alpha:" + color.a.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) : ""));
+            float a = alpha ?? color.a;
+            Console.Out.WriteLine("[draw] " + kind + " " + OnScreen(r).ToString() + " " + what + (a < 1f ? " alpha:" + a.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) : ""));
         }
 
         internal static string TextureName(Texture t) => TexName(t);
 
-        internal static void LayoutLog(string kind, string text, GUIStyle style)
+        // ---- the origin of the content of the open scroll views and window, innermost on top ----
+        private static readonly Stack<Vector2> s_Origins = new Stack<Vector2>();
+        private static Vector2 Origin => s_Origins.Count > 0 ? s_Origins.Peek() : Vector2.zero;
+
+        /// <summary>The engine starts every OnGUI call with the identity matrix, no open scroll view and an empty layout.</summary>
+        internal static void BeginOnGUI()
         {
-            if (EngineHost.DrawLog)
-                Console.Out.WriteLine("[draw] " + kind + " (layout) " + Quote(text) + (string.IsNullOrEmpty(style?.name) ? "" : " style:" + style.name));
+            matrix = Matrix4x4.identity;
+            s_Origins.Clear();
+            GUILayout.Clear();
         }
 
-        /// <summary>The rect with its top-left corner placed on the screen through GUI.matrix.</summary>
+        /// <summary>The rect with its top-left corner placed on the screen through the content origin and GUI.matrix.</summary>
         private static Rect OnScreen(Rect r)
         {
-            Vector3 topLeft = matrix.MultiplyPoint3x4(new Vector3(r.x, r.y, 0f));
+            Vector3 topLeft = matrix.MultiplyPoint3x4(new Vector3(Origin.x + r.x, Origin.y + r.y, 0f));
             return new Rect(topLeft.x, topLeft.y, r.width, r.height);
         }
 
@@ -331,9 +345,12 @@ namespace UnityEngine
         // ---- Button / RepeatButton: clicked by a left-button release over it / while held over it ----
         public static bool Button(Rect position, string text) { Log("Button", position, Quote(text)); return Clicked(position); }
         public static bool Button(Rect position, string text, GUIStyle style) { Log("Button", position, Quote(text)); return Clicked(position); }
-        public static bool Button(Rect position, GUIContent content, GUIStyle style) { Log("Button", position, string.IsNullOrEmpty(content?.text) && style?.normal.background != null ? TexName(style.normal.background) : Quote(content?.text)); return Clicked(position); }
+        public static bool Button(Rect position, GUIContent content, GUIStyle style) { Log("Button", position, ButtonFace(content, style)); return Clicked(position); }
 
-        public static bool RepeatButton(Rect position, GUIContent content, GUIStyle style) => Held(position);
+        public static bool RepeatButton(Rect position, GUIContent content, GUIStyle style) { Log("RepeatButton", position, ButtonFace(content, style)); return Held(position); }
+
+        /// <summary>The text, or the style's background when the text is empty.</summary>
+        private static string ButtonFace(GUIContent content, GUIStyle style) => string.IsNullOrEmpty(content?.text) && style?.normal.background != null ? TexName(style.normal.background) : Quote(content?.text);
 
         // ---- Toggle: flipped by a click ----
         public static bool Toggle(Rect position, bool value, string text, GUIStyle style) => Toggled(position, value, Quote(text));
@@ -346,14 +363,32 @@ namespace UnityEngine
         public static string TextArea(Rect position, string text, int maxLength, GUIStyle style) => text;
         public static string PasswordField(Rect position, string password, char maskChar, int maxLength, GUIStyle style) => password;
 
-        // ---- Scroll views ----
-        public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect) => scrollPosition;
-        public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect, GUIStyle horizontalScrollbar, GUIStyle verticalScrollbar) => scrollPosition;
-        public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect, bool alwaysShowHorizontal, bool alwaysShowVertical, GUIStyle horizontalScrollbar, GUIStyle verticalScrollbar) => scrollPosition;
-        public static void EndScrollView() { }
+        // ---- Scroll views: the content is drawn and hit-tested at position - scrollPosition ----
+        public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect) => BeginScrollView(position, scrollPosition, viewRect, false, false, null, null);
+        public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect, GUIStyle horizontalScrollbar, GUIStyle verticalScrollbar) => BeginScrollView(position, scrollPosition, viewRect, false, false, horizontalScrollbar, verticalScrollbar);
+        public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect, bool alwaysShowHorizontal, bool alwaysShowVertical, GUIStyle horizontalScrollbar, GUIStyle verticalScrollbar)
+        {
+            s_Origins.Push(new Vector2(Origin.x + position.x - scrollPosition.x, Origin.y + position.y - scrollPosition.y));
+            return scrollPosition;
+        }
 
-        // ---- Windows: the function is called once; the rect comes back unchanged ----
-        public static Rect Window(int id, Rect clientRect, WindowFunction func, string text) { func?.Invoke(id); return clientRect; }
+        public static void EndScrollView()
+        {
+            if (s_Origins.Count > 0) s_Origins.Pop();
+        }
+
+        // ---- Windows: the function is called once, its content placed relative to the window's rect (a window is not inside
+        // the scroll views or layout open around it); the rect comes back unchanged ----
+        public static Rect Window(int id, Rect clientRect, WindowFunction func, string text)
+        {
+            Vector2[] origins = s_Origins.ToArray();
+            s_Origins.Clear();
+            s_Origins.Push(new Vector2(clientRect.x, clientRect.y));
+            GUILayout.InWindow(clientRect.width, () => func?.Invoke(id));
+            s_Origins.Clear();
+            for (int i = origins.Length - 1; i >= 0; i--) s_Origins.Push(origins[i]);
+            return clientRect;
+        }
         public static void FocusWindow(int windowID) { }
         public static void BringWindowToFront(int windowID) { }
 
@@ -362,46 +397,144 @@ namespace UnityEngine
         public static void FocusControl(string name) { }
     }
 
-    /// <summary>Automatic layout: nothing is laid out or drawn; controls return "no input". With the draw log, the
-    /// string Label/Button/Toggle calls print one line with "(layout)" in place of a rect.</summary>
+    /// <summary>
+    /// Automatic layout in its plainest form: controls are stacked in the area, window, vertical or horizontal group (the screen
+    /// when none is open), one line of their style high and the width of the group; in a horizontal group, or a vertical group
+    /// inside one, as wide as their text (at least as wide as high). GUILayout.Width/Height/MinHeight set those sizes. A group
+    /// takes the room of what it holds, a scroll view only that of its Height (its content is moved by the scroll position);
+    /// FlexibleSpace takes none. The controls are drawn, logged and clicked as the GUI controls at their rects.
+    /// </summary>
     public static class GUILayout
     {
-        public static GUILayoutOption Width(float width) => new GUILayoutOption();
-        public static GUILayoutOption Height(float height) => new GUILayoutOption();
-        public static GUILayoutOption MinHeight(float minHeight) => new GUILayoutOption();
+        /// <summary>A group's top-left corner, width (below 0: as wide as what it holds) and direction; next is where its next
+        /// control goes (x in a horizontal group, y in a vertical one), extent the size across (the highest control's height in a
+        /// horizontal group, the widest control's width in a vertical one).</summary>
+        private sealed class Group
+        {
+            public float x, y, width, next, extent;
+            public bool horizontal, scrollView;
+            public GUILayoutOption[] options;
+        }
 
-        public static Rect Window(int id, Rect screenRect, GUI.WindowFunction func, string text, params GUILayoutOption[] options) { func?.Invoke(id); return screenRect; }
+        private static readonly Stack<Group> s_Groups = new Stack<Group>();
 
-        public static void BeginArea(Rect screenRect) { }
-        public static void BeginArea(Rect screenRect, Texture image) { }
-        public static void EndArea() { }
+        internal static void Clear() => s_Groups.Clear();
 
-        public static void BeginHorizontal(params GUILayoutOption[] options) { }
-        public static void BeginHorizontal(GUIStyle style, params GUILayoutOption[] options) { }
-        public static void EndHorizontal() { }
-        public static void BeginVertical(params GUILayoutOption[] options) { }
-        public static void BeginVertical(GUIStyle style, params GUILayoutOption[] options) { }
-        public static void EndVertical() { }
+        /// <summary>Lays the window's content out in a group of its own, as wide as the window.</summary>
+        internal static void InWindow(float width, Action content)
+        {
+            Group[] outer = s_Groups.ToArray();
+            s_Groups.Clear();
+            s_Groups.Push(new Group { width = width });
+            content();
+            s_Groups.Clear();
+            for (int i = outer.Length - 1; i >= 0; i--) s_Groups.Push(outer[i]);
+        }
 
-        public static Vector2 BeginScrollView(Vector2 scrollPosition, params GUILayoutOption[] options) => scrollPosition;
-        public static Vector2 BeginScrollView(Vector2 scrollPosition, bool alwaysShowHorizontal, bool alwaysShowVertical, params GUILayoutOption[] options) => scrollPosition;
-        public static void EndScrollView() { }
+        private static Group Current
+        {
+            get
+            {
+                if (s_Groups.Count == 0) s_Groups.Push(new Group { width = Screen.width });
+                return s_Groups.Peek();
+            }
+        }
 
-        public static void Space(float pixels) { }
+        /// <summary>The last option's value that is set, or -1.</summary>
+        private static float Option(GUILayoutOption[] options, Func<GUILayoutOption, float> value)
+        {
+            float found = -1f;
+            foreach (GUILayoutOption o in options ?? new GUILayoutOption[0]) if (value(o) >= 0f) found = value(o);
+            return found;
+        }
+
+        /// <summary>The next control's rect in the current group.</summary>
+        private static Rect Next(string text, GUIStyle style, GUILayoutOption[] options)
+        {
+            Group g = Current;
+            float w = Option(options, o => o.width), h = Option(options, o => o.height);
+            if (h < 0f) h = Math.Max(style.lineHeight, Option(options, o => o.minHeight));
+            if (w < 0f) w = g.horizontal || g.width < 0f ? Math.Max(style.CalcSize(new GUIContent(text)).x, h) : g.width;
+            Rect r = g.horizontal ? new Rect(g.x + g.next, g.y, w, h) : new Rect(g.x, g.y + g.next, w, h);
+            g.next += g.horizontal ? w : h;
+            g.extent = Math.Max(g.extent, g.horizontal ? h : w);
+            return r;
+        }
+
+        /// <summary>Opens a group where the current group's next control would go; a scroll view's content is moved by -scroll.</summary>
+        private static void Begin(bool horizontal, GUILayoutOption[] options, bool scrollView = false, Vector2 scroll = default(Vector2))
+        {
+            Group parent = Current;
+            float w = Option(options, o => o.width);
+            if (w < 0f) w = parent.horizontal ? -1f : parent.width;
+            float x = parent.horizontal ? parent.x + parent.next : parent.x, y = parent.horizontal ? parent.y : parent.y + parent.next;
+            s_Groups.Push(new Group { x = x - scroll.x, y = y - scroll.y, width = w, horizontal = horizontal, scrollView = scrollView, options = options });
+        }
+
+        /// <summary>Closes a group; the group it was in moves on by its size.</summary>
+        private static void End()
+        {
+            if (s_Groups.Count < 2) return;
+            Group g = s_Groups.Pop();
+            float w = g.horizontal ? Option(g.options, o => o.width) : g.width, h = Option(g.options, o => o.height);
+            if (w < 0f) w = g.horizontal ? g.next : g.extent;
+            if (h < 0f) h = Math.Max(g.scrollView ? 0f : g.horizontal ? g.extent : g.next, Option(g.options, o => o.minHeight));
+            Group parent = s_Groups.Peek();
+            parent.next += parent.horizontal ? w : h;
+            if (parent.horizontal) parent.extent = Math.Max(parent.extent, h);
+        }
+
+        public static GUILayoutOption Width(float width) => new GUILayoutOption { width = width };
+        public static GUILayoutOption Height(float height) => new GUILayoutOption { height = height };
+        public static GUILayoutOption MinHeight(float minHeight) => new GUILayoutOption { minHeight = minHeight };
+
+        public static Rect Window(int id, Rect screenRect, GUI.WindowFunction func, string text, params GUILayoutOption[] options) => GUI.Window(id, screenRect, func, text);
+
+        public static void BeginArea(Rect screenRect) => s_Groups.Push(new Group { x = screenRect.x, y = screenRect.y, width = screenRect.width });
+        public static void BeginArea(Rect screenRect, Texture image) => BeginArea(screenRect);
+        public static void EndArea()
+        {
+            if (s_Groups.Count > 0) s_Groups.Pop();
+        }
+
+        public static void BeginHorizontal(params GUILayoutOption[] options) => Begin(true, options);
+        public static void BeginHorizontal(GUIStyle style, params GUILayoutOption[] options) => Begin(true, options);
+        public static void EndHorizontal() => End();
+        public static void BeginVertical(params GUILayoutOption[] options) => Begin(false, options);
+        public static void BeginVertical(GUIStyle style, params GUILayoutOption[] options) => Begin(false, options);
+        public static void EndVertical() => End();
+
+        public static Vector2 BeginScrollView(Vector2 scrollPosition, params GUILayoutOption[] options)
+        {
+            Begin(false, options, true, scrollPosition);
+            return scrollPosition;
+        }
+        public static Vector2 BeginScrollView(Vector2 scrollPosition, bool alwaysShowHorizontal, bool alwaysShowVertical, params GUILayoutOption[] options) => BeginScrollView(scrollPosition, options);
+        public static void EndScrollView() => End();
+
+        public static void Space(float pixels) => Current.next += pixels;
         public static void FlexibleSpace() { }
 
-        public static void Label(string text, params GUILayoutOption[] options) => GUI.LayoutLog("Label", text, null);
-        public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) => GUI.LayoutLog("Label", text, style);
+        public static void Label(string text, params GUILayoutOption[] options) => GUI.Label(Next(text, GUI.skin.label, options), text);
+        public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) => GUI.Label(Next(text, style, options), text, style);
 
-        public static void Box(string text, params GUILayoutOption[] options) { }
+        public static void Box(string text, params GUILayoutOption[] options) => Next(text, GUI.skin.box, options);
 
-        public static bool Button(string text, params GUILayoutOption[] options) { GUI.LayoutLog("Button", text, null); return false; }
-        public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { GUI.LayoutLog("Button", text, style); return false; }
+        public static bool Button(string text, params GUILayoutOption[] options) => GUI.Button(Next(text, GUI.skin.button, options), text);
+        public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) => GUI.Button(Next(text, style, options), new GUIContent(text), style);
 
-        public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { GUI.LayoutLog("Toggle", text, null); return value; }
+        public static bool Toggle(bool value, string text, params GUILayoutOption[] options) => GUI.Toggle(Next(text, GUI.skin.toggle, options), value, text, GUI.skin.toggle);
 
-        public static string TextField(string text, params GUILayoutOption[] options) => text;
-        public static string TextArea(string text, params GUILayoutOption[] options) => text;
+        public static string TextField(string text, params GUILayoutOption[] options)
+        {
+            Next(text, GUI.skin.textField, options);
+            return text;
+        }
+        public static string TextArea(string text, params GUILayoutOption[] options)
+        {
+            Next(text, GUI.skin.textArea, options);
+            return text;
+        }
     }
 
     public static class GUIUtility

@@ -144,6 +144,15 @@ namespace UnityEngine
         public Texture texture { get; set; }
         public Color color { get; set; } = new Color(0.5f, 0.5f, 0.5f, 0.5f);
         public Rect pixelInset { get; set; }
+
+        /// <summary>The engine draws each enabled GUITexture every frame, before OnGUI: its pixelInset moved by the transform's
+        /// position in screen fractions (y counted from the bottom).</summary>
+        internal void Draw()
+        {
+            Vector3 p = transform.position;
+            if (texture != null)
+                GUI.Log("GUITexture", new Rect(p.x * Screen.width + pixelInset.x, Screen.height * (1f - p.y) - pixelInset.y - pixelInset.height, pixelInset.width, pixelInset.height), GUI.TextureName(texture), color.a);
+        }
     }
 
     public class GUILayer : Behaviour { }

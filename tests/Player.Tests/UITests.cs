@@ -27,9 +27,10 @@ namespace Player.Tests
       // the click on the slider sets the bound variable, shown by the text
       Assert.Contains("[draw] Slider (x:50.00, y:200.00, width:400.00, height:40.00) 50", output);
       Assert.True(PlayerProcess.LineOf(output, "Command ended: showVolume") < PlayerProcess.LineOf(output, "height:40.00) \"50\""), output);
-      // list entries and table rows from their sources
+      // list entries and table rows from their sources, clicked where the scroll views draw them
       Assert.Contains("\"Banana\" off", output);
-      Assert.Contains("\"Camera\"", output);
+      Assert.Contains("[draw] Toggle (x:50.00, y:340.00, width:270.00, height:40.00) \"Banana\" on", output);
+      Assert.True(PlayerProcess.LineOf(output, "Command ended: pickSource") < PlayerProcess.LineOf(output, "height:50.00) \"Camera\""), output);
       // fade and move over frames
       Assert.Matches(@"DrawTexture \(x:1[1-3]\d\d\.\d\d, y:\d+\.\d\d, width:100\.00, height:100\.00\) box alpha:0\.[3-8]", output);
       Assert.Contains("DrawTexture (x:1400.00, y:50.00, width:100.00, height:100.00) box alpha:0.20", output);
@@ -52,16 +53,19 @@ namespace Player.Tests
     }
 
     [Theory]
-    [InlineData("DebugController", "Button (layout) \"Play typed scene\"")]
-    [InlineData("WKController", "Button (layout) \"Main\"")]
-    [InlineData("URLSwitchController", "\"ChangeUrl\"")]
-    [InlineData("PreviewPlayerController", "style:RENVINEX_button_ previewplayer_play_01")]
-    public void Controller_NamedByConfig_Starts(string controller, string drawn)
+    [InlineData("DebugController", "Button (x:123.50, y:80.00, width:104.00, height:16.00) \"Play typed scene\"", "150 88", "Couldn't open file")]
+    [InlineData("WKController", "Button (x:0.00, y:48.00, width:960.00, height:16.00) \"Main\"", "100 56", "Scene entered: Main")]
+    [InlineData("URLSwitchController", "\"ChangeUrl\"", null, null)]
+    [InlineData("PreviewPlayerController", "Button (x:0.00, y:0.00, width:16.00, height:16.00) \"\"", "8 8", "Scene entered: Main")]
+    public void Controller_NamedByConfig_PlaysOnlyWhenItsLayoutButtonIsClicked(string controller, string button, string click, string played)
     {
-      string output = PlayerProcess.Play(Arguments + " --seconds 2", assets =>
-        PlayerProcess.Edit(Path.Combine(assets, Example, "config.xml"), "</configuration>", "<config name=\"Controller\">" + controller + "</config></configuration>"));
-      Assert.Contains(drawn, output);
-      Assert.DoesNotContain("Scene entered: Main", output);
+      string output = PlayerProcess.Play(Arguments + " --seconds 4 --input input.txt", assets =>
+      {
+        PlayerProcess.Edit(Path.Combine(assets, Example, "config.xml"), "</configuration>", "<config name=\"Controller\">" + controller + "</config></configuration>");
+        File.WriteAllText(Path.Combine(assets, "..", "input.txt"), click == null ? "" : "2 click " + click + "\n");
+      });
+      int drawn = PlayerProcess.LineOf(output, button);
+      Assert.True(drawn >= 0 && (played == null ? !output.Contains("Scene entered") : drawn < PlayerProcess.LineOf(output, played)), output);
     }
 
     [Theory]

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text;
 using Xunit;
 
@@ -70,6 +71,23 @@ namespace Player.Tests
       int restarted = PlayerProcess.LineOf(output, "Player process is not running. Restarting it...");
       Assert.True(connected >= 0 && connected < p1 && p1 < timetable && timetable < p2Entered, output);
       Assert.True(p2Entered < ended && ended < restarted, output);
+    }
+
+    [Fact]
+    public void DevelopmentGui_StatusRequestIsAnswered_KilledPlayerIsRestarted()
+    {
+      string work = Prepare(25261, 11, example =>
+      {
+        PlayerProcess.Edit(Path.Combine(example, "watchdog_config.xml"), s => s.Replace("\"gui\">None<", "\"gui\">Development<")
+          .Replace("</configuration>", "<LifeRaySimulation><WebserviceURL>http://127.0.0.1:25263</WebserviceURL></LifeRaySimulation></configuration>"));
+        // "Send Status Request", "Kill WELSANIAOctopusPlayer", then the dialog's "Kill" (windows sized on the 1024x768 start screen)
+        File.WriteAllText(Path.Combine(example, "input.txt"), "8 click 300 98\n9 click 300 220\n9.5 click 340 305\n");
+      });
+      string output = PlayerProcess.Run(work, "watchdog --seconds 14 --input " + Example + "/input.txt --streaming-assets " + Example);
+
+      int killed = PlayerProcess.LineOf(output, "Warning: Player process killed.");
+      string[] beforeKill = output.Split('\n').Take(killed).ToArray();
+      Assert.True(beforeKill.Count(l => l.Contains("Info: Player status: PLAYING")) == 2 && killed < PlayerProcess.LineOf(output, "Player process is not running. Restarting it..."), output);
     }
 
     [Fact]
