@@ -81,12 +81,18 @@ public class StartUpManager : MonoBehaviour, ISubscriber<PlayerErrorMessage>
 
         EventAggregator.Instance.Subscribe<PlayerErrorMessage>(this);
 
-        // The scene held the videoconference controller with the codec address set on it (its Awake opens the session).
+        // The scene held the videoconference controller with the codec and switcher settings on it (its Awake opens the session).
         if (config.HasProperty("CiscoIpAddress"))
         {
             GameObject devices = new GameObject("DeviceController");
             devices.SetActive(false);
-            devices.AddComponent<Interfaces.EvveRoConference.SingletonDeviceController>().GetComponent<Ellarel.Videoconference.CiscoDeviceConfiguration>().IpAddress = config.GetString("CiscoIpAddress");
+            Ellarel.Videoconference.CiscoDeviceConfiguration codec = devices.AddComponent<Interfaces.EvveRoConference.SingletonDeviceController>().GetComponent<Ellarel.Videoconference.CiscoDeviceConfiguration>();
+            codec.IpAddress = config.GetString("CiscoIpAddress");
+            codec.Username = config.GetString("CiscoUserName");
+            codec.Password = config.GetString("CiscoPassword");
+            Ellarel.Videoconference.ExtronDeviceConfiguration switcher = devices.GetComponent<Ellarel.Videoconference.ExtronDeviceConfiguration>();
+            switcher.IpAddress = config.GetString("ExtronIpAddress");
+            switcher.Port = config.GetInt("ExtronPort");
             devices.SetActive(true);
         }
 

@@ -23,7 +23,7 @@ namespace Player.Tests
         {
           int port = PlayerProcess.FreePort();
           var log = new StringBuilder();
-          return (process: PlayerProcess.Background(name + ".exe", port.ToString(), null, log, "listening"), port: port, log: log);
+          return (process: PlayerProcess.Background(name + ".exe", port + (name == "Codec" ? " admin secret" : ""), null, log, "listening"), port: port, log: log);
         }).ToArray();
         string work = PlayerProcess.PrepareWorkingDirectory(assets => PlayerProcess.Edit(Path.Combine(assets, "StreamingAssets/Examples/Room/config.xml"), s => s
           .Replace("18471", servers[0].port.ToString()).Replace("18472", servers[1].port.ToString()).Replace("18473", servers[2].port.ToString())));

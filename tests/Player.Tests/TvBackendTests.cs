@@ -36,6 +36,7 @@ namespace Player.Tests
         XElement data = XElement.Load(Path.Combine(bin, "tvbackend.xml"));
         data.SetAttributeValue("managementPort", 17436);
         data.SetAttributeValue("downloadPort", 17437);
+        data.Element("user").SetAttributeValue("Vorname", "Tess");
         data.Save(Path.Combine(work, "tvbackend.xml"));
 
         var server = new StringBuilder();
@@ -66,6 +67,8 @@ namespace Player.Tests
       Assert.Contains("management request 9", run.Server);
       Assert.Contains("received list of general channels:2, 2", run.Player);
       Assert.Contains("received list of channelPackages:1", run.Player);
+      Assert.Contains("Vorname Tess", run.Player);
+      Assert.Contains("\"User: Anna Berg (anna), card M ************0004, tariff 1\"", run.Player);
     }
 
     [Fact]

@@ -1,8 +1,8 @@
 /* Stand-in for the native VideoTexturePlugin (a libvlc player that decodes into engine textures).
- * It decodes nothing: Open checks that the file exists and reads the picture size and frame rate
- * from a YUV4MPEG2 (.y4m) header (other files: 320x240, 25 fps, 10 s), the duration from the
- * frame count; play time runs on a monotonic clock; the video pauses, loops, and at its end
- * stops playing. Return codes are those of Bridge.ReturnCode. */
+ * It decodes nothing: Open reads the picture size and frame rate from a YUV4MPEG2 (.y4m) header
+ * and the duration from the frame count (a file without that header fails to open); play time
+ * runs on a monotonic clock; the video pauses, loops, and at its end stops playing. Return codes
+ * are those of Bridge.ReturnCode. */
 #include <stdio.h>
 #include <stdint.h>
 #include <string.h>
@@ -49,7 +49,7 @@ int Open(int input, const char *file, const char *options, VideoHandle *h, int p
     while (id < MAX_VIDEOS && s_videos[id].used) id++;
     if (id == MAX_VIDEOS) { fclose(f); return Failed; }
     int w = 320, hgt = 240, num = 25, den = 1;
-    long long frames = 250;
+    long long frames;
     char header[256] = {0};
     if (fgets(header, sizeof header, f) && strncmp(header, "YUV4MPEG2", 9) == 0) {
         for (char *p = strtok(header + 9, " \n"); p; p = strtok(0, " \n")) {
@@ -60,7 +60,7 @@ int Open(int input, const char *file, const char *options, VideoHandle *h, int p
         long start = ftell(f);
         fseek(f, 0, SEEK_END);
         frames = (ftell(f) - start) / (6 + w * hgt * 3 / 2);
-    }
+    } else { fclose(f); return Failed; }
     fclose(f);
     Video *v = &s_videos[id];
     memset(v, 0, sizeof *v);

@@ -1,7 +1,7 @@
 // Stand-in for the LifeRay update web service that the watchdog asks for update packages: serves the zips of
 // a folder on 127.0.0.1:PORT. Usage: LifeRay PORT FOLDER. The newest zip of the folder (by write time) is the
 // channel's package and its name less ".zip" the channel.
-//   /checkForUpdate?playerId=ID&startDate=yyyy-MM-ddTHH:mm:ss   "true" when that zip is newer than startDate
+//   /checkForUpdate?playerId=ID&startDate=yyyy-MM-ddTHH:mm:ss   "true" when that zip is newer than startDate, in whole seconds
 //   /getAssignedChannel?playerId=ID                              the channel
 //   /download/channel/full?... and /download/channel/incremental?...   the zip
 // Each request is printed as "LifeRay: GET <path> -> <status> <body or length>".
@@ -36,7 +36,7 @@ public static class LifeRayServer
             {
                 DateTime since;
                 bool known = DateTime.TryParseExact(context.Request.QueryString["startDate"], "yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.None, out since);
-                data = Encoding.UTF8.GetBytes(!known || zip.LastWriteTime > since ? "true" : "false");
+                data = Encoding.UTF8.GetBytes(!known || zip.LastWriteTime.AddTicks(-zip.LastWriteTime.Ticks % TimeSpan.TicksPerSecond) > since ? "true" : "false");
             }
             else if (path == "/getAssignedChannel")
                 data = Encoding.UTF8.GetBytes(Path.GetFileNameWithoutExtension(zip.Name));
