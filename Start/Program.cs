@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.Linq;
 using System.Threading;
 using UnityEngine;
 
@@ -70,12 +71,13 @@ public class SceneLog : ISubscriber<OnSceneEnteredMessage>, ISubscriber<OnSceneL
     {
         Debug.Log("Scene entered: " + message.Scene.Name);
         if (UnityEngine.Object.FindObjectOfType<Module3D>() == null) return;
-        // A 3D scene: the enabled cameras (the compositor's layer cameras among them), 3D modules and lights.
+        // A 3D scene: the enabled cameras (the compositor's layer cameras among them), 3D modules with their children, and lights.
         foreach (Camera c in Camera.allCameras)
             Debug.Log("  camera " + c.name + (c.transform.parent != null ? " in " + c.transform.parent.name : "") + ": position " + c.transform.position + " fov " + c.fieldOfView + " depth " + c.depth + " rect " + c.rect + " target " + (c.targetTexture != null ? c.targetTexture.width + "x" + c.targetTexture.height : "screen") + " background " + c.backgroundColor
                 + string.Concat(Array.ConvertAll(c.GetComponents<MonoBehaviour>(), b => b.enabled ? " +" + b.GetType().Name : "")));
         foreach (Module3D m in UnityEngine.Object.FindObjectsOfType<Module3D>())
-            Debug.Log("  " + m.GetType().Name + " " + m.name + (m.transform.parent != null ? " in " + m.transform.parent.name : "") + ": position " + m.transform.position + " scale " + m.transform.lossyScale + " visible " + m.IsPaintVisible());
+            Debug.Log("  " + m.GetType().Name + " " + m.name + (m.transform.parent != null ? " in " + m.transform.parent.name : "") + ": position " + m.transform.position + " scale " + m.transform.lossyScale + " visible " + m.IsPaintVisible()
+                + string.Concat(m.transform.Cast<Transform>().Select(t => " holds " + t.name)));
         foreach (Light l in UnityEngine.Object.FindObjectsOfType<Light>())
             Debug.Log("  light " + l.name + ": " + l.type + " color " + l.color + " intensity " + l.intensity + " range " + l.range + " spotAngle " + l.spotAngle + " shadows " + l.shadows + " " + l.shadowStrength);
     }

@@ -161,11 +161,11 @@ public class PreloadManager {
 			// Each unhandled exception is marked here, so later calls move on to the next one.
 			if(ex != null && !ex.IsExceptionHandled()) {
 				ex.SetExceptionHandled();
-				break;
+				return ex;
 			}
 		}
 
-		return ex;
+		return null;
 	}
 	
 	public object GetData (string name) {

@@ -1,11 +1,10 @@
-// Stand-in for the BestHTTP Unity asset (HTTP client), with the members the player calls: real HTTP GET over
-// System.Net on a worker thread; finished requests call back on the main thread from a hidden component that
-// runs every frame (as the asset's update delegator does). Requests go through the system proxy (on Mono the
-// http_proxy / no_proxy environment variables).
+// Stand-in for the BestHTTP Unity asset (HTTP client), with the members the player calls: real HTTP GET, sent
+// asynchronously through the engine stand-in's shared HttpClient (a waiting request holds no thread); finished
+// requests call back on the main thread from a hidden component that runs every frame (as the asset's update
+// delegator does). Requests go through the system proxy (on Mono the http_proxy / no_proxy environment variables).
 using System;
 using System.Collections.Concurrent;
-using System.IO;
-using System.Net;
+using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
 using UnityEngine;
@@ -58,27 +57,22 @@ namespace BestHTTP
             return this;
         }
 
-        private void Run()
+        private async Task Run()
         {
             try
             {
-                var request = (HttpWebRequest)WebRequest.Create(CurrentUri);
-                HttpWebResponse resp;
-                try { resp = (HttpWebResponse)request.GetResponse(); }
-                catch (WebException e) when (e.Response is HttpWebResponse) { resp = (HttpWebResponse)e.Response; }
-                using (resp)
-                using (var body = new MemoryStream())
+                using (HttpResponseMessage resp = await WWW.Client.GetAsync(CurrentUri).ConfigureAwait(false))
                 {
-                    resp.GetResponseStream().CopyTo(body);
-                    CurrentUri = resp.ResponseUri ?? CurrentUri;
-                    _response = new HTTPResponse(this, (int)resp.StatusCode, resp.StatusDescription, body.ToArray());
+                    byte[] body = await resp.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
+                    CurrentUri = resp.RequestMessage.RequestUri ?? CurrentUri;
+                    _response = new HTTPResponse(this, (int)resp.StatusCode, resp.ReasonPhrase, body);
                 }
                 State = HTTPRequestStates.Finished;
             }
             catch (Exception e)
             {
                 Exception = e;
-                State = (e as WebException)?.Status == WebExceptionStatus.Timeout ? HTTPRequestStates.TimedOut : HTTPRequestStates.Error;
+                State = e is TaskCanceledException ? HTTPRequestStates.TimedOut : HTTPRequestStates.Error;
             }
             s_finished.Enqueue(this);
         }

@@ -1,6 +1,8 @@
 // Stand-in for the Unity engine (not the real engine): audio, movie and asset-bundle types that keep state and play nothing.
 using System;
 using System.Diagnostics;
+using System.IO;
+using System.Text;
 
 namespace UnityEngine
 {
@@ -83,30 +85,65 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Movie playback state only; no frames. isReadyToPlay is true.</summary>
+    /// <summary>
+    /// Movie playback state only; no frames. isReadyToPlay is true. A YUV4MPEG2 (.y4m) file gives the picture size and
+    /// the duration (its frame count at its frame rate, as the VideoTexture stand-in reads it); other data: duration -1.
+    /// isPlaying turns false when a non-looping movie of known duration has run to its end on the wall clock.
+    /// </summary>
     public class MovieTexture : Texture
     {
+        private readonly Stopwatch _clock = new Stopwatch();
+
         public MovieTexture() { }
 
         public AudioClip audioClip { get; internal set; }
         public float duration { get; internal set; } = -1f;
-        public bool isPlaying { get; private set; }
+        public bool isPlaying => _clock.IsRunning && !ReachedEnd;
         public bool isReadyToPlay => true;
         public bool loop { get; set; }
 
-        public void Play() { isPlaying = true; }
-        public void Pause() { isPlaying = false; }
-        public void Stop() { isPlaying = false; }
+        private bool ReachedEnd => !loop && duration > 0f && _clock.Elapsed.TotalSeconds >= duration;
+
+        /// <summary>Resumes a paused movie; a finished one starts again.</summary>
+        public void Play() { if (ReachedEnd) _clock.Reset(); _clock.Start(); }
+        public void Pause() { _clock.Stop(); }
+        public void Stop() { _clock.Reset(); }
+
+        internal static MovieTexture Read(byte[] d, string name)
+        {
+            var movie = new MovieTexture { name = name };
+            int end = Array.IndexOf(d, (byte)'\n');
+            if (end < 9 || Encoding.ASCII.GetString(d, 0, 9) != "YUV4MPEG2") return movie;
+            int num = 25, den = 1;
+            foreach (string p in Encoding.ASCII.GetString(d, 0, end).Split(' '))
+                if (p.StartsWith("W")) movie.m_width = int.Parse(p.Substring(1));
+                else if (p.StartsWith("H")) movie.m_height = int.Parse(p.Substring(1));
+                else if (p.StartsWith("F")) { num = int.Parse(p.Substring(1, p.IndexOf(':') - 1)); den = int.Parse(p.Substring(p.IndexOf(':') + 1)); }
+            movie.duration = (d.Length - end - 1) / (6 + movie.m_width * movie.m_height * 3 / 2) * (float)den / num;   // "FRAME\n" and 4:2:0 pixels
+            return movie;
+        }
     }
 
-    /// <summary>Bundles cannot be loaded here: LoadFromFileAsync finishes at once with assetBundle null, so none is ever made.</summary>
+    /// <summary>A bundle here is a text file naming the primitive of its main asset (as a .prefab file does for Resources);
+    /// the asset stays inactive. Other data is no bundle: null.</summary>
     public class AssetBundle : Object
     {
+        private GameObject _mainAsset;
+
         internal AssetBundle() { }
 
-        public Object mainAsset => null;
+        public Object mainAsset => _mainAsset;
 
-        public static AssetBundleCreateRequest LoadFromFileAsync(string path) => new AssetBundleCreateRequest(null);
+        internal static AssetBundle Read(byte[] data, string name)
+        {
+            if (!Enum.TryParse(TextAsset.DecodeUtf8(data).Trim(), out PrimitiveType type)) return null;
+            GameObject asset = GameObject.CreatePrimitive(type);
+            asset.name = name;
+            asset.SetActive(false);
+            return new AssetBundle { _mainAsset = asset, name = name };
+        }
+
+        public static AssetBundleCreateRequest LoadFromFileAsync(string path) => new AssetBundleCreateRequest(File.Exists(path) ? Read(File.ReadAllBytes(path), Path.GetFileNameWithoutExtension(path)) : null);
 
         public AssetBundleRequest LoadAllAssetsAsync() => new AssetBundleRequest();
 

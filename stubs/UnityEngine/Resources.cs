@@ -31,7 +31,7 @@ namespace UnityEngine
     }
 
     /// <summary>Load(path) finds {dataPath}/Resources/{path}.{any extension}: images become Texture2D, text files TextAsset,
-    /// .ttf/.otf files a Font of that name (not read), .mat files a Material with the shader of that name (not read), .prefab files (text: a PrimitiveType name) an inactive primitive. Other asset kinds (shaders) are not available and load as null.</summary>
+    /// .ttf/.otf files a Font of that name (not read), .mat files a Material with the shader of that name (not read), .shader files the Shader of that name (not read), .prefab files (text: a PrimitiveType name) an inactive primitive. Other asset kinds load as null.</summary>
     public static class Resources
     {
         private static readonly string[] s_imageExt = { ".png", ".jpg", ".jpeg", ".bmp", ".tga", ".gif", ".psd" };
@@ -49,8 +49,9 @@ namespace UnityEngine
             bool wantText = type.IsAssignableFrom(typeof(TextAsset));
             bool wantFont = type.IsAssignableFrom(typeof(Font));
             bool wantMaterial = type.IsAssignableFrom(typeof(Material));
+            bool wantShader = type.IsAssignableFrom(typeof(Shader));
             bool wantPrefab = type.IsAssignableFrom(typeof(GameObject));
-            if (!wantImage && !wantText && !wantFont && !wantMaterial && !wantPrefab) return null;
+            if (!wantImage && !wantText && !wantFont && !wantMaterial && !wantShader && !wantPrefab) return null;
             string key = path + "|" + type.FullName;
             lock (s_cache)
                 if (s_cache.TryGetValue(key, out Object cached) && !Object.IsNull(cached)) return cached;
@@ -74,6 +75,8 @@ namespace UnityEngine
                     result = new Font(file);
                 else if (wantMaterial && ext == ".mat")
                     result = new Material(Shader.Find(file));
+                else if (wantShader && ext == ".shader")
+                    result = Shader.Find(file);
                 else if (wantPrefab && ext == ".prefab")
                 {
                     // A prefab here is a text file naming the primitive it is made of; the asset itself stays inactive.

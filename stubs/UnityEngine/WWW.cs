@@ -1,9 +1,11 @@
-// Stand-in for the Unity engine (not the real engine): WWW loads file:// URLs and plain paths at once, http(s) on a background thread;
-// either is done at the earliest in the next frame. UnityEngine.Networking.UnityWebRequest GET with request headers runs on a WWW.
+// Stand-in for the Unity engine (not the real engine): WWW loads file:// URLs and plain paths at once, http(s) asynchronously
+// through one shared HttpClient (a waiting request holds no thread); either is done at the earliest in the next frame. UnityEngine.Networking.UnityWebRequest GET with request headers runs on a WWW.
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net;
+using System.Linq;
+using System.Net.Http;
+using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 
@@ -11,6 +13,9 @@ namespace UnityEngine
 {
     public class WWW : CustomYieldInstruction
     {
+        /// <summary>Every http(s) request of WWW and the BestHTTP stand-in; cookies are left to the callers' headers.</summary>
+        internal static readonly HttpClient Client = new HttpClient(new HttpClientHandler { UseCookies = false }) { Timeout = TimeSpan.FromSeconds(60) };
+
         private readonly string m_url;
         // Like the engine's, a request is never done in the frame that started it.
         private readonly int m_frame = Time.frameCount;
@@ -22,6 +27,7 @@ namespace UnityEngine
         private string m_text;
         private Texture2D m_texture;
         private AudioClip m_audio;
+        private AssetBundle m_bundle;
 
         public WWW(string url) : this(url, null, null) { }
 
@@ -41,21 +47,16 @@ namespace UnityEngine
         private readonly byte[] m_postData;
         private readonly Dictionary<string, string> m_requestHeaders;
 
-        private void SendRequestData(HttpWebRequest req)
+        private HttpRequestMessage RequestMessage()
         {
+            var req = new HttpRequestMessage(m_postData == null ? HttpMethod.Get : HttpMethod.Post, m_url);
+            if (m_postData != null) req.Content = new ByteArrayContent(m_postData);
             if (m_requestHeaders != null)
                 foreach (var kv in m_requestHeaders)
-                {
-                    if (string.Equals(kv.Key, "Content-Type", StringComparison.OrdinalIgnoreCase)) req.ContentType = kv.Value;
-                    else if (string.Equals(kv.Key, "User-Agent", StringComparison.OrdinalIgnoreCase)) req.UserAgent = kv.Value;
-                    else if (string.Equals(kv.Key, "Accept", StringComparison.OrdinalIgnoreCase)) req.Accept = kv.Value;
-                    else if (!string.Equals(kv.Key, "Content-Length", StringComparison.OrdinalIgnoreCase)) req.Headers[kv.Key] = kv.Value;
-                }
-            if (m_postData == null) return;
-            req.Method = "POST";
-            if (req.ContentType == null) req.ContentType = "application/x-www-form-urlencoded";
-            req.ContentLength = m_postData.Length;
-            using (Stream s = req.GetRequestStream()) s.Write(m_postData, 0, m_postData.Length);
+                    if (!req.Headers.TryAddWithoutValidation(kv.Key, kv.Value) && req.Content != null && !string.Equals(kv.Key, "Content-Length", StringComparison.OrdinalIgnoreCase))
+                        req.Content.Headers.TryAddWithoutValidation(kv.Key, kv.Value);
+            if (req.Content != null && req.Content.Headers.ContentType == null) req.Content.Headers.TryAddWithoutValidation("Content-Type", "application/x-www-form-urlencoded");
+            return req;
         }
 
         public string url => m_url;
@@ -74,7 +75,8 @@ namespace UnityEngine
 
         public Dictionary<string, string> responseHeaders { get { WaitDone(); return m_headers; } }
 
-        /// <summary>The bytes decoded as an image (named after the file), or null when they are not one.</summary>
+        /// <summary>The bytes decoded as an image (named after the file); bytes that are not one give the engine's
+        /// placeholder, 8x8 with a red "?" on white.</summary>
         public Texture2D texture
         {
             get
@@ -82,7 +84,14 @@ namespace UnityEngine
                 WaitDone();
                 if (m_texture != null || m_bytes == null) return m_texture;
                 var t = new Texture2D(2, 2) { name = FileName() };
-                return m_texture = t.LoadImage(m_bytes) ? t : null;
+                if (!t.LoadImage(m_bytes))
+                {
+                    string[] rows = { "  ####  ", " ##  ## ", "     ## ", "    ##  ", "   ##   ", "   ##   ", "        ", "   ##   " };
+                    t.Resize(8, 8);
+                    for (int y = 0; y < 8; y++)
+                        for (int x = 0; x < 8; x++) t.SetPixel(x, 7 - y, rows[y][x] == '#' ? Color.red : Color.white);   // row 0 is the bottom
+                }
+                return m_texture = t;
             }
         }
 
@@ -109,11 +118,11 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>The engine's bundle format cannot be read here: always null.</summary>
-        public AssetBundle assetBundle { get { WaitDone(); return null; } }
+        /// <summary>The bytes read as a bundle (see AssetBundle), the same one on every call; null when they are not one.</summary>
+        public AssetBundle assetBundle { get { WaitDone(); return m_bundle ?? (m_bundle = AssetBundle.Read(bytes, FileName())); } }
 
-        /// <summary>A movie that carries only its name (there is no video decoding).</summary>
-        public MovieTexture movie { get { WaitDone(); return new MovieTexture { name = FileName() }; } }
+        /// <summary>A movie with the size and length its bytes tell (see MovieTexture); there is no video decoding.</summary>
+        public MovieTexture movie { get { WaitDone(); return MovieTexture.Read(bytes, FileName()); } }
 
         // ---- loading ----
 
@@ -159,52 +168,27 @@ namespace UnityEngine
             catch (Exception) { Complete(null, "Couldn't open file " + path); }
         }
 
-        private void LoadHttp()
+        private async Task LoadHttp()
         {
             try
             {
-                var req = (HttpWebRequest)WebRequest.Create(m_url);
-                req.Timeout = 60000;
-                req.ReadWriteTimeout = 60000;
-                SendRequestData(req);
-                using (var resp = (HttpWebResponse)req.GetResponse())
+                using (HttpResponseMessage resp = await Client.SendAsync(RequestMessage()).ConfigureAwait(false))
                 {
-                    byte[] body = ReadAll(resp);
-                    TakeHeaders(resp);
-                    Complete(body, null);
+                    byte[] body = await resp.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
+                    var h = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+                    h["STATUS"] = "HTTP/" + resp.Version + " " + (int)resp.StatusCode + " " + resp.ReasonPhrase;
+                    foreach (var kv in resp.Headers.Concat(resp.Content.Headers)) h[kv.Key.ToUpperInvariant()] = string.Join(", ", kv.Value);
+                    m_headers = h;
+                    Complete(body, resp.IsSuccessStatusCode ? null : (int)resp.StatusCode + " " + resp.ReasonPhrase);
                 }
-            }
-            catch (WebException e) when (e.Response is HttpWebResponse resp)
-            {
-                byte[] body = null;
-                try { body = ReadAll(resp); TakeHeaders(resp); } catch (Exception) { }
-                Complete(body, (int)resp.StatusCode + " " + resp.StatusDescription);
-                resp.Dispose();
             }
             catch (Exception e)
             {
-                Complete(null, e is WebException we && we.Status == WebExceptionStatus.NameResolutionFailure ? "Couldn't resolve host name"
-                    : e is WebException we2 && we2.Status == WebExceptionStatus.ConnectFailure ? "Cannot connect to destination host"
+                var se = e.InnerException as SocketException;
+                Complete(null, se?.SocketErrorCode == SocketError.HostNotFound ? "Could not resolve host: " + new Uri(m_url).Host
+                    : se != null ? "Cannot connect to destination host"
                     : e.Message);
             }
-        }
-
-        private static byte[] ReadAll(HttpWebResponse resp)
-        {
-            using (Stream s = resp.GetResponseStream())
-            using (var ms = new MemoryStream())
-            {
-                s.CopyTo(ms);
-                return ms.ToArray();
-            }
-        }
-
-        private void TakeHeaders(HttpWebResponse resp)
-        {
-            var h = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-            h["STATUS"] = "HTTP/" + resp.ProtocolVersion + " " + (int)resp.StatusCode + " " + resp.StatusDescription;
-            foreach (string k in resp.Headers.AllKeys) h[k.ToUpperInvariant()] = resp.Headers[k];
-            m_headers = h;
         }
     }
 }

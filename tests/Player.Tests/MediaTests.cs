@@ -6,8 +6,9 @@ using Xunit;
 namespace Player.Tests
 {
   /// <summary>
-  /// The media example (Assets/StreamingAssets/Examples/Media): a movie through libvlc or the
-  /// VideoTexture plugin, a sound, an image, an XML feed and the media commands.
+  /// The media example (Assets/StreamingAssets/Examples/Media): a movie through libvlc, the
+  /// VideoTexture plugin or the engine's MovieTexture, a sound, an image, an XML feed, a capture
+  /// feed, an asset bundle and the media commands.
   /// </summary>
   [Collection("Engine")] // tests here that run the engine in this process do not run beside each other
   public class MediaTests
@@ -37,23 +38,34 @@ namespace Player.Tests
       Assert.DoesNotContain("[Exception]", output);
     }
 
-    [Fact]
-    public void VideoTexturePath_PlaysTheClipOnceByConfig()
+    [Theory]
+    [InlineData("EnforcedGridCellVLCTexture\">false")] // 005's VideoTexture plugin
+    [InlineData("EnforceUnityMovieTexture\">true")]    // the engine's MovieTexture
+    public void OtherMoviePaths_PlayTheClipOnceByConfig(string config)
     {
       string output = PlayerProcess.Play("--seconds 7 " + Example, assets => PlayerProcess.Edit(Path.Combine(assets, Folder, "config.xml"), s => s
-        .Replace("</configuration>", "<config name=\"EnforcedGridCellVLCTexture\">false</config></configuration>")));
+        .Replace("</configuration>", "<config name=\"" + config + "</config></configuration>")));
       AssertMoviePlayedWithPause(output);
       Assert.Single(output.Split('\n').Where(l => l.Contains("\"movie ended\"") && l.Contains("[draw]")).Distinct());
     }
 
     [Fact]
-    public void SoundEndsImageTakesItsSizeAndFeedLoads()
+    public void SoundEndsImageTakesItsSizeFeedCaptureAndBundleLoad()
     {
       string output = Unedited.Value; // its first 2 s
       int sound = PlayerProcess.LineOf(output, "Command ended: playSound in scene Main");
       Assert.True(sound >= 0 && sound < PlayerProcess.LineOf(output, "Command ended: pause in scene Main"), output);
       Assert.Contains("width:48.00, height:32.00) pic", output);
       Assert.Contains("Loading XML-Feed", output);
+      Assert.Contains("width:1280.00, height:-720.00) ", output); // capture input 1, flipped
+      Assert.Contains("visible True holds box(Clone)(Clone)", output);      // the bundle's cube
+    }
+
+    [Fact]
+    public void TextFileAsImage_DrawsTheEnginesPlaceholder()
+    {
+      string output = PlayerProcess.Play("--seconds 3 " + Example, assets => File.WriteAllText(Path.Combine(assets, Folder, "Main", "pic.png"), "text"));
+      Assert.Contains("width:8.00, height:8.00) pic", output);
     }
 
     [Fact]
