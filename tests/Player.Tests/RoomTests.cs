@@ -82,7 +82,7 @@ namespace Player.Tests
     [Fact]
     public void WellaRa_SourceTableListsVideoSourcesAndAddedContactIsInContactData()
     {
-      Assert.Contains("[draw] Label (x:0.00, y:0.00, width:300.00, height:40.00) \"HDMI1\"", _run.Output);
+      Assert.Contains("[draw] Label (x:0.00, y:80.00, width:300.00, height:40.00) \"HDMI1\"", _run.Output);
       Assert.Contains("<name>Ann Lee</name>", _run.Contacts);
       Assert.Contains("<name>Bob Stone</name>", _run.Contacts);
       Assert.Contains("<telephonenumber>1234</telephonenumber>", _run.Contacts);

@@ -74,7 +74,7 @@ namespace Player.Tests
     [Fact]
     public void ProgramTable_DrawsEpgGrid()
     {
-      Assert.Contains("[draw] Label (x:30.00, y:0.00, width:290.00, height:50.00) \"Channel One\"", run.Player);
+      Assert.Contains("[draw] Label (x:30.00, y:40.00, width:290.00, height:50.00) \"Channel One\"", run.Player);
       Assert.Contains("height:50.00) \"Morning News\"", run.Player);
       Assert.Contains("height:50.00) \"Quiz Night\"", run.Player);
     }
