@@ -106,8 +106,19 @@ public class CommandCrestron : Command
         // fires synchronously.
         ActiveCommandCrestronCount++;
         // Completion comes only through CallbackMethod; until Crestron calls it the command stays
-        // unfinished.
-        _ClassMethod.Invoke(_CrestronInterface, _Parameter4Invoke);
+        // unfinished. A call that throws, or a verified method the class lacks, is handled like a
+        // failed request: logged, onError, then the callback.
+        try
+        {
+            _ClassMethod.Invoke(_CrestronInterface, _Parameter4Invoke);
+        }
+        catch (Exception e)
+        {
+            string error = _ClassMethod == null ? "no such method in " + _CrestronClass.Name : (e.InnerException ?? e).Message;
+            UnityEngine.Debug.LogError("Scene: " + ReferingScene.Name + ". Crestron Command Error: " + CommandName + ". " + error + ". Line: " + _CommandLineNumber);
+            EventAggregator.Instance.Publish<OnErrorTriggerMessage>(new OnErrorTriggerMessage(ReferingScene.Name, CommandName));
+            CallbackMethod();
+        }
 	}
 
     #endregion Public Methods
@@ -317,9 +328,13 @@ public class CommandCrestron : Command
     private object[] CreateInvokeParameters()
     {
         Interfaces.Crestron.CrestronInterface.CallbackMethod cb = CallbackMethod;
-        // The older classes (Display, Player, Loudspeaker, ...) have no verifier and take (parameters, callback).
+        // The older classes (Display, Player, Loudspeaker, ...) have no verifier and take (parameters, callback);
+        // their error handling parameters are set here.
         if (_CrestronClass.GetMethod("VerifyCrestronCommand") == null)
+        {
+            _CrestronInterface.SetErrorHandlingParameters(CreateErrorHanlingParameters());
             return new object[] { _Parameters, cb };
+        }
         object[] invokeParameter;
         invokeParameter = new object[2];
         

@@ -10,7 +10,6 @@ public class CommandUISetRenderPriority : Command
     /// </summary>
     protected override void OnExecute()
     {
-        Execute();
         Module2D m2d = transform.GetComponent<Module2D>();
         if (m2d != null)
         {

@@ -294,6 +294,10 @@ public class MovieTextureGridCellVLC : IMovieTexture
 
     private void OnMovieStateChanged(MovieStateType newState, MovieStateType oldState)
     {
+        // A pause asked for before the movie had started is applied once it plays.
+        if (newState == MovieStateType.MoviePlaying && _paused)
+            _player.Pause();
+
         // At the end a looping movie is restarted by the player itself.
         if ((newState == MovieStateType.MovieEnded || newState == MovieStateType.MovieStopped) && !_loop)
         {

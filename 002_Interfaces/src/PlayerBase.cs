@@ -433,6 +433,13 @@ public class PlayerBase : MonoBehaviour , IScene, ILoadingScreenProvider, ISubsc
 			yield return null;
 		}
 
+		// A Play while this one was loading (the fallback) waited for the same IsLoaded; only the
+		// first to get here plays the scene.
+		if (PlayerStatus.GetPlayerState() == PlayerStatus.PlayerState.PLAYING)
+		{
+			yield break;
+		}
+
 		_rootScene.SetSubScene(null);
 
 		// The root scene's object may be gone after loading; then the player unloads instead of

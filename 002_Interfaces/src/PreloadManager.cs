@@ -158,14 +158,15 @@ public class PreloadManager {
 		MediaNotFoundException ex = null;
 		foreach(KeyValuePair<string, LoadedData> pair in _preloadedData) {
 			ex = pair.Value.MediaNotFoundException;
-			// Each unhandled exception is marked here, so later calls move on to the next one.
+			// Each unhandled exception is marked here, so later calls move on to the next one; with none
+			// left the result is null.
 			if(ex != null && !ex.IsExceptionHandled()) {
 				ex.SetExceptionHandled();
-				break;
+				return ex;
 			}
 		}
 
-		return ex;
+		return null;
 	}
 	
 	public object GetData (string name) {

@@ -7,7 +7,7 @@ using System.Xml;
 /// Parses xml text into an XMLNode tree.
 /// The returned document node holds the root element under its lower-cased name, as an XMLNodeList
 /// of one element. Every element node holds "@attr" (attribute value), "childname" (XMLNodeList of
-/// child elements in document order), "_text" (trimmed text, absent when empty) and LineNumber.
+/// child elements in document order), "_text" (trimmed text, "" when empty) and LineNumber.
 /// Element and attribute names are lower-cased like the paths in XMLNode.GetObject.
 /// </summary>
 public static class XMLParser
@@ -53,6 +53,7 @@ public static class XMLParser
           case XmlNodeType.Element:
             XMLNode node = new XMLNode();
             node.LineNumber = reader.LineNumber;
+            node[TextKey] = string.Empty;
             string name = reader.Name.ToLower();
             bool isEmpty = reader.IsEmptyElement;
             while (reader.MoveToNextAttribute())
@@ -73,15 +74,7 @@ public static class XMLParser
             break;
 
           case XmlNodeType.EndElement:
-            string text = (current[TextKey] as string)?.Trim();
-            if (string.IsNullOrEmpty(text))
-            {
-              current.Remove(TextKey);
-            }
-            else
-            {
-              current[TextKey] = text;
-            }
+            current[TextKey] = ((string)current[TextKey]).Trim();
             openNodes.Pop();
             break;
 

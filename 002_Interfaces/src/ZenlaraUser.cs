@@ -58,6 +58,7 @@ public class ZenlaraUser
 	public DateTime CurrentServerTime { get { return DateTime.Now.Add(ServerTimeOffset); } }
 
 	CallbackMethod _loginCallback, _registerCallback, _paymentCallback, _resetCallback, _tariffCallback;
+	string _loginSent;
 	string _activeProfile = DefaultProfile;
 	List<ProfileEntry> _profile = new List<ProfileEntry>();
 
@@ -68,6 +69,7 @@ public class ZenlaraUser
 		s.IS_ONLINE += OnIsOnline;
 		s.IS_REGISTERED += (registered, login, password) => isRegistered = registered;
 		s.IS_AUTHENTICATED += OnIsAuthenticated;
+		s.MANAGEMENT_SERVER_IS_AUTHENTICATED += OnLoginReply;
 		s.NEW_REGISTRATION_USER_DATA_RECEIVED += OnUserData;
 		s.NEW_REGISTRATION_PAYMENT_DATA_RECEIVED += (ok, data) => { SendPaymentData = ok; SetError(ok, data); Fire(ref _paymentCallback); };
 		s.RECEIVED_RESET_USER_PASSWORD += sent => { PasswordHasBeenSent = sent; Fire(ref _resetCallback); };
@@ -91,6 +93,7 @@ public class ZenlaraUser
 		_loginCallback = callback;
 		// The server expects the Base64 form of the password's UTF-8 SHA-256 hash.
 		string hash = Convert.ToBase64String(SHA256.Create().ComputeHash(Encoding.UTF8.GetBytes(password ?? string.Empty)));
+		_loginSent = login + "\n" + hash;
 		_SIGNALS.Instance.SEND_TRY_LOGIN?.Invoke(login, hash, false);
 	}
 
@@ -139,8 +142,19 @@ public class ZenlaraUser
 	{
 		IsAuthenticated = authenticated;
 		ErrorMessage = authenticated ? string.Empty : (lastUpdateOrReason ?? string.Empty);
-		Fire(ref _loginCallback);
 		Fire(ref _registerCallback);
+	}
+
+	/// <summary>
+	/// A login ends with the reply naming the login and hash it sent: MsServerGroup also logs in as the
+	/// stored user, and that reply may come first.
+	/// </summary>
+	void OnLoginReply(bool authenticated, string lastUpdateOrReason, string login, string password)
+	{
+		if (login + "\n" + password != _loginSent)
+			return;
+		OnIsAuthenticated(authenticated, lastUpdateOrReason);
+		Fire(ref _loginCallback);
 	}
 
 	/// <summary>A successful registration is finished by logging in with the data the server returns.</summary>

@@ -56,11 +56,13 @@ namespace Player.Tests
       Assert.Contains("Loading XML-Feed", output);
     }
 
-    [Fact]
-    public void MissingMovie_MediaNotFoundStopsTheSceneAndFallbackPlays()
+    [Theory]
+    [InlineData("clip.y4m", "Main: Could not find video file:")]
+    [InlineData("beep.wav", "Main: Could not load audio file.")]
+    public void MissingMedia_MediaNotFoundStopsTheSceneAndFallbackPlays(string file, string error)
     {
-      string output = PlayerProcess.Play("--seconds 3 " + Example, assets => PlayerProcess.Edit(Path.Combine(assets, Folder, "Main", "Main.xml"), s => s.Replace(">clip.y4m<", ">missing.y4m<")));
-      int notFound = PlayerProcess.LineOf(output, "Main: Could not find video file:");
+      string output = PlayerProcess.Play("--seconds 3 " + Example, assets => PlayerProcess.Edit(Path.Combine(assets, Folder, "Main", "Main.xml"), s => s.Replace(">" + file + "<", ">missing" + file + "<")));
+      int notFound = PlayerProcess.LineOf(output, error);
       Assert.True(notFound >= 0 && notFound < PlayerProcess.LineOf(output, "Scene entered: Fallback"), output);
     }
 

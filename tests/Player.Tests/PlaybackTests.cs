@@ -37,6 +37,7 @@ namespace Player.Tests
       int fallback = PlayerProcess.LineOf(output, "Scene entered: Fallback");
       Assert.True(failed >= 0, output);
       Assert.True(failed < fallback, output);
+      Assert.Single(output.Split('\n'), l => l.Contains("Scene entered: Fallback"));
       Assert.Equal(-1, PlayerProcess.LineOf(output, "Scene entered: Main"));
     }
   }

@@ -60,6 +60,7 @@ namespace Player.Tests
       Assert.Contains("Crestron: GET /Display/D1/startup -> 200", _run.Crestron);
       Assert.True(PlayerProcess.LineOf(_run.Output, "Command ended: screen") >= 0, _run.Output);
       Assert.True(PlayerProcess.LineOf(_run.Output, "Command ended: onRangeError") >= 0, _run.Output);
+      Assert.True(PlayerProcess.LineOf(_run.Output, "Command ended: onScreenError") >= 0, _run.Output);
       Assert.DoesNotContain("value=300", _run.Crestron);
     }
 

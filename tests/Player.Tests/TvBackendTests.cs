@@ -97,6 +97,7 @@ namespace Player.Tests
     {
       Assert.Contains("login demo-user refused", run.Server);
       Assert.Contains("Authentication failed due to: Login failed: wrong user name or password", run.Player);
+      Assert.Contains("\"Second wrong login: False\"", run.Player);
     }
 
     [Fact]

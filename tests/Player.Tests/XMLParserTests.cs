@@ -22,7 +22,7 @@ namespace Player.Tests
       Assert.Equal(2, modules.Count);
       Assert.Equal("first", ((XMLNode)modules[0]).GetValue("@name"));
       Assert.Equal("Image", doc.GetValue("scene>0>modules>0>module>1>@type"));
-      Assert.Null(doc.GetValue("scene>0>modules>0>module>1>_text"));
+      Assert.Equal("", doc.GetValue("scene>0>modules>0>module>1>_text"));
     }
 
     [Fact]
@@ -42,7 +42,7 @@ namespace Player.Tests
       Assert.Equal("x <y> \"' AB", ((XMLNode)configs[0]).GetValue("_text"));
       Assert.Equal("<raw>", ((XMLNode)configs[1]).GetValue("_text"));
       Assert.Equal("one  two", ((XMLNode)configs[2]).GetValue("_text"));
-      Assert.False(((XMLNode)configs[3]).ContainsKey("_text"));
+      Assert.Equal("", ((XMLNode)configs[3]).GetValue("_text"));
       Assert.Equal("1&nbsp;2", ((XMLNode)configs[4]).GetValue("_text"));
     }
 
@@ -80,7 +80,7 @@ namespace Player.Tests
       Assert.Single(doc.GetNodeList("Scene>0>Modules"));
       Assert.Equal(7, doc.GetNode("Scene>0>Modules>0").LineNumber);
       Assert.Equal(8, doc.GetNode("Scene>0>Commands>0").LineNumber);
-      Assert.Null(doc.GetValue("Scene>0>Commands>0>_text"));
+      Assert.Equal("", doc.GetValue("Scene>0>Commands>0>_text"));
     }
 
     [Theory]

@@ -76,7 +76,7 @@ namespace Interfaces.Crestron {
 		/// Expects a string array with at least three entries: command name, scene name and line. A
 		/// shorter array throws IndexOutOfRangeException.
 		/// </summary>
-		protected void SetErrorHandlingParameters(object errorHandlingParameters) {
+		public void SetErrorHandlingParameters(object errorHandlingParameters) {
 			string[] array = (string[])errorHandlingParameters;
 			this._CommandName = array[0];
 			this._ReferingSceneName = array[1];

@@ -27,6 +27,8 @@ namespace Interfaces.SpeechControl.SpeechRecognition
         {
             if (IsRunning) return;
             IsRunning = true;
+            // What was heard while stopped is dropped.
+            while (s_heard.TryDequeue(out _)) { }
             UnityEngine.Debug.Log(EngineName + " (stand-in): listening to standard input, one phrase a line");
             if (s_microphone == null)
             {
