@@ -43,7 +43,7 @@ namespace Player.Tests
         Process backend = PlayerProcess.Background("TvBackend.exe", "\"" + Path.Combine(work, "tvbackend.xml") + "\" \"" + Path.Combine(work, "persistent", "PririVia.db") + "\"",
           Home, server, "listening", home);
         long downloaded = -1;
-        Player = PlayerProcess.Run(work, "player --seconds 24 --draw-log --streaming-assets Assets/StreamingAssets/Examples/Tv", environment: home, inspect: w =>
+        Player = PlayerProcess.Run(work, "player --seconds 26 --draw-log --streaming-assets Assets/StreamingAssets/Examples/Tv", environment: home, inspect: w =>
         {
           string file = Path.Combine(Home, "zenlaraData", "rec-102.ts");
           downloaded = File.Exists(file) ? new FileInfo(file).Length : -1;
@@ -100,6 +100,7 @@ namespace Player.Tests
     {
       Assert.Contains("login demo-user refused", run.Server);
       Assert.Contains("Authentication failed due to: Login failed: wrong user name or password", run.Player);
+      Assert.Contains("\"Second wrong login: False\"", run.Player);
     }
 
     [Fact]
