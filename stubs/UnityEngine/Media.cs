@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine (not the real engine): audio, movie and asset-bundle types that keep state and play nothing.
 using System;
 using System.Diagnostics;
-using System.IO;
 using System.Text;
 
 namespace UnityEngine
@@ -125,7 +124,7 @@ namespace UnityEngine
     }
 
     /// <summary>A bundle here is a text file naming the primitive of its main asset (as a .prefab file does for Resources);
-    /// the asset stays inactive. Other data is no bundle: null.</summary>
+    /// the asset stays inactive. Other data is no bundle: null. LoadFromFileAsync finishes at once with assetBundle null.</summary>
     public class AssetBundle : Object
     {
         private GameObject _mainAsset;
@@ -137,13 +136,10 @@ namespace UnityEngine
         internal static AssetBundle Read(byte[] data, string name)
         {
             if (!Enum.TryParse(TextAsset.DecodeUtf8(data).Trim(), out PrimitiveType type)) return null;
-            GameObject asset = GameObject.CreatePrimitive(type);
-            asset.name = name;
-            asset.SetActive(false);
-            return new AssetBundle { _mainAsset = asset, name = name };
+            return new AssetBundle { _mainAsset = Resources.InactivePrimitive(type, name), name = name };
         }
 
-        public static AssetBundleCreateRequest LoadFromFileAsync(string path) => new AssetBundleCreateRequest(File.Exists(path) ? Read(File.ReadAllBytes(path), Path.GetFileNameWithoutExtension(path)) : null);
+        public static AssetBundleCreateRequest LoadFromFileAsync(string path) => new AssetBundleCreateRequest(null);
 
         public AssetBundleRequest LoadAllAssetsAsync() => new AssetBundleRequest();
 

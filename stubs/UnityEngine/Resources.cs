@@ -80,10 +80,7 @@ namespace UnityEngine
                 else if (wantPrefab && ext == ".prefab")
                 {
                     // A prefab here is a text file naming the primitive it is made of; the asset itself stays inactive.
-                    GameObject prefab = GameObject.CreatePrimitive((PrimitiveType)Enum.Parse(typeof(PrimitiveType), File.ReadAllText(f).Trim()));
-                    prefab.name = file;
-                    prefab.SetActive(false);
-                    result = prefab;
+                    result = InactivePrimitive((PrimitiveType)Enum.Parse(typeof(PrimitiveType), File.ReadAllText(f).Trim()), file);
                 }
                 if (result != null)
                 {
@@ -92,6 +89,15 @@ namespace UnityEngine
                 }
             }
             return null;
+        }
+
+        /// <summary>An asset made of a primitive (a prefab, a bundle's main asset): named, and inactive.</summary>
+        internal static GameObject InactivePrimitive(PrimitiveType type, string name)
+        {
+            GameObject asset = GameObject.CreatePrimitive(type);
+            asset.name = name;
+            asset.SetActive(false);
+            return asset;
         }
 
         public static Object[] FindObjectsOfTypeAll(Type type) => EngineHost.FindAll(type, true).ToArray();
