@@ -64,7 +64,8 @@ namespace UnityEngine
         }
 
         /// <summary>Loops Frame() at most ~60 frames a second (or Application.targetFrameRate if lower) until
-        /// Application.Quit() or until <paramref name="seconds"/> (&gt; 0) have passed; then sends OnApplicationQuit.</summary>
+        /// Application.Quit() or until <paramref name="seconds"/> (&gt; 0) have passed; then sends OnApplicationQuit, destroys every
+        /// object still alive and lets the web requests sent meanwhile reach their servers.</summary>
         public static void Run(double seconds)
         {
             var sw = Stopwatch.StartNew();
@@ -78,6 +79,8 @@ namespace UnityEngine
                 if (rest > 0.001 && !QuitRequested) Thread.Sleep(TimeSpan.FromSeconds(rest));
             }
             SendApplicationQuit();
+            DestroyAll();
+            WWW.WaitForRequests(TimeSpan.FromSeconds(5));
         }
 
         /// <summary>Sends OnApplicationQuit to every live component (Run does this on the way out).</summary>
@@ -85,6 +88,13 @@ namespace UnityEngine
         {
             foreach (Component c in s_components.ToArray())
                 if (!c.m_destroyed) CallMessage(c, "OnApplicationQuit");
+        }
+
+        /// <summary>Destroys every live object, as the engine does after OnApplicationQuit: each component gets OnDisable and OnDestroy.</summary>
+        public static void DestroyAll()
+        {
+            foreach (GameObject go in LiveGameObjects())
+                if (go.transform.parent == null) Object.Destroy(go);
         }
 
         // ---------------------------------------------------------------- clock

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine (not the real engine): immediate-mode GUI that keeps style state, measures text
 // deterministically and draws nothing. With EngineHost.DrawLog, GUI.Label/DrawTexture/Button/RepeatButton/Toggle/HorizontalSlider, the GUILayout
-// Label/Button/Toggle (and Graphics.DrawTexture and GUITexture) each print one line.
+// Label/Button/Toggle/TextField/TextArea (and Graphics.DrawTexture and GUITexture) each print one line.
 using System;
 using System.Collections.Generic;
 
@@ -229,7 +229,8 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Static GUI. Buttons, toggles and horizontal sliders answer the simulated mouse (Input); other controls return "no input".
+    /// Static GUI. Buttons, toggles, horizontal sliders and the layout text fields answer the simulated mouse and keyboard (Input);
+    /// other controls return "no input".
     /// Scroll views move their content by position - scrollPosition; GUI.Window calls its window function once, synchronously,
     /// with the content placed relative to the window's rect, and returns the rect unchanged.
     /// </summary>
@@ -361,6 +362,32 @@ namespace UnityEngine
 
         // ---- Text input: text unchanged ----
         public static string TextArea(Rect position, string text, int maxLength, GUIStyle style) => text;
+
+        /// <summary>The screen place (top-left corner) of the layout text field or area clicked last; it has the keyboard
+        /// until a click falls anywhere else.</summary>
+        private static Vector2? s_KeyboardField;
+
+        /// <summary>A layout text field or area: drawn with its text; when it has the keyboard, each typed character is added
+        /// and Backspace removes the last one. Returns the new text.</summary>
+        internal static string TextInput(string kind, Rect position, string text)
+        {
+            text = text ?? "";
+            Rect screen = OnScreen(position);
+            var place = new Vector2(screen.x, screen.y);
+            Event e = Event.current;
+            if (e != null && e.rawType == EventType.MouseUp && e.button == 0)
+            {
+                if (e.type == EventType.MouseUp && Over(position, e.mousePosition)) { s_KeyboardField = place; e.Use(); }
+                else if (s_KeyboardField == place) s_KeyboardField = null;
+            }
+            else if (e != null && e.type == EventType.KeyDown && s_KeyboardField == place)
+            {
+                if (e.keyCode == KeyCode.Backspace) { if (text.Length > 0) text = text.Substring(0, text.Length - 1); e.Use(); }
+                else if (e.character != '\0' && !char.IsControl(e.character)) { text += e.character; e.Use(); }
+            }
+            Log(kind, position, Quote(text));
+            return text;
+        }
         public static string PasswordField(Rect position, string password, char maskChar, int maxLength, GUIStyle style) => password;
 
         // ---- Scroll views: the content is drawn and hit-tested at position - scrollPosition ----
@@ -525,15 +552,17 @@ namespace UnityEngine
 
         public static bool Toggle(bool value, string text, params GUILayoutOption[] options) => GUI.Toggle(Next(text, GUI.skin.toggle, options), value, text, GUI.skin.toggle);
 
-        public static string TextField(string text, params GUILayoutOption[] options)
+        public static string TextField(string text, params GUILayoutOption[] options) => GUI.TextInput("TextField", Next(text, GUI.skin.textField, options), text);
+
+        /// <summary>As high as its lines unless an option sets the height.</summary>
+        public static string TextArea(string text, params GUILayoutOption[] options) =>
+            GUI.TextInput("TextArea", Next(text, GUI.skin.textArea, WithFirst(MinHeight(GUI.skin.textArea.CalcSize(new GUIContent(text)).y), options)), text);
+
+        private static GUILayoutOption[] WithFirst(GUILayoutOption first, GUILayoutOption[] options)
         {
-            Next(text, GUI.skin.textField, options);
-            return text;
-        }
-        public static string TextArea(string text, params GUILayoutOption[] options)
-        {
-            Next(text, GUI.skin.textArea, options);
-            return text;
+            var all = new List<GUILayoutOption> { first };
+            if (options != null) all.AddRange(options);
+            return all.ToArray();
         }
     }
 

@@ -16,6 +16,16 @@ namespace UnityEngine
         /// <summary>Every http(s) request of WWW and the BestHTTP stand-in; cookies are left to the callers' headers.</summary>
         internal static readonly HttpClient Client = new HttpClient(new HttpClientHandler { UseCookies = false }) { Timeout = TimeSpan.FromSeconds(60) };
 
+        private static readonly List<Task> s_requests = new List<Task>();
+
+        /// <summary>Waits at most <paramref name="max"/> for the http(s) requests still under way (the host calls it on the way out).</summary>
+        internal static void WaitForRequests(TimeSpan max)
+        {
+            Task[] open;
+            lock (s_requests) open = s_requests.Where(t => !t.IsCompleted).ToArray();
+            Task.WaitAll(open, max);
+        }
+
         private readonly string m_url;
         // Like the engine's, a request is never done in the frame that started it.
         private readonly int m_frame = Time.frameCount;
@@ -38,7 +48,7 @@ namespace UnityEngine
             m_postData = postData;
             m_requestHeaders = headers;
             if (string.IsNullOrEmpty(url)) { Complete(null, "Empty URL"); return; }
-            if (Regex.IsMatch(url, "^https?://", RegexOptions.IgnoreCase)) { m_task = Task.Run(() => LoadHttp()); return; }
+            if (Regex.IsMatch(url, "^https?://", RegexOptions.IgnoreCase)) { m_task = Task.Run(() => LoadHttp()); lock (s_requests) { s_requests.RemoveAll(t => t.IsCompleted); s_requests.Add(m_task); } return; }
             if (Regex.IsMatch(url, "^file:", RegexOptions.IgnoreCase)) { LoadFile(FileUrlToPath(url)); return; }
             if (Regex.IsMatch(url, "^[a-zA-Z][a-zA-Z0-9+.-]+://")) { Complete(null, "Unsupported URL"); return; }
             LoadFile(url);

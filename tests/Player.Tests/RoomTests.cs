@@ -73,10 +73,11 @@ namespace Player.Tests
     }
 
     [Fact]
-    public void Videoconference_DialsAndHangsUpInCodecSessionAndSwitcherGetsSourceCommand()
+    public void Videoconference_DialsAndHangsUpInCodecSessionEndedOnQuitAndSwitcherGetsSourceCommand()
     {
       Assert.Contains("session s1 <Command><Dial command =\"True\"><Number item=\"1\">1234</Number></Dial></Command>", _run.Codec);
       Assert.Contains("session s1 <Command><Call><Disconnect><CallId>1</CallId></Disconnect></Call></Command>", _run.Codec);
+      Assert.EndsWith("Codec: POST /xmlapi/session/end -> 200 session s1", _run.Codec.TrimEnd()); // sent by OnDestroy when the player ends
       Assert.Contains("Switcher: \\x1b1*1!", _run.Switcher);
     }
 

@@ -53,20 +53,41 @@ namespace Player.Tests
     }
 
     [Theory]
-    [InlineData("DebugController", "Button (x:123.50, y:80.00, width:104.00, height:16.00) \"Play typed scene\"", "150 88", "Couldn't open file")]
     [InlineData("WKController", "Button (x:0.00, y:48.00, width:960.00, height:16.00) \"Main\"", "100 56", "Scene entered: Main")]
     [InlineData("URLSwitchController", "\"ChangeUrl\"", null, null)]
     [InlineData("PreviewPlayerController", "Button (x:0.00, y:0.00, width:16.00, height:16.00) \"\"", "8 8", "Scene entered: Main")]
     public void Controller_NamedByConfig_PlaysOnlyWhenItsLayoutButtonIsClicked(string controller, string button, string click, string played)
     {
-      string output = PlayerProcess.Play(Arguments + " --seconds 4 --input input.txt", assets =>
-      {
-        PlayerProcess.Edit(Path.Combine(assets, Example, "config.xml"), "</configuration>", "<config name=\"Controller\">" + controller + "</config></configuration>");
-        File.WriteAllText(Path.Combine(assets, "..", "input.txt"), click == null ? "" : "2 click " + click + "\n");
-      });
+      string output = PlayWithController(controller, click == null ? "" : "2 click " + click + "\n");
       int drawn = PlayerProcess.LineOf(output, button);
       Assert.True(drawn >= 0 && (played == null ? !output.Contains("Scene entered") : drawn < PlayerProcess.LineOf(output, played)), output);
     }
+
+    [Fact]
+    public void DebugController_SceneNameTypedIntoItsTextFieldIsPlayed()
+    {
+      // click the field, erase "Type scenename here" (19 characters), type Main, click "Play typed scene"
+      string output = PlayWithController("DebugController", "2 click 50 88\n" + string.Concat(System.Linq.Enumerable.Repeat("2.1 key Backspace\n", 19)) + "2.5 text Main\n3 click 40 88\n");
+      int typed = PlayerProcess.LineOf(output, "TextField (x:0.00, y:80.00, width:26.00, height:16.00) \"Main\"");
+      Assert.True(typed >= 0 && typed < PlayerProcess.LineOf(output, "Scene entered: Main"), output);
+      Assert.DoesNotContain("Couldn't open file", output);
+    }
+
+    [Fact]
+    public void WKController_ShowErrorsDrawsTheLogWithTheLoadErrorInItsTextArea()
+    {
+      // PLAY config.xml Settings plays the missing root playlist, then ShowErrors is switched on
+      string output = PlayWithController("WKController", "2 click 100 40\n3 click 100 56\n", ">Missing<");
+      Assert.Matches(@"\[draw\] TextArea \(x:0\.00, y:64\.00, [^\n]*\\nError\\nCouldn't open file [^\n]*/Missing/Missing\.xml", output);
+    }
+
+    private static string PlayWithController(string controller, string input, string rootPlaylist = ">Main<") =>
+      PlayerProcess.Play(Arguments + " --seconds 4 --input input.txt", assets =>
+      {
+        PlayerProcess.Edit(Path.Combine(assets, Example, "config.xml"), "</configuration>", "<config name=\"Controller\">" + controller + "</config></configuration>");
+        PlayerProcess.Edit(Path.Combine(assets, Example, "config.xml"), ">Main<", rootPlaylist);
+        File.WriteAllText(Path.Combine(assets, "..", "input.txt"), input);
+      });
 
     [Theory]
     [InlineData("<Style>", "Main: Name not declared. Line: ")]

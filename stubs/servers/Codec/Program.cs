@@ -4,8 +4,8 @@
 //   POST /putxml                 with the session's cookie or their Basic authorization: a DialResult for a Dial
 //                                (CallId 1, 2, ... per call), else a Result; with neither 401
 //   POST /xmlapi/session/end     ends the session
-// Each request is printed as "Codec: POST <path> -> <status>", for putxml with "session <id>" (or "no session")
-// and the XML the player sent.
+// Each request is printed as "Codec: POST <path> -> <status>", for putxml and session/end with "session <id>" of
+// the cookie sent (or "no session"), for putxml with the XML the player sent.
 using System;
 using System.IO;
 using System.Net;
@@ -29,6 +29,8 @@ public static class CodecServer
             string xml = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
             int status = 200;
             string body = "<Command><Result status=\"OK\"/></Command>";
+            bool inSession = session != null && context.Request.Headers["Cookie"] == "SessionId=" + session;
+            string sent = inSession ? " session " + session + " " : " no session ";
             if (path == "/xmlapi/session/end")
                 session = null;
             else if (path != "/putxml" && path != "/xmlapi/session/begin")
@@ -43,8 +45,7 @@ public static class CodecServer
             }
             else if (xml.Contains("<Dial "))
                 body = "<Command><DialResult status=\"OK\"><CallId>" + (++calls) + "</CallId></DialResult></Command>";
-            bool inSession = session != null && context.Request.Headers["Cookie"] == "SessionId=" + session;
-            Console.WriteLine("Codec: POST " + path + " -> " + status + (path == "/putxml" ? (inSession ? " session " + session + " " : " no session ") + xml : ""));
+            Console.WriteLine("Codec: POST " + path + " -> " + status + (path == "/putxml" ? sent + xml : path == "/xmlapi/session/end" ? sent.TrimEnd() : ""));
             byte[] data = Encoding.UTF8.GetBytes(status == 200 ? body : "error");
             context.Response.StatusCode = status;
             context.Response.OutputStream.Write(data, 0, data.Length);
