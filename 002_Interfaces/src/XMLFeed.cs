@@ -252,8 +252,8 @@ public class XMLFeed : IXMLFeed
                     }
                 default:
                     {
-                        // Dictionary.Add throws on a repeated element name within a channel.
-                        channel.ChannelAttributes.Add(property.Name, property.InnerText);break;
+                        // A repeated element name within a channel keeps the last value.
+                        channel.ChannelAttributes[property.Name] = property.InnerText;break;
                     }
             }
         }
@@ -266,8 +266,8 @@ public class XMLFeed : IXMLFeed
         XmlNodeList properties = rssFeed.ChildNodes;
         foreach (XmlNode property in properties)
         {
-            // Repeated child names in one item, e.g. two category elements, throw on Add.
-            feedAttributes.Add(property.Name, property.InnerText);    
+            // Repeated child names in one item, e.g. two category elements, keep the last value.
+            feedAttributes[property.Name] = property.InnerText;    
         }
         return feedAttributes;
     }
@@ -277,7 +277,7 @@ public class XMLFeed : IXMLFeed
         XmlNodeList properties = channelImage.ChildNodes;
         foreach (XmlNode property in properties)
         {
-            imageAttributes.Add(property.Name, property.InnerText);
+            imageAttributes[property.Name] = property.InnerText;
         }
         return imageAttributes;
     }

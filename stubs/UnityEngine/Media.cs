@@ -113,12 +113,13 @@ namespace UnityEngine
             var movie = new MovieTexture { name = name };
             int end = Array.IndexOf(d, (byte)'\n');
             if (end < 9 || Encoding.ASCII.GetString(d, 0, 9) != "YUV4MPEG2") return movie;
-            int num = 25, den = 1;
+            int num = 25, den = 1, halves = 3;   // bytes a pixel, doubled: 4:2:0 unless the C tag says otherwise
             foreach (string p in Encoding.ASCII.GetString(d, 0, end).Split(' '))
                 if (p.StartsWith("W")) movie.m_width = int.Parse(p.Substring(1));
                 else if (p.StartsWith("H")) movie.m_height = int.Parse(p.Substring(1));
                 else if (p.StartsWith("F")) { num = int.Parse(p.Substring(1, p.IndexOf(':') - 1)); den = int.Parse(p.Substring(p.IndexOf(':') + 1)); }
-            movie.duration = (d.Length - end - 1) / (6 + movie.m_width * movie.m_height * 3 / 2) * (float)den / num;   // "FRAME\n" and 4:2:0 pixels
+                else if (p.StartsWith("C")) halves = p.StartsWith("Cmono") ? 2 : p.StartsWith("C444alpha") ? 8 : p.StartsWith("C444") ? 6 : p.StartsWith("C422") ? 4 : 3;
+            movie.duration = (d.Length - end - 1) / (6 + movie.m_width * movie.m_height * halves / 2) * (float)den / num;   // "FRAME\n" and the pixels
             return movie;
         }
     }

@@ -43,8 +43,18 @@ namespace Player.Tests
     [InlineData("EnforceUnityMovieTexture\">true")]    // the engine's MovieTexture
     public void OtherMoviePaths_PlayTheClipOnceByConfig(string config)
     {
-      string output = PlayerProcess.Play("--seconds 7 " + Example, assets => PlayerProcess.Edit(Path.Combine(assets, Folder, "config.xml"), s => s
-        .Replace("</configuration>", "<config name=\"" + config + "</config></configuration>")));
+      string output = PlayerProcess.Play("--seconds 7 " + Example, assets =>
+      {
+        PlayerProcess.Edit(Path.Combine(assets, Folder, "config.xml"), s => s.Replace("</configuration>", "<config name=\"" + config + "</config></configuration>"));
+        // the same 2 s clip in 4:4:4: 20 frames of three full planes
+        using (var clip = File.Create(Path.Combine(assets, Folder, "Main", "clip.y4m")))
+        {
+          byte[] header = System.Text.Encoding.ASCII.GetBytes("YUV4MPEG2 W32 H24 F10:1 Ip A1:1 C444\n"), frame = new byte[6 + 32 * 24 * 3];
+          System.Text.Encoding.ASCII.GetBytes("FRAME\n").CopyTo(frame, 0);
+          clip.Write(header, 0, header.Length);
+          for (int i = 0; i < 20; i++) clip.Write(frame, 0, frame.Length);
+        }
+      });
       AssertMoviePlayedWithPause(output);
       Assert.Single(output.Split('\n').Where(l => l.Contains("\"movie ended\"") && l.Contains("[draw]")).Distinct());
     }
@@ -90,6 +100,9 @@ namespace Player.Tests
 
       var items = xmlFeed.GetChannelList().Single().ChannelItems;
       Assert.Equal(new[] { "First item", "Second item" }, items.Select(i => i["title"]).ToArray());
+      // of two category elements, in an item or in the channel, the last
+      Assert.Equal("Local", items[0]["category"]);
+      Assert.Equal("Demo", xmlFeed.GetChannelList().Single().ChannelAttributes["category"]);
     }
   }
 }

@@ -37,13 +37,16 @@ namespace Player.Tests
         data.SetAttributeValue("managementPort", 17436);
         data.SetAttributeValue("downloadPort", 17437);
         data.Element("user").SetAttributeValue("Vorname", "Tess");
+        var third = new XElement(data.Element("tariff"));
+        third.SetAttributeValue("tarifId", "2");
+        data.Element("option").AddBeforeSelf(third); // after the two tariffs
         data.Save(Path.Combine(work, "tvbackend.xml"));
 
         var server = new StringBuilder();
         Process backend = PlayerProcess.Background("TvBackend.exe", "\"" + Path.Combine(work, "tvbackend.xml") + "\" \"" + Path.Combine(work, "persistent", "PririVia.db") + "\"",
           Home, server, "listening", home);
         long downloaded = -1;
-        Player = PlayerProcess.Run(work, "player --seconds 26 --draw-log --streaming-assets Assets/StreamingAssets/Examples/Tv", environment: home, inspect: w =>
+        Player = PlayerProcess.Run(work, "player --seconds 27 --draw-log --streaming-assets Assets/StreamingAssets/Examples/Tv", environment: home, inspect: w =>
         {
           string file = Path.Combine(Home, "zenlaraData", "rec-102.ts");
           downloaded = File.Exists(file) ? new FileInfo(file).Length : -1;
@@ -68,7 +71,7 @@ namespace Player.Tests
       Assert.Contains("received list of general channels:2, 2", run.Player);
       Assert.Contains("received list of channelPackages:1", run.Player);
       Assert.Contains("Vorname Tess", run.Player);
-      Assert.Contains("\"User: Anna Berg (anna), card M ************0004, tariff 1\"", run.Player);
+      Assert.Contains("\"User: Anna Berg (anna), card M ************0004, tariff 1 of 3\"", run.Player); // a third tariff in this run's data
     }
 
     [Fact]
@@ -101,6 +104,14 @@ namespace Player.Tests
       Assert.Contains("login demo-user refused", run.Server);
       Assert.Contains("Authentication failed due to: Login failed: wrong user name or password", run.Player);
       Assert.Contains("\"Second wrong login: False\"", run.Player);
+    }
+
+    [Fact]
+    public void PasswordReset_IsSentOnlyToTheUsersAddress()
+    {
+      Assert.Contains("password reset for anna@example.org sent", run.Server);
+      Assert.Contains("password reset for demo@localhost refused", run.Server);
+      Assert.Contains("\"Password reset: True, to demo@localhost: False\"", run.Player);
     }
 
     [Fact]

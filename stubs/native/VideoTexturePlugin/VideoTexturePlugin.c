@@ -48,7 +48,7 @@ int Open(int input, const char *file, const char *options, VideoHandle *h, int p
     int id = 0;
     while (id < MAX_VIDEOS && s_videos[id].used) id++;
     if (id == MAX_VIDEOS) { fclose(f); return Failed; }
-    int w = 320, hgt = 240, num = 25, den = 1;
+    int w = 320, hgt = 240, num = 25, den = 1, halves = 3; /* bytes a pixel, doubled: 4:2:0 unless the C tag says otherwise */
     long long frames;
     char header[256] = {0};
     if (fgets(header, sizeof header, f) && strncmp(header, "YUV4MPEG2", 9) == 0) {
@@ -56,10 +56,11 @@ int Open(int input, const char *file, const char *options, VideoHandle *h, int p
             if (*p == 'W') sscanf(p + 1, "%d", &w);
             else if (*p == 'H') sscanf(p + 1, "%d", &hgt);
             else if (*p == 'F') sscanf(p + 1, "%d:%d", &num, &den);
+            else if (*p == 'C') halves = !strncmp(p + 1, "mono", 4) ? 2 : !strncmp(p + 1, "444alpha", 8) ? 8 : !strncmp(p + 1, "444", 3) ? 6 : !strncmp(p + 1, "422", 3) ? 4 : 3;
         }
         long start = ftell(f);
         fseek(f, 0, SEEK_END);
-        frames = (ftell(f) - start) / (6 + w * hgt * 3 / 2);
+        frames = (ftell(f) - start) / (6 + (long long)w * hgt * halves / 2);
     } else { fclose(f); return Failed; }
     fclose(f);
     Video *v = &s_videos[id];

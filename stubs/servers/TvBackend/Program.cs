@@ -4,7 +4,7 @@
 // 8-byte type, strings as u32 byte length + UTF-16BE, byte arrays as u32 length + bytes. Answers
 // from a small data file: location, user, channel packages, tariffs and options, channels, shows
 // (EPG), devices; keeps what the player changes: user and payment data, the booked tariff and
-// options, recordings, device commands.
+// options, recordings, device commands. A password reset is sent only to the user's Emailadresse.
 // Usage: mono TvBackend.exe <tvbackend.xml> [<PririVia.db>]
 // With a database, its table MsServerGroup is pointed at this server (localhost:managementPort).
 using System;
@@ -311,7 +311,13 @@ public static class Program
                     string host = c.Str();
                     c.Begin(21).S(host).Bool(devices.Remove(host)).Send();
                     break;
-                case 22: c.Begin(22).Bool(true).Send(); break;
+                case 22:
+                    string mail = c.Str();
+                    bool resetSent;
+                    lock (user) resetSent = mail == user["Emailadresse"];
+                    Log("password reset for " + mail + (resetSent ? " sent" : " refused"));
+                    c.Begin(22).Bool(resetSent).Send();
+                    break;
                 case 23: c.Begin(23).S(Time(DateTime.Now)).Send(); break;
             }
         }

@@ -903,7 +903,7 @@ namespace Interfaces.Zenlara
 			
 			int count = ZenlaraBackend.getInstance.User.GetNumberOfTarifs();
 
-			SetVariableInDatabase(count);
+			SetIntegerFromParameter("numEntries", count);
 			_CallbackMethod();
 		}
 
