@@ -91,7 +91,7 @@ namespace UnityEngine
         }
 
         /// <summary>Destroys every live object, as the engine does after OnApplicationQuit: each component gets OnDisable and OnDestroy.</summary>
-        public static void DestroyAll()
+        private static void DestroyAll()
         {
             foreach (GameObject go in LiveGameObjects())
                 if (go.transform.parent == null) Object.Destroy(go);

@@ -362,6 +362,9 @@ namespace UnityEngine
 
         // ---- Text input: text unchanged ----
         public static string TextArea(Rect position, string text, int maxLength, GUIStyle style) => text;
+        public static string PasswordField(Rect position, string password, char maskChar, int maxLength, GUIStyle style) => password;
+
+        // ---- Layout text input: typed into the field clicked last ----
 
         /// <summary>The screen place (top-left corner) of the layout text field or area clicked last; it has the keyboard
         /// until a click falls anywhere else.</summary>
@@ -388,7 +391,6 @@ namespace UnityEngine
             Log(kind, position, Quote(text));
             return text;
         }
-        public static string PasswordField(Rect position, string password, char maskChar, int maxLength, GUIStyle style) => password;
 
         // ---- Scroll views: the content is drawn and hit-tested at position - scrollPosition ----
         public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect) => BeginScrollView(position, scrollPosition, viewRect, false, false, null, null);
