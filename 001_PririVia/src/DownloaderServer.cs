@@ -290,6 +290,10 @@ namespace PririVia
 		{
 			string value = string.Empty;
 			int size = read_quint32();
+			if (size == -1)
+			{
+				return value;
+			}
 			byte[] fromserver = new byte[size ];
 			b_inputstream.Read(fromserver, 0, size);
 			value = System.Text.Encoding.BigEndianUnicode.GetString(fromserver);
@@ -306,7 +310,7 @@ namespace PririVia
 		{
 			int size = read_quint32();
 			byte[] value = null;
-			if (size != 0x7510F030)
+			if (size != 0x7510F030 && size != -1)
 			{
 				value = new byte[size];
 				b_inputstream.Read(value, 0, size);
@@ -344,8 +348,9 @@ namespace PririVia
 				receptionBuffer.Seek(receptionBuffer.Length, SeekOrigin.Begin);
 				receptionBuffer.Write(this.buffer, 0, bytesread);
 				
-				if (receptionBuffer.Length == -1)
+				if (bytesread == 0)
 				{
+					this.tcpClient = null;
 				}		
 				else if (receptionBuffer.Length >= blockSize)
 				{
@@ -362,8 +367,9 @@ namespace PririVia
 					sslStream.BeginRead(this.buffer, 0, this.buffer.Length, new AsyncCallback(this.waitForMoreInput), sslStream);
 				}
 			}
-			catch (Exception)
+			catch (Exception e)
 			{
+				RalvavioDebug.Log(DownloaderServer.TAG + " waitForMoreInput exception: " + e.Message);
 				this.tcpClient = null;
 			}
 		}
@@ -655,6 +661,8 @@ namespace PririVia
 		{
 			RalvavioDebug.Log(DownloaderServer.TAG + " sendStartDownload()");
 			writeLock.WaitOne();
+			try
+			{
 			
 			connectToServer();
 			connSetupLock.WaitOne();
@@ -686,7 +694,11 @@ namespace PririVia
 				b_bufferedStream = new BufferedStream(b_outputstream);
 			}
 			
-			writeLock.Release(1);
+			}
+			finally
+			{
+				writeLock.Release(1);
+			}
 		}		
 
 		/*
@@ -696,6 +708,8 @@ namespace PririVia
 		{
 			RalvavioDebug.Log(DownloaderServer.TAG + " sendStopDownload()");
 			writeLock.WaitOne();
+			try
+			{
 			
 			connectToServer();
 			connSetupLock.WaitOne();
@@ -715,7 +729,11 @@ namespace PririVia
 				b_bufferedStream = new BufferedStream(b_outputstream);
 			}
 			
-			writeLock.Release(1);
+			}
+			finally
+			{
+				writeLock.Release(1);
+			}
 		}		
 
 		/*
@@ -725,6 +743,8 @@ namespace PririVia
 		{
 			RalvavioDebug.Log(DownloaderServer.TAG + " sendGetScreenshot()");
 			writeLock.WaitOne();
+			try
+			{
 			
 			connectToServer();
 			connSetupLock.WaitOne();
@@ -750,7 +770,11 @@ namespace PririVia
 				b_bufferedStream = new BufferedStream(b_outputstream);
 			}
 			
-			writeLock.Release(1);
+			}
+			finally
+			{
+				writeLock.Release(1);
+			}
 		}	
 
 		/*
@@ -759,6 +783,8 @@ namespace PririVia
 		public void sendDownloadPacketAck()
 		{
 			writeLock.WaitOne();
+			try
+			{
 			connectToServer();
 			connSetupLock.WaitOne();
 			connSetupLock.Release();
@@ -778,7 +804,11 @@ namespace PririVia
 				b_outputstream = new MemoryStream();
 				b_bufferedStream = new BufferedStream(b_outputstream);
 			}
-			writeLock.Release(1);
+			}
+			finally
+			{
+				writeLock.Release(1);
+			}
 		}
 		#endregion
 
