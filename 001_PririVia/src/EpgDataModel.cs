@@ -38,6 +38,8 @@ public class EpgDataModel {
 	private DateTime _lockStamp;
 
 	SortedList tmp = new SortedList();
+	private readonly object tmpLock = new object();
+	private readonly object writeLock = new object();
 	private float _msLockInterval = 500f;
 	
 	public EpgDataModel() {
@@ -118,6 +120,12 @@ public class EpgDataModel {
 	
 	private void databaseTask()
 	{
+		lock (writeLock) {
+		SortedList tmp;
+		lock (tmpLock) {
+			tmp = this.tmp;
+			this.tmp = new SortedList();
+		}
 		// timerOffset stays zero until startEpgUpdate has run once.
 		DateTime correctedServerTime = DateTime.Now.Add(timerOffset);
 		// Cut-off is 48 hours back, e.g. a corrected time of 10:00 gives 10:00 two days earlier;
@@ -248,11 +256,12 @@ public class EpgDataModel {
 		if (_SIGNALS.Instance.EPG_DATA_READY != null) {
 			_SIGNALS.Instance.EPG_DATA_READY();
 		}
-		// The buffer is emptied only after the commit; shows added while the thread runs are
-		// cleared with it.
+		// The taken batch is emptied only after the commit; shows added while the thread runs
+		// stay in the buffer for the next batch.
 		tmp.Clear();
 		epgThread = null;
 		_dataBaseReady = true;
+		}
 	}
 	
 	
@@ -262,12 +271,15 @@ public class EpgDataModel {
 			// Static, ever-rising key keeps the SortedList in arrival order and never collides
 			// across batches.
 			showCount++;	
-			tmp.Add(showCount, show);
+			lock (tmpLock) {
+				tmp.Add(showCount, show);
+			}
 		}
 		else {
 			//New thread for database
 			Debug.Log(TAG + ": all shows received ------->" + Convert.ToString(tmp.Count));
-			// Each end marker starts a new writer thread over the shared buffer.
+			// Each end marker starts a new writer thread; writers run one at a time, each on the
+			// shows buffered before it started.
 			epgThread = new Thread(databaseTask);
 			epgThread.Start();
 		}
@@ -286,7 +298,7 @@ public class EpgDataModel {
 		if (!ZenlaraInterface.Instance.channelDataModel.DataBaseReady())
 			return;
 
-		startTestTimer.Stop();
+		((System.Timers.Timer)source).Stop();
 		// Offset is the local clock minus the server time received with IS_ONLINE.
 		timerOffset = DateTime.Now.Subtract(currentServerTime);
 		DateTime correctedServerTime = DateTime.Now.Add(timerOffset);
@@ -313,6 +325,9 @@ public class EpgDataModel {
 			checkIsOnlineEventHandler = new System.Timers.ElapsedEventHandler(this.startEpgUpdate); 
 			// Each online notice creates a new one-second repeating timer; startEpgUpdate stops
 			// it.
+			if (startTestTimer != null) {
+				startTestTimer.Stop();
+			}
 			startTestTimer = new System.Timers.Timer();
 			startTestTimer.Interval = 1000l;
 			startTestTimer.Elapsed += checkIsOnlineEventHandler; 
