@@ -225,6 +225,9 @@ namespace PririVia
 
 			//Length of string in bytes
 			int currentStringLength = read_quint32();
+			if (currentStringLength == -1) {
+				return currentString;
+			}
 
 			byte[] currentStringAsByteArray = new byte[currentStringLength];
 
@@ -252,7 +255,7 @@ namespace PririVia
 			//Length of the byte array in bytes
 			int singlelength = read_quint32();
 			byte[] byte_array = null;
-			if (singlelength != 1964044336) {
+			if (singlelength != 1964044336 && singlelength != -1) {
 				byte_array = new byte[singlelength];  
 				b_inputstream.Read (byte_array, 0, singlelength);
 			}
@@ -301,6 +304,10 @@ namespace PririVia
 			try {
 				//Check if enough bytes are in the memory stream
 				int count = sslStream.EndRead(iAsyncResult);
+				if (count <= 0) {
+					tcpClient = null;
+					return;
+				}
 				receptionBuffer.Seek(receptionBuffer.Length,0);
 				receptionBuffer.Write(buffer,0,count);
 
@@ -644,6 +651,7 @@ namespace PririVia
 
 			RalvavioDebug.Log (TAG + " sendAuthentication()");
 			writeLock.WaitOne ();
+			try {
 
 			connectToServer (forceConnect);
 			connSetupLock.WaitOne ();
@@ -675,13 +683,16 @@ namespace PririVia
 
 
 			}
-			writeLock.Release (1);
+			} finally {
+				writeLock.Release (1);
+			}
 		}
 
 		public void sendPingTest() {
 
 			RalvavioDebug.Log (TAG + " sendPingTest()");
 			writeLock.WaitOne ();
+			try {
 			RalvavioDebug.Log (TAG + " call connectToServer()");
 			connectToServer ();
 			connSetupLock.WaitOne ();
@@ -706,7 +717,9 @@ namespace PririVia
 				b_bufferedStream = new BufferedStream (b_outputstream);
 			}
 
-			writeLock.Release (1);
+			} finally {
+				writeLock.Release (1);
+			}
 		}
 
 
@@ -714,6 +727,7 @@ namespace PririVia
 
 			RalvavioDebug.Log (TAG + " sendGetMsServers()");
 			writeLock.WaitOne ();
+			try {
 			connectToServer ();
 			connSetupLock.WaitOne ();
 			connSetupLock.Release ();
@@ -732,7 +746,9 @@ namespace PririVia
 			}
 
 
-			writeLock.Release (1);
+			} finally {
+				writeLock.Release (1);
+			}
 		}
 
 		public void sendRegistrationUserDataUpdate(SortedList outputDataMap, string Loginname, string Password)	{
@@ -741,6 +757,7 @@ namespace PririVia
 
 			RalvavioDebug.Log (TAG + " sendRegistrationUserDataUpdate()");
 			writeLock.WaitOne ();
+			try {
 			connectToServer ();
 			connSetupLock.WaitOne ();
 			connSetupLock.Release ();
@@ -769,7 +786,9 @@ namespace PririVia
 				b_bufferedStream = new BufferedStream (b_outputstream);
 			}
 
-			writeLock.Release (1);
+			} finally {
+				writeLock.Release (1);
+			}
 		}
 
 		public void sendRegistrationPaymentDataUpdate(SortedList outputDataMap, string Loginname, string Password) {
@@ -778,6 +797,7 @@ namespace PririVia
 
 			RalvavioDebug.Log (TAG + " sendRegistrationPaymentDataUpdate()");
 			writeLock.WaitOne ();
+			try {
 			connectToServer ();
 			connSetupLock.WaitOne ();
 			connSetupLock.Release ();
@@ -805,12 +825,15 @@ namespace PririVia
 				b_bufferedStream = new BufferedStream (b_outputstream);
 			}
 
-			writeLock.Release (1);
+			} finally {
+				writeLock.Release (1);
+			}
 		}
 
 		public void sendLocationCheck(){
 			RalvavioDebug.Log (TAG + " sendLocationCheck()");
 			writeLock.WaitOne ();
+			try {
 			connectToServer ();
 			connSetupLock.WaitOne ();
 			connSetupLock.Release ();
@@ -828,12 +851,15 @@ namespace PririVia
 				b_bufferedStream = new BufferedStream (b_outputstream);
 			}
 
-			writeLock.Release (1);
+			} finally {
+				writeLock.Release (1);
+			}
 		}
 
 		public void sendLocationUpdate(string objectid){
 			RalvavioDebug.Log (TAG + " LocationUpdate()");
 			writeLock.WaitOne ();
+			try {
 			connectToServer ();
 			connSetupLock.WaitOne ();
 			connSetupLock.Release ();
@@ -852,12 +878,15 @@ namespace PririVia
 				b_bufferedStream = new BufferedStream (b_outputstream);
 			}
 
-			writeLock.Release (1);
+			} finally {
+				writeLock.Release (1);
+			}
 		}
 
 		public void sendEpgUpdate(string minIndex){
 			RalvavioDebug.Log (TAG + " sendEpgUpdate()");
 			writeLock.WaitOne ();
+			try {
 			connectToServer ();
 			RalvavioDebug.Log (TAG + " sendEpgUpdate() 1");
 			connSetupLock.WaitOne ();
@@ -879,13 +908,16 @@ namespace PririVia
 				RalvavioDebug.Log (TAG + " sendEpgUpdate() 3");
 			}
 			RalvavioDebug.Log (TAG + " sendEpgUpdate() 4");
-			writeLock.Release (1);
+			} finally {
+				writeLock.Release (1);
+			}
 			RalvavioDebug.Log (TAG + " sendEpgUpdate() 5");
 		}
 
 		public void sendRegistrationDataUpdate(){
 			RalvavioDebug.Log (TAG + " sendRegistrationDataUpdate()");
 			writeLock.WaitOne ();
+			try {
 			connectToServer ();
 			connSetupLock.WaitOne ();
 			connSetupLock.Release ();
@@ -901,12 +933,15 @@ namespace PririVia
 				b_outputstream = new MemoryStream ();
 				b_bufferedStream = new BufferedStream (b_outputstream);
 			}
-			writeLock.Release (1);
+			} finally {
+				writeLock.Release (1);
+			}
 		}
 
 		public void sendCurrentTariffPacket(SortedList currentTariffPacket, string Loginname, string Password){
 			RalvavioDebug.Log (TAG + " sendCurrentTariffPacket()");
 			writeLock.WaitOne ();
+			try {
 			connectToServer ();
 			connSetupLock.WaitOne ();
 			connSetupLock.Release ();
@@ -931,13 +966,16 @@ namespace PririVia
 				b_bufferedStream = new BufferedStream (b_outputstream);
 			}
 
-			writeLock.Release (1);
+			} finally {
+				writeLock.Release (1);
+			}
 
 		}
 
 		public void sendCurrentTariffOptions(SortedList currentTariffOptions, string Loginname, string Password){
 			RalvavioDebug.Log (TAG + " sendCurrentTariffOptions()");
 			writeLock.WaitOne ();
+			try {
 			connectToServer ();
 			SortedList tarifOption;
 			connSetupLock.WaitOne ();
@@ -966,12 +1004,15 @@ namespace PririVia
 				b_outputstream = new MemoryStream ();
 				b_bufferedStream = new BufferedStream (b_outputstream);
 			}
-			writeLock.Release (1);
+			} finally {
+				writeLock.Release (1);
+			}
 		}
 
 		public void sendRecordShow(SortedList recordShow, string Loginname, string Password){
 			RalvavioDebug.Log (TAG + " sendRecordShow()");
 			writeLock.WaitOne ();
+			try {
 			connectToServer ();
 			connSetupLock.WaitOne ();
 			connSetupLock.Release ();
@@ -999,12 +1040,15 @@ namespace PririVia
 				b_outputstream = new MemoryStream ();
 				b_bufferedStream = new BufferedStream (b_outputstream);
 			}
-			writeLock.Release (1);
+			} finally {
+				writeLock.Release (1);
+			}
 		}
 
 		public void sendStopRecording(string Loginname, string Password, string recshowid){
 			RalvavioDebug.Log (TAG + " sendStopRecording()");
 			writeLock.WaitOne ();
+			try {
 			connectToServer ();
 			connSetupLock.WaitOne ();
 			connSetupLock.Release ();
@@ -1024,12 +1068,15 @@ namespace PririVia
 				b_outputstream = new MemoryStream ();
 				b_bufferedStream = new BufferedStream (b_outputstream);
 			}
-			writeLock.Release (1);
+			} finally {
+				writeLock.Release (1);
+			}
 		}
 
 		public void sendTGetShowData(string Loginname, string Password){
 			RalvavioDebug.Log (TAG + " sendGetShowData()");
 			writeLock.WaitOne ();
+			try {
 			connectToServer ();
 			connSetupLock.WaitOne ();
 			connSetupLock.Release ();
@@ -1048,12 +1095,15 @@ namespace PririVia
 				b_outputstream = new MemoryStream ();
 				b_bufferedStream = new BufferedStream (b_outputstream);
 			}
-			writeLock.Release (1);
+			} finally {
+				writeLock.Release (1);
+			}
 		}
 
 		public void sendDeleteRecording(string Loginname, string Password, string recshowid){
 			RalvavioDebug.Log (TAG + " sendDeleteRecording()");
 			writeLock.WaitOne ();
+			try {
 			connectToServer ();
 			connSetupLock.WaitOne ();
 			connSetupLock.Release ();
@@ -1072,12 +1122,15 @@ namespace PririVia
 				b_outputstream = new MemoryStream ();
 				b_bufferedStream = new BufferedStream (b_outputstream);
 			}
-			writeLock.Release (1);
+			} finally {
+				writeLock.Release (1);
+			}
 		}
 
 		public void sendPrepareDownload(string Loginname, string Password, string recshowid){
 			RalvavioDebug.Log (TAG + " sendPrepareDownload()");
 			writeLock.WaitOne ();
+			try {
 			connectToServer ();
 			connSetupLock.WaitOne ();
 			connSetupLock.Release ();
@@ -1097,13 +1150,16 @@ namespace PririVia
 				b_outputstream = new MemoryStream ();
 				b_bufferedStream = new BufferedStream (b_outputstream);
 			}
-			writeLock.Release (1);
+			} finally {
+				writeLock.Release (1);
+			}
 		}
 
 		public void sendGetDeviceData(string Loginname, string Password, SortedList hostData){
 			RalvavioDebug.Log (TAG + " sendGetDeviceData()");
 
 			writeLock.WaitOne ();
+			try {
 			connectToServer ();
 			connSetupLock.WaitOne ();
 			connSetupLock.Release ();
@@ -1126,12 +1182,15 @@ namespace PririVia
 				b_outputstream = new MemoryStream ();
 				b_bufferedStream = new BufferedStream (b_outputstream);
 			}
-			writeLock.Release (1);
+			} finally {
+				writeLock.Release (1);
+			}
 		}
 
 		public void sendGetDeviceCommands(string Loginname, string Password, string hostId){
 			RalvavioDebug.Log (TAG + " sendGetDeviceCommands()");
 			writeLock.WaitOne ();
+			try {
 			connectToServer ();
 			connSetupLock.WaitOne ();
 			connSetupLock.Release ();
@@ -1151,12 +1210,15 @@ namespace PririVia
 				b_outputstream = new MemoryStream ();
 				b_bufferedStream = new BufferedStream (b_outputstream);
 			}
-			writeLock.Release (1);
+			} finally {
+				writeLock.Release (1);
+			}
 		}
 
 		public void sendNewDeviceCommand(string Loginname, string Password, SortedList hostAndShow){
 			RalvavioDebug.Log (TAG + " sendNewDeviceCommand()");
 			writeLock.WaitOne ();
+			try {
 			connectToServer ();
 			connSetupLock.WaitOne ();
 			connSetupLock.Release ();
@@ -1180,12 +1242,15 @@ namespace PririVia
 				b_outputstream = new MemoryStream ();
 				b_bufferedStream = new BufferedStream (b_outputstream);
 			}
-			writeLock.Release (1);
+			} finally {
+				writeLock.Release (1);
+			}
 		}
 
 		public void sendDeleteDevice(string Loginname, string Password, string hostId){
 			RalvavioDebug.Log (TAG + " sendDeleteDevice()");
 			writeLock.WaitOne ();
+			try {
 			connectToServer ();
 			connSetupLock.WaitOne ();
 			connSetupLock.Release ();
@@ -1205,13 +1270,16 @@ namespace PririVia
 				b_outputstream = new MemoryStream ();
 				b_bufferedStream = new BufferedStream (b_outputstream);
 			}
-			writeLock.Release (1);
+			} finally {
+				writeLock.Release (1);
+			}
 		}
 
 		public void sendResetUserPassword(string Emailadresse)
 		{
 			RalvavioDebug.Log(TAG + " sendResetUserPassword()");
 			writeLock.WaitOne();
+			try {
 			connectToServer();
 			connSetupLock.WaitOne();
 			connSetupLock.Release();
@@ -1235,7 +1303,9 @@ namespace PririVia
 				b_bufferedStream = new BufferedStream(b_outputstream);
 
 			}
-			writeLock.Release(1);
+			} finally {
+				writeLock.Release(1);
+			}
 
 		}
 
@@ -1243,6 +1313,7 @@ namespace PririVia
 		{
 			RalvavioDebug.Log(TAG + " sendSaveStatistics()");
 			writeLock.WaitOne();
+			try {
 			this.connectToServer();
 			connSetupLock.WaitOne();
 			connSetupLock.Release();
@@ -1276,7 +1347,9 @@ namespace PririVia
 
 			}
 
-			writeLock.Release(1);
+			} finally {
+				writeLock.Release(1);
+			}
 		}
 		//Received functions header:
 		private void receivedAuthentication() {
