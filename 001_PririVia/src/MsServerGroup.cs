@@ -58,6 +58,7 @@ namespace PririVia
 		private bool checkIsOnlineIsRunning;
 		
 		private SortedList pendingRequests;
+		private int pendingRequestKey;
 		
 		private bool _dataBaseReady;
 	
@@ -681,6 +682,7 @@ namespace PririVia
 				PendingRequest pendingRequest = new PendingRequest();
 				
 				pendingRequest.setFunction("sendRegistrationDataUpdate");
+				this.pendingRequests.Add(this.pendingRequestKey++, pendingRequest);
 			}
 			else
 			{
@@ -696,6 +698,7 @@ namespace PririVia
 				
 				pendingRequest.setFunction("sendCurrentTariffOptions");
 				pendingRequest.setSortedListParameter(currentTariffOptions);
+				this.pendingRequests.Add(this.pendingRequestKey++, pendingRequest);
 			}
 			else
 			{
@@ -711,6 +714,7 @@ namespace PririVia
 				
 				pendingRequest.setFunction("sendCurrentTariffPacket");
 				pendingRequest.setSortedListParameter(currentTariffPacket);
+				this.pendingRequests.Add(this.pendingRequestKey++, pendingRequest);
 			}
 			else
 			{
@@ -724,6 +728,7 @@ namespace PririVia
 			{
 				PendingRequest pendingRequest = new PendingRequest();
 				pendingRequest.setFunction("sendGetShowData");
+				this.pendingRequests.Add(this.pendingRequestKey++, pendingRequest);
 			}
 			else
 			{
@@ -750,6 +755,7 @@ namespace PririVia
 				
 				pendingRequest.setFunction("sendRecordShow");
 				pendingRequest.setSortedListParameter(show);
+				this.pendingRequests.Add(this.pendingRequestKey++, pendingRequest);
 			}
 			else
 			{
@@ -764,6 +770,7 @@ namespace PririVia
 				PendingRequest pendingRequest = new PendingRequest();
 				pendingRequest.setFunction("sendPrepareDownload");
 				pendingRequest.setStringParamter(recshowid);
+				this.pendingRequests.Add(this.pendingRequestKey++, pendingRequest);
 			}
 			else
 			{
@@ -778,6 +785,7 @@ namespace PririVia
 				PendingRequest pendingRequest = new PendingRequest();
 				pendingRequest.setFunction("sendDeleteRecording");
 				pendingRequest.setStringParamter(recshowid);
+				this.pendingRequests.Add(this.pendingRequestKey++, pendingRequest);
 			}
 			else
 			{
@@ -792,6 +800,7 @@ namespace PririVia
 				PendingRequest pendingRequest = new PendingRequest();
 				pendingRequest.setFunction("sendStopRecording");
 				pendingRequest.setStringParamter(recshowid);
+				this.pendingRequests.Add(this.pendingRequestKey++, pendingRequest);
 			}
 			else
 			{
@@ -806,6 +815,7 @@ namespace PririVia
 				PendingRequest pendingRequest = new PendingRequest();
 				pendingRequest.setFunction("sendGetDeviceData");
 				pendingRequest.setSortedListParameter(hostData);
+				this.pendingRequests.Add(this.pendingRequestKey++, pendingRequest);
 			}
 			else
 			{
@@ -820,6 +830,7 @@ namespace PririVia
 				PendingRequest pendingRequest = new PendingRequest();
 				pendingRequest.setFunction("sendGetDeviceCommands");
 				pendingRequest.setStringParamter(hostId);
+				this.pendingRequests.Add(this.pendingRequestKey++, pendingRequest);
 			}
 			else
 			{
@@ -834,6 +845,7 @@ namespace PririVia
 				PendingRequest pendingRequest = new PendingRequest();
 				pendingRequest.setFunction("sendNewDeviceCommand");
 				pendingRequest.setSortedListParameter(hostAndShow);
+				this.pendingRequests.Add(this.pendingRequestKey++, pendingRequest);
 			}
 			else
 			{
@@ -848,6 +860,7 @@ namespace PririVia
 				PendingRequest pendingRequest = new PendingRequest();
 				pendingRequest.setFunction("sendDeleteDevice");
 				pendingRequest.setStringParamter(hostId);
+				this.pendingRequests.Add(this.pendingRequestKey++, pendingRequest);
 			}
 			else
 			{
@@ -862,6 +875,7 @@ namespace PririVia
 				PendingRequest pendingRequest = new PendingRequest();
 				pendingRequest.setFunction("sendResetUserPassword");
 				pendingRequest.setStringParamter(Emailadresse);
+				this.pendingRequests.Add(this.pendingRequestKey++, pendingRequest);
 			}
 			else
 			{
@@ -876,6 +890,7 @@ namespace PririVia
 				PendingRequest pendingRequest = new PendingRequest();
 				pendingRequest.setFunction("sendSaveStatistics");
 				pendingRequest.setSortedListParameter(statistics);
+				this.pendingRequests.Add(this.pendingRequestKey++, pendingRequest);
 			}
 			else
 			{
@@ -896,11 +911,11 @@ namespace PririVia
 			
 			if (onlineStatus)
 			{
-				foreach (PendingRequest pendingRequest in this.pendingRequests)
+				foreach (PendingRequest pendingRequest in new ArrayList(this.pendingRequests.Values))
 				{
 					RalvavioDebug.Log (TAG + " performPendingRequest: " + pendingRequest.getFunction());
 					
-					this.pendingRequests.Remove(pendingRequest);
+					this.pendingRequests.RemoveAt(this.pendingRequests.IndexOfValue(pendingRequest));
 					
 					String function = pendingRequest.getFunction();
 					
@@ -965,11 +980,11 @@ namespace PririVia
 			}
 			else
 			{
-				foreach (PendingRequest pendingRequest in this.pendingRequests)
+				foreach (PendingRequest pendingRequest in new ArrayList(this.pendingRequests.Values))
 				{
 					RalvavioDebug.Log (TAG + " performPendingRequest: " + pendingRequest.getFunction());
 					
-					this.pendingRequests.Remove(pendingRequest);
+					this.pendingRequests.RemoveAt(this.pendingRequests.IndexOfValue(pendingRequest));
 					
 					String function = pendingRequest.getFunction();
 					
