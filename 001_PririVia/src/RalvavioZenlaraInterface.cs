@@ -83,6 +83,7 @@ namespace PririVia {
 			if (settingReader.Read()) {
 				setvalue = settingReader["value"].ToString();
 			} 
+			settingReader.Close();
 			return setvalue;
 		}
 		
@@ -92,13 +93,15 @@ namespace PririVia {
 			iDbCommand.CommandText = "SELECT value FROM HiptvSettings where variable=@variable";
 			addParameter("@variable", variable);
 			System.Data.IDataReader settingReader = iDbCommand.ExecuteReader();
+			bool settingExists = settingReader.Read();
+			settingReader.Close();
 			// Parameters are cleared and added again so the same command can be reused for the
 			// INSERT or UPDATE after the lookup.
 			iDbCommand.Parameters.Clear();
 			addParameter("@variable", variable);
 			addParameter("@value", value);
 			// Insert for a new variable, otherwise update, so each variable keeps a single row.
-			if (!settingReader.Read()) {
+			if (!settingExists) {
 				iDbCommand.CommandText = "INSERT INTO HiptvSettings (variable, value) VALUES(@variable, @value)";
 				iDbCommand.ExecuteNonQuery();
 			}
