@@ -61,7 +61,7 @@ public class RegistrationFrameBusinessLogic
         // neue registrierung in der DB prüfen
         localStorage.iDbCommand.CommandText = "SELECT Loginname, Passwort, lastUpdate FROM registrationData";
         // Only the first row is read, and the table is meant to hold at most one; the reader is
-        // not closed here before the shared command is reused.
+        // closed before the shared command is reused.
         IDataReader reader = localStorage.iDbCommand.ExecuteReader();
         if (reader.Read())
         {
@@ -78,6 +78,7 @@ public class RegistrationFrameBusinessLogic
             clearAllDataModelFields();
             this.hasRegistrationValues=false;   
         }
+        reader.Close();
     }
     /// <summary>
     /// wir setzen alle Felder des datamodels zurück
