@@ -68,6 +68,7 @@ namespace PririVia
 				kundennummer = resultSetRegistration.GetString(0);
 				RalvavioDebug.Log(TAG + " Kundennummer: " + resultSetRegistration.GetString(0));
 			}
+			resultSetRegistration.Close();
 
 			// The table must exist before writeEntry below. Every writeEntry depends on
 			// loadSettings having run first, since localStorage is only set here.
@@ -324,6 +325,7 @@ namespace PririVia
 
 			}		 
 			
+			resultSetSelect.Close();
 			RalvavioDebug.Log(TAG + ": SEND_SAVE_STATISTICS: " + parent.Count);
 			// Nothing is sent when the batch is empty or no listener is attached. The rows stay in
 			// the table until receivedSaveStatistics confirms them.
