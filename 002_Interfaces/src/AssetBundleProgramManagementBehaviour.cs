@@ -140,6 +140,12 @@ public class AssetBundleProgramManagementBehaviour : MonoBehaviour
         }
 
         AssetBundle programAssetBundle = request.assetBundle;
+        if (programAssetBundle == null)
+        {
+            Debug.LogError("AssetBundle could not be loaded: " + assetBundlePath);
+            this.IsLoading = false;
+            yield break;
+        }
         AssetBundleRequest programRequest = programAssetBundle.LoadAllAssetsAsync();
         while (programRequest.isDone == false)
         {
