@@ -657,7 +657,7 @@ namespace Assets.Source.Repositories
                     if (triggerType == "keyframe")
                     {
                         //Create Keyframe
-                        float time = Convert.ToSingle(sequenceNode.GetValue("@time"));
+                        float time = Convert.ToSingle(sequenceNode.GetValue("@time"), System.Globalization.CultureInfo.InvariantCulture);
                         CommandTriggers.Add(new Keyframe(GetCommand(cmd, sequenceNode.LineNumber), time, reset));
 
                     }
@@ -766,7 +766,7 @@ namespace Assets.Source.Repositories
                     }
                     else if (triggerType == "periodic")
                     {
-                        float periodicTime = Convert.ToSingle(sequenceNode.GetValue("@interval"));
+                        float periodicTime = Convert.ToSingle(sequenceNode.GetValue("@interval"), System.Globalization.CultureInfo.InvariantCulture);
 
                         // Periodic triggers always pass true for reset, ignoring the reset
                         // attribute.
