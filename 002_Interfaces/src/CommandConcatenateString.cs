@@ -142,8 +142,9 @@ public class CommandConcatenateString : Command
 			outputString += currentValue;
 		}
 
-		// FinishCommand is not called after storing the result.
+		// Store the result, then finish the command.
 		VariableDatabase.getInstance.SetValue(_outputVar,outputString);
+		FinishCommand();
 	}
 	
 
