@@ -197,9 +197,9 @@ public class CommandFade : Command {
 			_module.SetAlpha(_alphaStart);
 		}
 
-		// Both tweens share CommandName, so one StopByName ends both. Both also call
-		// OnCommandEndFade on completion, so FinishCommand is reached twice.
-		iTween.FadeTo(gameObject, iTween.Hash("name", CommandName, "alpha", _alphaEnd, "time", Duration, "easetype", _easeType, "oncomplete", "OnCommandEndFade", "oncompletetarget", gameObject, "oncompleteparams", CommandName));
+		// Both tweens share CommandName, so one StopByName ends both. Only the volume tween calls
+		// OnCommandEndFade, as a later fade on this object replaces the alpha tween but not this one.
+		iTween.FadeTo(gameObject, iTween.Hash("name", CommandName, "alpha", _alphaEnd, "time", Duration, "easetype", _easeType));
 		// ValueTo drives volume from start to end, e.g. 0 to 1 over 2 s gives 0.5 at 1 s.
 		iTween.ValueTo(gameObject, iTween.Hash("name",CommandName,"from", _alphaStart , "to", _alphaEnd , "time",Duration, "easetype", _easeType,  "onupdate","OnFading", "oncomplete","OnCommandEndFade", "oncompletetarget", gameObject, "oncompleteparams", CommandName));
 
@@ -271,7 +271,7 @@ public class CommandFade : Command {
 			node.AppendChild(CreateDurationXmlNode(document));
 		}
 		
-		if(_PropertyDictionary.ContainsKey("start")){
+		if(_PropertyDictionary.ContainsKey("start") && IsStartDefined){
 			node.AppendChild(CreateStartXmlNode(document));
 		}
 				
