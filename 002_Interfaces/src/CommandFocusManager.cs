@@ -43,6 +43,12 @@ public class CommandFocusManager : Command {
 	
 	public override void Init(Command command){
 		base.Init(command);
+		CommandFocusManager other = command as CommandFocusManager;
+		if(other != null) {
+			this.command = other.command;
+			sceneName = other.sceneName;
+			elementName = other.elementName;
+		}
 	}
 	
 	protected override void OnExecute()
