@@ -36,6 +36,11 @@ public class CommandGetScreenResolution : Command {
 	public override void Init(Command command){
 		base.Init(command);	
 		CommandGetScreenResolution ocmd = command as CommandGetScreenResolution;
+		if (ocmd != null)
+		{
+			_varResolution = ocmd._varResolution;
+			_varFullscreen = ocmd._varFullscreen;
+		}
 	}
 	
 	protected override void OnExecute()
@@ -58,5 +63,6 @@ public class CommandGetScreenResolution : Command {
 			VariableDatabase.getInstance.SetValue(_varFullscreen, fullscreen);
 			Debug.Log ("CommandGetScreenResolution fullscreen: " + fullscreen);
 		}
+		FinishCommand();
 	}
 }
