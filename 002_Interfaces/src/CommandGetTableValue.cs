@@ -48,8 +48,9 @@ public class CommandGetTableValue : Command
 	
 	public override void Init(Command command) {
 		base.Init(command);
-		// _table is not copied, so a copied command needs its own Init(XMLNode) before executing.
+		// _table is the table this copy sits on, so a copied command can execute directly.
 		CommandGetTableValue gtvcommand = command as CommandGetTableValue;
+		_table = gameObject.GetComponent<Module2DTable>();
 		m_varName = gtvcommand.m_varName;
 		m_tableVarname = gtvcommand.m_tableVarname;
 		m_lineNumber = gtvcommand.m_lineNumber;
