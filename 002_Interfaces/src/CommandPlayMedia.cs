@@ -135,6 +135,7 @@ public class CommandPlayMedia : Command
     protected override void OnExecute()
     {
         MediaComponent[] medias = GetMediaFiles();
+        bool watcherStarted = false;
 
         foreach (MediaComponent mediaComponent in medias)
         {
@@ -158,12 +159,17 @@ public class CommandPlayMedia : Command
                     // One watcher per matching media; each calls FinishCommand, so several matches
                     // finish the command several times.
                     StartCoroutine(CheckMediaEnd(playable));
+                    watcherStarted = true;
                 }
             }
         }
 
         // wait for end of media
         enabled = false;
+        if (!watcherStarted)
+        {
+            FinishCommand();
+        }
     }
 
     /// <summary>
