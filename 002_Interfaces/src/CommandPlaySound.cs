@@ -63,30 +63,30 @@ public class CommandPlaySound : Command
         if (xmlNode != null)
         {
             string panString = xmlNode.GetValue("_text");
-            // Convert.ToSingle follows the current culture, so "0.5" can fail or misparse where
-            // the decimal separator is a comma.
-            m_Pan = System.Convert.ToSingle(panString);
+            // Parsed with the invariant culture, so "0.5" reads the same whatever the
+            // machine's decimal separator is.
+            m_Pan = System.Convert.ToSingle(panString, System.Globalization.CultureInfo.InvariantCulture);
         }
         // volume
         xmlNode = node.GetNode("volume>0");
         if (xmlNode != null)
         {
             string volString = xmlNode.GetValue("_text");
-            m_Volume = System.Convert.ToSingle(volString);
+            m_Volume = System.Convert.ToSingle(volString, System.Globalization.CultureInfo.InvariantCulture);
         }
         // pitch
         xmlNode = node.GetNode("pitch>0");
         if (xmlNode != null)
         {
             string pitchString = xmlNode.GetValue("_text");
-            m_Pitch = System.Convert.ToSingle(pitchString);
+            m_Pitch = System.Convert.ToSingle(pitchString, System.Globalization.CultureInfo.InvariantCulture);
         }
         // fade
         xmlNode = node.GetNode("fade>0");
         if (xmlNode != null)
         {
             string fadeString = xmlNode.GetValue("_text");
-            m_FadeTime = System.Convert.ToSingle(fadeString);
+            m_FadeTime = System.Convert.ToSingle(fadeString, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         bool loop = false;
