@@ -46,9 +46,9 @@ public class CommandPlaybackAsString : Command
         base.Init(scene, commandName, moduleName);
 
         _PropertyDictionary.Add("module", ModuleName);
-        // VariableName reads the "variable" key before it was added, so this line throws
-        // KeyNotFoundException.
-        _PropertyDictionary.Add("variable", VariableName);
+        // The "variable" key starts empty until a name is assigned.
+        _PropertyDictionary.Add("variable", string.Empty);
+        _PropertyDictionary.Add("mediaObject", string.Empty);
 
         ReferingScene = scene;
 
