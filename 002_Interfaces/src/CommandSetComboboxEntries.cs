@@ -19,6 +19,7 @@ public class CommandSetComboboxEntries : Command
 
     public override void Init(XMLNode commandNode)
     {
+        base.Init(commandNode);
         XMLPropertyManager pm = XMLPropertyManager.getInstance;
 
         if (pm.hasTag(commandNode, "module") == true)
