@@ -148,9 +148,9 @@ public    string m_sLanguage;
 
         try
         {
-            // Only the language is copied; _isVariable is not, so the copy's getter throws in
-            // OnExecute.
+            // The language and whether it names a variable are copied.
             this.m_sLanguage = (command as CommandSetLanguage).m_sLanguage;
+            this._isVariable = (command as CommandSetLanguage)._isVariable;
         }
         catch (System.Exception e)
         {
