@@ -98,7 +98,7 @@ public class CommandSetVolume : Command
             }
             else
             {
-                _PropertyDictionary.Add("newVolume", value);
+                _PropertyDictionary.Add("mediaObject", value);
             }
         }
     }
@@ -127,7 +127,19 @@ public class CommandSetVolume : Command
         _module = this.GetComponent<Module>();
         _moduleName = _module.name;
         CommandSetVolume copyCommand = command as CommandSetVolume;
-        _newVolume = copyCommand._newVolume;
+        if (copyCommand._PropertyDictionary.ContainsKey("isVariable"))
+        {
+            _isVariable = copyCommand._isVariable;
+        }
+        if (copyCommand._PropertyDictionary.ContainsKey("variableName"))
+        {
+            _variableName = copyCommand._variableName;
+        }
+        if (copyCommand._PropertyDictionary.ContainsKey("newVolume"))
+        {
+            _newVolume = copyCommand._newVolume;
+        }
+        _mediaObject = copyCommand._mediaObject;
     }
 
     public override void Init(XMLNode commandNode)
