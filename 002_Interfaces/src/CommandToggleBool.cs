@@ -30,7 +30,7 @@ public class CommandToggleBool : Command
 
     protected override void OnExecute()
     {
-        bool toggleVar = false;
+        bool toggleVar = true;
         // A variable that does not exist yet is created as true, acting as though it had been
         // false.
         if (VariableDatabase.getInstance.Exists(_variable))
@@ -40,6 +40,6 @@ public class CommandToggleBool : Command
         }
 
         VariableDatabase.getInstance.SetValue(_variable, toggleVar);
-        
+        FinishCommand();
     }
 }
