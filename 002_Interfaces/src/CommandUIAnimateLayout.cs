@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 using System.Collections;
 using System.Linq;
@@ -76,14 +77,17 @@ public class CommandUIAnimateLayout : Command
     }
 
     /// <summary>
-    /// Copies the parsed data from another instance but not m_animatePosition or m_animateSize, so
-    /// those keep this instance's own values.
+    /// Copies the parsed data from another instance, including m_animatePosition and
+    /// m_animateSize; the module is the one this copy sits on.
     /// </summary>
     public override void Init(Command command)
     {
         base.Init(command);
         CommandUIAnimateLayout ani = (command as CommandUIAnimateLayout);
-        m_module = ani.m_module;
+        m_module = GetComponent<Module2D>();
+        _node = ani._node;
+        m_animatePosition = ani.m_animatePosition;
+        m_animateSize = ani.m_animateSize;
         m_easeType = ani.m_easeType;
         m_sizeAnimationData = ani.m_sizeAnimationData;
         m_positionAnimationData = ani.m_positionAnimationData;
@@ -113,6 +117,11 @@ public class CommandUIAnimateLayout : Command
         else
         {
             m_sizeAnimationEnded = true;
+        }
+
+        if (m_positionAnimationEnded && m_sizeAnimationEnded)
+        {
+            StartCoroutine("DelayedFinish", CommandName);
         }
     }
 
@@ -322,18 +331,18 @@ public class CommandUIAnimateLayout : Command
             {
                 string strNewValue = strValue.Substring(0, strValue.Length - 1);
 
-                float result = (int)(nScreenValue * Convert.ToSingle(strNewValue) / 100.0f + 0.5f);
+                float result = (int)(nScreenValue * Convert.ToSingle(strNewValue, CultureInfo.InvariantCulture) / 100.0f + 0.5f);
 
                 return result;
             }
             if (strValue[strValue.Length - 1] == '%')
             {
                 isPercentage = true;
-                return Convert.ToSingle(strValue.Substring(0, strValue.Length - 1));
+                return Convert.ToSingle(strValue.Substring(0, strValue.Length - 1), CultureInfo.InvariantCulture);
             }
             else
             {
-                return Convert.ToSingle(strValue);
+                return Convert.ToSingle(strValue, CultureInfo.InvariantCulture);
             }
         }
         return 0.0f;
