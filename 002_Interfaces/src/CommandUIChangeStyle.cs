@@ -51,10 +51,11 @@ public class CommandUIChangeStyle : Command
             style = VariableDatabase.getInstance.GetValue<string>(m_valueString);
         }
 
-        // A missing style or variable value returns without calling FinishCommand, so the command
-        // does not finish.
+        // A missing style or variable value skips the style change, and the command still
+        // finishes.
         if (style == null)
         {
+            FinishCommand();
             return;
         }
 
