@@ -329,7 +329,7 @@ public class CommandUIFade : Command
             cmdNode.AppendChild(nodeDuration);
         }
 
-        if (_PropertyDictionary.ContainsKey("start"))
+        if (_PropertyDictionary.ContainsKey("start") && IsStartDefined)
         {
             string strStart = _PropertyDictionary["start"].ToString();
             XmlNode nodeStart = document.CreateElement("start");
