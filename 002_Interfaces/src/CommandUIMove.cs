@@ -130,10 +130,11 @@ public class CommandUIMove : Command
             _posEnd.y = GetScreenPercentageValue(_resultPosition, Screen.height);
         }
 
-        // iTween.MoveTo works in world space unless "islocal" is set, whereas the start position
-        // is set as a local position.
+        // iTween.MoveTo works in world space unless "islocal" is set; it is set here because the
+        // start and end positions are local positions.
         iTween.MoveTo(gameObject, iTween.Hash("name", CommandName,
                                                 "position", _posEnd,
+                                                "islocal", true,
                                                 "time", Duration,
                                                 "easetype", _easeType,
                                                 "oncomplete", "OnCommandUIMoveEnd",
