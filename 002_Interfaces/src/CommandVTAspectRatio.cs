@@ -40,7 +40,10 @@ public class CommandVTAspectRatio : Command
     public override void Init(Command command)
     {
         base.Init(command);
-
+        CommandVTAspectRatio cmd = (CommandVTAspectRatio)command;
+        _type = cmd._type;
+        _variableName = cmd._variableName;
+        _aspectRatio = cmd._aspectRatio;
     }
 
     protected override void OnExecute()
