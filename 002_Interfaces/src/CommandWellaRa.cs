@@ -68,13 +68,14 @@ public class CommandWellaRa : Command
         base.Init(command);
         CommandWellaRa myCommand = command as CommandWellaRa;
 
-        // The copy shares the interface instance, the method and the invoke array with the source.
-        // The callback in that array stays bound to the source command.
+        // The copy shares the interface instance and the method with the source.
+        // The invoke array is copied and its callback is bound to this command.
         _WellaRaClass = myCommand._WellaRaClass;
         _ClassMethod = myCommand._ClassMethod;
         _Parameters = myCommand._Parameters;
         _WellaRaInterface = myCommand._WellaRaInterface;
-        _Parameter4Invoke = myCommand._Parameter4Invoke;
+        _Parameter4Invoke = (object[])myCommand._Parameter4Invoke.Clone();
+        _Parameter4Invoke[0] = new WellaRaInterface.CallbackMethod(CallbackMethod);
      
     }
     /// <summary>
