@@ -67,10 +67,10 @@ public class CommandZenlara : Command {
 		_ZenlaraClass = cmd._ZenlaraClass;
 		_ClassMethod = cmd._ClassMethod;
 		_Parameters = cmd._Parameters;
-		// Copies share the same device instance and invoke arguments. Its callback delegate still
-		// points at the source command, so the copy's finish flag is never set by that callback.
+		// Copies share the same device instance and error-handling arguments, but get their own
+		// callback delegate so the copy's finish flag is set by its callback.
 		_ZenlaraIF = cmd._ZenlaraIF;
-		_Parameter4Invoke =	cmd._Parameter4Invoke;
+		_Parameter4Invoke =	new object[] { new ZenlaraIF.CallbackMethod(this.CallbackMethod), cmd._Parameter4Invoke[1] };
 	}
 	
 	protected override void OnExecute() {			
