@@ -4,6 +4,7 @@ using System.Xml.Serialization;
 using System.Xml.Linq;
 using UnityEngine;
 using System.Text.RegularExpressions;
+using System.Globalization;
 
 /// <summary>
 /// This singleton class is used to load the dataset.xml file
@@ -211,7 +212,7 @@ public class ConfigManager
         {
             string valString = _properties[key];
             // Malformed text throws FormatException instead of returning the default. The float
-            // form below parses with the current culture.
+            // form below parses with the invariant culture.
             return Convert.ToInt32(valString);
         }
         return 0;
@@ -227,7 +228,7 @@ public class ConfigManager
         if (_properties.ContainsKey(key))
         {
             string valString = _properties[key];
-            return Convert.ToSingle(valString);
+            return Convert.ToSingle(valString, CultureInfo.InvariantCulture);
         }
         return 0.0f;
     }
@@ -248,8 +249,8 @@ public class ConfigManager
             string[] splittedVal = valString.Split(' ');
             if (splittedVal.Length > 1)
             {
-                result.x = Convert.ToSingle(splittedVal[0]);
-                result.y = Convert.ToSingle(splittedVal[1]);
+                result.x = Convert.ToSingle(splittedVal[0], CultureInfo.InvariantCulture);
+                result.y = Convert.ToSingle(splittedVal[1], CultureInfo.InvariantCulture);
             }
         }
         return result;
@@ -289,59 +290,59 @@ public class ConfigManager
                 // first column
 
                 // Y rotation axis
-                MviewProj.m00 = Convert.ToSingle(splittedParams[0]);
-                MviewProj.m10 = Convert.ToSingle(splittedParams[1]);
-                MviewProj.m20 = Convert.ToSingle(splittedParams[2]);
-                MviewProj.m30 = Convert.ToSingle(splittedParams[3]);
+                MviewProj.m00 = Convert.ToSingle(splittedParams[0], CultureInfo.InvariantCulture);
+                MviewProj.m10 = Convert.ToSingle(splittedParams[1], CultureInfo.InvariantCulture);
+                MviewProj.m20 = Convert.ToSingle(splittedParams[2], CultureInfo.InvariantCulture);
+                MviewProj.m30 = Convert.ToSingle(splittedParams[3], CultureInfo.InvariantCulture);
 
                 // second column
 
                 // X rotation axis
-                MviewProj.m01 = Convert.ToSingle(splittedParams[4]);
-                MviewProj.m11 = Convert.ToSingle(splittedParams[5]);
-                MviewProj.m21 = Convert.ToSingle(splittedParams[6]);
-                MviewProj.m31 = Convert.ToSingle(splittedParams[7]);
+                MviewProj.m01 = Convert.ToSingle(splittedParams[4], CultureInfo.InvariantCulture);
+                MviewProj.m11 = Convert.ToSingle(splittedParams[5], CultureInfo.InvariantCulture);
+                MviewProj.m21 = Convert.ToSingle(splittedParams[6], CultureInfo.InvariantCulture);
+                MviewProj.m31 = Convert.ToSingle(splittedParams[7], CultureInfo.InvariantCulture);
 
                 // third column
 
                 // Z rotation axis
-                MviewProj.m02 = Convert.ToSingle(splittedParams[8]);
-                MviewProj.m12 = Convert.ToSingle(splittedParams[9]);
-                MviewProj.m22 = Convert.ToSingle(splittedParams[10]);
-                MviewProj.m32 = Convert.ToSingle(splittedParams[11]);
+                MviewProj.m02 = Convert.ToSingle(splittedParams[8], CultureInfo.InvariantCulture);
+                MviewProj.m12 = Convert.ToSingle(splittedParams[9], CultureInfo.InvariantCulture);
+                MviewProj.m22 = Convert.ToSingle(splittedParams[10], CultureInfo.InvariantCulture);
+                MviewProj.m32 = Convert.ToSingle(splittedParams[11], CultureInfo.InvariantCulture);
 
                 // forth column
 
                 // XYZ translation axis
-                MviewProj.m03 = Convert.ToSingle(splittedParams[12]);
-                MviewProj.m13 = Convert.ToSingle(splittedParams[13]);
-                MviewProj.m23 = Convert.ToSingle(splittedParams[14]);
-                MviewProj.m33 = Convert.ToSingle(splittedParams[15]);
+                MviewProj.m03 = Convert.ToSingle(splittedParams[12], CultureInfo.InvariantCulture);
+                MviewProj.m13 = Convert.ToSingle(splittedParams[13], CultureInfo.InvariantCulture);
+                MviewProj.m23 = Convert.ToSingle(splittedParams[14], CultureInfo.InvariantCulture);
+                MviewProj.m33 = Convert.ToSingle(splittedParams[15], CultureInfo.InvariantCulture);
             }
             if (splittedParams.Length == 9)
             {
                 // first column
 
                 //No Y Axis
-                MviewProj.m00 = Convert.ToSingle(splittedParams[0]);
-                MviewProj.m10 = Convert.ToSingle(splittedParams[1]);
-                MviewProj.m20 = Convert.ToSingle(splittedParams[2]);
+                MviewProj.m00 = Convert.ToSingle(splittedParams[0], CultureInfo.InvariantCulture);
+                MviewProj.m10 = Convert.ToSingle(splittedParams[1], CultureInfo.InvariantCulture);
+                MviewProj.m20 = Convert.ToSingle(splittedParams[2], CultureInfo.InvariantCulture);
                 MviewProj.m30 = 0f;
 
                 // second column
 
                 // X rotation axis
-                MviewProj.m01 = Convert.ToSingle(splittedParams[3]);
-                MviewProj.m11 = Convert.ToSingle(splittedParams[4]);
-                MviewProj.m21 = Convert.ToSingle(splittedParams[5]);
+                MviewProj.m01 = Convert.ToSingle(splittedParams[3], CultureInfo.InvariantCulture);
+                MviewProj.m11 = Convert.ToSingle(splittedParams[4], CultureInfo.InvariantCulture);
+                MviewProj.m21 = Convert.ToSingle(splittedParams[5], CultureInfo.InvariantCulture);
                 MviewProj.m31 = 0f;
 
                 // third column
 
                 // Translation only
-                MviewProj.m02 = Convert.ToSingle(splittedParams[6]);
-                MviewProj.m12 = Convert.ToSingle(splittedParams[7]);
-                MviewProj.m22 = Convert.ToSingle(splittedParams[8]);
+                MviewProj.m02 = Convert.ToSingle(splittedParams[6], CultureInfo.InvariantCulture);
+                MviewProj.m12 = Convert.ToSingle(splittedParams[7], CultureInfo.InvariantCulture);
+                MviewProj.m22 = Convert.ToSingle(splittedParams[8], CultureInfo.InvariantCulture);
                 MviewProj.m32 = 0f;
 
                 // forth column
@@ -359,16 +360,16 @@ public class ConfigManager
                 // first column
 
                 //No Y Axis
-                MviewProj.m00 = Convert.ToSingle(splittedParams[0]);
-                MviewProj.m10 = Convert.ToSingle(splittedParams[1]);
+                MviewProj.m00 = Convert.ToSingle(splittedParams[0], CultureInfo.InvariantCulture);
+                MviewProj.m10 = Convert.ToSingle(splittedParams[1], CultureInfo.InvariantCulture);
                 MviewProj.m20 = 0f;
                 MviewProj.m30 = 0f;
 
                 // second column
 
                 // X rotation axis
-                MviewProj.m01 = Convert.ToSingle(splittedParams[2]);
-                MviewProj.m11 = Convert.ToSingle(splittedParams[3]);
+                MviewProj.m01 = Convert.ToSingle(splittedParams[2], CultureInfo.InvariantCulture);
+                MviewProj.m11 = Convert.ToSingle(splittedParams[3], CultureInfo.InvariantCulture);
                 MviewProj.m21 = 0f;
                 MviewProj.m31 = 0f;
 
