@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Xml;
 
 /// <summary>
@@ -79,13 +80,13 @@ public class FloatCondtion : CommandFunctionCondition
     #region XmlExport
 
     /// <summary>
-    /// float.ToString follows the current culture, so a decimal comma may be written where a parser
-    /// expects a dot.
+    /// float.ToString uses the invariant culture, so a decimal dot is written whatever the current
+    /// culture is.
     /// </summary>
     public override XmlNode CreateConditionXmlNode(XmlDocument document)
     {
         XmlNode condition = document.CreateElement("Condition");
-        condition.InnerText = CreateConditionString(_comparingValue.ToString());
+        condition.InnerText = CreateConditionString(_comparingValue.ToString(CultureInfo.InvariantCulture));
         XmlAttribute typeAttr = document.CreateAttribute("type");
         typeAttr.InnerText = "float";
         condition.Attributes.Append(typeAttr);
