@@ -39,6 +39,8 @@ public class GC2dRendererUnity : GC2dRenderer
 
 	private Texture myTexture;
 
+	private Texture2D _loadingOverlayTexture;
+
 	public GC2dRendererUnity()
 	{}
 
@@ -1465,11 +1467,15 @@ public class GC2dRendererUnity : GC2dRenderer
 
                         if (programTable.ProgramTableIsLoading)
                         {
-                            // A new 1x1 75 % black texture is created on every pass while loading.
+                            // A 1x1 75 % black texture is created once and reused while loading.
                             // It dims the whole table behind a centred 200x20 message.
-                            Texture2D tex = new Texture2D(1, 1);
-                            tex.SetPixel(0,0, new Color (0,0,0, 0.75f));
-                            tex.Apply();
+                            if (_loadingOverlayTexture == null)
+                            {
+                                _loadingOverlayTexture = new Texture2D(1, 1);
+                                _loadingOverlayTexture.SetPixel(0,0, new Color (0,0,0, 0.75f));
+                                _loadingOverlayTexture.Apply();
+                            }
+                            Texture2D tex = _loadingOverlayTexture;
 
                             Rect rectWholePTable = new Rect(positionToRender.x, positionToRender.y,sizeToRender.x,sizeToRender.y);
                             GUI.DrawTexture(rectWholePTable, tex);
