@@ -51,6 +51,12 @@ public class HTMLData : LoadedData
 	public override void Unload()
 	{
 		_Texture = null;
+		if (_WebView != null)
+		{
+			_WebView.LoadFinished -= this.webView_LoadFinished;
+			UnityEngine.Object.Destroy(_WebView);
+			_WebView = null;
+		}
 		UnLoaded = true;
 	}
 
