@@ -103,9 +103,10 @@ public class ImageScreen : MonoBehaviour, ILoadingScreen {
             _state = State.Showing;
         }
 
-        // A new 1x1 texture is made every frame to carry the current alpha, and the previous one
-        // is not destroyed.
-        _fadingTexture = new Texture2D (1, 1);
+        // The 1x1 texture that carries the current alpha is made once and then reused.
+        if (_fadingTexture == _backgroundTexture) {
+            _fadingTexture = new Texture2D (1, 1);
+        }
         _fadingTexture.SetPixel (0, 0, _fadingColor);
         _fadingTexture.Apply ();
 
@@ -125,7 +126,9 @@ public class ImageScreen : MonoBehaviour, ILoadingScreen {
             }
         }
 
-        _fadingTexture = new Texture2D (1, 1);
+        if (_fadingTexture == _backgroundTexture) {
+            _fadingTexture = new Texture2D (1, 1);
+        }
         _fadingTexture.SetPixel (0, 0, _fadingColor);
         _fadingTexture.Apply ();
 
