@@ -150,6 +150,7 @@ public class ImageWithRotatingLoadingIndicator : MonoBehaviour, ILoadingScreen {
     private void OnGUI () {
 
         DrawLoadingScreen ();
+        GUI.matrix = Matrix4x4.identity;
 
         switch (_state) {
         case State.FadeIn:
@@ -169,7 +170,8 @@ public class ImageWithRotatingLoadingIndicator : MonoBehaviour, ILoadingScreen {
             _state = State.Showing;
         }
 
-        _fadingTexture2D = new Texture2D (1, 1);
+        if (_fadingTexture2D == null || _fadingTexture2D == _bgTexture2D)
+            _fadingTexture2D = new Texture2D (1, 1);
         _fadingTexture2D.SetPixel (0, 0, _fadingColor);
         _fadingTexture2D.Apply ();
 
@@ -187,7 +189,8 @@ public class ImageWithRotatingLoadingIndicator : MonoBehaviour, ILoadingScreen {
             }
         }
 
-        _fadingTexture2D = new Texture2D (1, 1);
+        if (_fadingTexture2D == null || _fadingTexture2D == _bgTexture2D)
+            _fadingTexture2D = new Texture2D (1, 1);
         _fadingTexture2D.SetPixel (0, 0, _fadingColor);
         _fadingTexture2D.Apply ();
 
