@@ -74,16 +74,22 @@ public class IntegerCondition : CommandFunctionCondition
     #region XmlExport
 
     /// <summary>
-    /// Only the value is written, never the comparing variable name, so a variable-to-variable
-    /// condition exports as its last read value, or 0 before the first Compare.
+    /// Writes the comparing variable name, marked isvariable="true", when one is set, otherwise
+    /// the literal value.
     /// </summary>
     public override XmlNode CreateConditionXmlNode(XmlDocument document)
     {
         XmlNode condition = document.CreateElement("Condition");
-        condition.InnerText = CreateConditionString(_comparingValue.ToString());
+        condition.InnerText = CreateConditionString(string.IsNullOrEmpty(_ComparingVariableName) ? _comparingValue.ToString() : _ComparingVariableName);
         XmlAttribute typeAttr = document.CreateAttribute("type");
         typeAttr.InnerText = "int";
         condition.Attributes.Append(typeAttr);
+        if (!string.IsNullOrEmpty(_ComparingVariableName))
+        {
+            XmlAttribute isVariableAttr = document.CreateAttribute("isvariable");
+            isVariableAttr.InnerText = "true";
+            condition.Attributes.Append(isVariableAttr);
+        }
         return condition;
     }
 
