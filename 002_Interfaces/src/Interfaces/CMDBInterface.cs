@@ -45,7 +45,7 @@ namespace Interfaces{
 			if(crestronURL.EndsWith("/")){
 				crestronURL = crestronURL.TrimEnd('/');
 			}	
-			if(!(crestronURL.StartsWith("file:///")) && !(crestronURL.StartsWith("http://"))){
+			if(!(crestronURL.StartsWith("file:///")) && !(crestronURL.StartsWith("http://")) && !(crestronURL.StartsWith("https://"))){
 				crestronURL = "file:///" + crestronURL;
 			}	
 			return crestronURL;
