@@ -37,10 +37,10 @@ namespace Interfaces.EvveRoConference
 
             string phonenumber = GetStringFromParameter("phoneNumber");
 
-            // With no number the method returns before the callback, so the caller is never
-            // notified.
+            // With no number the method invokes the callback and returns without dialing.
             if (String.IsNullOrEmpty(phonenumber))
             {
+                _CallbackMethod();
                 return;    
             }
             // The call id arrives asynchronously; the callback below fires before
