@@ -321,6 +321,7 @@ namespace Interfaces.Zenlara
 			case "GetStartDate":
 			case "GetEndDate":
 			case "GetShowId":
+			case "GetChannelId":
 			case "IsShowLive":
 			case "IsBookable":
 			case "GetFirstBasicChannel":
