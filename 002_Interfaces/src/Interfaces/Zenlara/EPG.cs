@@ -248,27 +248,34 @@ namespace Interfaces.Zenlara
 		
 		public void SetProgressbarFromShowInfo(object callback, object errorHandlingParameters)
 		{
-			// This method never sets the error-handling parameters and never invokes the callback,
-			// so scripts must not wait for a callback from it. It uses whatever parameter
-			// dictionary was last converted.
+			// It uses whatever parameter dictionary was last converted.
+			SetErrorHandlingParameters(errorHandlingParameters);
+			_CallbackMethod = ConvertCallback(callback);
 			int channelIndex = GetIntegerFromParameter("channelIndex");
 			int channelId = ZenlaraBackend.getInstance.Channels.GetLiveChannelId(channelIndex);
 			
 			List<ZenlaraEPG.ShowInfo> showInfoList = ZenlaraBackend.getInstance.EPG.GetShowInfo(channelId, DateTime.Now, DateTime.Now);
 			if(showInfoList.Count == 0)
+			{
+				_CallbackMethod();
 				return;
+			}
 			
 			double duration = showInfoList[0].enddate.Subtract (showInfoList[0].startdate).TotalSeconds;
 			double running = DateTime.Now.Subtract(showInfoList[0].startdate).TotalSeconds;
 			// A zero or negative duration, such as a bad EPG row with end <= start, returns early
 			// and avoids dividing by zero. The progress variable is left unchanged in that case.
 			if(duration <= 0)
+			{
+				_CallbackMethod();
 				return;
+			}
 			
 			// The result is clamped to [0,1]. Example: a show from 20:00 to 21:00 at 20:15 gives
 			// 900/3600 = 0.25.
 			float show_progress = (float) Math.Min (Math.Max(running/duration, 0f), 1f);
 			SetVariableInDatabase(show_progress);
+			_CallbackMethod();
 		}
 
 		public void SearchShow(object callback, object errorHandlingParameters)
