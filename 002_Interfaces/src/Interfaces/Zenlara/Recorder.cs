@@ -599,17 +599,17 @@ namespace Interfaces.Zenlara {
 				string escapedRecshowid = (recshowid ?? string.Empty).Replace("'", "''");
 				ZenlaraBackend.getInstance.Storage.iDbCommand.CommandText = "DELETE FROM recordings WHERE recshowid='"+escapedRecshowid + "'";
 				recordings.Remove(recshowid);
-			}
 			
-			// A failed statement is only logged, and the command still continues to report its
-			// result.
-			try
-			{
-				ZenlaraBackend.getInstance.Storage.iDbCommand.ExecuteNonQuery();
-			}
-			catch(Exception e)
-			{
-				Debug.Log ("recordings UPDATE failed with message: "+e.Message);
+				// A failed statement is only logged, and the command still continues to report its
+				// result.
+				try
+				{
+					ZenlaraBackend.getInstance.Storage.iDbCommand.ExecuteNonQuery();
+				}
+				catch(Exception e)
+				{
+					Debug.Log ("recordings UPDATE failed with message: "+e.Message);
+				}
 			}
 			// When no server request was sent, success is reported here at once. Otherwise the
 			// server callback reports it.
