@@ -166,7 +166,7 @@ public class LinearBox : LayoutContainer
             //put non percentage use out of remaining amount for percentage calc
             if (percentages > 100)
             {
-                remainingAmount = (int)(remainingAmount + 100f / percentages);
+                remainingAmount = (int)(remainingAmount * 100f / percentages);
             }
 
             // updateLayout children with 100% width, no margins , divide space between elements referring to their percentage
