@@ -86,7 +86,7 @@ public class LoadedData
 
     public virtual bool HasReceivingObject(object obj)
     {
-        return ReceivingObjects.Contains(obj);
+        return ReceivingObjects != null && ReceivingObjects.Contains(obj);
     }
 
 	/// <summary>
