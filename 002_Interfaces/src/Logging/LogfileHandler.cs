@@ -367,7 +367,7 @@ namespace Logging
         }
 
         /// <summary>
-        /// Deletes the files that sort first by name until maxSavedLogfiles remain; nothing is
+        /// Deletes the least recently written files until maxSavedLogfiles remain; nothing is
         /// deleted while there are fewer files than the limit.
         /// </summary>
         private void HandleLogfileAmount(DirectoryInfo loggingDirectory, string filename, int maxSavedLogfiles)
@@ -390,7 +390,7 @@ namespace Logging
         {
             return loggingDirectory.GetFiles()
                                     .Where(x => x.Name.Contains(filename))
-                                    .OrderBy(y => y.Name) // Datetime string formatted sorting
+                                    .OrderBy(y => y.LastWriteTimeUtc) // Oldest written first
                                     .ToArray();
         }
 
