@@ -454,8 +454,8 @@ public class MediaComponent : MonoBehaviour
 
         string[] sources = InitializeSources(xmlNode);
 
-        // A container is active only when its tag equals the current active tag. Reading _MediaTag
-        // throws if no container is active yet.
+        // A container is active only when its tag equals the current active tag. If no container
+        // is active yet, the new one is not active either.
         bool isActive = InitializeIsActive(mediaTag);
 
         string mediaType = InitializeMediaType(mediaAttributes);
@@ -466,7 +466,8 @@ public class MediaComponent : MonoBehaviour
     private bool InitializeIsActive(string mediaTag)
     {
         bool isActive = false;
-        if (mediaTag.Equals(_MediaTag))
+        MediaSourceContainer activeMediaSourceContainer = FindActiveMediaSourceContainer();
+        if (activeMediaSourceContainer != null && mediaTag.Equals(activeMediaSourceContainer.MediaTag))
         {
             isActive = true;
         }
@@ -525,7 +526,7 @@ public class MediaComponent : MonoBehaviour
 
         if (_StereoType != StereoTypeEnum.SideBySide)
         {
-            mediaNode.Attributes.Append(CreateStereoAttribute(document, mediaSourceContainer));
+            mediaNode.Attributes.Append(CreateStereoTypeAttribute(document, mediaSourceContainer));
         }
 
         if (_IsFlipped)
@@ -540,11 +541,11 @@ public class MediaComponent : MonoBehaviour
     {
         string rsString = string.Empty;
 
-        foreach (string source in mediaSourceContainer.Sources)
+        foreach (string source in mediaSourceContainer.Sources ?? new string[0])
         {
-            string fileName = string.Empty;
+            string fileName = source;
 
-            if (!source.StartsWith("http://"))
+            if (!source.StartsWith("http://") && !source.StartsWith("https://"))
             {
                 string[] split = source.Split('/', '\\');
                 fileName = split[split.Length - 1];
