@@ -28,6 +28,7 @@ public class Module2DAdBanner : Module2DButton
 	private int _gifIndex;
 	private float _gifTimeStamp;
 	private bool _adIsGIF;
+	private bool _adIsRichMedia;
 
 	private bool _bFirstPaint = true;
 	private bool _adFormatSupported = true;
@@ -70,6 +71,7 @@ public class Module2DAdBanner : Module2DButton
 			if (type == Smaato.MediaType.IMG)
 			{
 				Debug.Log("Module2DAdBanner Ad type: IMG");
+				this._adIsRichMedia = false;
 				object obj2 = infos["imageURL"];
 				Uri adSource = obj2 as Uri;
 				object obj3 = infos["destinationURL"];
@@ -100,6 +102,8 @@ public class Module2DAdBanner : Module2DButton
 			else if (type == Smaato.MediaType.RICHMEDIA)
 			{
 				Debug.Log("Module2DAdBanner Ad type: RICHMEDIA");
+				this._adIsRichMedia = true;
+				this._adIsGIF = false;
 				string link = (string) infos["jsLink"];
 				// Rich media gets a fresh beacon list; if the response has no "beaconURIs" key, an
 				// empty list is reported.
@@ -129,6 +133,7 @@ public class Module2DAdBanner : Module2DButton
 		if (str.EndsWith(".jpg", StringComparison.OrdinalIgnoreCase) || str.EndsWith(".png", StringComparison.OrdinalIgnoreCase))
 		{
 			this._adFormatSupported = true;
+			this._adIsGIF = false;
 			Texture2D textured = new Texture2D(300, 250);
 			textured.LoadImage(resp.Data);
 			this._renderParamsButton.SetTexture(textured, 1);
@@ -148,6 +153,7 @@ public class Module2DAdBanner : Module2DButton
 			// Unsupported formats show an opaque white 1x1 texture, and the false flag makes Paint
 			// request a replacement once the display time runs out.
 			this._adFormatSupported = false;
+			this._adIsGIF = false;
 			Texture2D textured2 = new Texture2D(1, 1, TextureFormat.ARGB32, false);
 			textured2.SetPixel(0, 0, new Color(1f, 1f, 1f, 1f));
 			textured2.Apply();
@@ -167,6 +173,7 @@ public class Module2DAdBanner : Module2DButton
 		{
 			this._adTimeStamp = Time.realtimeSinceStartup;
 			this._gifTimeStamp = Time.realtimeSinceStartup;
+			this._gifIndex = 0;
 			this._renderParamsButton.SetTexture(this._gifTexList[0].m_texture2d, 1);
 			this._renderParamsButton.SetTexture(this._gifTexList[0].m_texture2d, 2);
 			this._renderParamsButton.SetTexture(this._gifTexList[0].m_texture2d, 3);
@@ -369,11 +376,14 @@ public class Module2DAdBanner : Module2DButton
 		}
 		if (this._paintVisible)
 		{
-			// The web view texture is set first each visible paint; for GIF ads the frame set just
-			// after replaces it.
-			this.SetTexture(this._uwkWebView.WebTexture, 1);
-			this.SetTexture(this._uwkWebView.WebTexture, 2);
-			this.SetTexture(this._uwkWebView.WebTexture, 3);
+			// The web view texture is set each visible paint for rich media ads; image and GIF ads
+			// keep their own textures.
+			if (this._adIsRichMedia)
+			{
+				this.SetTexture(this._uwkWebView.WebTexture, 1);
+				this.SetTexture(this._uwkWebView.WebTexture, 2);
+				this.SetTexture(this._uwkWebView.WebTexture, 3);
+			}
 			if (this._adIsGIF && this._adsLoaded && (this._gifTexList.Count > 0))
 			{
 				float num = Time.realtimeSinceStartup - this._gifTimeStamp;
