@@ -570,7 +570,7 @@ public class Module2DCombobox : Module2DInteraction, IValueComponentToModule, IU
         var posAndSize = _PropertyDictionary["size"] as string[];
         var width = float.Parse(pWidth.Substring(0, pWidth.Length - 1), NumberStyles.Float, CultureInfo.InvariantCulture);
         float parentWidth = float.Parse(posAndSize[0], NumberStyles.Float, CultureInfo.InvariantCulture);
-        return string.Empty + (parentWidth / 100) * width;
+        return ((parentWidth / 100) * width).ToString(CultureInfo.InvariantCulture);
     }
 
     private string CalcPercentageHeight(string pHeight)
@@ -578,7 +578,7 @@ public class Module2DCombobox : Module2DInteraction, IValueComponentToModule, IU
         var posAndSize = _PropertyDictionary["size"] as string[];
         var height = float.Parse(pHeight.Substring(0, pHeight.Length - 1), NumberStyles.Float, CultureInfo.InvariantCulture);
         float parentHeight = float.Parse(posAndSize[1], NumberStyles.Float, CultureInfo.InvariantCulture);
-        return string.Empty + (parentHeight / 100) * height;
+        return ((parentHeight / 100) * height).ToString(CultureInfo.InvariantCulture);
     }
 
     /// <summary>
@@ -591,8 +591,7 @@ public class Module2DCombobox : Module2DInteraction, IValueComponentToModule, IU
         switch (button)
         {
             case "down":
-                // With no entries, Count is zero and the modulo throws DivideByZeroException.
-                index = (_selectedIndex + 1)%_values.Count;
+                index = (_values.Count > 0) ? (_selectedIndex + 1) % _values.Count : _selectedIndex;
                 break;
             case "up":
                 index = _selectedIndex - 1;
@@ -616,8 +615,8 @@ public class Module2DCombobox : Module2DInteraction, IValueComponentToModule, IU
     }
 
     /// <summary>
-    /// Recomputes sizes from the stored node when the screen size changes. Unlike Init, percent
-    /// forms for the entry size are not handled here, and the content width is 0.
+    /// Recomputes sizes from the stored node when the screen size changes. As in Init, percent
+    /// forms for the entry size are handled here, but the content width is 0.
     /// </summary>
     public override void OnScreenSizeChanged()
     {
@@ -636,7 +635,15 @@ public class Module2DCombobox : Module2DInteraction, IValueComponentToModule, IU
         if (XMLPropertyManager.getInstance.hasTag(node, "entryheight"))
         {
             string heightString = XMLPropertyManager.getInstance.GetString(node, "entryheight");
-            string entryHeight = ParseScreenHeightPercentageValue(heightString);
+            string entryHeight = String.Empty;
+            if (IsPercentage(heightString))
+            {
+                entryHeight = CalcPercentageHeight(heightString);
+            }
+            else
+            {
+                entryHeight = ParseScreenHeightPercentageValue(heightString);
+            }
             if (!float.TryParse(entryHeight, NumberStyles.Float, CultureInfo.InvariantCulture,
                 out entrySize.y))
             {
@@ -647,7 +654,15 @@ public class Module2DCombobox : Module2DInteraction, IValueComponentToModule, IU
         if (XMLPropertyManager.getInstance.hasTag(node, "entrywidth"))
         {
             string widthString = XMLPropertyManager.getInstance.GetString(node, "entrywidth");
-            string entryWidth = ParseScreenWidthPercentageValue(widthString);
+            string entryWidth = String.Empty;
+            if (IsPercentage(widthString))
+            {
+                entryWidth = CalcPercentageWidth(widthString);
+            }
+            else
+            {
+                entryWidth = ParseScreenWidthPercentageValue(widthString);
+            }
             if (!float.TryParse(entryWidth, NumberStyles.Float, CultureInfo.InvariantCulture,
                 out entrySize.x))
             {
