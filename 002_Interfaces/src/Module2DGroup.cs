@@ -185,9 +185,12 @@ public class Module2DGroup : Module2D
         foreach (Module2D module in _modulesInGroup)
         {
             module.SetLayoutNamePostfix(postfix);
-            // The postfix changes LayoutName, so members are re-parented to the new name after it
-            // is applied.
-            module.SetParent(LayoutName);
+            // The postfix changes LayoutName, so with a layout style members are re-parented to the
+            // new name after it is applied.
+            if (_layoutstyle != string.Empty)
+            {
+                module.SetParent(LayoutName);
+            }
         }
     }
 
