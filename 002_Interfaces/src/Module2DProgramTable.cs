@@ -62,6 +62,9 @@ public class Module2DProgramTable : Module2DInteraction, IValueComponentToModule
 	private string						_widthChannelList		= "-1";
 	private string						_widthShowList			= "-1";
 	private string 						_strEntryHeight			= "-1";
+	private float						_offsetYValue;
+	private float						_entryHeightValue;
+	private volatile bool				_bUpdateProgram;
 
 	private float						_showErrorLabelWidth;
 	private int							_showErrorPanelCount	= 1;
@@ -296,6 +299,8 @@ public class Module2DProgramTable : Module2DInteraction, IValueComponentToModule
 			}
 		}
 
+		_showErrorLabelWidth		= 1560 * _pixelPerMinute / _showErrorPanelCount;
+
 		_renderParamsProgramTable.SetStyleShowOnRecord(strIconOnRecord);
 		_renderParamsProgramTable.SetShowErrorMessage(strErrorInfo);
 		_renderParamsProgramTable.SetStyleShowListNormal(strStyleNormal);
@@ -489,6 +494,12 @@ public class Module2DProgramTable : Module2DInteraction, IValueComponentToModule
 
 			_bFirstPaint = false;
 			_scrollInfo.vClickSize = SizeReal;
+		}
+
+		if(_bUpdateProgram)
+		{
+			_bUpdateProgram = false;
+			GetCurrentProgram();
 		}
 
 		// The scroll area takes the new view rect once after each rebuild.
@@ -805,8 +816,7 @@ public class Module2DProgramTable : Module2DInteraction, IValueComponentToModule
 	private void FillWithFakeButtons(ref EpgDataStruct epgData, System.DateTime start, string content)
 	{
 		// It adds fillCount+1 panels of equal length, each cut to whole minutes.
-		// _showErrorLabelWidth is set in CalculateSizes, which runs after this in
-		// GetCurrentProgram; on the first build it is still 0, so every panel gets zero length.
+		// _showErrorLabelWidth is set in InitShowList and again in CalculateSizes.
 		int fillCount				= _showErrorPanelCount;
 		// The name says minutes, but the value is used as seconds below: (label pixels / pixels
 		// per minute) * 60. Example: 780 px at 2 px/min gives 390 min, i.e. 23400 s.
@@ -1001,10 +1011,9 @@ public class Module2DProgramTable : Module2DInteraction, IValueComponentToModule
 				int selectedShowIndex;
 				ShowInfo showInfo	= GetOverlappingShow(nextChannel, nextCurrentShow.startdate, nextCurrentShow.enddate, out selectedShowIndex);
 				int newIndex		= nextChannel;
-				// An index of 0 is treated as "no overlap found", and the search moves on to
-				// further channels. So a real first show is skipped too, unless the last channel
-				// is reached.
-				while(selectedShowIndex == 0)
+				// An index of 0 without an overlap of the first show means "no overlap found", and
+				// the search moves on to further channels until the last channel is reached.
+				while(selectedShowIndex == 0 && !OverlapsFirstShow(newIndex, nextCurrentShow.startdate, nextCurrentShow.enddate))
 				{
 					// at the end -> stop
 					if(newIndex == _shows.Count - 1)
@@ -1014,7 +1023,7 @@ public class Module2DProgramTable : Module2DInteraction, IValueComponentToModule
 					newIndex++;
 					showInfo		= GetOverlappingShow(newIndex, nextCurrentShow.startdate, nextCurrentShow.enddate, out selectedShowIndex);
 				}
-				_renderParamsProgramTable.SetFocusedChannelIndex(_focusedChannelIndex);
+				_renderParamsProgramTable.SetFocusedChannelIndex(newIndex);
 
 				// next channel has still a fake element
 				_focusedChannelIndex	= newIndex;
@@ -1045,9 +1054,9 @@ public class Module2DProgramTable : Module2DInteraction, IValueComponentToModule
 				int selectedShowIndex;
 				ShowInfo showInfo	= GetOverlappingShow(previousChannel, previousCurrentShow.startdate, previousCurrentShow.enddate, out selectedShowIndex);
 				int newIndex		= previousChannel;
-				// Same rule as for down: index 0 counts as a miss, and the search stops at channel
-				// 0.
-				while(selectedShowIndex == 0)
+				// An index of 0 without an overlap of the first show means "no overlap found", and
+				// the search moves on to further channels until channel 0 is reached.
+				while(selectedShowIndex == 0 && !OverlapsFirstShow(newIndex, previousCurrentShow.startdate, previousCurrentShow.enddate))
 				{
 					// at the beginning -> stop
 					if(newIndex == 0)
@@ -1057,7 +1066,7 @@ public class Module2DProgramTable : Module2DInteraction, IValueComponentToModule
 					newIndex--;
 					showInfo		= GetOverlappingShow(newIndex, previousCurrentShow.startdate, previousCurrentShow.enddate, out selectedShowIndex);
 				}
-				_renderParamsProgramTable.SetFocusedChannelIndex(previousChannel);
+				_renderParamsProgramTable.SetFocusedChannelIndex(newIndex);
 
 				_focusedChannelIndex	= newIndex;
 				bool valid				= ValidateShowInfo(showInfo);
@@ -1164,15 +1173,17 @@ public class Module2DProgramTable : Module2DInteraction, IValueComponentToModule
 		float channelListHeight				= (_channelCount - 1) * yOffset;
 		channelListHeight					= Mathf.Max( (_channelCount * entryHeight) + channelListHeight, thisSizeOutters.y - _heightTimeline - _scrollbarHorHeight);
 
-		// The existing width, which InitTimeline set to 1560 * px/min, has the x offset added to
-		// it. Calling this again adds the offset a second time.
-		_viewRect							= new Rect(0f, 0f, _viewRect.width + xOffsetFLoat, channelListHeight);
+		// The timeline width of 1560 * px/min, as InitTimeline sets it, has the x offset added to
+		// it.
+		_viewRect							= new Rect(0f, 0f, _timelineWidth * _pixelPerMinute + xOffsetFLoat, channelListHeight);
 
 		// This is the full 1560-minute timeline width in pixels, split evenly across the
 		// configured number of error panels.
 		_showErrorLabelWidth				= 1560 * _pixelPerMinute / _showErrorPanelCount;
 
 		_renderParamsProgramTable.SetOffsetX			(xOffsetFLoat);
+		_offsetYValue									= yOffset;
+		_entryHeightValue								= entryHeight;
 		_renderParamsProgramTable.SetOffsetY			(yOffset);
 		_renderParamsProgramTable.SetSizeChannelListEntry(new Vector2(labelWidth, entryHeight));
 		_renderParamsProgramTable.SetSizeChannelList	(new Vector2(channelListWidth, thisSizeOutters.y));
@@ -1218,8 +1229,8 @@ public class Module2DProgramTable : Module2DInteraction, IValueComponentToModule
 
 	private void SetOuterScrollValue()
 	{
-		float offsetY	= Convert.ToSingle(ParseScreenHeightPercentageValue(_strOffsetY));
-		float entryH	= Convert.ToSingle(ParseScreenHeightPercentageValue(_strEntryHeight));
+		float offsetY	= _offsetYValue;
+		float entryH	= _entryHeightValue;
 		// subtract the timeline and text -> box size is now visible size
 		float heightEnd = SizeReal.y - _heightTimeline - entryH - _scrollbarHorHeight;
 		// get the current scroll position
@@ -1324,6 +1335,17 @@ public class Module2DProgramTable : Module2DInteraction, IValueComponentToModule
 		return showInfo;
 	}
 
+	private bool OverlapsFirstShow(int channelIndex, System.DateTime startTime, System.DateTime endTime)
+	{
+		List<ShowDataStruct> shows	= _shows.ElementAt(channelIndex).Value.Shows;
+		if(shows.Count == 0)
+		{
+			return false;
+		}
+		ShowInfo first				= shows[0].ShowInfo;
+		return first.startdate < endTime && first.enddate > startTime;
+	}
+
 	private bool TryGetShowOfChannel(long showId, int channelIndex, out ShowInfo showInfo)
 	{
 		KeyValuePair<string, EpgDataStruct> currentShowChannel	= _shows.ElementAt(channelIndex);
@@ -1391,12 +1413,11 @@ public class Module2DProgramTable : Module2DInteraction, IValueComponentToModule
 			return;
 		}
 		
-		// Refetches once progress has grown by at least 25 points, or at 99. The fetch runs on a
-		// worker thread, and that thread writes the fields that painting and input read.
+		// Refetches once progress has grown by at least 25 points, or at 99. The fetch is run by
+		// the next Paint on the main thread.
 		if(percent - _lastPercent >= 25 || percent == 99)
 		{
-			Thread thread = new Thread(new ThreadStart(GetCurrentProgram));
-			thread.Start();
+			_bUpdateProgram	= true;
 			_lastPercent 	= percent;
 		}
 
