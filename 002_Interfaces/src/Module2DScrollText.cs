@@ -113,6 +113,8 @@ public class Module2DScrollText : Module2DText
 	private void OnScroll()
 	{
 		float x = base.transform.position.x;
+		// A rotated strip travels the screen height, so it wraps and restarts at that edge.
+		float edge = (Mathf.Abs(base.transform.right.y) > 0.5f) ? Screen.height : Screen.width;
 		// The counter must exceed the step count, so a step happens at most every m_FrameSteps + 1
 		// frames.
 		if (m_FrameCount > m_FrameSteps)
@@ -126,13 +128,13 @@ public class Module2DScrollText : Module2DText
 			// replaced by the start edge.
 			if (base.transform.position.x <= 0f - m_fTextWidth)
 			{
-				x = Screen.width;
+				x = edge;
 				// Requested text is applied only at a wrap, so a change never jumps mid-scroll.
 				UpdateText(m_sRequestedText);
 				FinishedConditionReached();
 			}
 		}
-		else if (m_Direction2D.x == 1f && base.transform.position.x >= (float)Screen.width)
+		else if (m_Direction2D.x == 1f && base.transform.position.x >= edge)
 		{
 			x = 0f - m_fTextWidth;
 			UpdateText(m_sRequestedText);
