@@ -267,7 +267,7 @@ public class Module2DText : Module2DInteraction, IUIFlowable
 
     public void SetScrollBarStyleHorizontal(float scrollBarStyleHorizontal)
     {
-        _PropertyDictionary["scrollBarStyleHorizontal"] = scrollBarStyleHorizontal;
+        _PropertyDictionary["scrollBarStyleHorizontal"] = scrollBarStyleHorizontal.ToString(CultureInfo.InvariantCulture);
         SetScrollBarStyleHorizontalInDictAndRenderParams();
     }
 
@@ -296,7 +296,7 @@ public class Module2DText : Module2DInteraction, IUIFlowable
 
     public void SetScrollBarStyleVertical(float scrollBarStyleVertical)
     {
-        _PropertyDictionary["scrollBarStyleVertical"] = scrollBarStyleVertical;
+        _PropertyDictionary["scrollBarStyleVertical"] = scrollBarStyleVertical.ToString(CultureInfo.InvariantCulture);
         SetScrollBarStyleVerticalInDictAndRenderParams();
     }
 
@@ -667,6 +667,7 @@ public class Module2DText : Module2DInteraction, IUIFlowable
             return;
         }
         // restore the state
+        _PropertyDictionary["text"] = l_memento.Text;
         _renderParamsLabel.SetText(l_memento.Text);
     }
 
