@@ -49,6 +49,7 @@ public class Module2DToggleButton : Module2DInteraction, IValueComponentToModule
     public void SetToggleButtonValue(bool value)
     {
         _value = value;
+        _renderParams.SetToggleButtonValue(_value);
     }
 
 	public bool GetToggleButtonValue() 
