@@ -714,7 +714,7 @@ public class Module2DTable : Module2DInteraction, IValueComponentToModule, IUIFl
         switch (button)
         {
             case "down":
-                tempIndex = (_focusedIndex + 1) % numElements;
+                tempIndex = (numElements > 0) ? (_focusedIndex + 1) % numElements : _focusedIndex;
                 break;
             case "up":
                 tempIndex = _focusedIndex - 1;
