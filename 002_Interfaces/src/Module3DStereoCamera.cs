@@ -3,6 +3,8 @@ using UnityEngine;
 public class Module3DStereoCamera : Module3DCamera
 {
 	private static int CAMERA_COUNT;
+	private static CameraClearFlags s_MainCamClear;
+	private static int s_CullingMaskUI;
 	private CameraClearFlags m_MainCamClear;
 	private int m_CullingMaskUI;
 	private Camera m_UICamera = null;
@@ -12,7 +14,9 @@ public class Module3DStereoCamera : Module3DCamera
 		base.Init (node);
 		
 		// Avoid black image behind stereo camera !!!
-		m_MainCamClear = Camera.main.clearFlags;
+		if(CAMERA_COUNT == 0)
+			s_MainCamClear = Camera.main.clearFlags;
+		m_MainCamClear = s_MainCamClear;
 		Camera.main.clearFlags = CameraClearFlags.Nothing;
 				
 		foreach(Camera cam in Camera.allCameras)
@@ -20,7 +24,9 @@ public class Module3DStereoCamera : Module3DCamera
 			if(cam.tag == "UICamera")
 			{
 				m_UICamera = cam;
-				m_CullingMaskUI = m_UICamera.cullingMask;
+				if(CAMERA_COUNT == 0)
+					s_CullingMaskUI = m_UICamera.cullingMask;
+				m_CullingMaskUI = s_CullingMaskUI;
 				// The UI camera's mask is saved first, then replaced, and restored when the last
 				// stereo camera is destroyed.
 				m_UICamera.cullingMask = 1 << LayerMask.NameToLayer("Nothing");
