@@ -43,7 +43,7 @@ public class ModuleAssetBundle : Module3D
         m_GameObject = Instantiate<GameObject>(go);
 
         // The module may have been destroyed while the bundle was loading. In that case the
-        // instance is not reparented.
+        // instance is discarded.
         if (this)
         {
             m_GameObject.transform.parent = gameObject.transform;
@@ -67,6 +67,11 @@ public class ModuleAssetBundle : Module3D
 
             SetMipMapBias(m_GameObject);
         }
+        else
+        {
+            Destroy(m_GameObject);
+            m_GameObject = null;
+        }
     }
 
     public override void SetVisible(bool visible)
@@ -80,7 +85,10 @@ public class ModuleAssetBundle : Module3D
         Transform[] ts = gameObject.GetComponentsInChildren<Transform>(true);
         foreach (Transform t in ts)
         {
-            t.gameObject.SetActive(visible);
+            if (t != transform)
+            {
+                t.gameObject.SetActive(visible);
+            }
         }
     }
 
