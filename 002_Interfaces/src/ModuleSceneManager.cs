@@ -47,7 +47,7 @@ public class ModuleSceneManager : Module
         if (xml.hasTag(node, "softParticles"))
         {
             bool softParticles = xml.GetBool(node, "softParticles");
-            QualitySettings.softVegetation = softParticles;
+            QualitySettings.softParticles = softParticles;
         }
         if (xml.hasTag(node, "shadowProjection"))
         {

@@ -201,7 +201,7 @@ namespace UnityEngine
         public static int masterTextureLimit { get; set; }
         public static int pixelLightCount { get; set; } = 4;
         public static AnisotropicFiltering anisotropicFiltering { get; set; } = AnisotropicFiltering.Enable;
-        public static bool softVegetation { get; set; } = true;
+        public static bool softParticles { get; set; } = true;
         public static ShadowProjection shadowProjection { get; set; } = ShadowProjection.StableFit;
         public static int shadowCascades { get; set; } = 4;
         public static float shadowDistance { get; set; } = 150f;
