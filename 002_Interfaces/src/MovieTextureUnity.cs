@@ -200,9 +200,9 @@ public class MovieTextureUnity : IMovieTexture
             yield return null;
         }
 
-        // On the first load a shared "AudioObject" is found or created and a new AudioSource is
-        // added to it; each instance adds its own source to that object.
-        if (!_isReloading)
+        // On the first load, or when no AudioSource exists yet, a shared "AudioObject" is found or
+        // created and a new AudioSource is added to it; each instance adds its own source to that object.
+        if (!_isReloading || _movieSound == null)
         {
             GameObject audioObj = GameObject.Find("AudioObject");
             if (audioObj == null)
