@@ -238,10 +238,10 @@ public class MultiScreenBorder : MonoBehaviour {
         for (int h = 0; h < nrScreensHorizontal; h++)
         {
             //do the calculations for the screen width
-            var screenWidth = (float)h / (nrScreensHorizontal - 1);
+            var screenWidth = (float)h / Mathf.Max(1, nrScreensHorizontal - 1);
             // leftX and rightX scale the screen's slice about an anchor at h/(n-1) by borderX.
             // With n=2, h=1 and borderX=2 the anchor is 1, so the slice 0.5..1 becomes 0..1. With
-            // only one screen, h/(n-1) is 0/0, which gives NaN.
+            // only one screen, the divisor is held at 1, so the anchor is 0.
             var screenDev = (float)h / nrScreensHorizontal;
             var screenWidthMax = (float)(h + 1) / nrScreensHorizontal;
             var leftX = (screenDev - screenWidth) * borderX + screenWidth;
@@ -249,7 +249,7 @@ public class MultiScreenBorder : MonoBehaviour {
             for (int v = 0; v < nrScreensVertical; v++)
             {
                 //do calculations for the screen height  
-                var screenHeight = (float)v / (nrScreensVertical - 1);
+                var screenHeight = (float)v / Mathf.Max(1, nrScreensVertical - 1);
                 var screenHeightDev = (float)v / nrScreensVertical;
                 var screenHeightMax = (float)(v + 1) / nrScreensVertical;
                 var beginY = (screenHeightDev - screenHeight) * borderY + screenHeight;
