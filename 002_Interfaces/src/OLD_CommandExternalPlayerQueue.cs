@@ -153,8 +153,12 @@ public class CommandExternalPlayerQueue
   /// </summary>
   public void ClearCommandQueue()
   {
-    _externalPlayerCommandList.Clear();
-    _isRunning = false;
+    _timer.Stop();
+    lock (_externalPlayerCommandList)
+    {
+      _externalPlayerCommandList.Clear();
+      _isRunning = false;
+    }
   }
 
   /// <summary>
@@ -169,7 +173,10 @@ public class CommandExternalPlayerQueue
     {
       // The head is always the command that was started, so removing index 0 removes the finished
       // one.
-      _externalPlayerCommandList.RemoveAt(0);
+      if (_externalPlayerCommandList.Count > 0)
+      {
+        _externalPlayerCommandList.RemoveAt(0);
+      }
       _isRunning = false;
     }
   }
