@@ -336,9 +336,11 @@ public class PlayerBase : MonoBehaviour , IScene, ILoadingScreenProvider, ISubsc
 		}
 
 		// Flow elements and focus of the current scene were already removed above, so returning
-		// here after a lost lock leaves them removed.
+		// here after a lost lock restores them first.
 		if (_isCoroutineLocked)
 		{
+			UIFlowManager.getInstance.AddFlowElements(currentScene.UIFlowElements);
+			FocusManager.getInstance.SetSceneFocus(currentScene.Name, string.Empty);
 			yield break;
 		}
 
@@ -660,12 +662,12 @@ public class PlayerBase : MonoBehaviour , IScene, ILoadingScreenProvider, ISubsc
 	
 	public void OnLeaveChild(SceneState state) 
 	{
-		// Play-again restarts the given scene and then continues with the checks below; only idle
-		// stops here.
+		// Play-again restarts the given scene and stops here; idle also stops here.
 		if (state is ScenePlayAgain)
 		{
 			_rootScene.SetSubScene(null);
 			SceneManager.PlayScene(state.Scene);
+			return;
 		}
 
 		if (state is SceneIdle)
