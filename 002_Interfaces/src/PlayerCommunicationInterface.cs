@@ -116,7 +116,16 @@ public class PlayerCommunicationInterface
 			else
 			{
 				IPHostEntry														hostEntry								= Dns.GetHostEntry(hostname);
-				localhost						=	new IPEndPoint(hostEntry.AddressList[0], port);
+				IPAddress														address									= hostEntry.AddressList[0];
+				foreach(IPAddress candidate in hostEntry.AddressList)
+				{
+					if(candidate.AddressFamily == AddressFamily.InterNetwork)
+					{
+						address					=	candidate;
+						break;
+					}
+				}
+				localhost						=	new IPEndPoint(address, port);
 			}
 			
 			OpenConnection(localhost);
