@@ -216,7 +216,7 @@ public class PlayerIDDatabase
 			this.GetHostnameFromCMDB(playerID);
 			hostname = this._playerIDDictionary[playerID].Hostname;
 		}
-		else if(this._playerIDDictionary[playerID].State == HostState.OK)
+		else if(this._playerIDDictionary[playerID].State == HostState.OK || this._playerIDDictionary[playerID].State == HostState.Pending)
 		{
 			hostname = this._playerIDDictionary[playerID].Hostname;
 		}
