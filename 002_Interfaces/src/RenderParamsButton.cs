@@ -16,13 +16,14 @@ public class RenderParamsButton : RenderParamsInteractive {
     private Vector2Delegate _positionDelegate;	
 
 	/// <summary>
-	/// oContent and oStyle are not stored, so _content stays null until SetGUIContent is called.
+	/// oContent is stored as _content; oStyle is not stored.
 	/// </summary>
 	public RenderParamsButton(GUIContent oContent, string oStyle,
 		IntDelegate oHandler, bool oRepeat = false) 
 	{
 		m_strParamType = "button";
 		
+		_content = oContent;
 		_handler = oHandler;
 		_repeat = oRepeat;
 	}
@@ -38,7 +39,7 @@ public class RenderParamsButton : RenderParamsInteractive {
 	}	
 	
 	/// <summary>
-	/// Throws while _content is null, which it is right after construction.
+	/// Throws while _content is null.
 	/// </summary>
 	public string GetText() 
 	{
