@@ -134,7 +134,9 @@ public class RotatingImageScreen : MonoBehaviour, ILoadingScreen {
             _state = State.Showing;
         }
 
-        _fadingTexture2D = new Texture2D (1, 1);
+        if (_fadingTexture2D == null || _fadingTexture2D == _bgTexture2D) {
+            _fadingTexture2D = new Texture2D (1, 1);
+        }
         _fadingTexture2D.SetPixel (0, 0, _fadingColor);
         _fadingTexture2D.Apply ();
 
@@ -152,7 +154,9 @@ public class RotatingImageScreen : MonoBehaviour, ILoadingScreen {
             }
         }
 
-        _fadingTexture2D = new Texture2D (1, 1);
+        if (_fadingTexture2D == null || _fadingTexture2D == _bgTexture2D) {
+            _fadingTexture2D = new Texture2D (1, 1);
+        }
         _fadingTexture2D.SetPixel (0, 0, _fadingColor);
         _fadingTexture2D.Apply ();
 
