@@ -177,9 +177,8 @@ public class RotatingImageWithTextScreen : MonoBehaviour, ILoadingScreen, ILoadi
             _state = State.Showing;
         }
 
-        // A new 1x1 texture is built every frame to carry the current alpha; the previous one is
-        // not destroyed here.
-        _fadingTexture2D = new Texture2D(1, 1);
+        // A 1x1 texture is built once and refilled every frame to carry the current alpha.
+        if (_fadingTexture2D == _bgTexture2D) _fadingTexture2D = new Texture2D(1, 1);
         _fadingTexture2D.SetPixel(0, 0, _fadingColor);
         _fadingTexture2D.Apply();
 
@@ -204,7 +203,7 @@ public class RotatingImageWithTextScreen : MonoBehaviour, ILoadingScreen, ILoadi
             }
         }
 
-        _fadingTexture2D = new Texture2D(1, 1);
+        if (_fadingTexture2D == _bgTexture2D) _fadingTexture2D = new Texture2D(1, 1);
         _fadingTexture2D.SetPixel(0, 0, _fadingColor);
         _fadingTexture2D.Apply();
 
