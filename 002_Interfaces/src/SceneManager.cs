@@ -138,10 +138,14 @@ public class SceneManager : ISceneManager
                     Debug.LogError( failure.Error );
 
                     UnityEngine.Object.Destroy( scene.GameObject );
+                    if( null != loadingScreen )
+                    {
+                        loadingScreen.OnEndLoading();
+                    }
                     task.ReportError();
 
-                    // Marked loaded even on failure; the early exit also skips OnEndLoading and
-                    // the event subscriptions.
+                    // Marked loaded even on failure; the early exit ends the loading screen but
+                    // skips the event subscriptions.
                     scene.IsLoaded = true;
                     scene.Dispose();
                     yield break;
