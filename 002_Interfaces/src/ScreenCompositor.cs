@@ -392,13 +392,13 @@ public class ScreenCompositor : MonoBehaviour {
     }
 
     /// <summary>
-    /// The layer argument is not checked. Every registered layer receives the texture.
+    /// Only the layer registered with this priority receives the texture.
     /// </summary>
     public void SetTexture(int layer, RenderTexture texture)
     {
         foreach (LayerListObject layerListObject in LayerList)
         {
-            layerListObject.Layer.SetTexture(texture);
+            if (layerListObject.Priority == layer) layerListObject.Layer.SetTexture(texture);
         }
     }
 
