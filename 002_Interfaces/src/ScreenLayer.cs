@@ -65,8 +65,8 @@ public class ScreenLayer : MonoBehaviour {
             case ScreenLayerType.layer2d:
                 RenderTexture rtTextureFlatLeft = renderer.CreateLayerTexture(priority, _absoluteWidth, _absoluteHeight, (int)ScreenCompositor.c_StereoSide_Left);
                 ScreenLayerTextureCopy textureCopyFlatLeft = _layerObjCameraLeft.AddComponent<ScreenLayerTextureCopy>();
-                // Only the left copy uses the layer size and position. Position is taken as a
-                // percentage here, while the 3D branch below divides by the pixel size.
+                // Both copies use the layer size and position. Position is taken as a
+                // percentage here, as in the 3D branch below.
                 textureCopyFlatLeft.Init(renderTexture, rtTextureFlatLeft, priority, relativeWidth, relativeHeight, _position.x / 100, _position.y / 100);
                 this._textureCopyLeft = textureCopyFlatLeft;
 
@@ -74,9 +74,8 @@ public class ScreenLayer : MonoBehaviour {
                 {
                     RenderTexture rtTextureFlatRight = renderer.CreateLayerTexture(priority, _absoluteWidth, _absoluteHeight, (int)ScreenCompositor.c_StereoSide_Right);
                     ScreenLayerTextureCopy textureCopyFlatRight = _layerObjCameraRight.AddComponent<ScreenLayerTextureCopy>();
-                    // The right copy always fills its target, whatever the layer size and position
-                    // are.
-                    textureCopyFlatRight.Init(renderTextureRight, rtTextureFlatRight, priority, 1.0f, 1.0f, 0.0f, 0.0f);
+                    // The right copy uses the same layer size and position as the left copy.
+                    textureCopyFlatRight.Init(renderTextureRight, rtTextureFlatRight, priority, relativeWidth, relativeHeight, _position.x / 100, _position.y / 100);
                 }
                 break;
 
@@ -87,11 +86,14 @@ public class ScreenLayer : MonoBehaviour {
                 rectCam.height = _size.y / 100;
                 // The viewport is normalized from the top-left. For example, size 50 with position
                 // y 0 gives y = 1 - 0.5 = 0.5.
-                rectCam.x = _position.x / Screen.width;
-                rectCam.y = 1.0f - rectCam.height - (_position.y / Screen.height);
-                // Only the left camera gets the viewport, so in stereo the right camera keeps
-                // full-screen rect.
+                rectCam.x = _position.x / 100;
+                rectCam.y = 1.0f - rectCam.height - (_position.y / 100);
+                // Both cameras get the same viewport in stereo.
                 _layerObjCameraLeft.GetComponent<Camera>().rect = rectCam;
+                if (stereo)
+                {
+                    _layerObjCameraRight.GetComponent<Camera>().rect = rectCam;
+                }
                 break;
 
             case ScreenLayerType.empty:
@@ -157,10 +159,10 @@ public class ScreenLayer : MonoBehaviour {
                     ScreenLayerTextureCopy textureCopyFlatRight= _layerObjCameraRight.AddComponent<ScreenLayerTextureCopy>();
                     ScreenLayerTextureCopy textureCopyFlatRightOuter = _layerObjCameraRightOuter.AddComponent<ScreenLayerTextureCopy>();
 
-                    textureCopyFlatLeftOuter.Init(leftOuterRenderTexture, rtTextureFlatLeftOuter, priority, 1.0f, 1.0f, 0.0f, 0.0f);
-                    textureCopyFlatMiddle.Init(middleRenderTexture, rtTextureFlatMiddle, priority, 1.0f, 1.0f, 0.0f, 0.0f);
-                    textureCopyFlatRight.Init(rightRenderTexture, rtTextureFlatRight, priority, 1.0f, 1.0f, 0.0f, 0.0f);
-                    textureCopyFlatRightOuter.Init(rightOuterRenderTexture, rtTextureFlatRightOuter, priority, 1.0f, 1.0f, 0.0f, 0.0f);
+                    textureCopyFlatLeftOuter.Init(leftOuterRenderTexture, rtTextureFlatLeftOuter, priority, relativeWidth, relativeHeight, _position.x / 100, _position.y / 100);
+                    textureCopyFlatMiddle.Init(middleRenderTexture, rtTextureFlatMiddle, priority, relativeWidth, relativeHeight, _position.x / 100, _position.y / 100);
+                    textureCopyFlatRight.Init(rightRenderTexture, rtTextureFlatRight, priority, relativeWidth, relativeHeight, _position.x / 100, _position.y / 100);
+                    textureCopyFlatRightOuter.Init(rightOuterRenderTexture, rtTextureFlatRightOuter, priority, relativeWidth, relativeHeight, _position.x / 100, _position.y / 100);
                     
                 }
                 break;
@@ -170,9 +172,16 @@ public class ScreenLayer : MonoBehaviour {
                 rectCam = new Rect();
                 rectCam.width = _size.x / 100;
                 rectCam.height = _size.y / 100;
-                rectCam.x = _position.x / Screen.width;
-                rectCam.y = 1.0f - rectCam.height - (_position.y / Screen.height);
+                rectCam.x = _position.x / 100;
+                rectCam.y = 1.0f - rectCam.height - (_position.y / 100);
                 _layerObjCameraLeft.GetComponent<Camera>().rect = rectCam;
+                if (stereo)
+                {
+                    _layerObjCameraLeftOuter.GetComponent<Camera>().rect = rectCam;
+                    _layerobjCameraMiddle.GetComponent<Camera>().rect = rectCam;
+                    _layerObjCameraRight.GetComponent<Camera>().rect = rectCam;
+                    _layerObjCameraRightOuter.GetComponent<Camera>().rect = rectCam;
+                }
                 break;
 
             case ScreenLayerType.empty:
