@@ -147,14 +147,14 @@ public class ShowtimeCondition : ICondition
     {
         DateTime now = DateTime.Now;
 
-        bool isValid = true;
-        // Every show entry has to match the current time; with no entries the condition is always
+        bool isValid = showList.Count == 0;
+        // Any one show entry has to match the current time; with no entries the condition is always
         // valid.
         foreach(ShowTime current in showList)
         {
-            if (!current.IsValid(now))
+            if (current.IsValid(now))
             {
-                isValid = false;
+                isValid = true;
                 break;
             }
         }
