@@ -87,7 +87,7 @@ using Watchdog.Commands;
 			WWW www = new WWW(timetableFile);
 			yield return www;
 			//new timetable downloaded
-			if (newTimetableFilename != null) 
+			if (newTimetableFilename != null && String.IsNullOrEmpty(www.error)) 
 			{
 				//new path
 				string oldFile = _outboxDirectory + "/" + _timetableFilname;
@@ -148,7 +148,15 @@ using Watchdog.Commands;
 			}
 			foreach(XMLNode programmNode in programmNodeList) 
 			{
-				CreateProgramm(programmNode);
+				try 
+				{
+					CreateProgramm(programmNode);
+				} 
+				catch(Exception) 
+				{
+					string message = "Couldn't parse programm. Please check: " + _timetableFilname;
+					LoggingHandler.AddLogEntry(LoggingEntry.EntryType.Error,message);
+				}
 			}
 		}
 
