@@ -200,14 +200,14 @@ public class ColorParser : ValueParser
 		match = Regex.Match(valueAsString, @"rgba?\((\d{1,3}%?),\s*(\d{1,3}%?),\s*(\d{1,3}%?)(,\s*[01]?\.?\d*)?\)$", RegexOptions.IgnoreCase);
 		if(Regex.IsMatch(valueAsString, @"rgba?\((\d{1,3}%?),\s*(\d{1,3}%?),\s*(\d{1,3}%?)(,\s*[01]?\.?\d*)?\)$", RegexOptions.IgnoreCase))
 		{
-			// Channels are divided by 255, so rgb(255, 51, 0) gives 1, 0.2, 0.
-			float r = Convert.ToSingle(match.Groups [1].ToString())/255;
-			float g = Convert.ToSingle(match.Groups [2].ToString())/255;
-			float b = Convert.ToSingle(match.Groups [3].ToString())/255;
+			// Channels are divided by 255, or by 100 when given in percent, so rgb(255, 51, 0) gives 1, 0.2, 0.
+			float r = ParseChannel(match.Groups [1].ToString());
+			float g = ParseChannel(match.Groups [2].ToString());
+			float b = ParseChannel(match.Groups [3].ToString());
 			// Integer division gives 1, so alpha defaults to opaque when no fourth group matches.
 			float a = 255/255;
             if (match.Groups[4].Success) {
-                a = Convert.ToSingle(match.Groups[4].ToString());
+                a = Convert.ToSingle(match.Groups[4].ToString().Substring(1).Trim());
             }
 			return new Color(r, g, b, a);
 		}
@@ -215,6 +215,15 @@ public class ColorParser : ValueParser
         Debug.LogError("Could not parse " + valueAsString + " as color. Return default color.");
 		// The default Color is all zeros: black with alpha 0.
 		return new Color();
+	}
+
+	private static float ParseChannel(string channel)
+	{
+		if(channel.EndsWith("%"))
+		{
+			return Convert.ToSingle(channel.TrimEnd('%'))/100;
+		}
+		return Convert.ToSingle(channel)/255;
 	}
 }
 
