@@ -63,9 +63,9 @@ namespace Watchdog.Commands
 		{
 			bool result = true;
 
-			// Throws if no current program is set.
-			string currentProgram = _CurrentProgram.GetProgrammName ();
-			if (currentProgram.Equals (programName))
+			// No current program set means nothing is playing.
+			string currentProgram = _CurrentProgram != null ? _CurrentProgram.GetProgrammName () : null;
+			if (string.Equals (currentProgram, programName))
 			{
 				string log = "Program actually played. Deleting impossible!";
 				LoggingHandler.AddLogEntry (LoggingEntry.EntryType.Error, log);
