@@ -87,7 +87,7 @@ namespace Watchdog.Commands
 
 		/// <summary>
 		/// A package counts as an update if any path segment of any entry equals the current
-		/// program's name. CurrentProgram must be set.
+		/// program's name. Nothing counts as an update while CurrentProgram is not set.
 		/// </summary>
 		private void CheckProgramUpdateReceived (List<FileSystemInfo> contentList)
 		{
@@ -98,7 +98,7 @@ namespace Watchdog.Commands
 
 				foreach (string path in splittedPath)
 				{
-					if (path == CurrentProgram.GetProgrammName ())
+					if (CurrentProgram != null && path == CurrentProgram.GetProgrammName ())
 					{
 						updatePackage = true;
 						break;
@@ -305,7 +305,7 @@ namespace Watchdog.Commands
 				yield return new WaitForSeconds (0.5f);
 			}
 			// After waiting, the switch is skipped if that program is already current.
-			if (CurrentProgram.GetProgrammName () != entry.GetProgrammName ())
+			if (CurrentProgram == null || CurrentProgram.GetProgrammName () != entry.GetProgrammName ())
 			{
 				StartSwitchProgram (entry, switchInstant);
 			} else
@@ -321,7 +321,7 @@ namespace Watchdog.Commands
 				yield return new WaitForSeconds (1f);
 			}
 			// After waiting, the update runs only if the program is still current.
-			if (CurrentProgram.GetProgrammName () == programName)
+			if (CurrentProgram != null && CurrentProgram.GetProgrammName () == programName)
 			{
 				StartUpdateProgram (programName, updateContent, interruptLevel);
 			} else
