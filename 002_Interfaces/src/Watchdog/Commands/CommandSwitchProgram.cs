@@ -166,10 +166,10 @@ namespace Watchdog.Commands
                 else
                 {
                     SwitchRollback();
+                    ResetGuarding();
                 }
 
-                // Set here because a failed move skips SwitchPerformedCorrectly and its guard
-                // reset.
+                // Set at once on success too; guarding itself restarts from the copy callback.
                 Guard.GetInstance().SetGuardState(Guard.Status.Guarding);
             }
             else if (FileHandler.CompareDirectorysEqual(mirrorDirectoryName, programDirectoryName, true))
@@ -195,6 +195,7 @@ namespace Watchdog.Commands
                 else
                 {
                     SwitchRollback();
+                    ResetGuarding();
                 }
             }
 
