@@ -89,6 +89,7 @@ namespace Watchdog
 
         // GUI Interfaces
         private GUITypeEnum _guiType;
+        private string _pendingErrorMessage;
 
         public bool PresentationMode
         {
@@ -155,6 +156,20 @@ namespace Watchdog
                 InitializeComponents();
             }
             AddGUIScript();
+            if (_pendingErrorMessage != null)
+            {
+                // The GUI sets its Instance in its own Start, which runs before this coroutine resumes.
+                yield return null;
+                if (WatchdogGUI.Instance != null)
+                {
+                    WatchdogGUI.Instance.ShowCriticalErrorWindow(_pendingErrorMessage);
+                }
+                else if (WatchdogDebugGUI.Instance != null)
+                {
+                    WatchdogDebugGUI.Instance.ShowCriticalErrorWindow(_pendingErrorMessage);
+                }
+                _pendingErrorMessage = null;
+            }
             
         }
 
@@ -265,8 +280,15 @@ namespace Watchdog
                 string guiValue = ConfigManager.Instance.GetString("gui");
                 if (!string.IsNullOrEmpty(guiValue))
                 {
-                    // Enum.Parse is case sensitive and throws on an unknown value such as "debug".
-                    _guiType = (GUITypeEnum)Enum.Parse(typeof(GUITypeEnum), guiValue);
+                    // The value is matched ignoring case; an unknown value such as "debug" leaves the GUI off.
+                    try
+                    {
+                        _guiType = (GUITypeEnum)Enum.Parse(typeof(GUITypeEnum), guiValue, true);
+                    }
+                    catch (ArgumentException)
+                    {
+                        _guiType = GUITypeEnum.None;
+                    }
                 }
             }
         }
@@ -539,11 +561,22 @@ namespace Watchdog
             LoggingHandler.AddLogEntry(LoggingEntry.EntryType.Error, message);
             Debug.LogError(message);
             _errorOccurred = true;
-            // The GUI instance only exists once AddGUIScript ran; the error window is used only
-            // when a GUI is configured.
+            // The GUI instance only exists once the GUI's Start ran; until then the message waits
+            // for it. The error window is used only when a GUI is configured.
             if (_guiType != GUITypeEnum.None)
             {
-                WatchdogGUI.Instance.ShowCriticalErrorWindow(message);
+                if (WatchdogGUI.Instance != null)
+                {
+                    WatchdogGUI.Instance.ShowCriticalErrorWindow(message);
+                }
+                else if (WatchdogDebugGUI.Instance != null)
+                {
+                    WatchdogDebugGUI.Instance.ShowCriticalErrorWindow(message);
+                }
+                else
+                {
+                    _pendingErrorMessage = message;
+                }
             }
         }
 
