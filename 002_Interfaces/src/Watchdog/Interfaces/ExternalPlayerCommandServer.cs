@@ -209,8 +209,12 @@ namespace Watchdog.Interfaces
 
         private void ReceivedMessageCallback(IAsyncResult result) //Callback executed when a message was received
         {
-            _playerCommunication = (PlayerCommunicationInterface)result.AsyncState;
-            object networkMessage = _playerCommunication.EndReceiveObject(result);
+            PlayerCommunicationInterface communication = (PlayerCommunicationInterface)result.AsyncState;
+            object networkMessage = communication.EndReceiveObject(result);
+            if (communication != _playerCommunication)
+            {
+                return; //Message belongs to a connection that was already replaced
+            }
 
             if (_playerCommunication.ReceiveMessageException == null)
             {
@@ -237,8 +241,12 @@ namespace Watchdog.Interfaces
 
         private void SendMessageCallback(IAsyncResult result) //Callback executed when a message was sent
         {
-            _playerCommunication = (PlayerCommunicationInterface)result.AsyncState;
-            _playerCommunication.EndSendObject(result);
+            PlayerCommunicationInterface communication = (PlayerCommunicationInterface)result.AsyncState;
+            communication.EndSendObject(result);
+            if (communication != _playerCommunication)
+            {
+                return; //Message belongs to a connection that was already replaced
+            }
             if (_playerCommunication.SendMessageException != null)
             {
                 this.ErrorHandling(_playerCommunication.SendMessageException);
