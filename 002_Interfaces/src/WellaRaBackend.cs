@@ -277,8 +277,12 @@ public class WellaRaBackend
         {
             return;
         }
-        // Null for an unknown id. TryToUpdate then reads contactid from it and throws.
+        // Null for an unknown id, in which case nothing is updated.
         WellaRaContact.ContactInfo updateContactInfo = _contact.GetContactInfoById(id);
+        if (updateContactInfo == null)
+        {
+            return;
+        }
         bool bSuccess = _contact.TryToUpdate(updateContactInfo, name, number);
         if (bSuccess)
         {
