@@ -59,7 +59,7 @@ public class ZenlaraEPG
 		// show starts before and ends after range
 		ZenlaraBackend.getInstance.Storage.iDbCommand.CommandText = "SELECT showid, channelid, startdate, enddate, title, subtitle, content, lantarenid FROM epgdata WHERE channelid = '" + channelId + "' AND ((startdate >='" + start + "' AND  startdate < '" + end + "') OR (enddate > '" + start + "' AND enddate <= '" + end + "') OR (startdate < '" + start + "' AND enddate > '" + end + "'))";
 		
-		IDataReader reader = ZenlaraBackend.getInstance.Storage.iDbCommand.ExecuteReader();
+		using (IDataReader reader = ZenlaraBackend.getInstance.Storage.iDbCommand.ExecuteReader())
 		while (reader.Read())
 		{
 			ZenlaraEPG.ShowInfo info = new ZenlaraEPG.ShowInfo();
@@ -89,7 +89,7 @@ public class ZenlaraEPG
 		
 		ZenlaraBackend.getInstance.Storage.iDbCommand.CommandText = "SELECT showid, channelid, startdate, enddate, title, subtitle, content, lantarenid FROM epgdata WHERE showid = '" + showID + "'";
 		
-		IDataReader reader = ZenlaraBackend.getInstance.Storage.iDbCommand.ExecuteReader();
+		using (IDataReader reader = ZenlaraBackend.getInstance.Storage.iDbCommand.ExecuteReader())
 		while (reader.Read())
 		{
 			ZenlaraEPG.ShowInfo info = new ZenlaraEPG.ShowInfo();
@@ -119,7 +119,7 @@ public class ZenlaraEPG
 
 		ZenlaraBackend.getInstance.Storage.iDbCommand.CommandText = "SELECT showid, channelid, startdate, enddate, title, subtitle, content FROM epgdata WHERE showid = '" + showId + "'";
 		
-		IDataReader reader = ZenlaraBackend.getInstance.Storage.iDbCommand.ExecuteReader();
+		using (IDataReader reader = ZenlaraBackend.getInstance.Storage.iDbCommand.ExecuteReader())
 
 		// If several rows match, the last one wins; if none match, a default ShowInfo with showid
 		// 0 is cached and returned.
@@ -187,7 +187,7 @@ public class ZenlaraEPG
 		// A failed query is logged and leaves the results empty or partial, not null.
 		try
 		{
-			reader = ZenlaraBackend.getInstance.Storage.iDbCommand.ExecuteReader();
+			using (reader = ZenlaraBackend.getInstance.Storage.iDbCommand.ExecuteReader())
 			
 			while (reader.Read())
 			{
