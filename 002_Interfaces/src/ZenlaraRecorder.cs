@@ -186,9 +186,8 @@ public class ZenlaraRecorder {
 			_callbackSendRecordShow();
 			_callbackSendRecordShow=null;
 		}
-		// _newDeviceCommandInfo and _instantDlIndex are never reset here. After one positive
-		// index, every later confirmation adds recshowid again, and SortedList.Add throws on a
-		// duplicate key.
+		// _newDeviceCommandInfo and _instantDlIndex are reset once the device command is sent,
+		// so later confirmations without a positive index send nothing.
 		if (_newDeviceCommandInfo!=null)
 		{
 			_newDeviceCommandInfo.Add("recshowid",recshowid);
@@ -196,7 +195,9 @@ public class ZenlaraRecorder {
 		if (_instantDlIndex>0)
 		{
 			PririVia._SIGNALS.Instance.SEND_NEW_DEVICE_COMMAND(_newDeviceCommandInfo);
+			_instantDlIndex = 0;
 		}
+		_newDeviceCommandInfo = null;
 		
 		GetAllRecordings();
 		GetShowData ();
@@ -303,7 +304,8 @@ public class ZenlaraRecorder {
 	{
 		ZenlaraInterface.Instance.epgDataModel.LockStamp=DateTime.Now;
 		// Rebuilds the dictionary from the table, so any in-memory state not written back is lost,
-		// including download servers, speed and textures.
+		// including speed and textures. Download servers are carried over by recshowid.
+		Dictionary<string,ShowInfo> previousRecordings = new Dictionary<string,ShowInfo>(_recordings);
 		_recordings.Clear();
 
 		ZenlaraBackend.getInstance.Storage.iDbCommand.CommandText = "SELECT * FROM recordings";
@@ -334,6 +336,8 @@ public class ZenlaraRecorder {
 			si.existsOnServer = reader.GetInt16(11);
 			si.position = reader.GetInt32(12);
 			si.speed = string.Empty;
+			if (previousRecordings.ContainsKey(si.recshowid))
+				si.dlServer = previousRecordings[si.recshowid].dlServer;
 			// Set after the load loop: InDB when the image column is not null, otherwise left at
 			// None so the periodic check asks for a screenshot.
 			si.screenshotStatus = (int)ScreenshotStatus.None;
@@ -448,7 +452,7 @@ public class ZenlaraRecorder {
 		_manualDownloadRecShowID = recShowId;
 
 		// Throws if the recording is unknown. dlServer is null when no prepare succeeded in this
-		// session, for example after GetAllRecordings reloaded the list.
+		// session.
 		dlServer = _recordings[recShowId].dlServer;
 		dlServer.sendStopDownload();
 		_stopDownload = callbackMethod;
