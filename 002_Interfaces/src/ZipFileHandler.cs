@@ -69,7 +69,9 @@ public class ZipFileHandler {
 			if( File.Exists( fullFilename ) == true ) {
 				// The list is cleared only when the archive exists, so a failed lookup keeps the
 				// previous archive's entries.
-				this._archiveContentList.Clear();
+				lock( this._archiveContentList ) {
+					this._archiveContentList.Clear();
+				}
 				using( Ionic.Zip.ZipFile archive = Ionic.Zip.ZipFile.Read( fullFilename ) ) {
 					foreach( ZipEntry entry in archive ) {
 						try {
@@ -167,8 +169,7 @@ public class ZipFileHandler {
 	/// </summary>
 	public List<FileSystemInfo> GetZipFileList() {
 		var sortedList = new List<FileSystemInfo>();
-		// The copy is taken under a lock on the list, but UnzipFile adds to the list without that
-		// lock.
+		// The copy is taken under the same lock on the list that UnzipFile holds while changing it.
 		lock( this._archiveContentList ) {
 			foreach( var entry in this._archiveContentList ) {
 				sortedList.Add( entry );
@@ -196,7 +197,9 @@ public class ZipFileHandler {
 		}
 
 		if( info != null ) {
-			this._archiveContentList.Add( info );
+			lock( this._archiveContentList ) {
+				this._archiveContentList.Add( info );
+			}
 		}
 	}
 
