@@ -23,6 +23,10 @@ namespace VideoTexturePlugin
 		// List of capture devices
 		private static List<string> captureDevices = null;
 
+		// Delegates handed to native code, kept referenced so they are not collected
+		private static LogDelegate[] logCallbacks = null;
+		private static LogDelegate[] vlcLogCallbacks = null;
+
 		// Log level property
 		public static LogLevel LogLevel
 		{
@@ -73,6 +77,7 @@ namespace VideoTexturePlugin
 
 			// Disable logging after shutdown
 			Plugin.DisableLogging();
+			initialized = false;
 			return true;
 		}
 
@@ -189,6 +194,7 @@ namespace VideoTexturePlugin
 			error = new LogDelegate(Bridge.LogError);
 			loggingFunctions.Error = Marshal.GetFunctionPointerForDelegate(error);
 
+			logCallbacks = new LogDelegate[] { debug, info, warning, error };
 			Bridge.SetLoggingFunctions(loggingFunctions);
 		}
 
@@ -211,6 +217,7 @@ namespace VideoTexturePlugin
 			error = new LogDelegate(Bridge.LogErrorVlc);
 			loggingFunctions.Error = Marshal.GetFunctionPointerForDelegate(error);
 
+			vlcLogCallbacks = new LogDelegate[] { debug, info, warning, error };
 			Bridge.SetVlcLoggingFunctions(loggingFunctions);
 		}
 
