@@ -62,20 +62,23 @@ namespace VideoTexturePlugin {
 
             stopwatch.Reset();
             stopwatch.Start();
-            worker.RunWorkerAsync(func);
+            worker.RunWorkerAsync(new object[] { currentOperation, func });
         }
 
         private void worker_DoWork(object sender, DoWorkEventArgs e) {
             // Execute the function or delegate
-            Func<ReturnCode> func = (Func<ReturnCode>)e.Argument;
-            e.Result = func();
+            object[] args = (object[])e.Argument;
+            Func<ReturnCode> func = (Func<ReturnCode>)args[1];
+            e.Result = new object[] { args[0], func() };
         }
 
         private void worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
-            ReturnCode rc = (ReturnCode)e.Result;
+            object[] res = (object[])e.Result;
+            VideoOperation operation = (VideoOperation)res[0];
+            ReturnCode rc = (ReturnCode)res[1];
 
             if (rc == ReturnCode.Ok) {
-                switch (currentOperation) {
+                switch (operation) {
                     case VideoOperation.Open:
                         opened = true;
                         break;
@@ -95,7 +98,7 @@ namespace VideoTexturePlugin {
                 }
             }
 
-            switch (currentOperation) {
+            switch (operation) {
                 case VideoOperation.Open:
                     if (OnVideoOpened != null) {
                         OnVideoOpened(new VideoTextureEventArgs(this, rc));
@@ -123,7 +126,7 @@ namespace VideoTexturePlugin {
             // Stop timing
             stopwatch.Stop();
 
-            string result = "Executed " + currentOperation + "() ";
+            string result = "Executed " + operation + "() ";
             result += "in " + stopwatch.ElapsedMilliseconds + "ms: ";
             result += (rc == ReturnCode.Ok ? "SUCCESS" : "FAILED");
 
