@@ -15,10 +15,9 @@ public class CommandRefreshProgramTable : Command {
 
     #region ICommand implementation
 
-    /// <summary>
-    /// Does not call base.Init, unlike most commands; only "module" is read.
-    /// </summary>
     public override void Init(XMLNode commandNode) {
+        base.Init(commandNode);
+
         XMLPropertyManager pm = XMLPropertyManager.getInstance;
 
         if (pm.hasTag(commandNode, "module") == true) {

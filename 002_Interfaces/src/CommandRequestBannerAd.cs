@@ -22,6 +22,8 @@ public class CommandRequestBannerAd : Command
 
     public override void Init(XMLNode commandNode)
     {
+        base.Init(commandNode);
+
         XMLPropertyManager pm = XMLPropertyManager.getInstance;
 
         if (pm.hasTag(commandNode, "module") == true)
