@@ -56,8 +56,8 @@ public class CommandChangeListEntryStyle : Command
 			varName = XMLPropertyManager.getInstance.GetString(commandNode, "variable");
 		}
 
-		// Without an "entrystyle" tag style stays null and OnExecute returns without calling
-		// FinishCommand.
+		// Without an "entrystyle" tag style stays null and OnExecute skips the change, and the
+		// command still finishes.
 		if(XMLPropertyManager.getInstance.hasTag(commandNode, "entrystyle"))
 		{
 			style = XMLPropertyManager.getInstance.GetString(commandNode, "entrystyle");
@@ -88,16 +88,22 @@ public class CommandChangeListEntryStyle : Command
 	protected override void OnExecute()
 	{
 		if(style == null)
+		{
+			FinishCommand();
 			return;
+		}
 
 		// The variable is read at execute time, so the entry name follows the variable's current
 		// value and overwrites entryName on each run.
 		if(isVar)
 			entryName = VariableDatabase.getInstance.GetValue<string>(varName);
 
-		// Returns early without FinishCommand when there is no entry name.
+		// Without an entry name the change is skipped, and the command still finishes.
 		if(entryName == null)
+		{
+			FinishCommand();
 			return;
+		}
 
 
 		// get list module we are refering to
