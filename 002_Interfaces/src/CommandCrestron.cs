@@ -86,7 +86,9 @@ public class CommandCrestron : Command
         _Parameters = c._Parameters;
         // The interface instance is shared with the source, not created anew.
         _CrestronInterface = c._CrestronInterface;
-        _Parameter4Invoke = c._Parameter4Invoke;
+        // The invoke array is copied and its callback, last for the older classes, is bound to this command.
+        _Parameter4Invoke = (object[])c._Parameter4Invoke.Clone();
+        _Parameter4Invoke[_CrestronClass.GetMethod("VerifyCrestronCommand") == null ? 1 : 0] = new Interfaces.Crestron.CrestronInterface.CallbackMethod(CallbackMethod);
     }
 
 	/// <summary>
