@@ -162,7 +162,7 @@ public class CommandFunctionConditionLine : ICommandFunctionLine
             case "float":
                 try
                 {
-                    float comparingValue = Convert.ToSingle(value);
+                    float comparingValue = Convert.ToSingle(value, System.Globalization.CultureInfo.InvariantCulture);
                     if (string.IsNullOrEmpty(logicalOperator))
                     {
                         condition = new FloatCondtion(variableName, comparingValue, comparingOperator);
