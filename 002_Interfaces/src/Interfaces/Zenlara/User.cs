@@ -514,6 +514,7 @@ namespace Interfaces.Zenlara
 			
 			SetErrorHandlingParameters(errorHandlingParameters);
 			_CallbackMethod = ConvertCallback(callback);
+			_CallbackMethod();
 
 		}
 
@@ -524,6 +525,7 @@ namespace Interfaces.Zenlara
 
 			SetErrorHandlingParameters(errorHandlingParameters);
 			_CallbackMethod = ConvertCallback(callback);
+			_CallbackMethod();
 		}
 
 		public void RemoveChannel(object callback,object errorHandlingParameters)
@@ -533,6 +535,7 @@ namespace Interfaces.Zenlara
 
 			SetErrorHandlingParameters(errorHandlingParameters);
 			_CallbackMethod = ConvertCallback(callback);
+			_CallbackMethod();
 
 		}
 
@@ -543,6 +546,7 @@ namespace Interfaces.Zenlara
 			
 			SetErrorHandlingParameters(errorHandlingParameters);
 			_CallbackMethod = ConvertCallback(callback);
+			_CallbackMethod();
 
 		}
 
@@ -552,6 +556,7 @@ namespace Interfaces.Zenlara
 
 			SetErrorHandlingParameters(errorHandlingParameters);
 			_CallbackMethod = ConvertCallback(callback);
+			_CallbackMethod();
 		}
 
 		public void GetOriginalProfileName(object callback, object errorHandlingParameters)
@@ -563,6 +568,7 @@ namespace Interfaces.Zenlara
 			
 			SetErrorHandlingParameters(errorHandlingParameters);
 			_CallbackMethod = ConvertCallback(callback);
+			_CallbackMethod();
 		}
 
 		public void ValidateProfile(object callback, object errorHandlingParameters)
