@@ -555,6 +555,8 @@ namespace PririVia
           {
           string tmpKey = logoList.GetKey (i).ToString();
           byte[] tmpByteArray = (byte[]) logoList[tmpKey];
+          if (tmpByteArray == null)
+            continue;
           localStorage.iDbCommand.Parameters.Clear();
           RalvavioDebug.Log("i: "+i.ToString()+", key: "+tmpKey+", logoLength: "+tmpByteArray.Length.ToString());
           localStorage.iDbCommand.CommandText = "UPDATE channels SET logo=@logo WHERE channelid=@channelid";
