@@ -1,4 +1,3 @@
-using System.Threading;
 using UnityEngine;
 
 /// <summary>
@@ -37,10 +36,9 @@ public class CommandRefreshProgramTable : Command {
 
     protected override void OnExecute() {
         Module2DProgramTable module = gameObject.GetComponent<Module2DProgramTable>();
-		// GetCurrentProgram runs on a worker thread, where Unity API calls are not allowed.
-		Thread queryThread = new Thread(module.GetCurrentProgram);
+		// GetCurrentProgram runs on the main thread, like the table's own rebuilds.
 		// FinishCommand is never called here.
-		queryThread.Start();
+		module.GetCurrentProgram();
     }
     #endregion
 }
