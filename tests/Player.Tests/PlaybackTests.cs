@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace Player.Tests
@@ -25,6 +26,15 @@ namespace Player.Tests
       Assert.True(secondEntered < keyframeCommand && keyframeCommand < mainLeft, output);
       Assert.Contains("[draw] Label (x:0.00, y:0.00, width:800.00, height:100.00) \"Hello from the example presentation\"", output);
       Assert.Contains("[draw] DrawTexture (x:0.00, y:100.00, width:256.00, height:256.00) logo", output);
+    }
+
+    [Fact]
+    public void RootSceneWithPlaybackTwo_IsPlayedAgain()
+    {
+      string output = PlayerProcess.Play("--seconds 10", assets =>
+        PlayerProcess.Edit(Path.Combine(assets, "StreamingAssets", "Example", "Main", "Main.xml"), s => s.Replace("playback=\"1\"", "playback=\"2\"")));
+
+      Assert.Equal(2, output.Split('\n').Count(l => l.Contains("Command ended: end in scene Main")));
     }
 
     [Fact]

@@ -44,6 +44,7 @@ namespace Player.Tests
       Assert.True(Line("\"Count:0\"") < one && one < two && two < three, _run.Output);
       Assert.Equal(-1, Line("\"Count:4\""));
       Assert.Equal(3, _run.Output.Split('\n').Count(l => l.Contains("Command ended: inc in scene Main")));
+      Assert.Equal(3, _run.Output.Split('\n').Count(l => l.Contains("Command ended: build in scene Main")));
     }
 
     [Fact]
@@ -115,6 +116,16 @@ namespace Player.Tests
 
       Assert.True(PlayerProcess.LineOf(output, "\"Hallo\"") >= 0, output);
       Assert.Equal(-1, PlayerProcess.LineOf(output, "\"Hello\""));
+    }
+
+    [Fact]
+    public void ShowtimeCondition_HoldsInAnyOfItsWindows()
+    {
+      string output = PlayerProcess.Play(Arguments + " --seconds 20", assets =>
+        PlayerProcess.Edit(Path.Combine(assets, Example, "Expired", "Expired.xml"), s => System.Text.RegularExpressions.Regex.Replace(s, "<Condition type=\"Validity\">.*</Condition>",
+          "<Condition type=\"Showtime\"><show startTime=\"0;0\" endTime=\"11;59\"/><show startTime=\"12;0\"/></Condition>")));
+
+      Assert.True(PlayerProcess.LineOf(output, "Scene entered: Expired") >= 0, output);
     }
 
     [Fact]

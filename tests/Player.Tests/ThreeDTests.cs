@@ -50,7 +50,7 @@ namespace Player.Tests
       Assert.Contains("Normal StereoSettings", stereo);
       Assert.Contains("camera Main Camera: position (0.0, 0.0, 0.0) fov 60 depth 0 rect (x:0.00, y:0.00, width:1.00, height:1.00) target screen background RGBA(0.192, 0.302, 0.475, 0.000) +LineByLineScript", stereo);
       Assert.Contains("camera Camera Left in Layer 1: position (-0.5, 3.3, -25.0) fov 30 depth 1 rect (x:0.00, y:0.00, width:0.50, height:1.00) target 1920x1080", stereo);
-      Assert.Contains("camera Camera Right in Layer 1: position (0.5, 3.3, -25.0)", stereo);
+      Assert.Contains("camera Camera Right in Layer 1: position (0.5, 3.3, -25.0) fov 30 depth 1 rect (x:0.00, y:0.00, width:0.50, height:1.00)", stereo);
 
       string wall = PlayerProcess.Play("--seconds 2 --streaming-assets " + Example + "/MultiScreen");
       Assert.Contains("+MultiScreenBorder", wall);
@@ -66,7 +66,7 @@ namespace Player.Tests
       Assert.Contains("+Tridelity", output);
       Assert.Contains("camera Camera Left Outer in Layer 1: position (-1.0, 3.3, -25.0)", output);
       Assert.Contains("camera Camera Middle in Layer 1: position (0.0, 3.3, -25.0)", output);
-      Assert.Contains("camera Camera Right Outer in Layer 1: position (1.0, 3.3, -25.0)", output);
+      Assert.Contains("camera Camera Right Outer in Layer 1: position (1.0, 3.3, -25.0) fov 30 depth 1 rect (x:0.00, y:0.00, width:0.50, height:1.00)", output);
     }
 
     [Fact]

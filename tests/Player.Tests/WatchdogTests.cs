@@ -91,6 +91,16 @@ namespace Player.Tests
     }
 
     [Fact]
+    public void StandardGuiWrittenInLowerCase_ShowsTheStartErrorInItsWindow()
+    {
+      string work = Prepare(25271, 5, example => PlayerProcess.Edit(Path.Combine(example, "watchdog_config.xml"), s => s
+        .Replace("\"gui\">None<", "\"gui\">standard<").Replace("Watchdog/outbox<", "Watchdog/missing<")));
+      string output = PlayerProcess.Run(work, "watchdog --seconds 3 --draw-log --streaming-assets " + Example);
+
+      Assert.Contains("[draw] Button (x:312.00, y:300.00, width:400.00, height:16.00) \"Shutdown Watchdog\"", output);
+    }
+
+    [Fact]
     public void UpdatePackage_IsDownloadedUnzippedAndTheProgramReloads()
     {
       string work = Prepare(25221, 12, UseLifeRay(25223));
