@@ -68,7 +68,7 @@ public class CommandIncreaseVariable : Command {
 						// Convert throws FormatException on bad text; only InvalidCastException is
 						// rewrapped with the line number.
 						case "int":	m_amount = Convert.ToInt32(m_valueString); break;
-						case "float": m_amount = Convert.ToSingle(m_valueString); break;
+						case "float": m_amount = Convert.ToSingle(m_valueString, System.Globalization.CultureInfo.InvariantCulture); break;
 						case "string": m_amount = m_valueString; break;
 						default : throw new CommandParsingException("Type " + m_type + " is not supported. Line: " + commandNode.LineNumber);
 					}

@@ -28,9 +28,9 @@ public class CommandStopSound : Command
         if (fadeNode != null)
         {
             string fadeTimeString = fadeNode.GetValue("_text");
-            // Convert.ToSingle follows the current culture, so "1.5" may fail to parse under a
-            // comma-decimal locale.
-            _fadeTime = System.Convert.ToSingle(fadeTimeString);
+            // Parsed with the invariant culture, so "1.5" reads the same whatever the machine's
+            // decimal separator is.
+            _fadeTime = System.Convert.ToSingle(fadeTimeString, System.Globalization.CultureInfo.InvariantCulture);
         }
 	}
 	

@@ -187,14 +187,14 @@ public class CommandUIMove : Command
             {
                 string strNewValue = strValue.Substring(0, strValue.Length - 1);
 
-                float result = nScreenValue * Convert.ToSingle(strNewValue) / 100.0f;
+                float result = nScreenValue * Convert.ToSingle(strNewValue, System.Globalization.CultureInfo.InvariantCulture) / 100.0f;
 
                 return result;
 
             }
             else
             {
-                return Convert.ToSingle(strValue);
+                return Convert.ToSingle(strValue, System.Globalization.CultureInfo.InvariantCulture);
             }
         }
         else

@@ -124,11 +124,11 @@ public class CommandUIMoveToMousePosition : Command
             if (strValue[strValue.Length - 1] == 's')
             {
                 string strPercent = strValue.Substring(0, strValue.Length - 1);
-                float fReturnValue = (((float)nScreenValue) * System.Convert.ToSingle(strPercent)) /
+                float fReturnValue = (((float)nScreenValue) * System.Convert.ToSingle(strPercent, System.Globalization.CultureInfo.InvariantCulture)) /
                                      (float)100.0;
                 return fReturnValue;
             }
-            return System.Convert.ToSingle(strValue);
+            return System.Convert.ToSingle(strValue, System.Globalization.CultureInfo.InvariantCulture);
         }
         return 0.0f;
     }    

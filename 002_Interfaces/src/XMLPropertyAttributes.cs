@@ -45,11 +45,11 @@ public class XMLPropertyAttributes {
 			// gives 960. Without "%", the number is taken as is.
 			if(s.EndsWith("%")) {
 				s = s.Replace("%",string.Empty);
-				ret = Convert.ToSingle(s);
+				ret = Convert.ToSingle(s, System.Globalization.CultureInfo.InvariantCulture);
 				ret = ret/100f*Screen.width;
 			}
 			else {
-				ret = Convert.ToSingle(s);
+				ret = Convert.ToSingle(s, System.Globalization.CultureInfo.InvariantCulture);
 			}
 		}
 		catch (Exception e)
@@ -93,7 +93,7 @@ public class XMLPropertyAttributes {
 		float b = 0;
 		
 		try {
-			r = Convert.ToSingle(h[0]);
+			r = Convert.ToSingle(h[0], System.Globalization.CultureInfo.InvariantCulture);
 		}
 		catch (Exception e)
 		{
@@ -101,7 +101,7 @@ public class XMLPropertyAttributes {
 		}
 		
 		try {
-			g = Convert.ToSingle(h[1]);
+			g = Convert.ToSingle(h[1], System.Globalization.CultureInfo.InvariantCulture);
 		}
 		catch (Exception e)
 		{
@@ -109,7 +109,7 @@ public class XMLPropertyAttributes {
 		}
 		
 		try {
-			b = Convert.ToSingle(h[2]);
+			b = Convert.ToSingle(h[2], System.Globalization.CultureInfo.InvariantCulture);
 		}
 		catch (Exception e)
 		{
@@ -145,13 +145,13 @@ public class XMLPropertyAttributes {
 		try {
 			if(h[0].EndsWith("%")) {
 				h[0] = h[0].Replace("%",string.Empty);
-				v.x = Convert.ToSingle(h[0]);
+				v.x = Convert.ToSingle(h[0], System.Globalization.CultureInfo.InvariantCulture);
 				// x scales with the width and y with the height, so "50% 25%" on 1920x1080 gives
 				// (960, 270).
 				v.x = (v.x/100f)*Screen.width;
 			}
 			else {
-				v.x = Convert.ToSingle(h[0]);
+				v.x = Convert.ToSingle(h[0], System.Globalization.CultureInfo.InvariantCulture);
 			}
 		}
 		catch (Exception e)
@@ -162,11 +162,11 @@ public class XMLPropertyAttributes {
 		try {
 			if(h[1].EndsWith("%")) {
 				h[1] = h[1].Replace("%",string.Empty);
-				v.y = Convert.ToSingle(h[1]);
+				v.y = Convert.ToSingle(h[1], System.Globalization.CultureInfo.InvariantCulture);
 				v.y = (v.y/100f)*Screen.height;
 			}
 			else {
-				v.y = Convert.ToSingle(h[1]);
+				v.y = Convert.ToSingle(h[1], System.Globalization.CultureInfo.InvariantCulture);
 			}
 		}
 		catch (Exception e)
@@ -190,7 +190,7 @@ public class XMLPropertyAttributes {
 		
 		try {
 			// Unlike GetVector2, no percentage form is accepted here.
-			v.x = Convert.ToSingle(h[0]);
+			v.x = Convert.ToSingle(h[0], System.Globalization.CultureInfo.InvariantCulture);
 		}
 		catch (Exception e)
 		{
@@ -198,7 +198,7 @@ public class XMLPropertyAttributes {
 		}
 		
 		try {
-			v.y = Convert.ToSingle(h[1]);
+			v.y = Convert.ToSingle(h[1], System.Globalization.CultureInfo.InvariantCulture);
 		}
 		catch (Exception e)
 		{
@@ -206,7 +206,7 @@ public class XMLPropertyAttributes {
 		}
 		
 		try {
-			v.z = Convert.ToSingle(h[2]);
+			v.z = Convert.ToSingle(h[2], System.Globalization.CultureInfo.InvariantCulture);
 		}
 		catch (Exception e)
 		{
@@ -224,7 +224,7 @@ public class XMLPropertyAttributes {
 			s = s.Replace("%",string.Empty);
 			// A percentage is of Screen.height and is rounded to the nearest int: "5%" at 1080
 			// gives 54.
-			ret = Convert.ToInt32(Screen.height*Convert.ToSingle(s)/100f);
+			ret = Convert.ToInt32(Screen.height*Convert.ToSingle(s, System.Globalization.CultureInfo.InvariantCulture)/100f);
 		}
 		else {
 			ret = Convert.ToInt32(s);

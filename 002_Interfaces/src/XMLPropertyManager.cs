@@ -158,7 +158,7 @@ internal class XMLPropertyManager {
 			if(vectorXNode != null) {
 				string x = vectorXNode.GetValue("_text");
 				try {
-					ret.x = System.Convert.ToSingle(x);
+					ret.x = System.Convert.ToSingle(x, System.Globalization.CultureInfo.InvariantCulture);
 				}
 				catch (System.Exception e)
 				{
@@ -168,7 +168,7 @@ internal class XMLPropertyManager {
 			if(vectorYNode != null) {
 				string y = vectorYNode.GetValue("_text");
 				try {
-					ret.y = System.Convert.ToSingle(y);
+					ret.y = System.Convert.ToSingle(y, System.Globalization.CultureInfo.InvariantCulture);
 				}
 				catch (System.Exception e)
 				{
@@ -193,7 +193,7 @@ internal class XMLPropertyManager {
 			if(vectorXNode != null) {
 				string x = vectorXNode.GetValue("_text");
 				try {
-					ret.x = System.Convert.ToSingle(x);
+					ret.x = System.Convert.ToSingle(x, System.Globalization.CultureInfo.InvariantCulture);
 				}
 				catch (System.Exception e)
 				{ 
@@ -206,7 +206,7 @@ internal class XMLPropertyManager {
 			if(vectorYNode != null) {
 				string y = vectorYNode.GetValue("_text");
 				try {
-					ret.y = System.Convert.ToSingle(y);
+					ret.y = System.Convert.ToSingle(y, System.Globalization.CultureInfo.InvariantCulture);
 				}
 				catch (System.Exception e)
 				{
@@ -219,7 +219,7 @@ internal class XMLPropertyManager {
 			if(vectorZNode != null) {
 				string z = vectorZNode.GetValue("_text");
 				try {
-					ret.z = System.Convert.ToSingle(z);
+					ret.z = System.Convert.ToSingle(z, System.Globalization.CultureInfo.InvariantCulture);
 				}
 				catch (System.Exception e)
 				{
@@ -287,7 +287,7 @@ internal class XMLPropertyManager {
 		float ret = 0;
 		
 		try {
-			ret = System.Convert.ToSingle(floatString);
+			ret = System.Convert.ToSingle(floatString, System.Globalization.CultureInfo.InvariantCulture);
 		}
 		catch (System.Exception e)
 		{
@@ -339,7 +339,7 @@ internal class XMLPropertyManager {
 		float b = 0;
 		
 		try {
-			r = System.Convert.ToSingle(h[0]);
+			r = System.Convert.ToSingle(h[0], System.Globalization.CultureInfo.InvariantCulture);
 		}
 		catch (System.Exception e)
 		{
@@ -347,7 +347,7 @@ internal class XMLPropertyManager {
 		}
 		
 		try {
-			g = System.Convert.ToSingle(h[1]);
+			g = System.Convert.ToSingle(h[1], System.Globalization.CultureInfo.InvariantCulture);
 		}
 		catch (System.Exception e)
 		{
@@ -355,7 +355,7 @@ internal class XMLPropertyManager {
 		}
 		
 		try {
-			b = System.Convert.ToSingle(h[2]);
+			b = System.Convert.ToSingle(h[2], System.Globalization.CultureInfo.InvariantCulture);
 		}
 		catch (System.Exception e)
 		{
@@ -676,7 +676,7 @@ internal class XMLPropertyManager {
 		string s = fontSizeNode.GetValue("_text");
 		if(s.EndsWith("%")) {
 			s = s.Replace("%",string.Empty);
-			ret = System.Convert.ToInt32(Screen.height*System.Convert.ToSingle(s)/100f);
+			ret = System.Convert.ToInt32(Screen.height*System.Convert.ToSingle(s, System.Globalization.CultureInfo.InvariantCulture)/100f);
 		}
 		else {
 			ret = System.Convert.ToInt32(s);
@@ -756,8 +756,8 @@ internal class XMLPropertyManager {
 		}
 		
 		return new Vector2(
-			System.Convert.ToSingle(vectorItems[0]),
-			System.Convert.ToSingle(vectorItems[1]));
+			System.Convert.ToSingle(vectorItems[0], System.Globalization.CultureInfo.InvariantCulture),
+			System.Convert.ToSingle(vectorItems[1], System.Globalization.CultureInfo.InvariantCulture));
 	}
 	
 	private Vector3 ConvertToVector3(string vectorString, string tag, int lineNumber) {
@@ -767,9 +767,9 @@ internal class XMLPropertyManager {
 		}
 		
 		return new Vector3(
-			System.Convert.ToSingle(vectorItems[0]),
-			System.Convert.ToSingle(vectorItems[1]),
-			System.Convert.ToSingle(vectorItems[2]));
+			System.Convert.ToSingle(vectorItems[0], System.Globalization.CultureInfo.InvariantCulture),
+			System.Convert.ToSingle(vectorItems[1], System.Globalization.CultureInfo.InvariantCulture),
+			System.Convert.ToSingle(vectorItems[2], System.Globalization.CultureInfo.InvariantCulture));
 	}
 	
 	

@@ -194,7 +194,7 @@ namespace Interfaces.Crestron {
 			if (valueStruct.isVariable) {
 				data = VariableDatabase.getInstance.GetValue<float>(Convert.ToString(valueStruct.value));
 			} else {
-				data = Convert.ToSingle(valueStruct.value);
+				data = Convert.ToSingle(valueStruct.value, System.Globalization.CultureInfo.InvariantCulture);
 			}
 			return data;
 		}

@@ -292,7 +292,7 @@ namespace Interfaces.EvveRoConference
             }
             else
             {
-                value = Convert.ToSingle(valueStruct.value);
+                value = Convert.ToSingle(valueStruct.value, System.Globalization.CultureInfo.InvariantCulture);
             }
                 
             return value;

@@ -255,7 +255,7 @@ namespace Interfaces.Zenlara
 				value = VariableDatabase.getInstance.GetValue<float>(Convert.ToString(valueStruct.value));
 			} else
 			{
-				value = Convert.ToSingle(valueStruct.value);
+				value = Convert.ToSingle(valueStruct.value, System.Globalization.CultureInfo.InvariantCulture);
 			}
 			return value;
 		}
