@@ -413,7 +413,7 @@ namespace PririVia
 			int responseType = 0;
 			b_inputstream = new MemoryStream ();
 
-			b_inputstream.Write (inputBuffer, 0, (int)inputBuffer.Length); 
+			b_inputstream.Write (inputBuffer, 0, inputBuffer.Length); 
 			b_inputstream.Position = 8;    
 			//Skip Msb, never used (signed int64)
 			for(int i = 7; i > -1 ;i--)  {
@@ -662,7 +662,7 @@ namespace PririVia
 
 				RalvavioDebug.Log (TAG + " b_bufferedStream.Length: " + b_bufferedStream.Length);
 				//Answertype Authentication (enum with Value 0)
-				write_quint64 (0);
+				write_quint64 ((int)RequestType.Authentication);
 
 				//Username
 				write_qstring (Loginname);
@@ -706,7 +706,7 @@ namespace PririVia
 			//Check again for connection
 			if (tcpClient != null && tcpClient.Connected) {
 				//Answertype PingTest (enum with Value 2)
-				write_quint64 (2);
+				write_quint64 ((int)RequestType.PingTest);
 				write_qstring (currentVersion);
 				b_bufferedStream.Flush();
 				write_size_to_bufferedwriter(b_bufferedStream.Length);
@@ -735,7 +735,7 @@ namespace PririVia
 			//Check again for connection
 			if (tcpClient != null && tcpClient.Connected) {
 				//Answertype GetMsServers (enum with Value 3)
-				write_quint64 (3);
+				write_quint64 ((int)RequestType.GetMsServers);
 				b_bufferedStream.Flush();
 				write_size_to_bufferedwriter(b_bufferedStream.Length);
 				bufferedStream.Write (b_outputstream.GetBuffer(), 0, (int)b_bufferedStream.Length);
@@ -765,7 +765,7 @@ namespace PririVia
 			//Check again for connection
 			if (tcpClient != null && tcpClient.Connected) {
 				//Answertype  (enum with Value 4)
-				write_quint64 (4);
+				write_quint64 ((int)RequestType.RegistrationUserData);
 				//Data Map
 				write_quint32 (outputDataMap.Count);
 				for (int i = 0; i < outputDataMap.Count; i++) {
@@ -804,7 +804,7 @@ namespace PririVia
 
 			if (tcpClient != null && tcpClient.Connected) {
 				//Answertype  (enum with Value 5)
-				write_quint64 (5);
+				write_quint64 ((int)RequestType.RegistrationPaymentData);
 				//Data Map
 				write_quint32 (outputDataMap.Count);
 				for (int i = 0; i < outputDataMap.Count; i++) {
@@ -841,7 +841,7 @@ namespace PririVia
 			//Check again for connection
 			if (tcpClient != null && tcpClient.Connected) {
 				//Answertype LocationCheck (enum with Value 6)
-				write_quint64 (6);
+				write_quint64 ((int)RequestType.LocationCheck);
 				b_bufferedStream.Flush();
 				write_size_to_bufferedwriter(b_bufferedStream.Length);
 				bufferedStream.Write (b_outputstream.GetBuffer(), 0, (int)b_bufferedStream.Length);
@@ -867,7 +867,7 @@ namespace PririVia
 			//Check again for connection
 			if (tcpClient != null && tcpClient.Connected) {
 				//Answertype LocationUpdate (enum with Value 7)
-				write_quint64 (7);
+				write_quint64 ((int)RequestType.LocationUpdate);
 				write_qstring (objectid);
 				b_bufferedStream.Flush();
 				write_size_to_bufferedwriter(b_bufferedStream.Length);
@@ -895,7 +895,7 @@ namespace PririVia
 			//Check again for connection
 			if (tcpClient != null && tcpClient.Connected) {
 				//Answertype EpgUpdate (enum with Value 8)
-				write_quint64 (8);
+				write_quint64 ((int)RequestType.EpgUpdate);
 				write_qstring (minIndex);
 				b_bufferedStream.Flush();
 				write_size_to_bufferedwriter(b_bufferedStream.Length);
@@ -924,7 +924,7 @@ namespace PririVia
 
 			if (tcpClient != null && tcpClient.Connected) {
 				//Answertype RequestRegistrationData (enum with Value 9)
-				write_quint64 (9);
+				write_quint64 ((int)RequestType.RequestRegistrationData);
 				b_bufferedStream.Flush();
 				write_size_to_bufferedwriter(b_bufferedStream.Length);
 				bufferedStream.Write (b_outputstream.GetBuffer(), 0, (int)b_bufferedStream.Length);
@@ -948,7 +948,7 @@ namespace PririVia
 
 			if (tcpClient != null && tcpClient.Connected) {
 				//Answertype CurrentTariffPacket (enum with Value 11)
-				write_quint64 (11);
+				write_quint64 ((int)RequestType.CurrentTariffPacket);
 				write_quint32 (currentTariffPacket.Count);
 				for (int i = 0; i < currentTariffPacket.Count; i++) {
 					write_qstring (currentTariffPacket.GetKey (i).ToString());
@@ -983,7 +983,7 @@ namespace PririVia
 
 			if (tcpClient != null && tcpClient.Connected) {
 				//Answertype CurrentTariffOptions (enum with Value 12)
-				write_quint64 (12);
+				write_quint64 ((int)RequestType.CurrentTariffOptions);
 				write_quint32 (currentTariffOptions.Count);
 				for (int i = 0; i < currentTariffOptions.Count; i++) {
 					tarifOption = (SortedList)currentTariffOptions.GetByIndex (i);
@@ -1019,7 +1019,7 @@ namespace PririVia
 
 			if (tcpClient != null && tcpClient.Connected) {
 
-				write_quint64 (13);
+				write_quint64 ((int)RequestType.RecordShow);
 				write_qstring (Loginname);
 				write_qstring (Password);
 				write_qstring (recordShow.GetByIndex(recordShow.IndexOfKey("showId")).ToString() );
@@ -1055,7 +1055,7 @@ namespace PririVia
 
 			if (tcpClient != null && tcpClient.Connected) {
 				//Answertype StopRecording (enum with Value 14)
-				write_quint64 (14);
+				write_quint64 ((int)RequestType.StopRecording);
 				write_qstring (Loginname);
 				write_qstring (Password);
 				write_qstring (recshowid);
@@ -1083,7 +1083,7 @@ namespace PririVia
 
 			if (tcpClient != null && tcpClient.Connected) {
 				//Answertype GetShowData (enum with Value 15)
-				write_quint64 (15);
+				write_quint64 ((int)RequestType.GetShowData);
 				write_qstring (Loginname);
 				write_qstring (Password);
 
@@ -1109,7 +1109,7 @@ namespace PririVia
 			connSetupLock.Release ();
 			if (tcpClient != null && tcpClient.Connected) {
 				//Answertype DeleteRecording (enum with Value 16)
-				write_quint64 (16);
+				write_quint64 ((int)RequestType.DeleteRecording);
 				write_qstring (Loginname);
 				write_qstring (Password);
 				write_qstring (recshowid);
@@ -1137,7 +1137,7 @@ namespace PririVia
 
 			if (tcpClient != null && tcpClient.Connected) {
 				//Answertype PrepareDownload (enum with Value 17)
-				write_quint64 (17);
+				write_quint64 ((int)RequestType.PrepareDownload);
 				write_qstring (Loginname);
 				write_qstring (Password);
 				write_qstring (recshowid);
@@ -1166,7 +1166,7 @@ namespace PririVia
 
 			if (tcpClient != null && tcpClient.Connected) {
 				//Answertype GetDeviceData (enum with Value 18)
-				write_quint64 (18);
+				write_quint64 ((int)RequestType.GetDeviceData);
 				write_qstring (Loginname);
 				write_qstring (Password);
 				write_quint32 (hostData.Count);
@@ -1197,7 +1197,7 @@ namespace PririVia
 
 			if (tcpClient != null && tcpClient.Connected) {
 				//Answertype GetDeviceCommands (enum with Value 19)
-				write_quint64 (19);
+				write_quint64 ((int)RequestType.GetDeviceCommands);
 				write_qstring (Loginname);
 				write_qstring (Password);
 				write_qstring (hostId);
@@ -1225,7 +1225,7 @@ namespace PririVia
 
 			if (tcpClient != null && tcpClient.Connected) {
 				//Answertype NewDeviceCommand (enum with Value 20)
-				write_quint64 (20);
+				write_quint64 ((int)RequestType.NewDeviceCommand);
 				write_qstring (Loginname);
 				write_qstring (Password);
 				write_quint32 (hostAndShow.Count);
@@ -1257,7 +1257,7 @@ namespace PririVia
 
 			if (tcpClient != null && tcpClient.Connected) {
 				//Answertype DeleteDevice (enum with Value 21)
-				write_quint64 (21);
+				write_quint64 ((int)RequestType.DeleteDevice);
 				write_qstring (Loginname);
 				write_qstring (Password);
 				write_qstring (hostId);
@@ -1482,22 +1482,22 @@ namespace PririVia
 		private void receivedLocationUpdate() {
 			RalvavioDebug.Log (TAG + " receivedLocationUpdate()");
 
-			string errorMessage, lastUpdateGeneral;
+			string objectid, lastUpdate;
 
 			bool next;
 			SortedList channelInfo;
-			SortedList globalChannelInfo = new SortedList ();
-			SortedList localChannelInfo = new SortedList ();
+			SortedList channelList = new SortedList ();
+			SortedList logoList = new SortedList ();
 
-			errorMessage = read_qstring ();
-			lastUpdateGeneral = read_qstring ();
+			objectid = read_qstring ();
+			lastUpdate = read_qstring ();
 
 			next = read_boolean ();
 			RalvavioDebug.Log (TAG + " receivedLocationUpdate() next: " + next);
 
 
-			// No errorMessage --> no add data
-			if (errorMessage == "0") {
+			// Object id "0" --> general channel list with logos
+			if (objectid == "0") {
 
 				//Read Global Channel Information from Server
 				while (next) {
@@ -1507,12 +1507,12 @@ namespace PririVia
 					channelInfo.Add ("epgname", read_qstring ());
 					channelInfo.Add ("streamingChannel", read_qstring ());
 					channelInfo.Add ("recorderChannel", read_qstring ());
-					localChannelInfo.Add (channelInfo.GetByIndex (channelInfo.IndexOfKey ("channelid")), read_bytearray ());
+					logoList.Add (channelInfo.GetByIndex (channelInfo.IndexOfKey ("channelid")), read_bytearray ());
 					channelInfo.Add ("hdQuality", read_qstring ());
 					channelInfo.Add ("packageid", read_qstring ());
 					channelInfo.Add ("errorMessage", read_qstring ());
 					next = read_boolean ();
-					globalChannelInfo.Add (channelInfo.GetByIndex(channelInfo.IndexOfKey("channelid")), channelInfo);
+					channelList.Add (channelInfo.GetByIndex(channelInfo.IndexOfKey("channelid")), channelInfo);
 
 					RalvavioDebug.Log (TAG + " 0 receivedLocationUpdate() globalchannelinfo: " + channelInfo.GetByIndex (channelInfo.IndexOfKey ("channelid")));
 
@@ -1524,19 +1524,19 @@ namespace PririVia
 					channelInfo.Add ("channelid", read_qstring ());
 					channelInfo.Add ("localmrl", read_qstring ());
 					next = read_boolean ();
-					globalChannelInfo.Add (channelInfo.GetByIndex(channelInfo.IndexOfKey("channelid")), channelInfo);
+					channelList.Add (channelInfo.GetByIndex(channelInfo.IndexOfKey("channelid")), channelInfo);
 					RalvavioDebug.Log (TAG + " 1 receivedLocationUpdate() localchannelinfo");
 				}
 			}
 			if (_SIGNALS.Instance.MANAGEMENT_SERVER_LOCATION_UPDATE_RESULT != null)
-				_SIGNALS.Instance.MANAGEMENT_SERVER_LOCATION_UPDATE_RESULT (errorMessage, lastUpdateGeneral, globalChannelInfo, localChannelInfo);
+				_SIGNALS.Instance.MANAGEMENT_SERVER_LOCATION_UPDATE_RESULT (objectid, lastUpdate, channelList, logoList);
 		}
 
 		private void receivedEpgUpdate() {
 			RalvavioDebug.Log (TAG + " receivedEpgUpdate()");
-			bool ssl = read_boolean ();
+			bool hasShow = read_boolean ();
 			SortedList showInfo = null;
-			if (ssl) {
+			if (hasShow) {
 				showInfo = new SortedList ();
 				showInfo.Add ("showid", read_qstring ());
 				showInfo.Add ("channelid", read_qstring ());
