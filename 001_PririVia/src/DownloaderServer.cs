@@ -59,7 +59,7 @@ namespace PririVia
 		private DateTime calcStartTime;
 		private float currentRate;
 
-		private long dummy;
+		private long totalBytesReceived;
 
 		#endregion
 
@@ -70,7 +70,7 @@ namespace PririVia
 		{
 			RalvavioDebug.Log(DownloaderServer.TAG + " DownloaderServer()");
 
-			dummy = 0;
+			totalBytesReceived = 0;
 			showFileStream = null;
 			finishedPercent = 0;
 
@@ -676,7 +676,7 @@ namespace PririVia
 				RalvavioDebug.Log(DownloaderServer.TAG + " fileOffset: " + fileOffset);
 				RalvavioDebug.Log(DownloaderServer.TAG + " b_bufferedStream.Length: " + b_bufferedStream.Length);
 				
-				write_quint64(2);
+				write_quint64((int)RequestType.StartDownload);
 				write_qstring(this.dlServerClientUsername);
 				write_qstring(this.dlServerClientPassword);
 				write_qstring(this.dlServerCustomernumber);
@@ -717,7 +717,7 @@ namespace PririVia
 			
 			if (this.tcpClient != null && this.tcpClient.Connected)
 			{
-				write_quint64(3);
+				write_quint64((int)RequestType.StopDownload);
 				b_bufferedStream.Flush();	// flush again to get the correct length of the command size
 				
 				write_size_to_bufferedwriter(b_bufferedStream.Length);
@@ -752,7 +752,7 @@ namespace PririVia
 			
 			if (this.tcpClient != null && this.tcpClient.Connected)
 			{
-				write_quint64(4);
+				write_quint64((int)RequestType.GetScreenshot);
 				write_qstring(this.dlServerClientUsername);
 				write_qstring(this.dlServerClientPassword);
 				write_qstring(this.dlServerCustomernumber);
@@ -791,7 +791,7 @@ namespace PririVia
 			
 			if (this.tcpClient != null && this.tcpClient.Connected)
 			{
-				write_quint64(5);
+				write_quint64((int)RequestType.DownloadPacket);
 				write_qstring(this.dlServerRecshowid);
 				write_quint64(showFileStream.Length);
 				b_bufferedStream.Flush();	// flush again to get the correct length of the command size
@@ -850,7 +850,7 @@ namespace PririVia
 			byte[] packet = read_bytearray();
 			string percent = read_qstring();
 
-			dummy += packet.Length;
+			totalBytesReceived += packet.Length;
 
 			showFileStream.Write(packet, 0, packet.Length);
 
