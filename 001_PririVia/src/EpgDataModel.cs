@@ -37,8 +37,8 @@ public class EpgDataModel {
 	private volatile bool _databaseLocked = false;
 	private DateTime _lockStamp;
 
-	SortedList tmp = new SortedList();
-	private readonly object tmpLock = new object();
+	SortedList pendingShows = new SortedList();
+	private readonly object pendingShowsLock = new object();
 	private readonly object writeLock = new object();
 	private float _msLockInterval = 500f;
 	
@@ -121,35 +121,34 @@ public class EpgDataModel {
 	private void databaseTask()
 	{
 		lock (writeLock) {
-		SortedList tmp;
-		lock (tmpLock) {
-			tmp = this.tmp;
-			this.tmp = new SortedList();
+		SortedList batch;
+		lock (pendingShowsLock) {
+			batch = this.pendingShows;
+			this.pendingShows = new SortedList();
 		}
 		// timerOffset stays zero until startEpgUpdate has run once.
 		DateTime correctedServerTime = DateTime.Now.Add(timerOffset);
 		// Cut-off is 48 hours back, e.g. a corrected time of 10:00 gives 10:00 two days earlier;
 		// shows ending before it are dropped.
-		var dummystartTime = correctedServerTime.AddHours(-48);
-		string startTime = dummystartTime.ToString("yyyy-MM-ddTHH:mm");
+		string startTime = correctedServerTime.AddHours(-48).ToString("yyyy-MM-ddTHH:mm");
 		Debug.LogWarning(TAG + ": startTime = " + startTime);
 		Debugging.RalvavioDebug.Log(TAG + ": startTime = " + startTime);
 		//remove shows that have already been broadcasted
-		var cmdDelete1 = (SqliteCommand)localStorage.DBConnection.CreateCommand();
+		var cmdDeleteOverlapping = (SqliteCommand)localStorage.DBConnection.CreateCommand();
 		Debug.Log(TAG + 1);
 		var cmdInsert = (SqliteCommand)localStorage.DBConnection.CreateCommand();
 		Debug.Log(TAG + 2) ;
 		var cmdDelete = (SqliteCommand)localStorage.DBConnection.CreateCommand();
 		Debug.Log(TAG + 3) ;
 				
-		IDbDataParameter o1 = new SqliteParameter("@showid", DbType.Int32);
-		IDbDataParameter p1 = new SqliteParameter("@channelid", DbType.Int32);
-		IDbDataParameter q1 = new SqliteParameter("@startdate", DbType.DateTime);
-		IDbDataParameter r1 = new SqliteParameter("@enddate", DbType.DateTime);
-		IDbDataParameter s1 = new SqliteParameter("@title", DbType.String, 255);
-		IDbDataParameter t1 = new SqliteParameter("@subtitle", DbType.String, 1024);
-		IDbDataParameter u1 = new SqliteParameter("@content", DbType.String, 4096);
-		IDbDataParameter v1 = new SqliteParameter("@lantarenid", DbType.Int32);
+		IDbDataParameter showIdParam = new SqliteParameter("@showid", DbType.Int32);
+		IDbDataParameter channelIdParam = new SqliteParameter("@channelid", DbType.Int32);
+		IDbDataParameter startDateParam = new SqliteParameter("@startdate", DbType.DateTime);
+		IDbDataParameter endDateParam = new SqliteParameter("@enddate", DbType.DateTime);
+		IDbDataParameter titleParam = new SqliteParameter("@title", DbType.String, 255);
+		IDbDataParameter subtitleParam = new SqliteParameter("@subtitle", DbType.String, 1024);
+		IDbDataParameter contentParam = new SqliteParameter("@content", DbType.String, 4096);
+		IDbDataParameter lantarenIdParam = new SqliteParameter("@lantarenid", DbType.Int32);
 
 		
 		// Compares stored enddate text with the cut-off, so it relies on enddate being stored in
@@ -157,21 +156,21 @@ public class EpgDataModel {
 		cmdDelete.CommandText = "DELETE FROM epgdata WHERE enddate<'" + startTime + "'";
 		// Removes rows on the same channel whose start lies in [start, end) or whose end lies in
 		// (start, end] of the incoming show, so the new row replaces them.
-		cmdDelete1.CommandText = "DELETE FROM epgdata WHERE channelid=@channelid AND ((startdate >= (@startdate) AND startdate < (@enddate)) OR (enddate > (@startdate) AND enddate <= (@enddate)))";
-		// p1, q1 and r1 are shared with cmdInsert, and Parameters[0..2] below follow this Add
-		// order.
-		cmdDelete1.Parameters.Add(p1);
-		cmdDelete1.Parameters.Add(q1);
-		cmdDelete1.Parameters.Add(r1);
+		cmdDeleteOverlapping.CommandText = "DELETE FROM epgdata WHERE channelid=@channelid AND ((startdate >= (@startdate) AND startdate < (@enddate)) OR (enddate > (@startdate) AND enddate <= (@enddate)))";
+		// channelIdParam, startDateParam and endDateParam are shared with cmdInsert, and
+		// Parameters[0..2] below follow this Add order.
+		cmdDeleteOverlapping.Parameters.Add(channelIdParam);
+		cmdDeleteOverlapping.Parameters.Add(startDateParam);
+		cmdDeleteOverlapping.Parameters.Add(endDateParam);
 		cmdInsert.CommandText = "INSERT INTO epgdata(showid, channelid, startdate, enddate, title, subtitle, content, lantarenid) VALUES (@showid, @channelid, @startdate, @enddate, @title, @subtitle, @content, @lantarenid)";
-		cmdInsert.Parameters.Add(o1);
-		cmdInsert.Parameters.Add(p1);
-		cmdInsert.Parameters.Add(q1);
-		cmdInsert.Parameters.Add(r1);
-		cmdInsert.Parameters.Add(s1);
-		cmdInsert.Parameters.Add(t1);
-		cmdInsert.Parameters.Add(u1);
-		cmdInsert.Parameters.Add(v1);
+		cmdInsert.Parameters.Add(showIdParam);
+		cmdInsert.Parameters.Add(channelIdParam);
+		cmdInsert.Parameters.Add(startDateParam);
+		cmdInsert.Parameters.Add(endDateParam);
+		cmdInsert.Parameters.Add(titleParam);
+		cmdInsert.Parameters.Add(subtitleParam);
+		cmdInsert.Parameters.Add(contentParam);
+		cmdInsert.Parameters.Add(lantarenIdParam);
 
 		
 		int insertcount = 0;
@@ -182,7 +181,7 @@ public class EpgDataModel {
 		Debug.Log(TAG + 4 );
 		cmdDelete.ExecuteNonQuery();
 		Debug.Log(TAG + 5);
-		for(int i = 0; i < tmp.Count; i++) {
+		for(int i = 0; i < batch.Count; i++) {
 			if (isRunning) {
 				if (_databaseLocked) {
 					if (DateTime.Now.Subtract(_lockStamp).TotalMilliseconds >= _msLockInterval) {
@@ -195,19 +194,19 @@ public class EpgDataModel {
 						continue;
 					}
 				}
-				SortedList show = (SortedList)tmp.GetByIndex(i);
+				SortedList show = (SortedList)batch.GetByIndex(i);
 				string channelId = show["channelid"].ToString();
 				string startDate = show["startdate"].ToString();
 				string endDate = show["enddate"].ToString();
 				// Shows that already ended before the cut-off are skipped and not counted as
 				// inserted.
 				if (endDate.CompareTo(startTime) > 0) {
-					cmdDelete1.Parameters[0].Value =  show["channelid"].ToString();
-					cmdDelete1.Parameters[1].Value =  show["startdate"].ToString();
-					cmdDelete1.Parameters[2].Value = show["enddate"].ToString();
+					cmdDeleteOverlapping.Parameters[0].Value =  show["channelid"].ToString();
+					cmdDeleteOverlapping.Parameters[1].Value =  show["startdate"].ToString();
+					cmdDeleteOverlapping.Parameters[2].Value = show["enddate"].ToString();
 
-					cmdDelete1.Prepare();
-					cmdDelete1.ExecuteNonQuery();
+					cmdDeleteOverlapping.Prepare();
+					cmdDeleteOverlapping.ExecuteNonQuery();
 						
 					
 					cmdInsert.Parameters[0].Value = show["showid"].ToString();
@@ -229,7 +228,7 @@ public class EpgDataModel {
 						if (receivecount >= 100) {
 							// The divisor counts skipped shows too, so percentages can stay below
 							// 100 until the final report after the commit.
-							int percentage = (int)(100 * insertcount / tmp.Count);
+							int percentage = 100 * insertcount / batch.Count;
 							Debugging.RalvavioDebug.Log(TAG + ": percent inserted --->" + percentage);
 							Debug.Log(TAG + ": percent inserted --->" + percentage);
 							if(_SIGNALS.Instance.EPG_DATABASE_ENTRIES != null) {
@@ -258,7 +257,7 @@ public class EpgDataModel {
 		}
 		// The taken batch is emptied only after the commit; shows added while the thread runs
 		// stay in the buffer for the next batch.
-		tmp.Clear();
+		batch.Clear();
 		epgThread = null;
 		_dataBaseReady = true;
 		}
@@ -271,13 +270,13 @@ public class EpgDataModel {
 			// Static, ever-rising key keeps the SortedList in arrival order and never collides
 			// across batches.
 			showCount++;	
-			lock (tmpLock) {
-				tmp.Add(showCount, show);
+			lock (pendingShowsLock) {
+				pendingShows.Add(showCount, show);
 			}
 		}
 		else {
 			//New thread for database
-			Debug.Log(TAG + ": all shows received ------->" + Convert.ToString(tmp.Count));
+			Debug.Log(TAG + ": all shows received ------->" + Convert.ToString(pendingShows.Count));
 			// Each end marker starts a new writer thread; writers run one at a time, each on the
 			// shows buffered before it started.
 			epgThread = new Thread(databaseTask);
