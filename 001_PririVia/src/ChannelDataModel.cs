@@ -160,11 +160,10 @@ namespace PririVia
 			reader = localStorage.iDbCommand.ExecuteReader();
 			while(reader.Read())
 				{
-				// Despite its name, this value is the channelid, not a position.
-				Int16 tmpposition = reader.GetInt16(0);
-				if (localChannelIds.Contains(tmpposition.ToString ()))
+				Int16 channelId = reader.GetInt16(0);
+				if (localChannelIds.Contains(channelId.ToString ()))
 					{
-					string updateString = "UPDATE favlists SET position ='"+position.ToString()+"' WHERE favlistname = 'Live-TV' AND channelid = '" + tmpposition.ToString() + "'";
+					string updateString = "UPDATE favlists SET position ='"+position.ToString()+"' WHERE favlistname = 'Live-TV' AND channelid = '" + channelId.ToString() + "'";
 
 					localStorage.iDbCommand.CommandText = updateString;
 					localStorage.iDbCommand.ExecuteNonQuery();
@@ -173,7 +172,7 @@ namespace PririVia
 					}
 				else
 					{
-					string deleteString = "DELETE FROM favlists WHERE favlistname = 'Live-TV' AND channelid = '" + tmpposition.ToString() + "'";
+					string deleteString = "DELETE FROM favlists WHERE favlistname = 'Live-TV' AND channelid = '" + channelId.ToString() + "'";
 
 					localStorage.iDbCommand.CommandText = deleteString;
 					localStorage.iDbCommand.ExecuteNonQuery();
@@ -413,10 +412,10 @@ namespace PririVia
       // The row with objectid '0' stands for the general channel list. An empty server timestamp
       // always forces an update, even when it matches the stored one.
       localStorage.iDbCommand.CommandText = "SELECT lastUpdate FROM locations WHERE objectid = '0'";
-      IDataReader reader2 = localStorage.iDbCommand.ExecuteReader();
-      if (reader2.Read())
+      IDataReader generalReader = localStorage.iDbCommand.ExecuteReader();
+      if (generalReader.Read())
         {
-        string localLastUpdateGeneral = reader2.GetString(0);
+        string localLastUpdateGeneral = generalReader.GetString(0);
         RalvavioDebug.Log("lastUpdate:"+localLastUpdateGeneral);
         if (localLastUpdateGeneral == lastUpdateGeneral && lastUpdateGeneral != string.Empty)
           {
@@ -460,8 +459,8 @@ namespace PririVia
       string insertString;
 
       ArrayList favlists = new ArrayList();
-      string programList = "0";
-      string programList2 = "0";
+      string firstChannelId = "0";
+      string lastChannelId = "0";
       IDataReader reader;
 			localStorage.iDbCommand.CommandText = "SELECT DISTINCT favlistname FROM favlists";
 			reader = localStorage.iDbCommand.ExecuteReader();
@@ -481,28 +480,28 @@ namespace PririVia
         RalvavioDebug.Log("received list of general channels:"+channelUpdates.Count+", "+logoList.Count);
         for (int i=0; i<channelUpdates.Count; i++)
           {
-          SortedList tmpChannelUpdates = (SortedList)channelUpdates.GetByIndex (i);
-          string channelid = tmpChannelUpdates["channelid"].ToString();
-          string displayname = tmpChannelUpdates["displayname"].ToString();
-          string epgname = tmpChannelUpdates["epgname"].ToString();
-          string streamingChannel = tmpChannelUpdates["streamingChannel"].ToString();
-          string recorderChannel = tmpChannelUpdates["recorderChannel"].ToString();
-          string hdQuality = tmpChannelUpdates["hdQuality"].ToString();
-          string packageid = tmpChannelUpdates["packageid"].ToString();
-          string errorMessage = tmpChannelUpdates["errorMessage"].ToString();
+          SortedList channelUpdate = (SortedList)channelUpdates.GetByIndex (i);
+          string channelid = channelUpdate["channelid"].ToString();
+          string displayname = channelUpdate["displayname"].ToString();
+          string epgname = channelUpdate["epgname"].ToString();
+          string streamingChannel = channelUpdate["streamingChannel"].ToString();
+          string recorderChannel = channelUpdate["recorderChannel"].ToString();
+          string hdQuality = channelUpdate["hdQuality"].ToString();
+          string packageid = channelUpdate["packageid"].ToString();
+          string errorMessage = channelUpdate["errorMessage"].ToString();
 
-          // programList ends up as the first channelid in the list's key order, and programList2
+          // firstChannelId ends up as the first channelid in the list's key order, and lastChannelId
           // as the largest id. Together they bound the rows kept below. Example: ids 5, 7 and 9
           // arrive, so rows below 5 and above 9 are deleted, while a stored 6 stays.
-          if (programList == "0")
+          if (firstChannelId == "0")
             {
-            programList = channelid;
+            firstChannelId = channelid;
             }
           // Channel ids must parse as Int32, or Convert throws and the rest of the list is not
           // stored.
-          if (Convert.ToInt32(channelid) > Convert.ToInt32(programList2))
+          if (Convert.ToInt32(channelid) > Convert.ToInt32(lastChannelId))
             {
-            programList2 = channelid;
+            lastChannelId = channelid;
             }
           
           localStorage.iDbCommand.Parameters.Clear();
@@ -533,8 +532,8 @@ namespace PririVia
             }
           }
         localStorage.iDbCommand.Parameters.Clear();
-        addParameter("@firstchannelid", programList);
-        addParameter("@lastchannelid", programList2);
+        addParameter("@firstchannelid", firstChannelId);
+        addParameter("@lastchannelid", lastChannelId);
         deleteString = "DELETE FROM channels WHERE channelid<@firstchannelid";
         localStorage.iDbCommand.CommandText = deleteString;
         localStorage.iDbCommand.ExecuteNonQuery();
@@ -589,9 +588,9 @@ namespace PririVia
         
         for (int i=0; i<channelUpdates.Count; i++)
           {
-          SortedList tmpChannelUpdates = (SortedList)channelUpdates.GetByIndex (i);
-          string channelid = tmpChannelUpdates["channelid"].ToString();
-          string localmrl = tmpChannelUpdates["localmrl"].ToString();
+          SortedList channelUpdate = (SortedList)channelUpdates.GetByIndex (i);
+          string channelid = channelUpdate["channelid"].ToString();
+          string localmrl = channelUpdate["localmrl"].ToString();
           RalvavioDebug.Log(TAG+"channelid: "+channelid+", mrl: "+localmrl);
 
           localStorage.iDbCommand.Parameters.Clear();
