@@ -257,8 +257,7 @@ namespace PririVia
 		
 		public void newTextpage(int page)
 		{
-			string result = page.ToString();															
-			writeEntry("newTextpage: " + result);				
+			writeEntry("newTextpage: " + page.ToString());				
 		}
 		
 		public void mainEpgDataReady()
@@ -344,7 +343,7 @@ namespace PririVia
 			// textual.
 			string commandDelete = "DELETE FROM temp WHERE timeStamp <= '" + escapeSql(timeStamp) + "'";			
 			localStorage.iDbCommand.CommandText = commandDelete;
-			var resultSetDelete = localStorage.iDbCommand.ExecuteNonQuery();
+			localStorage.iDbCommand.ExecuteNonQuery();
 		}
 		
 		public void writeEntry(string entry)
@@ -372,7 +371,7 @@ namespace PririVia
 		
 			string commandInsert = "INSERT INTO temp (number, timeStamp, message) VALUES('" + escapeSql(kundennummer) + "', '" + sqlDate + "', '" + strEncoded + "')";
 			localStorage.iDbCommand.CommandText = commandInsert;
-			var resultSetInsert = localStorage.iDbCommand.ExecuteNonQuery();
+			localStorage.iDbCommand.ExecuteNonQuery();
 		}
 		
 		private static string escapeSql(string value)
