@@ -106,10 +106,10 @@ public class RegistrationFrameBusinessLogic
         loginname="demo-user";
         passwort="<PASSWORD>";
         // SHA256 !!!!!  
-        SHA256Managed hashstring = new SHA256Managed(); 
+        SHA256Managed sha256 = new SHA256Managed(); 
         // The password is replaced by the Base64 form of its UTF-8 SHA-256 hash; a 32-byte hash
         // gives a 44-character string, which fits Passwort VARCHAR(64).
-        byte[] hash = hashstring.ComputeHash( Encoding.UTF8.GetBytes( passwort ), 0, Encoding.UTF8.GetByteCount( passwort )); 
+        byte[] hash = sha256.ComputeHash( Encoding.UTF8.GetBytes( passwort ), 0, Encoding.UTF8.GetByteCount( passwort )); 
         passwort=Convert.ToBase64String(hash);               
         hasRegistrationValues=true;       // zum anzeigen
         // datenbank für registrierung anlegen, falls noch nicht vorhanden
