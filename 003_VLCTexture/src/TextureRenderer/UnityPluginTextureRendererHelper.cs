@@ -96,8 +96,8 @@ namespace VLCTexture.TextureRenderer
 
                 // _time only moves once a frame is ready, so passed is the time since the last
                 // iteration that had a frame.
-                var tmpTime = Time.realtimeSinceStartup;
-                var passed = tmpTime - _time;
+                var now = Time.realtimeSinceStartup;
+                var passed = now - _time;
 
                 // No frame yet: count it and flag it, so the length of the wait is recorded once a
                 // frame arrives.
@@ -116,7 +116,7 @@ namespace VLCTexture.TextureRenderer
                     _frameNotReady = false;
                 }
 
-                _time = tmpTime;
+                _time = now;
 
                 // Round-robin over the textures. With 3 textures the IDs run 1, 2, 0, 1, … so the
                 // plugin writes to a different texture than the one last handed to the listener.
@@ -160,9 +160,9 @@ namespace VLCTexture.TextureRenderer
                 _listener.OnTextureCreated(_textureArray[_currentTextureID]);
 
                 // Interval between two textures actually handed to the listener.
-                var tmpTime2 = Time.realtimeSinceStartup;
-                var lastDisplayTime = tmpTime2 - _lastDisplayTime;
-                _lastDisplayTime = tmpTime2;
+                var displayTime = Time.realtimeSinceStartup;
+                var lastDisplayTime = displayTime - _lastDisplayTime;
+                _lastDisplayTime = displayTime;
 
                 Debug_AddDebugInformation(passed, lastDisplayTime);
             }
@@ -200,7 +200,7 @@ namespace VLCTexture.TextureRenderer
         /// <summary>
         /// Centred 350x350 box, using the screen size at construction time.
         /// </summary>
-        private Rect _debugGuiRect = new Rect((Screen.width / 2) - 175, (Screen.height / 2) - 175, 350, 350);
+        private Rect _debugGuiRect = new Rect((Screen.width / 2) - 175, (Screen.height / 2) - 175, _debugRectWidth, _debugRectHeigth);
 
         private const float _debugRectWidth = 350;
         private const float _debugRectHeigth = 350;

@@ -55,9 +55,9 @@ namespace VLCTexture.TextureRenderer
                 }   
             }
             
-            Texture2D _new = new Texture2D(width, height, format, false);
-            _usedTextures.Add(_new);
-            return _new;
+            Texture2D newTexture = new Texture2D(width, height, format, false);
+            _usedTextures.Add(newTexture);
+            return newTexture;
         }
         
         private void DumpTextureMemory()
