@@ -64,7 +64,7 @@ namespace VLCTexture
 					pluginSettingsService, loggingService);
 
 			// GC Movie Plugin service
-			var moviePluginVlCService = new MoviePluginService(deviceService, mediaPlayerFactoryService);
+			var moviePluginService = new MoviePluginService(deviceService, mediaPlayerFactoryService);
 
 			// Providers are registered in Awake so components reading the locators in their own
 			// Awake can find them; a component that reads them before this runs gets nothing.
@@ -73,7 +73,7 @@ namespace VLCTexture
 			VLCSettingsServiceLocator.Provide(vlcSettingsService);
 			PluginSettingsServiceLocator.Provide(pluginSettingsService);
 			LoggingServiceLocator.Provide(loggingService);
-			MoviePluginServiceLocator.Provide(moviePluginVlCService);
+			MoviePluginServiceLocator.Provide(moviePluginService);
 
 			// Rendering is enabled only after every service is registered.
 			Initialize();

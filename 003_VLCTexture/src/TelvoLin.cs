@@ -470,8 +470,7 @@ namespace VLCTexture
                 _player = _mediaPlayerFactoryService.MediaPlayerFactory.CreatePlayer<Declarations.Players.IVideoPlayer>();
                 if (_mediaPlayerFactoryService.Deinterlace)
                 {
-                    String mode = _mediaPlayerFactoryService.DeinterlaceType;
-                    _player.EnableDeinterlaceFilter(mode); // <blend,bob,... mode
+                    _player.EnableDeinterlaceFilter(_mediaPlayerFactoryService.DeinterlaceType); // <blend,bob,... mode
                 } else{
                   _player.DisableDeinterlaceFilter();  
                 }

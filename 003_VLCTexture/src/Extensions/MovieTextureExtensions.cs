@@ -34,17 +34,17 @@ namespace VLCTexture.Extensions
             } 
 
             var bytes = Encoding.UTF8.GetBytes(str);
-            var bytes0 = new byte[bytes.Length + 1];
+            var terminatedBytes = new byte[bytes.Length + 1];
 
             for (int i = 0; i < bytes.Length; i++)
             {
-                bytes0[i] = bytes[i];
+                terminatedBytes[i] = bytes[i];
             }
 
             // A new byte array is already zero-filled; this write marks the terminator explicitly.
-            bytes0[bytes0.Length - 1] = 0;
+            terminatedBytes[terminatedBytes.Length - 1] = 0;
 
-            return bytes0;
+            return terminatedBytes;
         }
 
         /// <summary>

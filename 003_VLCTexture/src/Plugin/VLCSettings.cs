@@ -45,8 +45,7 @@ namespace VLCTexture.Plugin
             if (Settings.Transform != VideoTransform.None)
             {
                 options.Add("--video-filter=transform");
-                var transformType = string.Format("--transform-type={0}", GetVLCVideoTransfromType(Settings.Transform));
-                options.Add(transformType);
+                options.Add(string.Format("--transform-type={0}", GetVLCVideoTransfromType(Settings.Transform)));
             }
 
             options.Add("--no-video-title-show");
