@@ -20,8 +20,7 @@ namespace CielaSpike.Unity.Barcode
         public static IBarcodeDecoder GetDecoder(DecodeOptions options)
         {
             var innerDecoder = new ZX.BarcodeReader();
-            var decoder = new DecoderWrapper(innerDecoder, options);
-            return decoder;
+            return new DecoderWrapper(innerDecoder, options);
         }
 
         public static IBarcodeEncoder GetEncoder(BarcodeType codeType)
@@ -33,8 +32,7 @@ namespace CielaSpike.Unity.Barcode
         public static IBarcodeEncoder GetEncoder(BarcodeType codeType, EncodeOptions options)
         {
             var innerEncoder = new ZX.BarcodeWriter();
-            var encoder = new EncoderWrapper(innerEncoder, codeType, options);
-            return encoder;
+            return new EncoderWrapper(innerEncoder, codeType, options);
         }
     }
 

@@ -73,13 +73,11 @@ namespace CielaSpike.Unity.Barcode
                 // Exceptions are turned into a failed result holding the message, so callers
                 // should check Success rather than catch.
                 var innerResult = _innerEncoder.Encode(content);
-                var result = new EncodeResult(innerResult, _innerEncoder.Format);
-                return result;
+                return new EncodeResult(innerResult, _innerEncoder.Format);
             }
             catch (Exception ex)
             {
-                var result = new EncodeResult(ex.Message);
-                return result;
+                return new EncodeResult(ex.Message);
             }
         }
     }
