@@ -841,19 +841,17 @@ namespace VideoTexturePlugin {
 
             double t = GetTime() / 1000.0;
             double fps = GetFps();
-            long currentFrame = (long)(fps * t);
-
-            return currentFrame;
+            return (long)(fps * t);
         }
 
         // Get video width
         public int GetWidth() {
-            return (int)videoHandle.Width;
+            return videoHandle.Width;
         }
 
         // Get video height
         public int GetHeight() {
-            return (int)videoHandle.Height;
+            return videoHandle.Height;
         }
 
         // Width divided by height
