@@ -579,34 +579,34 @@ public class GC2dRendererUnity : GC2dRenderer
                         } 
 
                         GUI.enabled = button.Enabled;
-                        GUIStyle style1 = null;
+                        GUIStyle buttonStyle = null;
                         if (!String.IsNullOrEmpty(button.Style))
                         {
                             // Copies are made here so that changing the backgrounds and offset
                             // does not alter the shared library style or skin style.
-                            style1 = new GUIStyle(StyleLibrary.Instance.GetGUIStyle(button.Style));
+                            buttonStyle = new GUIStyle(StyleLibrary.Instance.GetGUIStyle(button.Style));
                         }
 
 
-                        if (style1 == null)
+                        if (buttonStyle == null)
                         {
-                            style1 = new GUIStyle(GUI.skin.button);
+                            buttonStyle = new GUIStyle(GUI.skin.button);
                         }
 
                         // The state textures replace the style only when all three are set.
                         if (button.Normal != null && button.Hover != null && button.Active != null)
                         {
-                            style1.normal.background = button.Normal;
-                            style1.hover.background = button.Hover;
-                            style1.active.background = button.Active;
+                            buttonStyle.normal.background = button.Normal;
+                            buttonStyle.hover.background = button.Hover;
+                            buttonStyle.active.background = button.Active;
                         }
                         
                         if(button.FocusTexture != null)
                         {
-                            style1.focused.background = button.FocusTexture;
+                            buttonStyle.focused.background = button.FocusTexture;
                         }
 
-                        style1.contentOffset = button.ContentOffset;
+                        buttonStyle.contentOffset = button.ContentOffset;
 
 
                         GUI.color = button.Color2d;
@@ -617,7 +617,7 @@ public class GC2dRendererUnity : GC2dRenderer
                         // have a normal background in this mode.
                         if (button.ScaleMode == ScaleMode.ScaleToFit)
                         {
-                            Rect scaledRect = TextureRenderer.ScaleToFit(rectDim, style1.normal.background.width, style1.normal.background.height);
+                            Rect scaledRect = TextureRenderer.ScaleToFit(rectDim, buttonStyle.normal.background.width, buttonStyle.normal.background.height);
 							// The fitted rectangle's x inset is applied by anchor. Center moves by
 							// one inset, right moves by two, and left ignores it, so the button
 							// hugs the anchored side. The y inset is always applied.
@@ -637,14 +637,14 @@ public class GC2dRendererUnity : GC2dRenderer
                         // handler can therefore run many times per press.
                         if (button.Repeat)
                         {
-                            if (GUI.RepeatButton(rectDim, new GUIContent(button.Content), style1))
+                            if (GUI.RepeatButton(rectDim, new GUIContent(button.Content), buttonStyle))
                             {
                                 button.Handler(button.TableIndex);
                             }
                         }
                         else
                         {
-							if (GUI.Button(rectDim, new GUIContent(button.Content), style1))
+							if (GUI.Button(rectDim, new GUIContent(button.Content), buttonStyle))
 							{
 								button.Handler(button.TableIndex);
 							}
@@ -661,7 +661,7 @@ public class GC2dRendererUnity : GC2dRenderer
 						GUI.color = oldColor;
 
                         GUI.enabled = true;
-                        style1 = null;
+                        buttonStyle = null;
                         break;
                     case GC2dDisplaylist.DisplaylistObjectType.ToggleButton:
                         GC2dDisplaylist.DisplaylistObjectToggleButton toggle = (GC2dDisplaylist.DisplaylistObjectToggleButton)item;
@@ -673,57 +673,57 @@ public class GC2dRendererUnity : GC2dRenderer
 
                         GUI.enabled = toggle.Enabled;
 
-                        GUIStyle style2 = null;
+                        GUIStyle toggleButtonStyle = null;
 
                         // Custom textures give the off and on appearance. Note that normal (off)
                         // uses StateOn and the on states use StateOff.
                         if (toggle.StateOn != null && toggle.StateOff != null)
                         {
-                            style2 = new GUIStyle();
+                            toggleButtonStyle = new GUIStyle();
                             
-                            style2.normal.background = toggle.StateOn;
-                            style2.onNormal.background = toggle.StateOff;
-                            style2.onHover.background = toggle.StateOff;
-                            style2.onActive.background = toggle.StateOff;
+                            toggleButtonStyle.normal.background = toggle.StateOn;
+                            toggleButtonStyle.onNormal.background = toggle.StateOff;
+                            toggleButtonStyle.onHover.background = toggle.StateOff;
+                            toggleButtonStyle.onActive.background = toggle.StateOff;
                         }
                         else if(!string.IsNullOrEmpty(toggle.Style))
                         {
-                            style2 = StyleLibrary.Instance.GetGUIStyle(toggle.Style);
+                            toggleButtonStyle = StyleLibrary.Instance.GetGUIStyle(toggle.Style);
                         }
 
-                        // From here down, style2 may be a shared library or skin style that is
+                        // From here down, toggleButtonStyle may be a shared library or skin style that is
                         // changed in place. Its focus textures and offset persist afterwards.
-                        if (style2 == null)
+                        if (toggleButtonStyle == null)
                         {
-                            style2 = GUI.skin.toggle;
+                            toggleButtonStyle = GUI.skin.toggle;
                         }
 
                         if (toggle.StateOffFocus != null)
                         {
-                            style2.onFocused.background = toggle.StateOffFocus;
+                            toggleButtonStyle.onFocused.background = toggle.StateOffFocus;
                         }
 
                         if (toggle.StateOnFocus != null)
                         {
-                            style2.focused.background = toggle.StateOnFocus;
+                            toggleButtonStyle.focused.background = toggle.StateOnFocus;
                         }
 
-                        style2.contentOffset = toggle.ContentOffset;
+                        toggleButtonStyle.contentOffset = toggle.ContentOffset;
 
                         // Both branches make the same swap on a copy: the focused appearance is
                         // shown as the resting one. This is how keyboard focus from FocusManager
                         // is shown without IMGUI focus.
                         if (!toggle.Value && toggle.Focus)
                         {
-                            style2 = new GUIStyle(style2);
-                            style2.normal = style2.focused;
-                            style2.onNormal = style2.onFocused;
+                            toggleButtonStyle = new GUIStyle(toggleButtonStyle);
+                            toggleButtonStyle.normal = toggleButtonStyle.focused;
+                            toggleButtonStyle.onNormal = toggleButtonStyle.onFocused;
                         }
                         else if(toggle.Value && toggle.Focus)
                         {
-                            style2 = new GUIStyle(style2);
-                            style2.normal = style2.focused;
-                            style2.onNormal = style2.onFocused;
+                            toggleButtonStyle = new GUIStyle(toggleButtonStyle);
+                            toggleButtonStyle.normal = toggleButtonStyle.focused;
+                            toggleButtonStyle.onNormal = toggleButtonStyle.onFocused;
                         }
 
                         GUI.color = toggle.Color2d;
@@ -731,7 +731,7 @@ public class GC2dRendererUnity : GC2dRenderer
                         Rect scaledTextureRect = new Rect(positionToRender.x, positionToRender.y, sizeToRender.x, sizeToRender.y);
                         if (toggle.ScaleMode == ScaleMode.ScaleToFit)
                         {
-                            Rect scaledRect = TextureRenderer.ScaleToFit(scaledTextureRect, style2.normal.background.width, style2.normal.background.height);
+                            Rect scaledRect = TextureRenderer.ScaleToFit(scaledTextureRect, toggleButtonStyle.normal.background.width, toggleButtonStyle.normal.background.height);
                             scaledTextureRect.x += scaledRect.x;
                             scaledTextureRect.y += scaledRect.y;
                             scaledTextureRect.size = scaledRect.size;
@@ -739,7 +739,7 @@ public class GC2dRendererUnity : GC2dRenderer
 
                         // A click is detected by comparing the result with the stored value. The
                         // handler gets the table index and is expected to flip Value itself.
-                        if (GUI.Toggle(scaledTextureRect, toggle.Value, new GUIContent(toggle.Content), style2) != toggle.Value)
+                        if (GUI.Toggle(scaledTextureRect, toggle.Value, new GUIContent(toggle.Content), toggleButtonStyle) != toggle.Value)
 						{
                             toggle.Handler(toggle.TableIndex);
 						}
@@ -760,7 +760,7 @@ public class GC2dRendererUnity : GC2dRenderer
 
                         GUI.enabled = slider.Enabled;
 
-                        GUIStyle style3 = null;
+                        GUIStyle sliderStyle = null;
                         GUIStyle styleThumb = null;
 
                         if (slider.Normal != null && slider.Hover != null && slider.Active!= null && slider.SliderBar!=null)
@@ -770,19 +770,19 @@ public class GC2dRendererUnity : GC2dRenderer
                             styleThumb.hover.background = slider.Hover;
                             styleThumb.active.background = slider.Active;
 
-                            style3 = new GUIStyle();
-                            style3.normal.background = slider.SliderBar;
+                            sliderStyle = new GUIStyle();
+                            sliderStyle.normal.background = slider.SliderBar;
                         }
                         else if(!string.IsNullOrEmpty(slider.Style))
                         {
-                            style3 = StyleLibrary.Instance.GetGUIStyle(slider.Style);
+                            sliderStyle = StyleLibrary.Instance.GetGUIStyle(slider.Style);
 
                             styleThumb = StyleLibrary.Instance.GetGUIStyle(slider.Style + "thumb");
                         }
 
-                        if (style3 == null)
+                        if (sliderStyle == null)
                         {
-                            style3 = GUI.skin.horizontalSlider;
+                            sliderStyle = GUI.skin.horizontalSlider;
                         }
 
                         if(styleThumb == null)
@@ -809,7 +809,7 @@ public class GC2dRendererUnity : GC2dRenderer
                         GUI.color = slider.Color2d;
 
                         Rect thumbRect = new Rect(positionToRender.x, positionToRender.y, sizeToRender.x, sizeToRender.y);
-                        float value = GUI.HorizontalSlider(thumbRect, slider.CurrentValue, slider.LeftValue, slider.RightValue, style3, styleThumbFocus);
+                        float value = GUI.HorizontalSlider(thumbRect, slider.CurrentValue, slider.LeftValue, slider.RightValue, sliderStyle, styleThumbFocus);
 
                         // Input.mousePosition has its origin at the bottom, while GUI coordinates
                         // have theirs at the top. The y value is flipped to compare the two.
@@ -850,28 +850,28 @@ public class GC2dRendererUnity : GC2dRenderer
                             }
                         }
 
-						GUIStyle style4 = null;
+						GUIStyle textfieldStyle = null;
 
                         if (!String.IsNullOrEmpty(field.Style))
                         {
-							style4 = StyleLibrary.Instance.GetGUIStyle(field.Style);
+							textfieldStyle = StyleLibrary.Instance.GetGUIStyle(field.Style);
                         }
                         
-						if(style4 == null)
+						if(textfieldStyle == null)
 						{ 
-							style4 = GUI.skin.textField;
+							textfieldStyle = GUI.skin.textField;
 						}
 
-						style4.contentOffset = field.ContentOffset;
+						textfieldStyle.contentOffset = field.ContentOffset;
                         
                         if (field.FontSize > 0)
                         {
-                            style4.fontSize = field.FontSize;
+                            textfieldStyle.fontSize = field.FontSize;
                         }
 
                         if(field.Font != null)
 						{
-                            style4.font = field.Font;
+                            textfieldStyle.font = field.Font;
                         }
                         
                         GUI.enabled = field.Enabled;
@@ -897,13 +897,13 @@ public class GC2dRendererUnity : GC2dRenderer
 						// The normal background and text color are saved because the focused look
 						// is copied into normal and hover. Both are restored after drawing, since
 						// the style may be shared.
-						Texture2D backgroundTexture = style4.normal.background;
-						Color textColorNormal = style4.normal.textColor;
+						Texture2D backgroundTexture = textfieldStyle.normal.background;
+						Color textColorNormal = textfieldStyle.normal.textColor;
 				
 						if(field.Focus && !field.Activated)
 						{
-							style4.normal = style4.focused;
-							style4.hover = style4.focused;
+							textfieldStyle.normal = textfieldStyle.focused;
+							textfieldStyle.hover = textfieldStyle.focused;
 						}
 						
 						// The skin-wide cursor and selection settings are changed only for this
@@ -930,7 +930,7 @@ public class GC2dRendererUnity : GC2dRenderer
 								// grey and italic, and it is never returned as the field value.
 								if(field.StringToEdit.Length==0 && field.EmptyText!=string.Empty && !field.Focus)
 								{
-									GUIStyle emptyStyle = new GUIStyle(style4);
+									GUIStyle emptyStyle = new GUIStyle(textfieldStyle);
 									emptyStyle.normal.textColor = Color.gray;
                                     emptyStyle.fontStyle = FontStyle.Italic;
 									editValue = GUI.TextArea(new Rect(positionToRender.x, positionToRender.y, sizeToRender.x, sizeToRender.y),  field.EmptyText, field.StringLength, emptyStyle);
@@ -949,12 +949,12 @@ public class GC2dRendererUnity : GC2dRenderer
 								}
 								else
 								{
-									editValue = GUI.TextArea(new Rect(positionToRender.x, positionToRender.y, sizeToRender.x, sizeToRender.y),  field.StringToEdit, field.StringLength, style4);
+									editValue = GUI.TextArea(new Rect(positionToRender.x, positionToRender.y, sizeToRender.x, sizeToRender.y),  field.StringToEdit, field.StringLength, textfieldStyle);
 								}
 							}
 							else
 							{
-								editValue = GUI.PasswordField(new Rect(positionToRender.x, positionToRender.y, sizeToRender.x, sizeToRender.y), field.StringToEdit, field.MaskChar, field.StringLength, style4);
+								editValue = GUI.PasswordField(new Rect(positionToRender.x, positionToRender.y, sizeToRender.x, sizeToRender.y), field.StringToEdit, field.MaskChar, field.StringLength, textfieldStyle);
 							}
 
 
@@ -980,10 +980,10 @@ public class GC2dRendererUnity : GC2dRenderer
                         GUI.skin.settings.selectionColor = selectionInactive;
                         GUI.skin.settings.cursorFlashSpeed = flash;
 						GUI.skin.settings.cursorColor = caret;
-						style4.normal.background = backgroundTexture;
-						style4.normal.textColor = textColorNormal;
-						style4.hover.background = backgroundTexture;
-						style4.hover.textColor = textColorNormal;
+						textfieldStyle.normal.background = backgroundTexture;
+						textfieldStyle.normal.textColor = textColorNormal;
+						textfieldStyle.hover.background = backgroundTexture;
+						textfieldStyle.hover.textColor = textColorNormal;
 
 						// Edits are reported only while the field is activated and only when the
 						// text changed.
@@ -1264,7 +1264,7 @@ public class GC2dRendererUnity : GC2dRenderer
                                 break;
                             }
 
-                            GUI.Label(rec, new GUIContent(GetTextForWidth(styleListEntryChannel, keyChannel, (float)rec.width)), styleListEntryChannel);
+                            GUI.Label(rec, new GUIContent(GetTextForWidth(styleListEntryChannel, keyChannel, rec.width)), styleListEntryChannel);
 
                             //displaying isLive
                             if (programTable.Shows[keyChannel].bIsLive)
@@ -1289,12 +1289,12 @@ public class GC2dRendererUnity : GC2dRenderer
                         lineCount = 0;
 
                         bool brk = false;
-                        foreach (KeyValuePair<string, Module2DProgramTable.EpgDataStruct> item2 in programTable.Shows)
+                        foreach (KeyValuePair<string, Module2DProgramTable.EpgDataStruct> channelShows in programTable.Shows)
                         {
-                            int num = 0;
-                            foreach (var item3 in item2.Value.Shows)
+                            int drawnShowCount = 0;
+                            foreach (var showEntry in channelShows.Value.Shows)
                             {
-                                ZenlaraEPG.ShowInfo show = item3.ShowInfo;
+                                ZenlaraEPG.ShowInfo show = showEntry.ShowInfo;
                                 
                                 // A show's x position is its start minus the timeline start, in
                                 // minutes, times the scale. Its width is the duration times the
@@ -1309,7 +1309,7 @@ public class GC2dRendererUnity : GC2dRenderer
 
                                 Rect showRect = new Rect(localPosX, innerY, localWidthX, programTable.SizeChannelListEntry.y);
 
-                                string title = item3.ShowInfo.title;
+                                string title = showEntry.ShowInfo.title;
                                 // don't draw if it is outside the visible area of the scrollviews
                                 if (showRect.y < scrollPosOuter.y - showRect.height)
                                 {
@@ -1339,13 +1339,13 @@ public class GC2dRendererUnity : GC2dRenderer
 								// For the focused show id, an empty-row focus gives the name only
 								// to an invalid placeholder cell. Every other cell is named
 								// "not_focused".
-								if(item3.ShowInfo.showid == programTable.FocusedShowId)
+								if(showEntry.ShowInfo.showid == programTable.FocusedShowId)
 								{
 									if(!programTable.EmptyRowFocused)
 									{
 										GUI.SetNextControlName("focused");
 									}
-									else if(!item3.IsValid)
+									else if(!showEntry.IsValid)
 									{
 										GUI.SetNextControlName("focused");
 									}
@@ -1355,11 +1355,11 @@ public class GC2dRendererUnity : GC2dRenderer
 									GUI.SetNextControlName("not_focused");
 								}
 
-								if(item3.IsValid)
+								if(showEntry.IsValid)
 								{
 	                            	if (GUI.Button(showRect, content, styleListEntryNormal))
 	                            	{
-	                                	programTable.ShowsClickHandler(item3.ShowInfo);
+	                                	programTable.ShowsClickHandler(showEntry.ShowInfo);
 	                            	}
 								}
 								else
@@ -1369,13 +1369,13 @@ public class GC2dRendererUnity : GC2dRenderer
 	                            	GUI.Button(showRect, content, styleListEntryError);
 								}
 
-								if (item3.IsOnRecord)
+								if (showEntry.IsOnRecord)
 								{
 									Rect recLive = new Rect(showRect.x + showRect.width - programTable.SizeIcons.x - programTable.OffsetIcons.x, showRect.y + programTable.OffsetIcons.y, programTable.SizeIcons.x, programTable.SizeIcons.y);
 									GUI.DrawTexture(recLive, textureIsOnRecord);
 								}
 								
-								num++;
+								drawnShowCount++;
                             }
 
                             if (brk)
@@ -1589,30 +1589,30 @@ public class GC2dRendererUnity : GC2dRenderer
 							toggleStyle_a.fontSize = combobox.EntryFontSize;
 						}
 						
-						GUIStyle style5 = null;
+						GUIStyle comboboxStyle = null;
 
                         if (!string.IsNullOrEmpty(combobox.Style))
                         {
-							style5 = StyleLibrary.Instance.GetGUIStyle(combobox.Style);
+							comboboxStyle = StyleLibrary.Instance.GetGUIStyle(combobox.Style);
                         }
 						
-						if(style5 == null)
+						if(comboboxStyle == null)
 						{
-							style5 = GUI.skin.toggle;
+							comboboxStyle = GUI.skin.toggle;
 						}
 
 						if(combobox.Focus)
 						{
-							style5 = new GUIStyle(style5);
+							comboboxStyle = new GUIStyle(comboboxStyle);
 
-							style5.normal = style5.focused;
-							style5.onNormal = style5.onFocused;
+							comboboxStyle.normal = comboboxStyle.focused;
+							comboboxStyle.onNormal = comboboxStyle.onFocused;
 						}
 
                         // The combobox header is a toggle whose state is Open. Flipping it calls
                         // the list handler with -1, meaning toggle open or closed rather than pick
                         // an entry.
-                        if (GUI.Toggle(new Rect(positionToRender.x, positionToRender.y, sizeToRender.x, sizeToRender.y), combobox.Open, combobox.Selection, style5) != combobox.Open)
+                        if (GUI.Toggle(new Rect(positionToRender.x, positionToRender.y, sizeToRender.x, sizeToRender.y), combobox.Open, combobox.Selection, comboboxStyle) != combobox.Open)
 						{
 							combobox.ListButtonHandler(-1);
 						}
