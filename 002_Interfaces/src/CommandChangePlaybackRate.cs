@@ -123,7 +123,7 @@ public class CommandChangePlaybackRate : Command
     protected override void OnExecute()
     {
         // Searches this GameObject and its children, so only media under this module are changed.
-        MediaComponent[] components = GetComponentsInChildren<MediaComponent>() as MediaComponent[];
+        MediaComponent[] components = GetComponentsInChildren<MediaComponent>();
         foreach (var component in components)
         {
             // First, verify that the component is a movie.
@@ -159,7 +159,7 @@ public class CommandChangePlaybackRate : Command
         // Loop through all media comps in this module and try to get the duration of our media object for which we are changing
         // the playback rate.
 
-        MediaComponent[] components = GetComponentsInChildren<MediaComponent>() as MediaComponent[];
+        MediaComponent[] components = GetComponentsInChildren<MediaComponent>();
         // Returns the first matching playable's duration; with an empty media name that is simply
         // the first playable found.
         foreach (var component in components)
@@ -249,9 +249,9 @@ public class CommandChangePlaybackRate : Command
     /// </summary>
     System.Xml.XmlNode CreateMediaObjectXmlNode(System.Xml.XmlDocument document)
     {
-        string str = (string)_PropertyDictionary["mediaObject"];
+        string mediaName = (string)_PropertyDictionary["mediaObject"];
         var mediaNode = document.CreateElement("mediaObject");
-        mediaNode.InnerText = str;
+        mediaNode.InnerText = mediaName;
 
         return mediaNode;
     }

@@ -54,12 +54,12 @@ public class TableDataContactList : ITableDataInterface
 
     public string GetText(string fieldId, int listIndex)
     {
-        string str = string.Empty;
+        string text = string.Empty;
         // Out-of-range rows return an empty string, but a negative index is not checked.
         if (listIndex >= _contacts.Count)
 
         {
-            return str;
+            return text;
         }
 
         WellaRaContact.ContactInfo info = _contacts [listIndex];
@@ -67,49 +67,49 @@ public class TableDataContactList : ITableDataInterface
 
         {
             case "firstname":
-                str = info.name;
+                text = info.name;
                 break;
 
             case "lastname":
-                str = info.lastname;
+                text = info.lastname;
                 break;
 
             case "telephonenumber":
-                str = info.telephonenumber;
+                text = info.telephonenumber;
                 break;
 
             case "fullname":
-                str = SetLastNameBold(info.name);
+                text = SetLastNameBold(info.name);
                 break;
                     
             case "fullname_edit":
-                str = info.name;
+                text = info.name;
                 break;
                     
             case "contactid":
-                str = info.contactid;
+                text = info.contactid;
                 break;
             default:
 
                 break;
                 
         }
-        return str;
+        return text;
     }
 
     public int GetInt(string fieldId, int listIndex = 0)
     {
-        int num = 0;
+        int value = 0;
         if (listIndex >= _contacts.Count)
 
         {
-            return num;
+            return value;
         }
 
         // No field is read; this always returns 0 for in-range rows.
         WellaRaContact.ContactInfo info = _contacts [listIndex];
 
-        return num;
+        return value;
     }
 
     public Texture2D GetImage(string fieldId, int listIndex)
