@@ -205,9 +205,7 @@ public class CommandSpeechControl : Command
 
     private SpeechControlInterface InstantiateInterface(Type klass)
     {
-        var instance = Activator.CreateInstance(klass);
-
-        return (SpeechControlInterface)instance;
+        return (SpeechControlInterface)Activator.CreateInstance(klass);
     }
 
     private MethodInfo CreateMethodInfo(string methodName)

@@ -91,8 +91,7 @@ public class CommandWellaRa : Command
 
     private WellaRaInterface InstantiateWellaRaInterface(Type wellaRaClass)
     {
-        object wellaRaObject = Activator.CreateInstance(wellaRaClass);
-        return (WellaRaInterface)wellaRaObject;
+        return (WellaRaInterface)Activator.CreateInstance(wellaRaClass);
     }
 
     /// <summary>

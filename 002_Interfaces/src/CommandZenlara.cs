@@ -145,13 +145,13 @@ public class CommandZenlara : Command {
 //	----------------------------------------------
 	private Dictionary<string, ZenlaraIF.ValueStruct>  CreateParameters(XMLNode commandNode) {
 		
-		XMLNodeList things = new XMLNodeList() ;
+		XMLNodeList parameterNodes = new XMLNodeList() ;
 		Dictionary<string,ZenlaraIF.ValueStruct> paramterDictionary = new  Dictionary<string, ZenlaraIF.ValueStruct>();
 
 		// Fetch VALUE-Entries
-		things = commandNode.GetNodeList("value");
-		if(things != null) {
-			foreach(XMLNode node in things ) {
+		parameterNodes = commandNode.GetNodeList("value");
+		if(parameterNodes != null) {
+			foreach(XMLNode node in parameterNodes ) {
 				string paramterName = node.GetValue("@name");
 				string parameterValueString = node.GetValue("_text");	
 				object parameterValue = ConvertToCorrectType(paramterName, parameterValueString);
@@ -165,9 +165,9 @@ public class CommandZenlara : Command {
 		}
 		
 		// Fetch VARIABLE-Entries
-		things = commandNode.GetNodeList("variable");
-		if(things != null) {
-			foreach(XMLNode node in things ) {
+		parameterNodes = commandNode.GetNodeList("variable");
+		if(parameterNodes != null) {
+			foreach(XMLNode node in parameterNodes ) {
 				string paramterName = node.GetValue("@name");
 				string parameterVariableString = node.GetValue("_text");
 				
@@ -221,8 +221,7 @@ public class CommandZenlara : Command {
 //	Create class instance of Zenlara-Class
 //	----------------------------------------------	
 	private ZenlaraIF InstantiateZenlaraIF(Type zenlaraClass) {
-		object clObj = Activator.CreateInstance(zenlaraClass);
-		return (ZenlaraIF)clObj;
+		return (ZenlaraIF)Activator.CreateInstance(zenlaraClass);
 	}
 	
 //	----------------------------------------------
@@ -260,8 +259,8 @@ public class CommandZenlara : Command {
 		MethodInfo verifyMethodInfo = _ZenlaraClass.GetMethod ("VerifyZenlaraCommand");
 		
 		object[] invokeParameter = new object[2];
-		invokeParameter [0] = (string) zenlaraClassMethodName;
-		invokeParameter [1] = (Dictionary<string, ZenlaraIF.ValueStruct>) parameterDictionary;
+		invokeParameter [0] = zenlaraClassMethodName;
+		invokeParameter [1] = parameterDictionary;
 		
 		string errorString = (string)verifyMethodInfo.Invoke (_ZenlaraIF, invokeParameter);
 		
