@@ -392,8 +392,7 @@ public class CommandUIAnimateLayout : Command
             throw new XMLParserException("Missing <end> Attribute. Line: " + animationNode.LineNumber);
         }
 
-        var result = new LayoutAnimationData(isStartDefined, start, end, isPercentageStart, isPercentageEnd);
-        return result;
+        return new LayoutAnimationData(isStartDefined, start, end, isPercentageStart, isPercentageEnd);
     }
 
     private iTween.EaseType InitializeEaseType(XMLNode commandNode)

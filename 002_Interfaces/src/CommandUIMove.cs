@@ -187,9 +187,7 @@ public class CommandUIMove : Command
             {
                 string strNewValue = strValue.Substring(0, strValue.Length - 1);
 
-                float result = nScreenValue * Convert.ToSingle(strNewValue, System.Globalization.CultureInfo.InvariantCulture) / 100.0f;
-
-                return result;
+                return nScreenValue * Convert.ToSingle(strNewValue, System.Globalization.CultureInfo.InvariantCulture) / 100.0f;
 
             }
             else

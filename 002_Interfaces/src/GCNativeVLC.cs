@@ -64,8 +64,7 @@ public class GCNativeVLC
     {
         get
         {
-            long length = jo.Call<long>("Duration");
-            return length;
+            return jo.Call<long>("Duration");
         }
     }
 

@@ -157,9 +157,7 @@ public class ImageScreen : MonoBehaviour, ILoadingScreen {
     }
 
     Rect CalculateLoadingScreenRect () {
-        Rect loadingScreenRect = new Rect (0f, 0f, (float)Screen.width, (float)Screen.height);
-
-        return loadingScreenRect;
+        return new Rect (0f, 0f, (float)Screen.width, (float)Screen.height);
     }
 
     System.Collections.IEnumerator LoadLoadingScreen () {

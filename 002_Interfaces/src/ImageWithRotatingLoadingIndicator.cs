@@ -281,8 +281,7 @@ public class ImageWithRotatingLoadingIndicator : MonoBehaviour, ILoadingScreen {
     }
 
     private Rect CalculateLoadingScreenRect () {
-        Rect loadingScreenRect = new Rect (0f, 0f, (float)ResolutionManager.GetInstance().GetWidth(), (float)ResolutionManager.GetInstance().GetHeight());
-        return loadingScreenRect;
+        return new Rect (0f, 0f, (float)ResolutionManager.GetInstance().GetWidth(), (float)ResolutionManager.GetInstance().GetHeight());
     }
 
     private Rect CalculateLoadingTextureRect (Texture2D texture) {
