@@ -41,22 +41,22 @@ public class CommandUIMoveOut : CommandUIMove
 
         // Bit 4 takes priority over bit 1 on x, and bit 64 over bit 16 on y; an axis with neither
         // bit ends at 0.
-        if ((_direction & 4) != 0)
+        if ((_direction & (int)ALIGNMENT.ALIGN_RIGHT) != 0)
         {
             end.x = Screen.width;
         }
-        else if ((_direction & 1) != 0)
+        else if ((_direction & (int)ALIGNMENT.ALIGN_LEFT) != 0)
         {
             // Moving left by width plus x puts the panel's right edge at or beyond the left screen
             // edge, e.g. width 300 at x 100 gives -400.
             end.x = -(GetModule().GetLayoutRect().width + GetModule().GetLayoutRect().x);
         }
 
-        if ((_direction & 64) != 0)
+        if ((_direction & (int)ALIGNMENT.ALIGN_BOTTOM) != 0)
         {
             end.y = Screen.height;
         }
-        else if ((_direction & 16) != 0)
+        else if ((_direction & (int)ALIGNMENT.ALIGN_TOP) != 0)
         {
             end.y = -(GetModule().GetLayoutRect().height + GetModule().GetLayoutRect().y);
         }

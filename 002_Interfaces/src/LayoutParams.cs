@@ -9,9 +9,9 @@ public class LayoutParams
     /// Default is the alignment used when no alignment string is given; the constructor leaves it
     /// in place for an empty string.
     /// </summary>
-    public int m_nAlign = 17;
+    public int m_nAlign = (int)ALIGNMENT.ALIGN_LEFT | (int)ALIGNMENT.ALIGN_TOP;
     public bool m_bWidthPercentage, m_bHeightPercentage;
-    public int m_nPositioning = 1; // 1== layouted
+    public int m_nPositioning = (int)POSITIONING.PC_LAYOUTED;
     public int m_nRelativeX, m_nRelativeY;
     public bool m_bRelativeXPosPercentage, m_bRelativeYPosPercentage;
     public int m_nMarginLeft, m_nMarginRight, m_nMarginTop, m_nMarginBottom;

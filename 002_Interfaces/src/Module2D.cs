@@ -651,8 +651,7 @@ public class Module2D : Module
 
     public int GetRenderPriority()
     {
-        int hg = (int)_PropertyDictionary["renderPriority"];
-        return hg;
+        return (int)_PropertyDictionary["renderPriority"];
     }
 
     public virtual void OnSetRenderPriority(int renderPriority)
@@ -760,22 +759,22 @@ public class Module2D : Module
             int alignment = LayoutParams.GetAlignmentFromString(tmpOffset);
             Vector3 off = new Vector3(0, 0, 0);
 
-            // Bit 4 takes priority over bit 1 on x, and bit 64 over bit 16 on y. The negative
+            // Right takes priority over left on x, and bottom over top on y. The negative
             // branches move the element back by the rect's far edge, which is width plus x, or
             // height plus y.
-            if ((alignment & 4) != 0)
+            if ((alignment & LayoutObject.ALIGN_RIGHT) != 0)
             {
                 off.x = Screen.width;
             }
-            else if ((alignment & 1) != 0)
+            else if ((alignment & LayoutObject.ALIGN_LEFT) != 0)
             {
                 off.x = -(GetLayoutRect().width + GetLayoutRect().x);
             }
-            if ((alignment & 64) != 0)
+            if ((alignment & LayoutObject.ALIGN_BOTTOM) != 0)
             {
                 off.y = Screen.height;
             }
-            else if ((alignment & 16) != 0)
+            else if ((alignment & LayoutObject.ALIGN_TOP) != 0)
             {
                 off.y = -(GetLayoutRect().height + GetLayoutRect().y);
             }
@@ -792,8 +791,7 @@ public class Module2D : Module
 
     public bool GetBlending()
     {
-        bool alpha = (bool)_PropertyDictionary["alphaBlend"];
-        return alpha;
+        return (bool)_PropertyDictionary["alphaBlend"];
     }
 
     /// <summary>
