@@ -72,25 +72,23 @@ public class Module2DAdBanner : Module2DButton
 			{
 				Debug.Log("Module2DAdBanner Ad type: IMG");
 				this._adIsRichMedia = false;
-				object obj2 = infos["imageURL"];
-				Uri adSource = obj2 as Uri;
-				object obj3 = infos["destinationURL"];
-				Uri uri2 = obj3 as Uri;
+				Uri adSource = infos["imageURL"] as Uri;
+				Uri destinationUri = infos["destinationURL"] as Uri;
 				List<Uri> beaconURIs = infos["beaconURIs"] as List<Uri>;
 				// With no image URL a 1x1 transparent texture goes into all three button states,
 				// so no stale ad remains visible.
 				if (adSource == null)
 				{
-					Texture2D textured = new Texture2D(1, 1, TextureFormat.ARGB32, false);
-					textured.SetPixel(0, 0, new Color(0f, 0f, 0f, 0f));
-					textured.Apply();
-					this._renderParamsButton.SetTexture(textured, 1);
-					this._renderParamsButton.SetTexture(textured, 2);
-					this._renderParamsButton.SetTexture(textured, 3);
+					Texture2D transparentTexture = new Texture2D(1, 1, TextureFormat.ARGB32, false);
+					transparentTexture.SetPixel(0, 0, new Color(0f, 0f, 0f, 0f));
+					transparentTexture.Apply();
+					this._renderParamsButton.SetTexture(transparentTexture, 1);
+					this._renderParamsButton.SetTexture(transparentTexture, 2);
+					this._renderParamsButton.SetTexture(transparentTexture, 3);
 				}
 				else
 				{
-					this._adURL = uri2;
+					this._adURL = destinationUri;
 					HTTPRequest request = new HTTPRequest(adSource, new OnRequestFinishedDelegate(this.GetAdImageResponse));
 					request.Send();
 					// Beacons wait in LoadBeacons until _adsDisplayed is set by Paint, so views
@@ -129,24 +127,24 @@ public class Module2DAdBanner : Module2DButton
 	/// </summary>
 	public void GetAdImageResponse(HTTPRequest req, HTTPResponse resp)
 	{
-		string str = resp.baseRequest.CurrentUri.ToString();
-		if (str.EndsWith(".jpg", StringComparison.OrdinalIgnoreCase) || str.EndsWith(".png", StringComparison.OrdinalIgnoreCase))
+		string imageUrl = resp.baseRequest.CurrentUri.ToString();
+		if (imageUrl.EndsWith(".jpg", StringComparison.OrdinalIgnoreCase) || imageUrl.EndsWith(".png", StringComparison.OrdinalIgnoreCase))
 		{
 			this._adFormatSupported = true;
 			this._adIsGIF = false;
-			Texture2D textured = new Texture2D(300, 250);
-			textured.LoadImage(resp.Data);
-			this._renderParamsButton.SetTexture(textured, 1);
-			this._renderParamsButton.SetTexture(textured, 2);
-			this._renderParamsButton.SetTexture(textured, 3);
+			Texture2D adTexture = new Texture2D(300, 250);
+			adTexture.LoadImage(resp.Data);
+			this._renderParamsButton.SetTexture(adTexture, 1);
+			this._renderParamsButton.SetTexture(adTexture, 2);
+			this._renderParamsButton.SetTexture(adTexture, 3);
 			this._adsLoaded = true;
 		}
-		else if (str.EndsWith(".gif", StringComparison.OrdinalIgnoreCase))
+		else if (imageUrl.EndsWith(".gif", StringComparison.OrdinalIgnoreCase))
 		{
 			this._adFormatSupported = true;
 			this._adIsGIF = true;
 			Debug.Log("Module2DAdBanner ad is GIF");
-			Coroutiner.Instance.StartNonMonoCoroutine(this.LoadGifAnimation(str, new Action(this.GifAnimationLoadedCallback)));
+			Coroutiner.Instance.StartNonMonoCoroutine(this.LoadGifAnimation(imageUrl, new Action(this.GifAnimationLoadedCallback)));
 		}
 		else
 		{
@@ -154,12 +152,12 @@ public class Module2DAdBanner : Module2DButton
 			// request a replacement once the display time runs out.
 			this._adFormatSupported = false;
 			this._adIsGIF = false;
-			Texture2D textured2 = new Texture2D(1, 1, TextureFormat.ARGB32, false);
-			textured2.SetPixel(0, 0, new Color(1f, 1f, 1f, 1f));
-			textured2.Apply();
-			this._renderParamsButton.SetTexture(textured2, 1);
-			this._renderParamsButton.SetTexture(textured2, 2);
-			this._renderParamsButton.SetTexture(textured2, 3);
+			Texture2D whiteTexture = new Texture2D(1, 1, TextureFormat.ARGB32, false);
+			whiteTexture.SetPixel(0, 0, new Color(1f, 1f, 1f, 1f));
+			whiteTexture.Apply();
+			this._renderParamsButton.SetTexture(whiteTexture, 1);
+			this._renderParamsButton.SetTexture(whiteTexture, 2);
+			this._renderParamsButton.SetTexture(whiteTexture, 3);
 		}
 	}
 
@@ -244,7 +242,7 @@ public class Module2DAdBanner : Module2DButton
 	/// </summary>
 	public override void Init(XMLNode node)
 	{
-		string str = string.Empty;
+		string focusStyle = string.Empty;
 		this._renderParamsButton = new RenderParamsButton(null, null, null, false);
 		this._renderParamsFocusTexture = new RenderParamsFocusTexture();
 		base.Init(node);
@@ -262,25 +260,25 @@ public class Module2DAdBanner : Module2DButton
 		}
 		if (XMLPropertyManager.getInstance.hasTag(node, "focusStyle"))
 		{
-			str = XMLPropertyManager.getInstance.GetString(node, "focusStyle");
+			focusStyle = XMLPropertyManager.getInstance.GetString(node, "focusStyle");
 		}
 		this._renderParamsButton.SetGUIContent(new GUIContent(this._text));
 		this._renderParamsButton.SetHandler(new IntDelegate(this.ClickHandler));
 		this._renderParamsButton.SetRepeat(this._repeat);
 		this._renderParamsButton.SetPhase(this._enabled);
 		this._renderParamsButton.SetPositionDelegate(new Vector2Delegate(this.PositionCallback));
-		bool flag = (bool)this._PropertyDictionary["alphaBlend"];
-		this._renderParamsButton.SetAlphaBlend(flag);
+		bool alphaBlend = (bool)this._PropertyDictionary["alphaBlend"];
+		this._renderParamsButton.SetAlphaBlend(alphaBlend);
 		this._adFormatSupported = true;
 		this._adIsGIF = true;
-		this._renderParamsFocusTexture.SetStyle(str);
+		this._renderParamsFocusTexture.SetStyle(focusStyle);
 		this._adTimeStamp = Time.realtimeSinceStartup;
 		// All banners share one web view on a GameObject found by name; event handlers are
 		// attached only by the banner that creates it.
-		GameObject go = GameObject.Find("WebViewGameObject");
+		GameObject go = GameObject.Find(_webViewGameObjectName);
 		if (go == null)
 		{
-			go = new GameObject("WebViewGameObject");
+			go = new GameObject(_webViewGameObjectName);
 		}
 		this._uwkWebView = go.GetComponent<UWKWebView>();
 		if (this._uwkWebView == null)
@@ -386,10 +384,10 @@ public class Module2DAdBanner : Module2DButton
 			}
 			if (this._adIsGIF && this._adsLoaded && (this._gifTexList.Count > 0))
 			{
-				float num = Time.realtimeSinceStartup - this._gifTimeStamp;
+				float frameElapsed = Time.realtimeSinceStartup - this._gifTimeStamp;
 				// Advances one frame once the current frame's delay has passed, wrapping to frame
 				// 0 after the last.
-				if ((num > this._gifTexList[this._gifIndex].m_delaySec) && (this._gifTexList.Count > 0))
+				if ((frameElapsed > this._gifTexList[this._gifIndex].m_delaySec) && (this._gifTexList.Count > 0))
 				{
 					this._renderParamsButton.SetTexture(this._gifTexList[this._gifIndex].m_texture2d, 1);
 					this._renderParamsButton.SetTexture(this._gifTexList[this._gifIndex].m_texture2d, 2);
@@ -421,8 +419,8 @@ public class Module2DAdBanner : Module2DButton
 			{
 				// Example: with _adTimeInterval 60, a new ad is requested once 60 seconds have
 				// passed since the last request or GIF load.
-				float num2 = Time.realtimeSinceStartup - this._adTimeStamp;
-				if (num2 >= this._adTimeInterval)
+				float adElapsed = Time.realtimeSinceStartup - this._adTimeStamp;
+				if (adElapsed >= this._adTimeInterval)
 				{
 					this._adsLoaded = false;
 					this._adsDisplayed = false;
@@ -534,17 +532,17 @@ public class Module2DAdBanner : Module2DButton
 
 	protected override void InitializeColorAndAlpha(XMLNode node)
 	{
-		Color white = Color.white;
+		Color color = Color.white;
 		if (XMLPropertyManager.getInstance.hasTag(node, "color"))
 		{
-			white = XMLPropertyManager.getInstance.GetColor(node, "color");
+			color = XMLPropertyManager.getInstance.GetColor(node, "color");
 		}
 		if (XMLPropertyManager.getInstance.hasTag(node, "alpha"))
 		{
-			white.a = XMLPropertyManager.getInstance.GetFloat(node, "alpha");
+			color.a = XMLPropertyManager.getInstance.GetFloat(node, "alpha");
 		}
-		this._PropertyDictionary.Add("color", white);
-		this.SetColor2D(white);
+		this._PropertyDictionary.Add("color", color);
+		this.SetColor2D(color);
 	}
 
 	public override void SetLastBoxElement(bool last)
