@@ -6,7 +6,6 @@ using UnityEngine;
 using static ZenlaraEPG;
 using static ZenlaraUser;
 using System.Linq;
-using System.Threading;
 
 public class Module2DProgramTable : Module2DInteraction, IValueComponentToModule, IUIFlowable
 {
@@ -868,8 +867,7 @@ public class Module2DProgramTable : Module2DInteraction, IValueComponentToModule
 		int startTimeSeconds	= (int)info.startdate.Subtract(new DateTime(1970,1,1)).TotalSeconds;
 		info.showid				= PerfectlyHashThem(startTimeSeconds, _channelCount);
 
-		ShowDataStruct data		= new ShowDataStruct(info, false, false);
-		return data;
+		return new ShowDataStruct(info, false, false);
 	}
 
 	public bool SetTimeAbsolute(System.DateTime absolute)
@@ -1238,7 +1236,7 @@ public class Module2DProgramTable : Module2DInteraction, IValueComponentToModule
 
 		// Rows are spaced entry height plus offset apart. The view scrolls only when the focused
 		// row falls below the visible band or above its top.
-		float posY		= (float)(_focusedChannelIndex * (offsetY + entryH));
+		float posY		= _focusedChannelIndex * (offsetY + entryH);
 
 		if(posY >= heightEnd + scrollEnd)
 		{
