@@ -91,7 +91,7 @@ public class Module2DClock : Module2DText
 			}
 			// The text content is cleared because the clock writes its text at runtime; only the
 			// format is saved.
-			textNode.InnerText = (string)null;
+			textNode.InnerText = null;
 		}
 	}
 

@@ -109,7 +109,6 @@ public class PreviewPlayerController : MonoBehaviour, IController,
     /// </summary>
     private void Update()
     {
-        var logic = PlayerStatus.GetPlayerState();
         if (PlayerStatus.GetPlayerState() == PlayerStatus.PlayerState.PLAYING ||
             PlayerStatus.GetPlayerState() == PlayerStatus.PlayerState.LOADING)
         {
@@ -287,7 +286,7 @@ public class PreviewPlayerController : MonoBehaviour, IController,
 
         Camera[] cameras = Camera.allCameras;
 
-        RenderTexture rt = new RenderTexture(width, height, (int)24);
+        RenderTexture rt = new RenderTexture(width, height, 24);
         Texture2D screenShot = new Texture2D(rt.width, rt.height, TextureFormat.RGB24, false);
         foreach (Camera camera in cameras)
         {

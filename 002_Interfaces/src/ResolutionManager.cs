@@ -124,7 +124,7 @@ public class ResolutionManager : MonoBehaviour
         _renderTextures = _renderer.GetRenderTextures();
 
         // The 24 is the depth buffer bit count.
-        RenderTexture texture0 = new RenderTexture((int)_windowSize.x, (int)_windowSize.y, (int)24);
+        RenderTexture texture0 = new RenderTexture((int)_windowSize.x, (int)_windowSize.y, 24);
 
         // The old texture is released before the array slot is reused, so its GPU memory is freed.
         _renderTextures[0].Release();

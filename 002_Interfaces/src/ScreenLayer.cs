@@ -63,7 +63,7 @@ public class ScreenLayer : MonoBehaviour {
         switch (_layerType)
         {
             case ScreenLayerType.layer2d:
-                RenderTexture rtTextureFlatLeft = renderer.CreateLayerTexture(priority, _absoluteWidth, _absoluteHeight, (int)ScreenCompositor.c_StereoSide_Left);
+                RenderTexture rtTextureFlatLeft = renderer.CreateLayerTexture(priority, _absoluteWidth, _absoluteHeight, ScreenCompositor.c_StereoSide_Left);
                 ScreenLayerTextureCopy textureCopyFlatLeft = _layerObjCameraLeft.AddComponent<ScreenLayerTextureCopy>();
                 // Both copies use the layer size and position. Position is taken as a
                 // percentage here, as in the 3D branch below.
@@ -72,7 +72,7 @@ public class ScreenLayer : MonoBehaviour {
 
                 if (stereo)
                 {
-                    RenderTexture rtTextureFlatRight = renderer.CreateLayerTexture(priority, _absoluteWidth, _absoluteHeight, (int)ScreenCompositor.c_StereoSide_Right);
+                    RenderTexture rtTextureFlatRight = renderer.CreateLayerTexture(priority, _absoluteWidth, _absoluteHeight, ScreenCompositor.c_StereoSide_Right);
                     ScreenLayerTextureCopy textureCopyFlatRight = _layerObjCameraRight.AddComponent<ScreenLayerTextureCopy>();
                     // The right copy uses the same layer size and position as the left copy.
                     textureCopyFlatRight.Init(renderTextureRight, rtTextureFlatRight, priority, relativeWidth, relativeHeight, _position.x / 100, _position.y / 100);
@@ -124,11 +124,11 @@ public class ScreenLayer : MonoBehaviour {
         {
             // The outer cameras sit at twice the strength. This gives the five views offsets of
             // -2s, -s, 0, s, 2s.
-            _layerObjCameraLeftOuter = CreateLayerCamera_Tridelity("Camera Left Outer", priority, leftOuterRenderTexture, (int)ScreenCompositor.c_StereoSide_LeftOuter, -(stereoStrength3d*2));
-            _layerObjCameraLeft = CreateLayerCamera_Tridelity("Camera Left", priority, leftRenderTexture, (int)ScreenCompositor.c_StereoSide_Left, -(stereoStrength3d));
-            _layerobjCameraMiddle = CreateLayerCamera_Tridelity("Camera Middle", priority, middleRenderTexture, (int)ScreenCompositor.c_StereoSide_None, 0);
-            _layerObjCameraRight = CreateLayerCamera_Tridelity("Camera Right", priority, rightRenderTexture, (int)ScreenCompositor.c_StereoSide_Right, stereoStrength3d);
-            _layerObjCameraRightOuter = CreateLayerCamera_Tridelity("Camera Right Outer", priority, rightOuterRenderTexture, (int)ScreenCompositor.c_StereoSide_RightOuter, stereoStrength3d*2);
+            _layerObjCameraLeftOuter = CreateLayerCamera_Tridelity("Camera Left Outer", priority, leftOuterRenderTexture, ScreenCompositor.c_StereoSide_LeftOuter, -(stereoStrength3d*2));
+            _layerObjCameraLeft = CreateLayerCamera_Tridelity("Camera Left", priority, leftRenderTexture, ScreenCompositor.c_StereoSide_Left, -(stereoStrength3d));
+            _layerobjCameraMiddle = CreateLayerCamera_Tridelity("Camera Middle", priority, middleRenderTexture, ScreenCompositor.c_StereoSide_None, 0);
+            _layerObjCameraRight = CreateLayerCamera_Tridelity("Camera Right", priority, rightRenderTexture, ScreenCompositor.c_StereoSide_Right, stereoStrength3d);
+            _layerObjCameraRightOuter = CreateLayerCamera_Tridelity("Camera Right Outer", priority, rightOuterRenderTexture, ScreenCompositor.c_StereoSide_RightOuter, stereoStrength3d*2);
         }
         else
         {
@@ -142,17 +142,17 @@ public class ScreenLayer : MonoBehaviour {
         switch (_layerType)
         {
             case ScreenLayerType.layer2d:
-                RenderTexture rtTextureFlatLeft = renderer.CreateLayerTexture(priority, _absoluteWidth, _absoluteHeight, (int)ScreenCompositor.c_StereoSide_Left);
+                RenderTexture rtTextureFlatLeft = renderer.CreateLayerTexture(priority, _absoluteWidth, _absoluteHeight, ScreenCompositor.c_StereoSide_Left);
                 ScreenLayerTextureCopy textureCopyFlatLeft = _layerObjCameraLeft.AddComponent<ScreenLayerTextureCopy>();
                 textureCopyFlatLeft.Init(leftRenderTexture, rtTextureFlatLeft, priority, relativeWidth, relativeHeight, _position.x / 100, _position.y / 100);
                 this._textureCopyLeft = textureCopyFlatLeft;
 
                 if (stereo)
                 { 
-                    RenderTexture rtTextureFlatLeftOuter = renderer.CreateLayerTexture(priority, _absoluteWidth, _absoluteHeight, (int)ScreenCompositor.c_StereoSide_LeftOuter);
-                    RenderTexture rtTextureFlatMiddle = renderer.CreateLayerTexture(priority, _absoluteWidth, _absoluteHeight, (int)ScreenCompositor.c_StereoSide_None);
-                    RenderTexture rtTextureFlatRight = renderer.CreateLayerTexture(priority, _absoluteWidth, _absoluteHeight, (int)ScreenCompositor.c_StereoSide_Right);
-                    RenderTexture rtTextureFlatRightOuter = renderer.CreateLayerTexture(priority, _absoluteWidth, _absoluteHeight, (int)ScreenCompositor.c_StereoSide_RightOuter);
+                    RenderTexture rtTextureFlatLeftOuter = renderer.CreateLayerTexture(priority, _absoluteWidth, _absoluteHeight, ScreenCompositor.c_StereoSide_LeftOuter);
+                    RenderTexture rtTextureFlatMiddle = renderer.CreateLayerTexture(priority, _absoluteWidth, _absoluteHeight, ScreenCompositor.c_StereoSide_None);
+                    RenderTexture rtTextureFlatRight = renderer.CreateLayerTexture(priority, _absoluteWidth, _absoluteHeight, ScreenCompositor.c_StereoSide_Right);
+                    RenderTexture rtTextureFlatRightOuter = renderer.CreateLayerTexture(priority, _absoluteWidth, _absoluteHeight, ScreenCompositor.c_StereoSide_RightOuter);
 
                     ScreenLayerTextureCopy textureCopyFlatLeftOuter = _layerObjCameraLeftOuter.AddComponent<ScreenLayerTextureCopy>();
                     ScreenLayerTextureCopy textureCopyFlatMiddle = _layerobjCameraMiddle.AddComponent<ScreenLayerTextureCopy>();
@@ -306,7 +306,7 @@ public class ScreenLayer : MonoBehaviour {
         l = -aspect * h + 0.0f * w;
         r = aspect * h + 0.0f * w;
 
-        if ((nStereoSide == (int)ScreenCompositor.c_StereoSide_LeftOuter) || nStereoSide == (int)ScreenCompositor.c_StereoSide_Left)
+        if ((nStereoSide == ScreenCompositor.c_StereoSide_LeftOuter) || nStereoSide == ScreenCompositor.c_StereoSide_Left)
         {
             // Left-side cameras sit at negative x, so the window shifts right, toward the center.
             // The sign comes from the side, not from the strength.
@@ -314,7 +314,7 @@ public class ScreenLayer : MonoBehaviour {
             r = aspect * h + Mathf.Abs(stereoStrenght) * w;
 
         }
-        else if ((nStereoSide == (int)ScreenCompositor.c_StereoSide_RightOuter) || nStereoSide == (int)ScreenCompositor.c_StereoSide_Right)
+        else if ((nStereoSide == ScreenCompositor.c_StereoSide_RightOuter) || nStereoSide == ScreenCompositor.c_StereoSide_Right)
         {
             l = -aspect * h - Mathf.Abs(stereoStrenght) * w;
             r = aspect * h - Mathf.Abs(stereoStrenght) * w;
