@@ -26,7 +26,7 @@ public class TableDataRecordList : ITableDataInterface
 
         var recordings = ZenlaraBackend.getInstance.Recorder.GetRecordings();
         _recordings = new ZenlaraRecorder.ShowInfo[recordings.Count];
-        recordings.Values.CopyTo(_recordings, (int) 0);
+        recordings.Values.CopyTo(_recordings, 0);
 
         ZenlaraBackend.getInstance.Recorder.RecordingsDirty = false;
     }
@@ -69,10 +69,10 @@ public class TableDataRecordList : ITableDataInterface
                 break;
             case "duration":
                 // The speed is shown only while a speed is present, the download is below 100 and
-                // the status is 1 or 3.
+                // the status is Started or Running.
                 if (rec.speed != string.Empty && rec.position != 100)
                 {
-                    if (rec.dlStatus == 1 || rec.dlStatus == 3)
+                    if (rec.dlStatus == (int)ZenlaraRecorder.DownloadStatus.Started || rec.dlStatus == (int)ZenlaraRecorder.DownloadStatus.Running)
                     {
                         // The speed value divided by 1000, so "12500" shows as "12.50 MBit/s".
                         float mbit = Convert.ToInt32(rec.speed) / 1000.0f;
@@ -83,7 +83,7 @@ public class TableDataRecordList : ITableDataInterface
                 }
 
                 // Rounded to whole minutes, so 89.6 minutes shows as "90 Min".
-                int duration = (int)Mathf.RoundToInt((float)endTime.Subtract(startTime).TotalMinutes);
+                int duration = Mathf.RoundToInt((float)endTime.Subtract(startTime).TotalMinutes);
                 ret += duration + " Min";
                 break;
             case "listIndex":

@@ -408,9 +408,7 @@ public class ZenlaraRecorder {
 	
 	public int GetRecordDownloadStatus(string recShowId)
 	{
-		int status = _recordings[recShowId].dlStatus;
-		
-		return status;
+		return _recordings[recShowId].dlStatus;
 	}
 	
 	public void SetRecordDownloadStatus(string recShowId, int status)
@@ -545,11 +543,11 @@ public class ZenlaraRecorder {
 			ShowInfo showInfo = n.Value;
 			string scrShowId = showInfo.recshowid;
 			
-			// 3 is DownloadStatus.Running and 4 is Stopped. Downloads recorded as running are
-			// marked stopped, because they cannot still be active after a restart.
-			if (showInfo.dlStatus == 3) // running
+			// Downloads recorded as running are marked stopped, because they cannot still be active
+			// after a restart.
+			if (showInfo.dlStatus == (int)DownloadStatus.Running)
 			{
-				_recordings[scrShowId].dlStatus = 4; // set to stopped
+				_recordings[scrShowId].dlStatus = (int)DownloadStatus.Stopped;
 				ZenlaraBackend.getInstance.Storage.iDbCommand.CommandText = "UPDATE recordings SET dlStatus='"+_recordings[scrShowId].dlStatus+"' WHERE recshowid=@recshowid";
 				AddDbParameter("@recshowid", scrShowId);
 				try{

@@ -59,12 +59,12 @@ namespace Interfaces.Zenlara {
 			// separate time field is appended with seconds. For example, "<day> 00:00" with
 			// starttime "20:15" becomes "<day> 20:15:00". A value with no space is kept whole as
 			// the date part.
-			string[] partsTemp1 = dateStartString.Split(' ');
-			string[] partsTemp2 = dateEndString.Split(' ');
+			string[] startDateParts = dateStartString.Split(' ');
+			string[] endDateParts = dateEndString.Split(' ');
 			
 			
-			dateStartString = partsTemp1[0]+ " " + timeStartString + ":00";
-			dateEndString = partsTemp2[0] + " " + timeEndString + ":00";
+			dateStartString = startDateParts[0]+ " " + timeStartString + ":00";
+			dateEndString = endDateParts[0] + " " + timeEndString + ":00";
 			
 			ZenlaraBackend.getInstance.Recorder.SendRecordShow(storeVariable
 				,showId
@@ -282,7 +282,7 @@ namespace Interfaces.Zenlara {
 			
 			bool isWatchable;
 			
-			if(dlStatus == 3 || dlStatus == 6 || dlStatus == 4 || dlStatus == 1)
+			if(dlStatus == (int)ZenlaraRecorder.DownloadStatus.Running || dlStatus == (int)ZenlaraRecorder.DownloadStatus.Finished || dlStatus == (int)ZenlaraRecorder.DownloadStatus.Stopped || dlStatus == (int)ZenlaraRecorder.DownloadStatus.Started)
 			{
 				isWatchable = true;
 			}
@@ -332,7 +332,7 @@ namespace Interfaces.Zenlara {
 			{
 				dlStatus = ZenlaraBackend.getInstance.Recorder.GetRecordDownloadStatus(recshowid);
 				
-				if(dlStatus == 0 || dlStatus == 4)
+				if(dlStatus == (int)ZenlaraRecorder.DownloadStatus.None || dlStatus == (int)ZenlaraRecorder.DownloadStatus.Stopped)
 				{
 					downloadExists = true;
 				}
@@ -378,7 +378,7 @@ namespace Interfaces.Zenlara {
 			{
 				dlStatus = ZenlaraBackend.getInstance.Recorder.GetRecordDownloadStatus(recshowid);
 				
-				if(dlStatus == 3 || dlStatus == 1)
+				if(dlStatus == (int)ZenlaraRecorder.DownloadStatus.Running || dlStatus == (int)ZenlaraRecorder.DownloadStatus.Started)
 				{
 					downloadExists = true;
 				}
@@ -587,12 +587,12 @@ namespace Interfaces.Zenlara {
 			
 			// The record is read again after the local reset, so the check below sees the updated
 			// download status.
-			ZenlaraRecorder.ShowInfo info2 = ZenlaraBackend.getInstance.Recorder.GetRecordByIndex(recordingIndex);
+			ZenlaraRecorder.ShowInfo updatedInfo = ZenlaraBackend.getInstance.Recorder.GetRecordByIndex(recordingIndex);
 			Dictionary<string,ZenlaraRecorder.ShowInfo> recordings = ZenlaraBackend.getInstance.Recorder.GetRecordings();
 			
 			// The row and its dictionary entry are removed only when the recording is neither
 			// downloaded (status 0) nor reported on the server (0).
-			if(info2.dlStatus == 0 && info2.existsOnServer == 0)
+			if(updatedInfo.dlStatus == (int)ZenlaraRecorder.DownloadStatus.None && updatedInfo.existsOnServer == 0)
 			{
 				// Single quotes are doubled so the id stays inside the SQL string literal. A null
 				// id becomes an empty string.
