@@ -170,7 +170,7 @@ public class Module3D : Module
 
         // Module layers start at Unity layer 8, so layer 0 maps to 8 and the value must stay at or
         // below 23 to fit the 32 layers.
-        gameObject.layer = 8 + layer;
+        gameObject.layer = ScreenLayer.FirstUnityUserLayer + layer;
     }
 
     public override void PostInit(XMLNode node)

@@ -37,7 +37,7 @@ public class SceneFadeInBehaviour : MonoBehaviour
         fadeObject.transform.localScale = Vector3.zero;
         // The layer offset is 8. For example, Layer 2 puts the fade object on Unity layer 10, and
         // the result must stay within 0..31.
-        int layer = 8 + Layer;
+        int layer = ScreenLayer.FirstUnityUserLayer + Layer;
         fadeObject.layer = layer;
 
         var texture = new Texture2D(1, 1);

@@ -34,7 +34,7 @@ public class SceneFadeOutBehaviour : MonoBehaviour
         fadeObject.transform.position = point;
         fadeObject.transform.rotation = Quaternion.identity;
         fadeObject.transform.localScale = Vector3.zero;
-        int layer = 8 + Layer;
+        int layer = ScreenLayer.FirstUnityUserLayer + Layer;
         fadeObject.layer = layer;
 
         var texture = new Texture2D(1, 1);

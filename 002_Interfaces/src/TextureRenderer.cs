@@ -46,7 +46,7 @@ public class TextureRenderer
             areaRect = currRects[stereoSide];
             // Side 4 draws two strips: region 4 into the lower half of drawRect, then region 5
             // into the upper half via the final Draw.
-            if (stereoSide == 4)
+            if (stereoSide == ScreenCompositor.c_StereoSide_RightOuter)
             {
                 drawRect.height *= 0.5f;
                 Draw(isImageBlendOn, isYUVformatted, drawRect, tex, areaRect);
@@ -64,7 +64,7 @@ public class TextureRenderer
             
             // Only renderMode SideBySide with side 3 takes the second half; every other case shows
             // the first half.
-            if (stereoSide == 3 && renderMode == StereoTypeEnum.SideBySide)
+            if (stereoSide == ScreenCompositor.c_StereoSide_Right && renderMode == StereoTypeEnum.SideBySide)
                 areaRect = _normalRects[1];
         }
 
