@@ -140,7 +140,7 @@ public class ZenlaraChannels
     public bool IsLiveChannelWithID (int channelid)
     {
         ZenlaraInterface.Instance.epgDataModel.LockStamp = DateTime.Now;
-        bool test = false;
+        bool isLiveChannel = false;
 
         ZenlaraBackend.getInstance.Storage.iDbCommand.CommandText = "SELECT localmrl FROM localchannels WHERE channelid ='" + channelid + "'";
 
@@ -148,15 +148,15 @@ public class ZenlaraChannels
 
         if (reader1.Read())
         {
-            test = true;
+            isLiveChannel = true;
         }
-        return test;
+        return isLiveChannel;
     }
 
     public bool IsBoolStreamable(int channelid)
     {
         ZenlaraInterface.Instance.epgDataModel.LockStamp = DateTime.Now;
-        bool test = false;
+        bool isStreamable = false;
 
         ZenlaraBackend.getInstance.Storage.iDbCommand.CommandText = "SELECT streamingchannel FROM channels WHERE channelid ='" + channelid + "'";
 
@@ -164,20 +164,20 @@ public class ZenlaraChannels
 
         if (reader1.Read())
         {
-            Int32 channelId = reader1.GetInt32(0);
+            Int32 streamingChannel = reader1.GetInt32(0);
 
             // Only a stored value of exactly 1 counts as streamable. Any other value, or a missing
             // row, gives false.
-            if(channelId == 1)
-               test = true;
+            if(streamingChannel == 1)
+               isStreamable = true;
         }
-        return test;
+        return isStreamable;
     }
 
     public bool IsBoolRecordable(int channelid)
     {
         ZenlaraInterface.Instance.epgDataModel.LockStamp = DateTime.Now;
-        bool test = false;
+        bool isRecordable = false;
 
         ZenlaraBackend.getInstance.Storage.iDbCommand.CommandText = "SELECT recorderchannel FROM channels WHERE channelid ='" + channelid + "'";
 
@@ -185,12 +185,12 @@ public class ZenlaraChannels
 
         if (reader1.Read())
         {
-            Int32 channelId = reader1.GetInt32(0);
+            Int32 recorderChannel = reader1.GetInt32(0);
 
-            if (channelId == 1)
-                test = true;
+            if (recorderChannel == 1)
+                isRecordable = true;
         }
-        return test;
+        return isRecordable;
     }
 
     public long GetLiveShowId(int index)

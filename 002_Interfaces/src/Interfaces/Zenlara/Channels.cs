@@ -23,9 +23,9 @@ namespace Interfaces.Zenlara
 			
 			int channelIndex = this.GetIntegerFromParameter("channelIndex");
 			
-			string name = ZenlaraBackend.getInstance.Channels.GetLiveChannelStreamURL(channelIndex);
-			UnityEngine.Debug.Log("LiveChannelStreamURL of Channel " + channelIndex + " is " + name);
-			this.SetVariableInDatabase(name);
+			string streamURL = ZenlaraBackend.getInstance.Channels.GetLiveChannelStreamURL(channelIndex);
+			UnityEngine.Debug.Log("LiveChannelStreamURL of Channel " + channelIndex + " is " + streamURL);
+			this.SetVariableInDatabase(streamURL);
 			this._CallbackMethod();
 		}
 
@@ -206,9 +206,9 @@ namespace Interfaces.Zenlara
 
 			while (channelIndex < 1000 && !found)
 			{
-				bool ret = ZenlaraBackend.getInstance.Channels.IsInBasicPacket(channelIndex);
+				bool isInBasicPacket = ZenlaraBackend.getInstance.Channels.IsInBasicPacket(channelIndex);
 
-				if (ret)
+				if (isInBasicPacket)
 				{
 					found = true;
 					UnityEngine.Debug.LogWarning("Channel " + channelIndex + "is in basicPacket");
@@ -270,10 +270,10 @@ namespace Interfaces.Zenlara
 			// Is it a recordable channel?
 			int channelId = this.GetIntegerFromParameter("channelId");
 			bool isBookable = ZenlaraBackend.getInstance.Channels.IsBookable(channelId);
-			bool isStreamable = ZenlaraBackend.getInstance.Channels.IsBoolRecordable(channelId);
+			bool hasRecordableFlag = ZenlaraBackend.getInstance.Channels.IsBoolRecordable(channelId);
 
 			// Recordable channels need the recordable flag and must not be bookable.
-			if (isStreamable && !isBookable)
+			if (hasRecordableFlag && !isBookable)
 			{
 				isRecordable = true;
 			}
