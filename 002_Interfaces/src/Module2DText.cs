@@ -53,11 +53,11 @@ public class Module2DText : Module2DInteraction, IUIFlowable
 
         PreloadManager.Instance.LoadData("Fonts/GarbeRix-Normal", "MediaFont", this, false);
         
-        Font dummy = (Font)PreloadManager.Instance.GetData("GarbeRix-Normal");
+        Font defaultFont = (Font)PreloadManager.Instance.GetData("GarbeRix-Normal");
 
         // add label specific default values
         _PropertyDictionary.Add("text", "Hallo Welt!");
-        _PropertyDictionary.Add("font", dummy);
+        _PropertyDictionary.Add("font", defaultFont);
         // DefaultFontsize is the divisor used to write fontsize back as an "em" value in
         // CreateTextXMLNode. It is stored as a float, while fontsize is stored as an int, and the
         // casts there depend on these types.

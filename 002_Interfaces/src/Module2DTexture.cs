@@ -399,17 +399,17 @@ public class Module2DTexture : Module2D
     {
         XmlNode moduleNode = document.CreateElement("Module");
 
-        XmlAttribute attribute1 = document.CreateAttribute("type");
-        attribute1.InnerText = "2D-object";
-        moduleNode.Attributes.Append(attribute1);
-        XmlAttribute attribute2 = document.CreateAttribute("name");
-        attribute2.InnerText = this.name;
-        moduleNode.Attributes.Append(attribute2);
+        XmlAttribute typeAttr = document.CreateAttribute("type");
+        typeAttr.InnerText = "2D-object";
+        moduleNode.Attributes.Append(typeAttr);
+        XmlAttribute nameAttr = document.CreateAttribute("name");
+        nameAttr.InnerText = this.name;
+        moduleNode.Attributes.Append(nameAttr);
 
         bool visible = (bool)_PropertyDictionary ["visible"];
-        XmlAttribute attribute3 = document.CreateAttribute("visible");
-        attribute3.InnerText = visible.ToString();
-        moduleNode.Attributes.Append(attribute3);
+        XmlAttribute visibleAttr = document.CreateAttribute("visible");
+        visibleAttr.InnerText = visible.ToString();
+        moduleNode.Attributes.Append(visibleAttr);
 
         if(_PropertyDictionary.ContainsKey("scaleMode"))
         {

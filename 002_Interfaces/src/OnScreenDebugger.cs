@@ -94,12 +94,12 @@ public class OnScreenDebugger : MonoBehaviour, ISubscriber<OnSceneEnteredMessage
             return;
         }
 
-        var scenice = scene as ISceneDebugInfoProvider;
-        if (scenice != null)
+        var debugInfoProvider = scene as ISceneDebugInfoProvider;
+        if (debugInfoProvider != null)
         {
             // The strings are built before layout starts so that each string gets one horizontal
             // row.
-            var debugInfos = scenice.CreateDebugInfos().Select(x => x.GetAsString()).ToList();
+            var debugInfos = debugInfoProvider.CreateDebugInfos().Select(x => x.GetAsString()).ToList();
 
             GUILayout.BeginVertical();
             foreach (var debugInfo in debugInfos)

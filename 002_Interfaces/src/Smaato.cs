@@ -100,7 +100,7 @@ public class Smaato
         // escaping, so they must not contain '&', '=' or spaces.
         string deviceOs = "CloudCast/0.9.8%20(macOS)";
         string nSupport = "image";
-        string item = "all";
+        string format = "all";
         string formatStrict = "false";
         string dimension = "medrect";
         string dimensionStrict = "false";
@@ -125,7 +125,7 @@ public class Smaato
                             "&divid=" + divId +
                             "&device=" + deviceOs +
                             "&nsupport=" + nSupport +
-                            "&format=" + item +
+                            "&format=" + format +
                             "&formatstrict=" + formatStrict +
                             "&dimension=" + dimension +
                             "&dimensionstrict=" + dimensionStrict +

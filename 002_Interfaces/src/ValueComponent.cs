@@ -98,16 +98,16 @@ public class ValueComponent : MediaComponent, ISubscriber<VariableChangedMessage
             
             // The first MonoBehaviour is checked first, then every MediaComponent; only the first
             // match is bound.
-            MonoBehaviour _module1 = gameObject.GetComponent<MonoBehaviour>();
-            if (_module1 is IValueComponentToModule)
+            MonoBehaviour firstBehaviour = gameObject.GetComponent<MonoBehaviour>();
+            if (firstBehaviour is IValueComponentToModule)
             {
-                _module = (IValueComponentToModule)_module1;
+                _module = (IValueComponentToModule)firstBehaviour;
                 _module.SetValueComponent(this);
             }
             else
             {
-                MediaComponent[] ar = gameObject.GetComponents<MediaComponent>();
-                foreach (MediaComponent mc in ar)
+                MediaComponent[] mediaComponents = gameObject.GetComponents<MediaComponent>();
+                foreach (MediaComponent mc in mediaComponents)
                 {
                     if (mc is IValueComponentToModule)
                     {
