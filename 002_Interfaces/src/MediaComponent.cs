@@ -478,9 +478,7 @@ public class MediaComponent : MonoBehaviour
     private string InitializeMediaType(XMLPropertyAttributes propertyAttributes)
     {
         // No HasAttribute check is made here, unlike InitializeType.
-        string mediaType = propertyAttributes.GetString("type");
-
-        return mediaType;
+        return propertyAttributes.GetString("type");
     }
     #endregion
 

@@ -60,9 +60,7 @@ public class MediaImage : MediaComponent
 
     public override XmlNode[] GenerateXmlNode(XmlDocument document, XmlNode componentsNode)
     {
-        XmlNode[] imageNode = base.GenerateXmlNode(document, componentsNode);
-
-        return imageNode;
+        return base.GenerateXmlNode(document, componentsNode);
     }
     #endregion
 }

@@ -232,8 +232,7 @@ public class Module : MonoBehaviour, IMementoOrginator {
 	/// </summary>
 	private bool CheckEditorMode()
 	{
-		bool editorMode = false;
-		return editorMode;
+		return false;
 	}
 	
 	private void CreateComponent(string sType, XMLNode objNode)

@@ -664,8 +664,7 @@ public class Module2DTable : Module2DInteraction, IValueComponentToModule, IUIFl
         {
             index = _activeRow;
         }
-        string text = _dataInterface.GetText(varname, index);
-        return text;
+        return _dataInterface.GetText(varname, index);
     }
 
     public override void SetFocus()

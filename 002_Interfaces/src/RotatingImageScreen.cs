@@ -240,9 +240,7 @@ public class RotatingImageScreen : MonoBehaviour, ILoadingScreen {
     }
 
     private Rect CalculateLoadingScreenRect () {
-        Rect loadingScreenRect = new Rect (0f, 0f, (float)Screen.width, (float)Screen.height);
-
-        return loadingScreenRect;
+        return new Rect (0f, 0f, (float)Screen.width, (float)Screen.height);
     }
 
     private string CheckImageFilePath (string imageFilePath) {

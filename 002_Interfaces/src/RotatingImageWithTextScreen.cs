@@ -308,8 +308,7 @@ public class RotatingImageWithTextScreen : MonoBehaviour, ILoadingScreen, ILoadi
 
     Rect CalculateLoadingScreenRect()
     {
-        Rect rect = new Rect(0, 0, Screen.width, Screen.height);
-        return rect;
+        return new Rect(0, 0, Screen.width, Screen.height);
     }
 
     string CheckImageFilePath(string imageFilePath)

@@ -116,8 +116,7 @@ public class SceneGroup : IScene, IRepositoryPovider, IDisposable, ISceneConditi
     public IScene GetActiveScene()
     {
         var subScene = this.GetCurrentSubScene();
-        var activeScene = subScene.GetActiveScene();
-        return activeScene;
+        return subScene.GetActiveScene();
     }
 
     /// <summary>

@@ -54,16 +54,12 @@ public class TableDataChannels: ITableDataInterface
 	
 	public int GetInt( string fieldId, int listIndex = 0 )
 	{
-        int ret = 0;
-
-        return ret;
+        return 0;
 	}
 	
 	public Texture2D GetImage( string fieldId, int listIndex )
 	{
-        Texture2D ret = null;
-
-        return ret;
+        return null;
     }
 	
 	public int GetCount()

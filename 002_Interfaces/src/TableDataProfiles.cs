@@ -48,16 +48,12 @@ public class TableDataProfiles : ITableDataInterface
 	
 	public int GetInt( string fieldId, int listIndex )
 	{
-        int ret = 0;
-
-		return ret;
+		return 0;
 	}
 	
 	public Texture2D GetImage( string fieldId, int listIndex )
 	{
-        Texture2D ret = null;
-
-		return ret;
+		return null;
 	}
 	
 	public int GetCount()

@@ -371,15 +371,12 @@ internal class XMLPropertyManager {
 			ThrowTagNotFoundException(" "+tag+" . LineNumber: "+node.LineNumber);
 		}
 		
-		XMLPropertyAttributes XMLAtt = new XMLPropertyAttributes(n);
-		
-		return XMLAtt;
+		return new XMLPropertyAttributes(n);
 	}
 	
 	
 	public XMLPropertyAttributes GetAttributes(XMLNode node) {
-		XMLPropertyAttributes XMLAtt = new XMLPropertyAttributes(node);
-		return XMLAtt;
+		return new XMLPropertyAttributes(node);
 	}
 		
 	public bool hasTag(XMLNode node, string tag) {

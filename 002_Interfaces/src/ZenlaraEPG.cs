@@ -262,8 +262,7 @@ public class ZenlaraEPG
 	public string GetSearchInfoText()
 	{
 		// Throws if called before SearchShow, since _searchResults is still null.
-		string text = "Suche: „" + _searchKey + "“ (" + _searchResults.Count + " Treffer)";
-		return text;
+		return "Suche: „" + _searchKey + "“ (" + _searchResults.Count + " Treffer)";
 	}
 
 }
