@@ -58,7 +58,7 @@ namespace Assets.Source.Task
                             sceneSelectionInt = sceneOptionsSelected.GetInt("pn");
                         }
                         var sceneUrls = new List<string>();
-                        if (subSceneList != (XMLNodeList)null)
+                        if (subSceneList != null)
                         {
                             foreach (XMLNode sceneNode in subSceneList)
                             {

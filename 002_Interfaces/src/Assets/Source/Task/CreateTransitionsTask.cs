@@ -35,7 +35,7 @@ namespace Assets.Source.Task
             TransitionOut = new SceneNoTransition(_scene, true);
 
             XMLNode transitionInNode = _node.GetNode("Scene>0>TransitionIn>0");
-            if (transitionInNode != (XMLNode)null)
+            if (transitionInNode != null)
             {
                 XMLPropertyAttributes attributes = XMLPropertyManager.getInstance.GetAttributes(transitionInNode);
                 string transitionInType = attributes.GetString("type");
@@ -66,7 +66,7 @@ namespace Assets.Source.Task
             }
 
             XMLNode transitionOutNode = _node.GetNode("Scene>0>TransitionOut>0");
-            if (transitionOutNode != (XMLNode)null)
+            if (transitionOutNode != null)
             {
                 XMLPropertyAttributes attributes = XMLPropertyManager.getInstance.GetAttributes(transitionOutNode);
                 string transitionType = attributes.GetString("type");
