@@ -539,8 +539,7 @@ namespace Assets.Source.Repositories
                         }
                         else
                         {
-                            var ex = new XMLParserException("Couldn't add command " + commandName + " in line " + commandNode.LineNumber);
-                            throw ex;
+                            throw new XMLParserException("Couldn't add command " + commandName + " in line " + commandNode.LineNumber);
                         }
                     }
                     else
@@ -550,8 +549,7 @@ namespace Assets.Source.Repositories
                         // name.
                         if (!isRef)
                         {
-                            var moduleEx = new ModuleNotFoundException("Couldn't find Module " + moduleName + " for command " + commandName + " in line " + commandNode.LineNumber);
-                            throw moduleEx;
+                            throw new ModuleNotFoundException("Couldn't find Module " + moduleName + " for command " + commandName + " in line " + commandNode.LineNumber);
                         }
 
                         var invalidCommand = Scene.GameObject.AddComponent<CommandInvalid>();
@@ -584,10 +582,10 @@ namespace Assets.Source.Repositories
 
             PerfMeasure.Instance.Start("FindModuleInParentScene");
 
-            var tmpScene = parentScene as ISceneElementsProvider;
-            if (tmpScene != null)
+            var sceneElementsProvider = parentScene as ISceneElementsProvider;
+            if (sceneElementsProvider != null)
             {
-                var module = tmpScene.Modules.Find(x => x.name == moduleName);
+                var module = sceneElementsProvider.Modules.Find(x => x.name == moduleName);
                 if (module != null)
                     return module;
             }
@@ -616,10 +614,10 @@ namespace Assets.Source.Repositories
                 return new KeyValuePair<string, Command>(string.Empty, null);
             }
 
-            var tmpScene = parentScene as ISceneElementsProvider;
-            if (tmpScene != null)
+            var sceneElementsProvider = parentScene as ISceneElementsProvider;
+            if (sceneElementsProvider != null)
             {
-                var selectedCommand = tmpScene.Commands.FirstOrDefault(x => x.Key == commandName);
+                var selectedCommand = sceneElementsProvider.Commands.FirstOrDefault(x => x.Key == commandName);
                 // A default KeyValuePair has a null key, so a non-null key means the command was
                 // found in that scene.
                 if (selectedCommand.Key != null)
@@ -822,8 +820,7 @@ namespace Assets.Source.Repositories
                     }
                     else
                     {
-                        var tex = new UnknownTriggerExcption("Unknown trigger type " + triggerType + " in line " + sequenceNode.LineNumber);
-                        throw tex;
+                        throw new UnknownTriggerExcption("Unknown trigger type " + triggerType + " in line " + sequenceNode.LineNumber);
                     }
                 }
             }
@@ -846,8 +843,7 @@ namespace Assets.Source.Repositories
                     return commandInfo.Value;
                 else
                 {
-                    var ex = new CommandNotFoundException("Global Command " + commandName + " not found. Couldn't create Trigger in line " + lineNumber);
-                    throw ex;
+                    throw new CommandNotFoundException("Global Command " + commandName + " not found. Couldn't create Trigger in line " + lineNumber);
                 }
             }
             else
@@ -856,22 +852,21 @@ namespace Assets.Source.Repositories
                     return Commands[commandName];
                 else
                 {
-                    var ex2 = new CommandNotFoundException("Command " + commandName + " not found. Couldn't create Trigger in line " + lineNumber);
-                    throw ex2;
+                    throw new CommandNotFoundException("Command " + commandName + " not found. Couldn't create Trigger in line " + lineNumber);
                 }
             }
         }
 
         private string GetUrlByName(string sceneName)
         {
-            var sceneInfo = ConfigManager.Instance.GetExternalPath();
+            var externalPath = ConfigManager.Instance.GetExternalPath();
 
             // Ensures exactly one separator before the scene folder, e.g. "C:/scenes" and "Intro"
             // give "C:/scenes/Intro/Intro.xml" before PathGenerator completes it.
-            if (!sceneInfo.EndsWith("/") && !sceneInfo.EndsWith("\\"))
-                sceneInfo += "/";
+            if (!externalPath.EndsWith("/") && !externalPath.EndsWith("\\"))
+                externalPath += "/";
 
-            var url = sceneInfo + sceneName + "/" + sceneName + ".xml";
+            var url = externalPath + sceneName + "/" + sceneName + ".xml";
             url = PathGenerator.Instance.GetPathComplete(url);
             return url;
         }

@@ -183,8 +183,7 @@ namespace Player_Test.Source.Scenes {
 		}
 
 		public IScene GetChildSceneByName(String sceneName) {
-			IScene child = _subScenes.Find(x => x.Name == sceneName);
-			return child;
+			return _subScenes.Find(x => x.Name == sceneName);
 		}
 
 		public List<IScene> ClearChildScenes() {
@@ -259,8 +258,8 @@ namespace Player_Test.Source.Scenes {
 
 		public bool IsValid () {
 			bool isValid = true;
-			foreach (var con in Conditions) {
-				if (!con.IsValid()) {
+			foreach (var condition in Conditions) {
+				if (!condition.IsValid()) {
 					isValid = false;
 					break;
 				}
@@ -295,14 +294,14 @@ namespace Player_Test.Source.Scenes {
 			// restores that first snapshot, so a replay starts from the original state. Unload and
 			// OnEnd clear the snapshots.
 			foreach (GameObject moduleObject in _modules) {
-				Module tmpModule = moduleObject.GetComponent<Module>();
-				if (tmpModule.GetsReset()) {
+				Module module = moduleObject.GetComponent<Module>();
+				if (module.GetsReset()) {
 					if (!_mementos.ContainsKey(moduleObject.name)) {
-						IMemento memento = tmpModule.GetState();
+						IMemento memento = module.GetState();
 						_mementos[moduleObject.name] = memento;
 					} else {
 						IMemento memento = _mementos[moduleObject.name];
-						tmpModule.SetState(memento);
+						module.SetState(memento);
 					}
 				}
 			}
@@ -459,16 +458,16 @@ namespace Player_Test.Source.Scenes {
 		}
 
 		public void OnPause() {
-			var tmpModules = _modules.Select(x => x.GetComponent<Module>()).ToList();
-			tmpModules.ForEach(x=>x.OnPause()); 
+			var modules = _modules.Select(x => x.GetComponent<Module>()).ToList();
+			modules.ForEach(x=>x.OnPause()); 
 			if(_subScenes.Any()){
 				_subScenes[_subSceneIndex].OnPause();
 			}
 		}
 
 		public void OnResume() {
-			var tmpModules = _modules.Select(x => x.GetComponent<Module>()).ToList();
-			tmpModules.ForEach(x=>x.OnResume());
+			var modules = _modules.Select(x => x.GetComponent<Module>()).ToList();
+			modules.ForEach(x=>x.OnResume());
 			if(_subScenes.Any()){
 				_subScenes[_subSceneIndex].OnResume();
 			}
@@ -844,10 +843,10 @@ namespace Player_Test.Source.Scenes {
 		}
 
 		// attention replaces command with default i.e. always active commands
-		private void RenewCommand(Command com, GameObject renewedModule) {
-			Command newCommand = renewedModule.AddComponent(com.GetType()) as Command;
-			newCommand.Init(com);
-			ReplaceCommand(com, newCommand);
+		private void RenewCommand(Command oldCommand, GameObject renewedModule) {
+			Command newCommand = renewedModule.AddComponent(oldCommand.GetType()) as Command;
+			newCommand.Init(oldCommand);
+			ReplaceCommand(oldCommand, newCommand);
 		}
 
 		private void ReplaceCommand(Command oldCommand, Command newCommand) {
@@ -886,9 +885,9 @@ namespace Player_Test.Source.Scenes {
 					return module;
 				}
 			}
-			var par = parentScene.Parent;
-			if (par != null) {
-				return FindModuleInParentScene(par, moduleName);
+			var parentOfScene = parentScene.Parent;
+			if (parentOfScene != null) {
+				return FindModuleInParentScene(parentOfScene, moduleName);
 			} else {//reached final scene
 				return null;
 			}
@@ -967,9 +966,9 @@ namespace Player_Test.Source.Scenes {
 			// CommandEnd type declared without a namespace.
 			switch (triggerType.ToLower ()) {
 			case "commandend":
-				var com = trigger as CommandEnd;
-				if (com != null) {
-					_commandEndTriggers.Add (com);
+				var commandEnd = trigger as CommandEnd;
+				if (commandEnd != null) {
+					_commandEndTriggers.Add (commandEnd);
 				}
 				break;
 			default:
