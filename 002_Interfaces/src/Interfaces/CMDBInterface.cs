@@ -41,20 +41,19 @@ namespace Interfaces{
 			return (_webserviceURL + _Seperator + command);
 		}
 	
-		private string CheckCMDBURL(string crestronURL){
-			if(crestronURL.EndsWith("/")){
-				crestronURL = crestronURL.TrimEnd('/');
+		private string CheckCMDBURL(string cmdbURL){
+			if(cmdbURL.EndsWith("/")){
+				cmdbURL = cmdbURL.TrimEnd('/');
 			}	
-			if(!(crestronURL.StartsWith("file:///")) && !(crestronURL.StartsWith("http://")) && !(crestronURL.StartsWith("https://"))){
-				crestronURL = "file:///" + crestronURL;
+			if(!(cmdbURL.StartsWith("file:///")) && !(cmdbURL.StartsWith("http://")) && !(cmdbURL.StartsWith("https://"))){
+				cmdbURL = "file:///" + cmdbURL;
 			}	
-			return crestronURL;
+			return cmdbURL;
 		}
 		
 		
 		protected string GenerateCommand(string command, string identifier){
-			string result = command + _Seperator + identifier;
-			return result;
+			return command + _Seperator + identifier;
 		}	
 		
 		protected virtual void HandleResponse(string responseText){

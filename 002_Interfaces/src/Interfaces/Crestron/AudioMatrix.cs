@@ -97,15 +97,15 @@ namespace Interfaces.Crestron
 		}
 		
 		/// <summary>
-		/// Unsetting is keyed by input only, and the parameter name is reused for that input ID.
+		/// Unsetting is keyed by input only.
 		/// </summary>
-		private string GenerateUnsetCrosspointCommand(string crestronID)
+		private string GenerateUnsetCrosspointCommand(string inputID)
 		{
 			return _ClassName + _Seperator + 
 				"crosspoint" + _Seperator +
 				"unset" + 
 				"?" + 
-				_InputIDTag + crestronID;
+				_InputIDTag + inputID;
 		}
 	}
 }

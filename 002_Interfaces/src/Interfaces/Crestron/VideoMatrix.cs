@@ -91,13 +91,13 @@ namespace Interfaces.Crestron
 				_OutputIDTag + outputID;
 		}
 
-		private string GenerateUnsetCrosspointCommand(string crestronID)
+		private string GenerateUnsetCrosspointCommand(string inputID)
 		{
 			return _ClassName + _Seperator + 
 				"crosspoint" + _Seperator +
 				"unset" + 
 				"?" + 
-				_InputIDTag + crestronID;
+				_InputIDTag + inputID;
 		}		
 	}
 }
