@@ -217,9 +217,7 @@ namespace Interfaces.Crestron
 		/// </summary>
 		private string VerifyGetPowerCommand(string command)
 		{
-			var errorString = string.Empty;
-			
-			return errorString;
+			return string.Empty;
 		}
 	}
 }

@@ -333,8 +333,7 @@ namespace Interfaces.EvveRoConference
         /// <param name="command">Command.</param>
         protected string VerifyDefaultCommand(string command)
         {
-            string commandVerification = string.Empty;
-            return commandVerification;
+            return string.Empty;
         }
             
         /// <summary>

@@ -275,8 +275,7 @@ namespace Interfaces.Zenlara
 				
 		protected string VerifyDefaultCommand(string command)
 		{
-			string request = "";
-			return request;
+			return "";
 		}
 		
 		
