@@ -64,12 +64,12 @@ namespace Interfaces.EvveRoConference
                 doc.LoadXml(response.Result);
 
                 string xpath = "/Command/DialResult/CallId";
-                string stringnr = doc.SelectSingleNode(xpath).InnerText;
+                string callIdText = doc.SelectSingleNode(xpath).InnerText;
 
                     
                 // Parse it to return the int CallId
 
-                _callID = int.Parse(stringnr);
+                _callID = int.Parse(callIdText);
             }
             catch (Exception)
             {

@@ -111,8 +111,8 @@ namespace Interfaces.Zenlara
 			// A second output goes to the variable named by the "shortenedStartDate" parameter,
 			// e.g. "20:15", for compact on-screen display.
 			string shortenedStartDate = dt.ToString("HH:mm",CultureInfo.InvariantCulture);
-			string id2 = GetStringFromParameter("shortenedStartDate");
-			VariableDatabase.getInstance.SetValue(id2, shortenedStartDate);
+			string shortenedStartDateVariableName = GetStringFromParameter("shortenedStartDate");
+			VariableDatabase.getInstance.SetValue(shortenedStartDateVariableName, shortenedStartDate);
 			
 			_CallbackMethod();
 		}
@@ -131,8 +131,8 @@ namespace Interfaces.Zenlara
             SetVariableInDatabase(enddate);
 
 			string shortenedEndDate = dt.ToString("HH:mm",CultureInfo.InvariantCulture);
-			string id2 = GetStringFromParameter("shortenedEndDate");
-			VariableDatabase.getInstance.SetValue(id2, shortenedEndDate);
+			string shortenedEndDateVariableName = GetStringFromParameter("shortenedEndDate");
+			VariableDatabase.getInstance.SetValue(shortenedEndDateVariableName, shortenedEndDate);
 
 			_CallbackMethod();
 		}

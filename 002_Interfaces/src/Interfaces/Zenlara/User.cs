@@ -89,10 +89,10 @@ namespace Interfaces.Zenlara
 			SetErrorHandlingParameters(errorHandlingParameters);
             _CallbackMethod = ConvertCallback(callback);
 
-            string usrnme = GetStringFromParameter("username");
+            string username = GetStringFromParameter("username");
             string pw = GetStringFromParameter("password");
             
-            ZenlaraBackend.getInstance.User.Login(usrnme, pw, LoginCallbackMethod);
+            ZenlaraBackend.getInstance.User.Login(username, pw, LoginCallbackMethod);
 		}
 
 
@@ -584,12 +584,12 @@ namespace Interfaces.Zenlara
 			string unprefixed = proposedProfileName;
 
 			if(proposedProfileName.StartsWith("$db.")){
-				string lng = StringDatabase.getInstance.GetDatabaseString(proposedProfileName);
-				if(proposedProfileName == lng){
+				string localizedName = StringDatabase.getInstance.GetDatabaseString(proposedProfileName);
+				if(proposedProfileName == localizedName){
 					valid = false;
 					errorMessage = StringDatabase.getInstance.GetDatabaseString("$db.PageNewProfileNotValid");
 				}
-				proposedProfileName = lng;
+				proposedProfileName = localizedName;
 			}
 
 			string prefixed = "$db." + proposedProfileName;
@@ -964,7 +964,7 @@ namespace Interfaces.Zenlara
 		}
         public void SendCurrentTariffPacketCallbackMethod()
         {
-            bool error = ZenlaraBackend.getInstance.User.tariffIdSent;
+            bool tariffIdSent = ZenlaraBackend.getInstance.User.tariffIdSent;
 
             string errorText = ZenlaraBackend.getInstance.User.ErrorMessage;
             ZenlaraUser.TariffData tarifdataOld;
@@ -984,12 +984,12 @@ namespace Interfaces.Zenlara
 
             string paymentIban = ZenlaraBackend.getInstance.User.GetPaymentData().iban;
             string paymentCardHolder = ZenlaraBackend.getInstance.User.GetPaymentData().karteninhaber;
-            int status = int.Parse(tarifdataNew.pricePerDay);
-            if (paymentCardHolder == string.Empty && paymentIban == string.Empty && status > 0)
+            int pricePerDay = int.Parse(tarifdataNew.pricePerDay);
+            if (paymentCardHolder == string.Empty && paymentIban == string.Empty && pricePerDay > 0)
             {
                 errorText = StringDatabase.getInstance.GetDatabaseString("$db.ErrorNoPaymentMethod");
             }
-            SetVariableInDatabase(error);
+            SetVariableInDatabase(tariffIdSent);
             SetStringFromParameter("errorMessage", errorText);
             _CallbackMethod();
         }
