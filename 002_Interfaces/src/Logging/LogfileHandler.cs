@@ -223,26 +223,26 @@ namespace Logging
         /// </summary>
         protected virtual bool CheckLoggingLevel(LogType entryType, LogLevel currentLogLevel)
         {
-            bool rv = false;
+            bool shouldLog = false;
             // Wenn LoggingLevel auf Error gestellt wurde: nur schreiben, wenn Eintrag als Error flagged
             // Wenn LoggingLevel auf Warnings gestellt wurde: schreiben wenn Eintrag als Warning ODER Error flagged
 
             if (currentLogLevel == LogLevel.Error && entryType == LogType.ERROR)
             {
-                rv = true;
+                shouldLog = true;
             }
             else if (currentLogLevel == LogLevel.Warning)
             {
                 if (entryType == LogType.WARNING || entryType == LogType.ERROR)
                 {
-                    rv = true;
+                    shouldLog = true;
                 }
             }
             else if (currentLogLevel == LogLevel.Verbose)
             {
-                rv = true;
+                shouldLog = true;
             }
-            return rv;
+            return shouldLog;
         }
 
         /// <summary>
@@ -251,17 +251,17 @@ namespace Logging
         /// </summary>
         protected virtual bool CheckCreateNewLogfile(ref FileInfo currentLogfile, ref string currentDateStr)
         {
-            bool rv = false;
+            bool dateChanged = false;
             string actualDate = GetCurrentDataAsString();
 
             if (!actualDate.Equals(CurrentDataStr))
             {
-                rv = true;
+                dateChanged = true;
                 currentLogfile = CreateNewLogfile(_LoggingDirectory.FullName, _LogfileName, actualDate, _LogfileExtension);
                 currentDateStr = actualDate;
             }
 
-            return rv;
+            return dateChanged;
         }
 
         protected virtual string GetCurrentDataAsString()

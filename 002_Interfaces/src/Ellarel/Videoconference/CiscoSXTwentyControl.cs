@@ -348,12 +348,12 @@ namespace Ellarel.Videoconference
 
         private IEnumerator BeginHttpSessionCo()
         {
-            var param = new Dictionary<string, string>()
+            var headers = new Dictionary<string, string>()
             {
                 { "Authorization", this.http.GetAuthotizationHeader() },
             };
 
-            yield return this.http.HttpPost(this.http.GetAuthotizationHeader(), this.cookie, "xmlapi/session/begin", param, this.OnBeginSessionFinish);
+            yield return this.http.HttpPost(this.http.GetAuthotizationHeader(), this.cookie, "xmlapi/session/begin", headers, this.OnBeginSessionFinish);
         }
 
         private void OnBeginSessionFinish(ResponseDTO response)
@@ -365,14 +365,14 @@ namespace Ellarel.Videoconference
             {
                 this.cookie = response.Cookie;
 
-                int x = this.cookie.LastIndexOf(";");
-                if (x > 0)
+                int semicolonIndex = this.cookie.LastIndexOf(";");
+                if (semicolonIndex > 0)
                 {
                     this.cookie = this.cookie.Substring(0, this.cookie.LastIndexOf(";"));
                 }
 
-                x = this.cookie.LastIndexOf(";");
-                if (x > 0)
+                semicolonIndex = this.cookie.LastIndexOf(";");
+                if (semicolonIndex > 0)
                 {
                     this.cookie = this.cookie.Substring(0, this.cookie.LastIndexOf(";"));
                 }

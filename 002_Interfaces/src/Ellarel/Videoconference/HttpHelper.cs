@@ -13,7 +13,7 @@ namespace Ellarel.Videoconference
 	/// </summary>
 	public class HttpHelper
 	{
-		private string getRequestPath;
+		private string requestPath;
 		private string lastUsedIp;
 		private const string HTTP_PREFIX = "http://";
 
@@ -177,14 +177,14 @@ namespace Ellarel.Videoconference
 			// if the configured ip didn't changed just return the path
 			if (lastUsedIp == config.IpAddress)
 			{
-				return getRequestPath;
+				return requestPath;
 			}
 
 			// if not create new path
 			lastUsedIp = config.IpAddress;
-			getRequestPath = HTTP_PREFIX + config.IpAddress + "/";
+			requestPath = HTTP_PREFIX + config.IpAddress + "/";
 
-			return getRequestPath;
+			return requestPath;
 		}
 	}
 }
