@@ -79,9 +79,9 @@ namespace Watchdog.Commands
 		{
 			bool result = true;
 
-			List<TimeTableEntry> tt = TimeTableManager.GetInstance ().GetTimeTable ();
+			List<TimeTableEntry> timeTable = TimeTableManager.GetInstance ().GetTimeTable ();
 			// Every schedule entry is scanned, logging once per matching entry.
-			foreach (TimeTableEntry entry in tt)
+			foreach (TimeTableEntry entry in timeTable)
 			{
 				if (entry.GetProgrammName ().Equals (programName))
 				{

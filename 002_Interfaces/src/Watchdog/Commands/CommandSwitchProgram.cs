@@ -289,9 +289,9 @@ namespace Watchdog.Commands
             bool result = false;
             string mirrorDirectoryName = GenereateMirrorDirectoryName(newProgram.GetProgrammName());
             // The root scene name is checked as a folder inside the mirror.
-            string rootTimetableFile = FileHandler.CombinePaths(mirrorDirectoryName, newProgram.GetRootSceneName());
+            string rootSceneDirectory = FileHandler.CombinePaths(mirrorDirectoryName, newProgram.GetRootSceneName());
             if (FileHandler.CheckDirectoryExists(mirrorDirectoryName) &&
-                FileHandler.CheckDirectoryExists(rootTimetableFile))
+                FileHandler.CheckDirectoryExists(rootSceneDirectory))
             {
                 result = true;
             }

@@ -783,14 +783,14 @@ namespace Watchdog.Interfaces
         /// <returns></returns>
         private string InitializeWebserviceURL()
         {
-            string tmp = String.Empty;
+            string webServiceURL = String.Empty;
 
             // Get webservice properties
             if (ConfigManager.Instance.HasProperty("LifeRayWebService"))
             {
-                tmp = ConfigManager.Instance.GetString("LifeRayWebService");
+                webServiceURL = ConfigManager.Instance.GetString("LifeRayWebService");
             }
-            return tmp;
+            return webServiceURL;
         }
 
         /// <summary>
@@ -799,13 +799,13 @@ namespace Watchdog.Interfaces
         /// <returns></returns>
         private string InitializeCurrentChannelID()
         {
-            string tmp = String.Empty;
+            string channelID = String.Empty;
 
             if (ConfigManager.Instance.HasProperty("channelID"))
             {
-                tmp = ConfigManager.Instance.GetString("channelID");
+                channelID = ConfigManager.Instance.GetString("channelID");
             }
-            return tmp;
+            return channelID;
         }
 
         /// <summary>
@@ -814,13 +814,13 @@ namespace Watchdog.Interfaces
         /// <returns></returns>
         private float InitializeCheckInterval(float defaultCheckIntervall)
         {
-            float tmp = defaultCheckIntervall;
+            float checkInterval = defaultCheckIntervall;
 
             if (ConfigManager.Instance.HasProperty("LifeRayCheckInterval"))
             {
-                tmp = ConfigManager.Instance.GetInt("LifeRayCheckInterval");
+                checkInterval = ConfigManager.Instance.GetInt("LifeRayCheckInterval");
             }
-            return tmp;
+            return checkInterval;
         }
 
         /// <summary>
@@ -829,13 +829,13 @@ namespace Watchdog.Interfaces
         /// <returns></returns>
         private bool InitializeCheckLocalTimetableUpdates()
         {
-            bool tmp = false;
+            bool checkLocalTimetableUpdates = false;
 
             if (ConfigManager.Instance.HasProperty("CheckLocalTimeTableUpdates"))
             {
-                tmp = ConfigManager.Instance.GetBool("CheckLocalTimeTableUpdates");
+                checkLocalTimetableUpdates = ConfigManager.Instance.GetBool("CheckLocalTimeTableUpdates");
             }
-            return tmp;
+            return checkLocalTimetableUpdates;
         }
 
         /// <summary>
