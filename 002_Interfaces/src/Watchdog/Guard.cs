@@ -328,8 +328,7 @@ namespace Watchdog
                 string playerDataPath = playerFullPath + "_Data";
                 // outbox is tied to StreamingAssets
                 // NOTE: StreamingAssets need to be there when player is running!
-                string outboxPath = Path.Combine(playerDataPath, "StreamingAssets");
-                OutboxDirectory = outboxPath;
+                OutboxDirectory = Path.Combine(playerDataPath, "StreamingAssets");
             }
 
             // Only flags the error; the watchdog keeps running with the missing path.

@@ -39,8 +39,7 @@ namespace Watchdog.ErrorHandling
 
         private void LogErrorMessage(string message)
         {
-            LoggingEntry.EntryType entryType = LoggingEntry.EntryType.PlayerError;
-            LoggingHandler.AddLogEntry(entryType, message);
+            LoggingHandler.AddLogEntry(LoggingEntry.EntryType.PlayerError, message);
         }
     }
 }

@@ -38,8 +38,7 @@ namespace Watchdog.ErrorHandling
 
         private void LogErrorMessage(string message)
         {
-            LoggingEntry.EntryType entryType = LoggingEntry.EntryType.Error;
-            LoggingHandler.AddLogEntry(entryType, message);
+            LoggingHandler.AddLogEntry(LoggingEntry.EntryType.Error, message);
         }
     }
 }
