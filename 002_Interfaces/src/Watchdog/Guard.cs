@@ -160,14 +160,7 @@ namespace Watchdog
             {
                 // The GUI sets its Instance in its own Start, which runs before this coroutine resumes.
                 yield return null;
-                if (WatchdogGUI.Instance != null)
-                {
-                    WatchdogGUI.Instance.ShowCriticalErrorWindow(_pendingErrorMessage);
-                }
-                else if (WatchdogDebugGUI.Instance != null)
-                {
-                    WatchdogDebugGUI.Instance.ShowCriticalErrorWindow(_pendingErrorMessage);
-                }
+                ShowCriticalErrorWindow(_pendingErrorMessage);
                 _pendingErrorMessage = null;
             }
             
@@ -562,21 +555,28 @@ namespace Watchdog
             _errorOccurred = true;
             // The GUI instance only exists once the GUI's Start ran; until then the message waits
             // for it. The error window is used only when a GUI is configured.
-            if (_guiType != GUITypeEnum.None)
+            if (_guiType != GUITypeEnum.None && !ShowCriticalErrorWindow(message))
             {
-                if (WatchdogGUI.Instance != null)
-                {
-                    WatchdogGUI.Instance.ShowCriticalErrorWindow(message);
-                }
-                else if (WatchdogDebugGUI.Instance != null)
-                {
-                    WatchdogDebugGUI.Instance.ShowCriticalErrorWindow(message);
-                }
-                else
-                {
-                    _pendingErrorMessage = message;
-                }
+                _pendingErrorMessage = message;
             }
+        }
+
+        /// <summary>
+        /// Shows the message in the GUI's error window; false while no GUI has started.
+        /// </summary>
+        private bool ShowCriticalErrorWindow(string message)
+        {
+            if (WatchdogGUI.Instance != null)
+            {
+                WatchdogGUI.Instance.ShowCriticalErrorWindow(message);
+                return true;
+            }
+            if (WatchdogDebugGUI.Instance != null)
+            {
+                WatchdogDebugGUI.Instance.ShowCriticalErrorWindow(message);
+                return true;
+            }
+            return false;
         }
 
         public void SetGuardState(Guard.Status status)
