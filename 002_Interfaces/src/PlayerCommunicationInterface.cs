@@ -2,6 +2,7 @@ using System;
 using System.Threading;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.IO;
 using Networking.PCP.Messages;
@@ -16,6 +17,9 @@ public class PlayerCommunicationInterface
 	private delegate object	ReceiveObjectDelegate							();
 	private delegate void	SendObjectDelegate								(object value);
 	private delegate void	WatchNetworkConnection							();
+
+	////the largest message read; a peer's length above it is refused before anything is allocated
+	private const int							MaxMessageSize							=	16 * 1024 * 1024;
 
 	private EstablishConnectionDelegate			_establishConnecitonDelegate;				////to avoid blocking, main thread can call subsequent connections using a seperate thread
 	private CloseConnectionDelegate				_closeConnectionDelegate;					////and uses callbacks to tell whether the connection was successful
@@ -281,6 +285,10 @@ public class PlayerCommunicationInterface
 				}
 			}
 			int																	numBytes								=	_binaryReader.ReadInt32();
+			if(numBytes < 0 || numBytes > MaxMessageSize)
+			{
+				throw new InvalidDataException("Message length out of range: " + numBytes);
+			}
 
 			byte[]																data									=	_binaryReader.ReadBytes(numBytes);
 			
@@ -385,12 +393,44 @@ public class PlayerCommunicationInterface
 		object																	deSerializedObject						= null;
 
 		BinaryFormatter															formatter								= new BinaryFormatter();
+		formatter.Binder					=	new NetworkMessageBinder();
 		MemoryStream															memStream								= new MemoryStream(toDeserialize);
 		
 		deSerializedObject					=	formatter.Deserialize(memStream);
 		memStream.Close();
 
 		return																	deSerializedObject;
+	}
+
+	/// <summary>
+	/// Lets the formatter build only the protocol's messages and the types they hold: strings, the
+	/// variable dictionary, the player state and a sent exception.
+	/// </summary>
+	private sealed class NetworkMessageBinder : SerializationBinder
+	{
+		public override Type BindToType(string assemblyName, string typeName)
+		{
+			Type type = Type.GetType(typeName + ", " + assemblyName);
+			if(type == null || !IsMessageType(type))
+			{
+				throw new SerializationException("Type not allowed in a network message: " + typeName);
+			}
+			return type;
+		}
+
+		private static bool IsMessageType(Type type)
+		{
+			if(type.IsGenericType)
+			{
+				Type definition = type.GetGenericTypeDefinition();
+				return (definition == typeof(System.Collections.Generic.Dictionary<,>) || definition == typeof(System.Collections.Generic.KeyValuePair<,>) ||
+						definition.FullName == "System.Collections.Generic.GenericEqualityComparer`1") &&
+						Array.TrueForAll(type.GetGenericArguments(), argument => argument == typeof(string) || argument == typeof(object));
+			}
+			return (type.Namespace == typeof(NetworkMessage).Namespace && type.Assembly == typeof(NetworkMessage).Assembly) ||
+					type == typeof(PlayerStatus.PlayerState) || typeof(Exception).IsAssignableFrom(type) ||
+					type.FullName == "System.Collections.ListDictionaryInternal";
+		}
 	}
 
 	private void																DebugLogException										(Exception exception)
