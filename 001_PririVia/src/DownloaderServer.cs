@@ -587,8 +587,8 @@ namespace PririVia
 					RalvavioDebug.Log(DownloaderServer.TAG + " onConnectedToServer 3 ");	
 					
 					sslstream.BeginAuthenticateAsClient(this.dlServerHostName, null, 
-									System.Security.Authentication.SslProtocols.Tls | 
-									System.Security.Authentication.SslProtocols.Ssl3, false, 
+									System.Security.Authentication.SslProtocols.Tls12 | 
+									System.Security.Authentication.SslProtocols.Tls13, false, 
 												new AsyncCallback(this.onBeginAuthenticateAsClient),sslstream);
 				}
 				else

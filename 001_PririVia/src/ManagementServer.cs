@@ -572,7 +572,7 @@ namespace PririVia
 					sslStream = new SslStream (tcpClient.GetStream (), false, new RemoteCertificateValidationCallback (doValidateServerCertificate));
 
 					RalvavioDebug.Log(TAG + " onConnectedToServer 3 ");
-					sslStream.BeginAuthenticateAsClient(hostName, null, System.Security.Authentication.SslProtocols.Default, false, onBeginAuthenticateAsClient, sslStream);
+					sslStream.BeginAuthenticateAsClient(hostName, null, System.Security.Authentication.SslProtocols.Tls12 | System.Security.Authentication.SslProtocols.Tls13, false, onBeginAuthenticateAsClient, sslStream);
 
 				} else {
 					RalvavioDebug.Log (TAG + " onConnectedToServer 4 ");

@@ -84,7 +84,7 @@ public static class Program
                 try
                 {
                     SslStream ssl = new SslStream(client.GetStream(), false);
-                    ssl.AuthenticateAsServer(cert, false, SslProtocols.Tls | SslProtocols.Tls11 | SslProtocols.Tls12, false);
+                    ssl.AuthenticateAsServer(cert, false, SslProtocols.Tls12, false);
                     serve(new Conn(ssl));
                 }
                 catch (Exception e) { Log("connection closed: " + e.Message); }
