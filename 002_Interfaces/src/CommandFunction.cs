@@ -105,8 +105,8 @@ public class CommandFunction : Command
         XMLNodeList operatorList = propertyManager.GetNodeList(conditionNode, "LogicalOperator");
         
         // The number of operators must be one less than the conditions: A op B op C needs two
-        // operators.
-        if (conditionList != null || (operatorList != null && operatorList.Count == conditionList.Count - 1))
+        // operators, and a single condition needs none.
+        if (conditionList != null && (operatorList != null ? operatorList.Count : 0) == conditionList.Count - 1)
         {
             for (int i = 0; i < conditionList.Count; i++)
             {

@@ -146,5 +146,13 @@ namespace Player.Tests
       Assert.True(PlayerProcess.LineOf(output, "Command ended: count in scene Main") >= 0, output);
       Assert.Equal(-1, PlayerProcess.LineOf(output, "Command ended: inc in scene Main"));
     }
+
+    [Fact]
+    public void ConditionsWithoutLogicalOperator_AreAParsingError()
+    {
+      string output = PlayerProcess.Play(Arguments + " --seconds 4", assets => EditMain(assets, "<LogicalOperator>AND</LogicalOperator>", ""));
+
+      Assert.Contains("CommandFunction: Couldn't create ConditionLine.", output);
+    }
   }
 }
