@@ -75,5 +75,6 @@ public class CommandFocusManager : Command {
 		default: Debug.Log("CommandFocusManager: unknown command!");
 			break;
 		}
+		FinishCommand();
 	}
 }

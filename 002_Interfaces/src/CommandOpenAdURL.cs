@@ -51,6 +51,7 @@ public class CommandOpenAdURL : Command
         // Requires a Module2DAdBanner on the same GameObject.
         Module2DAdBanner module = gameObject.GetComponent<Module2DAdBanner>();
         module.OpenAdURL();
+        FinishCommand();
     }
     #endregion
 }

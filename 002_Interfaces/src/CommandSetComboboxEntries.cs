@@ -75,6 +75,7 @@ public class CommandSetComboboxEntries : Command
             default:
                 break;
         }
+        FinishCommand();
     }
     #endregion
 }

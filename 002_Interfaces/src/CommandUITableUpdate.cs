@@ -10,17 +10,16 @@ public class CommandUITableUpdate : Command
         InitializeModule(commandNode);
     }
 
-    /// <summary>
-    /// The command never calls FinishCommand here, whether or not the module is present.
-    /// </summary>
     protected override void OnExecute()
     {
         if (_module == null)
         {
+            FinishCommand();
             return;
         }
 
         _module.UpdateTableContent();
+        FinishCommand();
     }
 
     private void InitializeModule(XMLNode node)

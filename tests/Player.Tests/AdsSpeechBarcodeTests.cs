@@ -41,6 +41,7 @@ namespace Player.Tests
       Assert.Contains("Module2DAdBanner Requesting beacon: http://soma.smaato.net/beacon", output);
       Assert.Contains("Beacon response: ok", output);
       Assert.Contains("Application.OpenURL: http://soma.smaato.net/landing", output);
+      Assert.Contains("Command ended: openAd in scene Main", output);
     }
 
     [Fact]

@@ -99,6 +99,22 @@ namespace Player.Tests
       Assert.True(reported >= 0 && reported < PlayerProcess.LineOf(output, "Scene entered: Fallback"), output);
     }
 
+    [Theory]
+    [InlineData("<Module type=\"2D-combobox\" name=\"resolutions\"><layer>0</layer><size><x>300</x><y>40</y></size><position><x>0</x><y>600</y></position></Module>",
+      "<Command type=\"SetComboboxEntries\" name=\"once\"><module>resolutions</module><entrylistsource>SupportedResolutions</entrylistsource></Command>")]
+    [InlineData("", "<Command type=\"FocusManager\" name=\"once\"><cmd>SetFocus</cmd><scene>Main</scene><element>otherButton</element></Command>")]
+    public void CommandThatActsAtOnce_Ends(string module, string command)
+    {
+      string output = PlayerProcess.Play(Arguments + " --seconds 3", assets =>
+      {
+        string main = Path.Combine(assets, Example, "Main/Main.xml");
+        PlayerProcess.Edit(main, "</Modules>", module + "</Modules>");
+        PlayerProcess.Edit(main, "</Commands>", command + "</Commands>");
+        PlayerProcess.Edit(main, "</Sequence>", "<Trigger type=\"keyframe\" time=\"0.5\">once</Trigger></Sequence>");
+      });
+      Assert.Contains("Command ended: once in scene Main", output);
+    }
+
     [Fact]
     public void TabWithoutNeighbour_KeepsTheFocus()
     {
