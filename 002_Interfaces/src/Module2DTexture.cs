@@ -93,8 +93,8 @@ public class Module2DTexture : Module2D
 
         base.Paint(layout);
 
-        // _layout is only set here, so a texture change with HighPerformance active before the
-        // first Paint finds it null.
+        // _layout is only set here; a texture change before the first Paint is taken up by this
+        // AddLayoutElement.
         layout.AddLayoutElement(Parent, LayoutName, "image", LayoutParams, _renderParamsImage, OnLayoutInfo);
         _layout = layout;
     }
@@ -177,10 +177,6 @@ public class Module2DTexture : Module2D
         SetTexture();
 	}
 
-    /// <summary>
-    /// Uses tex.width and tex.height, so a null texture reaches a null dereference whenever both
-    /// layout sizes are still 0.
-    /// </summary>
     void SetTexture()
     {
         Texture tex = (Texture)_PropertyDictionary["texture"];
@@ -188,14 +184,14 @@ public class Module2DTexture : Module2D
         TEX = tex;
 
         // With no explicit size, the panel takes the texture's pixel size and fits it to that box.
-        if (LayoutParams.GetHeight () == 0f && LayoutParams.GetWidth () == 0f) {
+        if (tex != null && LayoutParams.GetHeight () == 0f && LayoutParams.GetWidth () == 0f) {
             LayoutParams.SetExplicitWidth (tex.width);
             LayoutParams.SetExplicitHeight (tex.height);
 
             _renderParamsImage.SetScaleMode (ScaleMode.ScaleToFit);
         }
 
-        if (HighPerformance.active)
+        if (HighPerformance.active && _layout != null)
         {
             _layout.UpdateLayoutElement(Parent, LayoutName, "image", LayoutParams, _renderParamsImage);
         }
