@@ -115,7 +115,7 @@ namespace Player.Tests
     [Fact]
     public void UpdatePackageWithBadEntry_IsRejectedAndDeleted()
     {
-      string work = Prepare(25231, 6, UseLifeRay(25233));
+      string work = Prepare(25231, 12, UseLifeRay(25233));
       string zips = Path.Combine(work, "corrupt");
       Directory.CreateDirectory(zips);
       string zip = Path.Combine(zips, "P1.zip");
@@ -130,6 +130,8 @@ namespace Player.Tests
 
       Assert.Contains("CRC error in Zipfile entry: P1/P1/P1.xml", output);
       Assert.Contains("Corrupt Update Package received. Resetting update progress. Deleting corrupt package.", output);
+      // the periodic check starts again after the rejected package
+      Assert.True(output.IndexOf("Performing frequent LifeRay check", output.IndexOf("Corrupt Update Package received")) > 0, output);
       Assert.DoesNotContain("Extracting Update-Package", output);
     }
 
@@ -163,6 +165,7 @@ namespace Player.Tests
       Assert.Contains("[Error] Wrong PlayerID, I'm not the requested player. Requested PlayerID:X9", remote);
       Assert.Contains("\"W1\"", remote);
       Assert.Contains("\"Digital Signage\"", remote);
+      Assert.Contains("Command ended: updatePlayers", remote);
       Assert.True(PlayerProcess.LineOf(watchdogOutput.ToString(), "Scene entered: P2") >= 0, output);
     }
 

@@ -28,10 +28,9 @@ namespace Watchdog.Commands
             Guard.GetInstance().StopGuarding();
             LoggingHandler.AddLogEntry(LoggingEntry.EntryType.Info, "Performing a program update!!!");
             _NetworkView.RPC("StopProgrammRPC", RPCMode.Server, interruptLevel);
-            // Waits only while the state is NONE and the player is connected; any other state
-            // skips the loop.
+            // Waits while the player is connected and not yet IDLE, NONE or STOPPED.
             while (PlayerStatus.GetPlayerState() != PlayerStatus.PlayerState.IDLE &&
-                   PlayerStatus.GetPlayerState() == PlayerStatus.PlayerState.NONE &&
+                   PlayerStatus.GetPlayerState() != PlayerStatus.PlayerState.NONE &&
                    PlayerStatus.GetPlayerState() != PlayerStatus.PlayerState.STOPPED && Guard.GetInstance().CheckPlayerIsConnected())
             {
                 // _Timeout is in milliseconds; 1000 gives a one second wait.
@@ -47,9 +46,13 @@ namespace Watchdog.Commands
             yield return new WaitForSeconds(1);
             string message = "Player is waiting for updated content. Starting Update process...";
             LoggingHandler.AddLogEntry(LoggingEntry.EntryType.Info, message);
-            // The result is ignored; the update RPC and success log follow even when the move
-            // failed.
-            UpdatePlayerContent(programName, updatedContent);
+            // A failed move is logged in UpdatePlayerContent; the player is not told and the
+            // mirror is kept.
+            if (!UpdatePlayerContent(programName, updatedContent))
+            {
+                ResetGuarding();
+                yield break;
+            }
             _NetworkView.RPC("UpdateProgrammRPC", RPCMode.Server, updatedContent);
             message = "Program successfully updated";
             LoggingHandler.AddLogEntry(LoggingEntry.EntryType.Info, message);

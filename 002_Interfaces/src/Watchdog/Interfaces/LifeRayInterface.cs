@@ -379,8 +379,6 @@ namespace Watchdog.Interfaces
             BytesToReceive = 0;
             ProgressPercentage = 0;
 
-            _currentChannel = _newChannel;
-
             string fullCommandString = _webServiceURL + command;
 
             Debug.Log(fullCommandString);
@@ -500,6 +498,7 @@ namespace Watchdog.Interfaces
 
                 DeleteZipfile(fileInfo);
 
+                _resetLiferayHandling = true;
                 _corrptedArchiveDownloaded = true;
 
                 // change back guard state
@@ -609,7 +608,8 @@ namespace Watchdog.Interfaces
                 }
             }
 
-            string fileName = ReplaceInvalidFileNameChars(dateTimeString + "_" + _currentChannel + ".zip");
+            // Named after the channel being downloaded; it becomes the current one once the download succeeds.
+            string fileName = ReplaceInvalidFileNameChars(dateTimeString + "_" + _newChannel + ".zip");
 
             return Path.Combine(_inboxDirectory, fileName);
         }
