@@ -81,22 +81,22 @@ public class XMLFeed : IXMLFeed
             {
                 yield return null;
             }
-            // On error _isLoading stays true, so later Load calls on this instance return without
-            // loading.
             if (!(string.IsNullOrEmpty(dataLoadingTask.Error)))
             {
                 _mediaNotFoundException = new MediaNotFoundException("Could not load XML-Feed: " + _xmlFeedURL);
                 _mediaNotFoundException.Data.Add("XMLFeedURL", xmlFeedURL);
                 _mediaNotFoundException.Data.Add("DAtaLoadingTask", dataLoadingTask.Error);
+                _isLoading = false;
                 _isLoaded = true;
                 yield break;
             }
             
             string rssText = dataLoadingTask.Text;
-            // Empty content returns without setting _isLoaded or clearing _isLoading.
             if (string.IsNullOrEmpty(rssText))
             {
                 Debug.LogError(rssText + " could not be read. Please check your file for any errors(encoding/should contain \"<rss\")");
+                _isLoading = false;
+                _isLoaded = true;
                 yield break;
             }
 

@@ -104,5 +104,28 @@ namespace Player.Tests
       Assert.Equal("Local", items[0]["category"]);
       Assert.Equal("Demo", xmlFeed.GetChannelList().Single().ChannelAttributes["category"]);
     }
+
+    [Fact]
+    public void XmlFeed_FailedOrEmptyLoadEndsAndTheFeedCanBeLoadedAgain()
+    {
+      string folder = Path.Combine(PlayerProcess.RepositoryRoot(), "Assets", "StreamingAssets", "Examples", "Media", "Main");
+      string empty = Path.GetTempFileName();
+      var coroutines = new UnityEngine.GameObject("Feed").AddComponent<Coroutiner>();
+      Action<XMLFeed, string> load = (feed, path) =>
+      {
+        coroutines.StartCoroutine(feed.Load(path));
+        for (int frame = 0; frame < 10; frame++)
+          UnityEngine.EngineHost.Frame();
+      };
+
+      var emptyFeed = new XMLFeed();
+      load(emptyFeed, empty);
+      Assert.True(emptyFeed.IsLoaded());
+      var xmlFeed = new XMLFeed();
+      load(xmlFeed, Path.Combine(folder, "missing.xml"));
+      load(xmlFeed, Path.Combine(folder, "feed.xml"));
+      Assert.Equal(2, xmlFeed.GetChannelList().Single().ChannelItems.Count);
+      File.Delete(empty);
+    }
   }
 }
