@@ -49,6 +49,7 @@ namespace Player.Tests
     {
       Assert.Contains("Crestron: GET /DMXLight/L1/intensity/set?value=100 -> 200", _run.Crestron);
       Assert.Contains("Crestron: GET /DomeCamera/C1/move/left -> 200", _run.Crestron);
+      Assert.Contains("Crestron: GET /BusBar/P1/power/get -> 200", _run.Crestron);
       Assert.Contains("[draw] Label (x:0.00, y:0.00, width:600.00, height:40.00) \"Light L1: 100\"", _run.Output);
       Assert.True(PlayerProcess.LineOf(_run.Output, "Command ended: readLight") < PlayerProcess.LineOf(_run.Output, "Command ended: wait"), _run.Output);
       Assert.True(PlayerProcess.LineOf(_run.Output, "Command ended: onDeviceError") >= 0, _run.Output);

@@ -82,10 +82,11 @@ namespace Interfaces.Crestron
             {
                 case "PowerOn":
                 case "PowerOff":
-				// GetPower goes through the same default check as the set commands. Whatever that
-				// check requires applies to the query too.
-				case "GetPower":
                     errorString = this.VerifyDefaultCommand(castedMethodName);
+                    break;
+
+                case "GetPower":
+                    errorString = this.VerifyGetPowerCommand(castedMethodName);
                     break;
 
                 default:
@@ -93,6 +94,24 @@ namespace Interfaces.Crestron
                     break;
             }
             return errorString;
+        }
+
+        private string VerifyGetPowerCommand(string command)
+        {
+            string result = string.Empty;
+            if (this._ParameterDictionary.Count != 2)
+            {
+                result = "Command: " + command + " doesn't have the correct number of parameters. Excepted parameters are: 'crestronID', 'returnValue'.";
+            }
+            else if (!this._ParameterDictionary.ContainsKey("crestronID"))
+            {
+                result = "Command: " + command + " is missing the required parameter: 'crestronID'.";
+            }
+            else if (!this._ParameterDictionary.ContainsKey("returnValue"))
+            {
+                result = "Command: " + command + " is missing the required parameter: 'returnValue'.";
+            }
+            return result;
         }
 
         #endregion

@@ -43,11 +43,8 @@ namespace Interfaces.EvveRoConference
                 _CallbackMethod();
                 return;    
             }
-            // The call id arrives asynchronously; the callback below fires before
-            // OnFinishStartCall may have stored it.
+            // The call id arrives asynchronously; OnFinishStartCall stores it and then calls back.
             _api.SetOutgoingCall(phonenumber, OnFinishStartCall);
-
-            _CallbackMethod();
         }
 
         
@@ -75,6 +72,8 @@ namespace Interfaces.EvveRoConference
             {
                 _callID = -1;
             }
+
+            _CallbackMethod();
         }
           
 
