@@ -356,9 +356,13 @@ namespace Interfaces.Zenlara
 				UnityEngine.Debug.LogWarning("EPG couldn't parse exact");
 			}
 			// A parsed "HH:mm" value gets today's date. One minute of grace is added, so "20:15"
-			// counts as finished only after 20:16. An end time past midnight is compared against
-			// today.
+			// counts as finished only after 20:16. An end time more than twelve hours past is one
+			// after midnight, so it is taken on the next day.
 			endTime = endTime.Add (new TimeSpan (0, 1, 0));
+			if (endTime.Date == DateTime.Today && DateTime.Now.Subtract (endTime).TotalHours > 12)
+			{
+				endTime = endTime.AddDays (1);
+			}
 
 			if (DateTime.Compare (DateTime.Now, endTime) <= 0)
 			{
