@@ -529,9 +529,11 @@ public class CommandExternalPlayer : Command
             }
             else
             {
-                // An id whose hostname could not yet be resolved waits in a coroutine. Every other
-                // state runs at once with whatever hostname the database returns.
-                if (PlayerIDDatabase.Instance.GetHostnameStatus(playerIdCorrected) == HostState.CouldNotResolve)
+                // An id whose hostname could not yet be resolved, or is still being looked up,
+                // waits in a coroutine. Every other state runs at once with whatever hostname the
+                // database returns.
+                if (PlayerIDDatabase.Instance.GetHostnameStatus(playerIdCorrected) == HostState.CouldNotResolve ||
+                    PlayerIDDatabase.Instance.GetHostnameStatus(playerIdCorrected) == HostState.Pending)
                 {
                     _Hostname = PlayerIDDatabase.Instance.GetHostnameByPlayerID(playerIdCorrected);
                     StartCoroutine(WaitForHostname(playerIdCorrected));
