@@ -108,6 +108,22 @@ namespace Player.Tests
       return info;
     }
 
+    /// <summary>A folder "home" in work, to be the programs' HOME, whose Mono certificate store trusts the stand-ins' test certificate.</summary>
+    public static string HomeTrustingTestCertificate(string work)
+    {
+      string home = Path.Combine(work, "home");
+      Directory.CreateDirectory(home);
+      Process.Start(new ProcessStartInfo("cert-sync", "--user \"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "test-cert.pem") + "\"")
+      {
+        WorkingDirectory = home,
+        UseShellExecute = false,
+        RedirectStandardOutput = true,
+        RedirectStandardError = true,
+        EnvironmentVariables = { ["HOME"] = home },
+      }).WaitForExit();
+      return home;
+    }
+
     /// <summary>A loopback port free at the moment.</summary>
     public static int FreePort()
     {

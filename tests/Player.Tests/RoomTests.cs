@@ -29,7 +29,7 @@ namespace Player.Tests
           .Replace("18471", servers[0].port.ToString()).Replace("18472", servers[1].port.ToString()).Replace("18473", servers[2].port.ToString())));
         string contacts = null;
         Output = PlayerProcess.Run(work, "player --seconds 10 --draw-log --streaming-assets " + dir + " --input " + dir + "/page.txt",
-          inspect: w => contacts = File.ReadAllText(Path.Combine(w, "Assets/StreamingAssets/ContactData.xml")));
+          environment: ("HOME", PlayerProcess.HomeTrustingTestCertificate(work)), inspect: w => contacts = File.ReadAllText(Path.Combine(w, "Assets/StreamingAssets/ContactData.xml")));
         Contacts = contacts;
         Thread.Sleep(300);
         string[] logs = servers.Select(s => { s.process.Kill(); return PlayerProcess.Text(s.log); }).ToArray();

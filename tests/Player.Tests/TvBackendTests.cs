@@ -22,17 +22,8 @@ namespace Player.Tests
       {
         string bin = AppDomain.CurrentDomain.BaseDirectory;
         string work = PlayerProcess.PrepareWorkingDirectory();
-        Home = Path.Combine(work, "home");
-        Directory.CreateDirectory(Home);
+        Home = PlayerProcess.HomeTrustingTestCertificate(work);
         var home = ("HOME", Home);
-        Process.Start(new ProcessStartInfo("cert-sync", "--user \"" + Path.Combine(bin, "test-cert.pem") + "\"")
-        {
-          WorkingDirectory = Home,
-          UseShellExecute = false,
-          RedirectStandardOutput = true,
-          RedirectStandardError = true,
-          EnvironmentVariables = { ["HOME"] = Home },
-        }).WaitForExit();
         XElement data = XElement.Load(Path.Combine(bin, "tvbackend.xml"));
         data.SetAttributeValue("managementPort", 17436);
         data.SetAttributeValue("downloadPort", 17437);

@@ -15,7 +15,7 @@ namespace Ellarel.Videoconference
 	{
 		private string requestPath;
 		private string lastUsedIp;
-		private const string HTTP_PREFIX = "http://";
+		private const string HTTP_PREFIX = "https://";
 
 		private CiscoDeviceConfiguration config;
 
