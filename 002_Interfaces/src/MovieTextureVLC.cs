@@ -293,9 +293,9 @@ public class MovieTextureVLC : IMovieTexture
         // The final argument and the caching string depend on _videoInput; see _commandLineArgs.
         _movie.Open(_videoInput, _sourceFile, _commandLineArgs[(int)_videoInput], true);
 
-        // Waits for both the plugin and the event handlers; HandleOnVideoOpened sets _isLoaded on
-        // failure so this loop also ends on errors.
-        while(!_movie.IsLoaded() || !_isLoaded)
+        // Waits for both the plugin and the event handlers; a failed open or load sets _isLoaded and
+        // _mediaNotFoundException, so this loop also ends on errors.
+        while((!_movie.IsLoaded() && _mediaNotFoundException == null) || !_isLoaded)
         {
             yield return HighPerformance.WaitForEndOfFrame;
             UpdatePlugin();
@@ -402,12 +402,17 @@ public class MovieTextureVLC : IMovieTexture
 
     public void Unload()
     {
-        if (_movie == null || !_movie.IsOpen)
+        if (_movie == null)
         {
             return;
         }
-        _movie.Stop();
-        _movie.Close();
+        // A movie closed by StopAndFreeMemory or never opened is released too, which ends
+        // CoUpdatePlugin.
+        if (_movie.IsOpen)
+        {
+            _movie.Stop();
+            _movie.Close();
+        }
         _movie = null;
         ModuleObject = null;
     }
