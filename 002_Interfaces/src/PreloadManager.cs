@@ -12,6 +12,8 @@ public class PreloadManager {
 
 	private readonly Dictionary<string, LoadedData> _preloadedData = new Dictionary<string, LoadedData>();
 	private string _pathToExternal;
+	// Movies waiting in CoWaitAndLoad, not yet in _preloadedData; IsLoadingComplete counts them.
+	private int _deferredLoads;
 	public GameObject LoadedAssetsParent;
 
 	private static PreloadManager _instance;
@@ -64,8 +66,9 @@ public class PreloadManager {
 		if (newData is MovieData && !Application.isWebPlayer && !MovieData.CheckEnforcedGridCellVLCTexture()) {
 			MovieData lastMovieData = GetLoadingMovie();
 			if (lastMovieData != null) {
-				// The deferred entry is not in the dictionary until its wait ends, so
-				// IsLoadingComplete does not count it in the meantime.
+				// The deferred entry is not in the dictionary until its wait ends; _deferredLoads
+				// keeps IsLoadingComplete false in the meantime.
+				_deferredLoads++;
 				Coroutiner.Instance.StartNonMonoCoroutine(CoWaitAndLoad(newData, fileName, lastMovieData));
 				return;
 			}
@@ -89,6 +92,7 @@ public class PreloadManager {
 			movieToWaitFor = GetLoadingMovie();
 		}
 		_preloadedData[fileName] = data;
+		_deferredLoads--;
 		data.Load();
 	}
 
@@ -146,6 +150,9 @@ public class PreloadManager {
 	}
 	
 	public bool IsLoadingComplete () {
+		if (_deferredLoads > 0) {
+			return false;
+		}
 		foreach(KeyValuePair<string, LoadedData> pair in _preloadedData) {
 			if(!pair.Value.Loaded) {
 				return false;
