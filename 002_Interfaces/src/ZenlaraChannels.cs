@@ -81,8 +81,7 @@ public class ZenlaraChannels
         // This reads the fixed 'Live-TV' list, whereas the index-based lookups below use the
         // active profile's list.
         ZenlaraBackend.getInstance.Storage.iDbCommand.CommandText = "SELECT channelid FROM favlists WHERE favlistname = 'Live-TV'";
-        IDataReader reader1 = ZenlaraBackend.getInstance.Storage.iDbCommand.ExecuteReader();
-
+        using (IDataReader reader1 = ZenlaraBackend.getInstance.Storage.iDbCommand.ExecuteReader())
         while (reader1.Read())
         {
             // Values are read as Int16, so channel ids and positions are assumed to fit in 16
@@ -104,8 +103,7 @@ public class ZenlaraChannels
         string profile = ZenlaraBackend.getInstance.User.GetActiveProfileFromDB();
         // This counts the rows of the active profile's favourite list. The count is read as Int16.
         ZenlaraBackend.getInstance.Storage.iDbCommand.CommandText = "SELECT count(*) FROM favlists WHERE favlistname='" + EscapeSql(profile) + "'";
-        IDataReader reader1 = ZenlaraBackend.getInstance.Storage.iDbCommand.ExecuteReader();
-
+        using (IDataReader reader1 = ZenlaraBackend.getInstance.Storage.iDbCommand.ExecuteReader())
         if (reader1.Read())
         {
             Int16 channelId = reader1.GetInt16(0);
@@ -128,8 +126,7 @@ public class ZenlaraChannels
         // columns.
         ZenlaraBackend.getInstance.Storage.iDbCommand.CommandText = "SELECT localmrl FROM localchannels WHERE channelid ='" + channelId + "'";
 
-        IDataReader reader1 = ZenlaraBackend.getInstance.Storage.iDbCommand.ExecuteReader();
-
+        using (IDataReader reader1 = ZenlaraBackend.getInstance.Storage.iDbCommand.ExecuteReader())
         if (reader1.Read())
         {
             Url = reader1.GetString(0);
@@ -144,8 +141,7 @@ public class ZenlaraChannels
 
         ZenlaraBackend.getInstance.Storage.iDbCommand.CommandText = "SELECT localmrl FROM localchannels WHERE channelid ='" + channelid + "'";
 
-        IDataReader reader1 = ZenlaraBackend.getInstance.Storage.iDbCommand.ExecuteReader();
-
+        using (IDataReader reader1 = ZenlaraBackend.getInstance.Storage.iDbCommand.ExecuteReader())
         if (reader1.Read())
         {
             isLiveChannel = true;
@@ -160,8 +156,7 @@ public class ZenlaraChannels
 
         ZenlaraBackend.getInstance.Storage.iDbCommand.CommandText = "SELECT streamingchannel FROM channels WHERE channelid ='" + channelid + "'";
 
-        IDataReader reader1 = ZenlaraBackend.getInstance.Storage.iDbCommand.ExecuteReader();
-
+        using (IDataReader reader1 = ZenlaraBackend.getInstance.Storage.iDbCommand.ExecuteReader())
         if (reader1.Read())
         {
             Int32 streamingChannel = reader1.GetInt32(0);
@@ -181,8 +176,7 @@ public class ZenlaraChannels
 
         ZenlaraBackend.getInstance.Storage.iDbCommand.CommandText = "SELECT recorderchannel FROM channels WHERE channelid ='" + channelid + "'";
 
-        IDataReader reader1 = ZenlaraBackend.getInstance.Storage.iDbCommand.ExecuteReader();
-
+        using (IDataReader reader1 = ZenlaraBackend.getInstance.Storage.iDbCommand.ExecuteReader())
         if (reader1.Read())
         {
             Int32 recorderChannel = reader1.GetInt32(0);
@@ -211,8 +205,7 @@ public class ZenlaraChannels
         // it on to EPG lookups, which then find no shows.
         int channelId = -1;
         ZenlaraBackend.getInstance.Storage.iDbCommand.CommandText = "SELECT channelid FROM favlists WHERE favlistname = '" + EscapeSql(profile) + "' AND position = '" + index + "'";
-        IDataReader reader1 = ZenlaraBackend.getInstance.Storage.iDbCommand.ExecuteReader();
-
+        using (IDataReader reader1 = ZenlaraBackend.getInstance.Storage.iDbCommand.ExecuteReader())
         if (reader1.Read())
         {
             Int16 tempChannelId = reader1.GetInt16(0);
@@ -229,7 +222,7 @@ public class ZenlaraChannels
         string profile = ZenlaraBackend.getInstance.User.GetActiveProfileFromDB();
         int channelId = -1;
         ZenlaraBackend.getInstance.Storage.iDbCommand.CommandText = "SELECT channelid FROM epgdata WHERE position = '" + index + "'";
-        IDataReader reader1 = ZenlaraBackend.getInstance.Storage.iDbCommand.ExecuteReader();
+        using (IDataReader reader1 = ZenlaraBackend.getInstance.Storage.iDbCommand.ExecuteReader())
         if (reader1.Read())
         {
             Int16 tempChannelId = reader1.GetInt16(0);
@@ -248,7 +241,7 @@ public class ZenlaraChannels
         // An unknown channel returns 0, which cannot be told apart from a channel at position 0.
         int index = 0;
         ZenlaraBackend.getInstance.Storage.iDbCommand.CommandText = "SELECT position FROM favlists WHERE favlistname='" + EscapeSql(profile) + "' AND channelid='" + channelId + "'";
-        IDataReader reader1 = ZenlaraBackend.getInstance.Storage.iDbCommand.ExecuteReader();
+        using (IDataReader reader1 = ZenlaraBackend.getInstance.Storage.iDbCommand.ExecuteReader())
         if (reader1.Read())
         {
             Int16 tmpIndex = reader1.GetInt16(0);
@@ -305,7 +298,7 @@ public class ZenlaraChannels
         int channelId = GetLiveChannelId(index);
         string displayName = string.Empty;
         ZenlaraBackend.getInstance.Storage.iDbCommand.CommandText = "SELECT displayname FROM channels WHERE channelid ='" + channelId + "'";
-        IDataReader reader1 = ZenlaraBackend.getInstance.Storage.iDbCommand.ExecuteReader();
+        using (IDataReader reader1 = ZenlaraBackend.getInstance.Storage.iDbCommand.ExecuteReader())
         if (reader1.Read())
         {
             displayName = reader1.GetString(0);
@@ -351,7 +344,7 @@ public class ZenlaraChannels
         ZenlaraInterface.Instance.epgDataModel.LockStamp = DateTime.Now;
         string displayName = string.Empty;
         ZenlaraBackend.getInstance.Storage.iDbCommand.CommandText = "SELECT displayname FROM channels WHERE channelid ='" + channelid + "'";
-        IDataReader reader1 = ZenlaraBackend.getInstance.Storage.iDbCommand.ExecuteReader();
+        using (IDataReader reader1 = ZenlaraBackend.getInstance.Storage.iDbCommand.ExecuteReader())
         if (reader1.Read())
         {
             displayName = reader1.GetString(0);
@@ -365,7 +358,7 @@ public class ZenlaraChannels
         ZenlaraInterface.Instance.epgDataModel.LockStamp = DateTime.Now;
         _channelData.Clear();
         ZenlaraBackend.getInstance.Storage.iDbCommand.CommandText = "SELECT channelid, displayname, epgname, streamingchannel, recorderchannel, hdquality, packageid, errormessage FROM channels";
-        IDataReader reader1 = ZenlaraBackend.getInstance.Storage.iDbCommand.ExecuteReader();
+        using (IDataReader reader1 = ZenlaraBackend.getInstance.Storage.iDbCommand.ExecuteReader())
         while (reader1.Read())
         {
             int channelId = reader1.GetInt32(0);
@@ -451,11 +444,10 @@ public class ZenlaraChannels
     
     public bool IsInBasicPacket(int channelID)
     {
-        IDataReader reader1;
         string channelPackage = string.Empty;
         bool isInPackage = false;
         ZenlaraBackend.getInstance.Storage.iDbCommand.CommandText = "SELECT packageid FROM channels WHERE channelid ='" + channelID + "'";
-        reader1 = ZenlaraBackend.getInstance.Storage.iDbCommand.ExecuteReader();
+        using (IDataReader reader1 = ZenlaraBackend.getInstance.Storage.iDbCommand.ExecuteReader())
         if (reader1.Read())
         {
             channelPackage = reader1.GetString(0);

@@ -309,7 +309,7 @@ public class ZenlaraRecorder {
 		_recordings.Clear();
 
 		ZenlaraBackend.getInstance.Storage.iDbCommand.CommandText = "SELECT * FROM recordings";
-		IDataReader reader = ZenlaraBackend.getInstance.Storage.iDbCommand.ExecuteReader();
+		using (IDataReader reader = ZenlaraBackend.getInstance.Storage.iDbCommand.ExecuteReader())
 		while( reader.Read() )
 		{
 			ShowInfo si = new ShowInfo();
@@ -355,7 +355,7 @@ public class ZenlaraRecorder {
 			AddDbParameter("@recshowid", scrShowId);
 			// Each id runs its own query through the shared command, with the parameter cleared
 			// again after every query.
-			reader = ZenlaraBackend.getInstance.Storage.iDbCommand.ExecuteReader();
+			using (IDataReader reader = ZenlaraBackend.getInstance.Storage.iDbCommand.ExecuteReader())
 			while( reader.Read() )
 			{
 				showInfo.screenshot = (byte[])reader.GetValue(0) ;
