@@ -434,11 +434,11 @@ public class ZenlaraRecorder {
 	}
 
 	bool _manualDownloadInitiated = false;
-	string _manualDownloadRecShowID = string.Empty;
+	HashSet<string> _manualDownloadRecShowIDs = new HashSet<string>();
 	public void SendPrepareDownload( string recShowId, CallbackMethod callbackMethod )
 	{
 		_manualDownloadInitiated = true;
-		_manualDownloadRecShowID = recShowId;
+		_manualDownloadRecShowIDs.Add(recShowId);
 
 		PririVia._SIGNALS.Instance.SEND_PREPARE_DOWNLOAD(recShowId);
 		_prepareDownloadCommandCallback = callbackMethod;
@@ -447,7 +447,7 @@ public class ZenlaraRecorder {
 	public void SendStopDownload( string recShowId, CallbackMethod callbackMethod)
 	{
 		_manualDownloadInitiated = false;
-		_manualDownloadRecShowID = recShowId;
+		_manualDownloadRecShowIDs.Clear();
 
 		// Throws if the recording is unknown. dlServer is null when no prepare succeeded in this
 		// session.
@@ -466,7 +466,7 @@ public class ZenlaraRecorder {
 		// Replies that do not match the pending manual request are left to the screenshot handler.
 		// The pending callback below still runs for any reply, so it can fire because of a reply
 		// for another recording.
-		if (_manualDownloadInitiated && _manualDownloadRecShowID==recshowid)// not the full recordList download loop, but manual download
+		if (_manualDownloadInitiated && _manualDownloadRecShowIDs.Contains(recshowid))// not the full recordList download loop, but manual download
 		{
 			if (success)
 			{
@@ -516,13 +516,12 @@ public class ZenlaraRecorder {
 			_recordings[recshowid].screenshotStatus = (int)ScreenshotStatus.None;
 		}
 		
-		// Runs after the download handler for the same reply. Clearing the flags here ends a
-		// manual request once its prepare step has succeeded, so a later reply for the same id is
-		// not taken as a manual download again.
-		if (success && _manualDownloadInitiated && _manualDownloadRecShowID==recshowid)
+		// Runs after the download handler for the same reply. Removing the id here ends a manual
+		// request once its prepare step has succeeded, so a later reply for the same id is not
+		// taken as a manual download again; the flag stays set while other ids are pending.
+		if (success && _manualDownloadInitiated && _manualDownloadRecShowIDs.Remove(recshowid))
 		{
-			_manualDownloadInitiated = false;
-				_manualDownloadRecShowID=string.Empty;
+			_manualDownloadInitiated = _manualDownloadRecShowIDs.Count > 0;
 		}
 		
 		// This is the second of the two handlers, so it normally finds the callback already
@@ -909,8 +908,7 @@ public class ZenlaraRecorder {
 					{
 						string recShowID = _DeviceDownloadsList.GetByIndex(i).ToString();
 						
-						// Every call replaces the single pending manual id, so in a batch only the
-						// last id counts as a manual download.
+						// Each id is added to the pending manual downloads.
 						SendPrepareDownload(recShowID,this.InstantDownloadInitiated);
 					}
 					
