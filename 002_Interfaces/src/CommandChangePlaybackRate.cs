@@ -216,17 +216,19 @@ public class CommandChangePlaybackRate : Command
         cmdNode.Attributes.Append(nameAtt);
 
         // Now lets append the children of the 'Command' node.
-        // We only care about 3 children items (the module, media object (if applicable) and the factor)
+        // We only care about 3 children items (the module, media object (if applicable) and the factor or value)
         cmdNode.AppendChild(CreateModuleXmlNode(document));
 
         // mediaObject is written only when non-empty, since empty already means "all movies" on
         // reload.
         if (_PropertyDictionary.ContainsKey("mediaObject") &&  !string.IsNullOrEmpty((string)_PropertyDictionary["mediaObject"]))
             cmdNode.AppendChild(CreateMediaObjectXmlNode(document));
-        // Only factor is written, never value, so a command that set the rate directly reloads as
-        // a factor of that stored number.
-        if (_PropertyDictionary.ContainsKey("factor"))
+        // A command that sets the rate directly writes its value, so it reloads as a value and not
+        // as a factor of that number.
+        if (_bHasFactor)
             cmdNode.AppendChild(CreateFactorXmlNode(document));
+        else
+            cmdNode.AppendChild(CreateValueXmlNode(document));
 
 
         return cmdNode;
@@ -267,5 +269,16 @@ public class CommandChangePlaybackRate : Command
         factorNode.InnerText = factor.ToString();
 
         return factorNode;
+    }
+
+    /// <summary>
+    /// Creates the value child node.
+    /// </summary>
+    System.Xml.XmlNode CreateValueXmlNode(System.Xml.XmlDocument document)
+    {
+        var valueNode = document.CreateElement("value");
+        valueNode.InnerText = Value.ToString();
+
+        return valueNode;
     }
 }
