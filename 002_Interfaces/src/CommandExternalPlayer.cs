@@ -204,6 +204,8 @@ public class CommandExternalPlayer : Command
         _Status = commandExternalPlayerVar._Status;
 
         _Hostname = commandExternalPlayerVar._Hostname;
+        _useHostnameFromXml = commandExternalPlayerVar._useHostnameFromXml;
+        _suppressErrorWindow = commandExternalPlayerVar._suppressErrorWindow;
         _Port = commandExternalPlayerVar._Port;
         _PlayerID = commandExternalPlayerVar._PlayerID;
         _playerIDAsVar = commandExternalPlayerVar._playerIDAsVar;
