@@ -16,14 +16,14 @@ public class CommandPause : Command
 
     #region Overrided Methods of ICommand
     /// <summary>
-    /// Update->Waits for the F5 key and disables the command.
+    /// Update->Waits for the F5 key and finishes the command.
     /// </summary>
     override public void Update()
     {
-        // Only the F5 key ends the wait; disabling the component is what stops this command.
+        // Only the F5 key ends the wait; FinishCommand also disables the component.
         if (Input.GetKeyDown(KeyCode.F5))
         {
-            enabled = false;
+            FinishCommand();
         }
     }
 

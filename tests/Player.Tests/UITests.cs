@@ -116,6 +116,19 @@ namespace Player.Tests
     }
 
     [Fact]
+    public void PauseCommand_EndsOnF5()
+    {
+      string output = PlayerProcess.Play(Arguments + " --seconds 5 --input input.txt", assets =>
+      {
+        File.WriteAllText(Path.Combine(assets, "..", "input.txt"), "3.5 key F5\n");
+        string main = Path.Combine(assets, Example, "Main/Main.xml");
+        PlayerProcess.Edit(main, "</Commands>", "<Command type=\"Pause\" name=\"waitForF5\"></Command></Commands>");
+        PlayerProcess.Edit(main, "</Sequence>", "<Trigger type=\"keyframe\" time=\"0.5\">waitForF5</Trigger></Sequence>");
+      });
+      Assert.Contains("Command ended: waitForF5 in scene Main", output);
+    }
+
+    [Fact]
     public void TabWithoutNeighbour_KeepsTheFocus()
     {
       string output = PlayerProcess.Play(Arguments + " --seconds 5 --input input.txt", assets =>
