@@ -205,6 +205,8 @@ public class CommandSetVolume : Command
 
             return;
         }
+
+        throw new CommandParsingException("SetVolume command error: No <volume> or <variable> Tag found. Line: " + commandNode.LineNumber);
     }
     #endregion
     

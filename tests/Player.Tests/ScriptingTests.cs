@@ -147,12 +147,14 @@ namespace Player.Tests
       Assert.Equal(-1, PlayerProcess.LineOf(output, "Command ended: inc in scene Main"));
     }
 
-    [Fact]
-    public void ConditionsWithoutLogicalOperator_AreAParsingError()
+    [Theory]
+    [InlineData("<LogicalOperator>AND</LogicalOperator>", "", "CommandFunction: Couldn't create ConditionLine.")]
+    [InlineData("</Commands>", "<Command type=\"SetVolume\" name=\"mute\"></Command></Commands>", "SetVolume command error: No <volume> or <variable> Tag found.")]
+    public void IncompleteCommand_IsAParsingError(string from, string to, string error)
     {
-      string output = PlayerProcess.Play(Arguments + " --seconds 4", assets => EditMain(assets, "<LogicalOperator>AND</LogicalOperator>", ""));
+      string output = PlayerProcess.Play(Arguments + " --seconds 4", assets => EditMain(assets, from, to));
 
-      Assert.Contains("CommandFunction: Couldn't create ConditionLine.", output);
+      Assert.Contains(error, output);
     }
   }
 }
