@@ -140,6 +140,7 @@ public class ImageWithRotatingLoadingIndicator : MonoBehaviour, ILoadingScreen {
         _loadingScreenRect = CalculateLoadingScreenRect ();
         _loadingTextureRect = CalculateLoadingTextureRect (_logoTexture2D);
         _loadingIndicatorTextureRect = CalculateLoadingTextureRect (_indicatorTexture2D);
+        _loadingIndicatorTextureRect.center = _loadingScreenIndicatorPosition;
         _fadingFactor = CalculateFadingFactor (_fadingTime);
 
         // Show is not called here, so the component stays disabled and fade state stays None until

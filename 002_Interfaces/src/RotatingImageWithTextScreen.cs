@@ -135,9 +135,9 @@ public class RotatingImageWithTextScreen : MonoBehaviour, ILoadingScreen, ILoadi
             yield break;
         }
 
-        // The screen centre is used as the rotation pivot; the GUI style's negative content offset
-        // of half the texture size centres the image on that pivot.
-        _position = new Vector3(_loadingScreenRect.x + (_loadingScreenRect.width / 2), _loadingScreenRect.y + (_loadingScreenRect.height / 2));
+        // The indicator position (the screen centre unless set) is the rotation pivot; the GUI
+        // style's negative content offset of half the texture size centres the image on that pivot.
+        _position = _loadingScreenIndicatorPosition;
         _guiStyle = new GUIStyle();
         _guiStyle.contentOffset = new Vector2(-_loadingIndicatorTexture2D.width / 2, -_loadingIndicatorTexture2D.height / 2);
         // Computed here, after the fade time has presumably been set, because Run reads

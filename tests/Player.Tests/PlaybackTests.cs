@@ -29,6 +29,15 @@ namespace Player.Tests
     }
 
     [Fact]
+    public void LoadingScreenIndicator_IsDrawnAtTheConfiguredPosition()
+    {
+      string output = PlayerProcess.Play("--seconds 2 --draw-log", assets =>
+        PlayerProcess.Edit(Path.Combine(assets, "StreamingAssets", "config.xml"), "</configuration>", "<config name=\"LoadingScreenIndicatorPosition\">100 200</config></configuration>"));
+
+      Assert.Contains("[draw] Label (x:100.00, y:200.00, width:4.00, height:4.00) LoadingTexture", output);
+    }
+
+    [Fact]
     public void RootSceneWithPlaybackTwo_IsPlayedAgain()
     {
       string output = PlayerProcess.Play("--seconds 10", assets =>
