@@ -267,8 +267,7 @@ namespace Watchdog.Commands
 		{
 			_cmdSetPlayerVolume = new CommandSetPlayerVolume (_networkView);
 
-			// The volume argument is not passed to the command.
-			StartCoroutine (_cmdSetPlayerVolume.Execute());
+			StartCoroutine (_cmdSetPlayerVolume.Execute(volume));
 		}
 		
 		private void StartRequestPlayerVariables (string variableNames, CommandRequestPlayerVariables.CallbackMethodDelegate callbackMethod)

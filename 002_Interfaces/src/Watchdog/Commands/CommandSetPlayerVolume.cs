@@ -15,10 +15,9 @@ namespace Watchdog.Commands
 		#endregion
 		
 		#region Execute
-		public IEnumerator Execute ()
+		public IEnumerator Execute (int volume)
 		{
-			// Sends the same RPC as the volume request and carries no volume value.
-			_NetworkView.RPC ("RequestPlayerVolumeRPC", RPCMode.All);
+			_NetworkView.RPC ("SetPlayerVolumeRPC", RPCMode.All, volume);
 			yield return new WaitForSeconds (0.1f);
 		}
 		#endregion
