@@ -688,7 +688,9 @@ namespace Watchdog.Interfaces
                 _resetLiferayHandling = true;
                 _updatePackageDownloadError = true;
             }
-            else if (BytesReceived != BytesToReceive)
+            // The file on disk is compared, as the last progress event may come after this one;
+            // without a content length (BytesToReceive -1 or none reported) it is not compared.
+            else if (BytesToReceive > 0 && new FileInfo(_fullZipfilePath).Length != BytesToReceive)
             {
                 string message = "Update package wasn't downloaded completely";
                 LoggingHandler.AddLogEntry(LoggingEntry.EntryType.Error, message);
